@@ -1,0 +1,19 @@
+namespace CALLAZA.REGPOKLADNA.Properties {
+    
+    
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.10.0.0")]
+    internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        
+        /// <summary>
+        /// Returns the default settings object.
+        /// </summary>
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+    }
+}
