@@ -504,11 +504,5 @@ namespace CALLAZA.REGPOKLADNA
 		}
 		#endregion
 
-		#region "CALLAZA_m_SqlText"
-		private static string CALLAZA_m_SqlText(string callaza_a_sValue)
-		{
-			return callaza_a_sValue == null ? null : callaza_a_sValue.Replace("'", "''");
-		}
-		#endregion
     }
 }

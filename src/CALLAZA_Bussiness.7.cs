@@ -14,66 +14,8 @@ using Microsoft.Win32;
 
 namespace CALLAZA.REGPOKLADNA
 {
-    public class CALLAZA_Bussiness : CALLAZA.Base.Bussiness.CALLAZA_Bussiness
+    public partial class CALLAZA_Bussiness : CALLAZA.Base.Bussiness.CALLAZA_Bussiness
     {
-        #region DECLARATIONS
-        private System.Data.SqlClient.SqlConnection callaza_i_sqlConnection;
-        private string callaza_i_sFormName;
-        private string callaza_i_sErrMsg;
-
-        private string callaza_i_sSelectHotInfo;
-        private string callaza_i_sSelectTrzInfo;
-        private string callaza_i_sSelectNastaveniaRP;
-
-        public CALLAZA.REGPOKLADNA.CALLAZA_AddOn CALLAZA_p_AddOn
-        {
-            get
-            {
-                return (CALLAZA.REGPOKLADNA.CALLAZA_AddOn)CALLAZA_p_AddOnC;
-            }
-        }
-
-        public string CALLAZA_p_MessageYes
-        {
-            get
-            {
-                return CALLAZA_p_AddOn.CALLAZA_p_MessageYes_Base;
-            }
-        }
-
-        public string CALLAZA_p_MessageNo
-        {
-            get
-            {
-                return CALLAZA_p_AddOn.CALLAZA_p_MessageNo_Base;
-            }
-        }
-
-        public DataRow CALLAZA_p_Nast
-        {
-            get
-            {
-                if (CALLAZA_p_AddOn != null)
-                {
-                    return CALLAZA_p_AddOn.CALLAZA_p_Nast;
-                }
-                return null;
-            }
-        }
-
-        public bool CALLAZA_p_AllocateM
-        {
-            get
-            {
-                if (CALLAZA_p_AddOn != null)
-                {
-                    return CALLAZA_p_AddOn.CALLAZA_p_AllocateM;
-                }
-                return false;
-            }
-        }
-        #endregion
-
         #region FISKALNY MODUL METHODS
         /// <summary>
         /// Sends a set-time command to whichever fiscal module variant is configured. The

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using DataTable = System.Data.DataTable;
 using System.IO;
 using System.Reflection;
 using System.Threading;

@@ -5,6 +5,7 @@ namespace CALLAZA.REGPOKLADNA
 
     using System; // pre using Exception
     using System.Data; // pre using DataTable
+    using DataTable = System.Data.DataTable;
     using System.Collections; // pre using Hashtable
   
     using SAPbouiCOM;

@@ -1,5 +1,6 @@
 using SAPbouiCOM;
 using System.Data;
+using DataTable = System.Data.DataTable;
 using System;
 
 namespace CALLAZA.REGPOKLADNA
