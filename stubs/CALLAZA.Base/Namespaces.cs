@@ -1,0 +1,24 @@
+// Replacement of the maker's framework: namespaces the add-on imports but takes no type from.
+namespace CALLAZA.Base.Application { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.AppSetting { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Collection { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Common { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Data { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.DataBase { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.DataLayer { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Events { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.ExceptionMessage { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.FormData { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Global { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Graph { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Logging { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Matrix { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Misc { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.Other { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.PublData { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.PublFunctions { internal static class NamespaceMarker { } }
+namespace CALLAZA.Base.UserTable { internal static class NamespaceMarker { } }
+namespace CALLAZA.DIHelper { internal static class NamespaceMarker { } }
+namespace CALLAZA.APP.SystemDataSets { internal static class NamespaceMarker { } }
+namespace SBO.CALLAZA.Base { internal static class NamespaceMarker { } }
+namespace CALLAZA_REGPOKLADNA.Objekty { internal static class NamespaceMarker { } }
