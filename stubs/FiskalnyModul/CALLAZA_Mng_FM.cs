@@ -1,19 +1,24 @@
-// Stand-in of the fiscal printer device and its library (CALLAZA.FiskalnyModul): skeleton of the members the add-on uses.
+// Stand-in of the fiscal printer and its library: static settings the add-on hands to the library, VAT-rate list, interfaces.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Data;
 
 namespace CALLAZA.FiskalnyModul
 {
+    /// <summary>VAT rates of the device as the add-on hands them over (key "10".."14" -> rate text).</summary>
     public class CALLAZA_SadzbyDPH
     {
-        public int Count { get; set; }
-        public void Add(string p0, string p1) { throw new System.NotImplementedException(); }
-        public void Clear() { throw new System.NotImplementedException(); }
+        private readonly List<KeyValuePair<string, string>> callaza_i_lSadzby = new List<KeyValuePair<string, string>>();
+        public int Count { get { return callaza_i_lSadzby.Count; } }
+        public void Add(string sKey, string sRate) { callaza_i_lSadzby.Add(new KeyValuePair<string, string>(sKey, sRate)); }
+        public void Clear() { callaza_i_lSadzby.Clear(); }
     }
 
+    /// <summary>Settings of the library, set by the add-on after it has read the register record.</summary>
     public static class CALLAZA_Mng_FM
     {
+        private static readonly CALLAZA_SadzbyDPH callaza_i_clsSadzby = new CALLAZA_SadzbyDPH();
         public static bool BezRezaca { get; set; }
         public static string CestaKSuboru { get; set; }
         public static bool ExportujEsc { get; set; }
@@ -22,7 +27,7 @@ namespace CALLAZA.FiskalnyModul
         public static bool IsInOutDat { get; set; }
         public static string KodovanieBlocku { get; set; }
         public static string MenaBlocku { get; set; }
-        public static CALLAZA_SadzbyDPH SadzbyDPH { get; set; }
+        public static CALLAZA_SadzbyDPH SadzbyDPH { get { return callaza_i_clsSadzby; } }
         public static bool SuplikPredDokladom { get; set; }
         public static bool TlacFreeText { get; set; }
         public static bool TlacLogo { get; set; }
@@ -98,77 +103,6 @@ namespace CALLAZA.FiskalnyModul
         void VkladVyber_TS(string p0, ref Hashtable htPostData, decimal dOpSHOT2, string sTitles, ref Hashtable htResult, string sIDS_DS, bool p6, string sMemoText, string p8, int p9, int p10);
         void VytvorKopiuKP(string p0, string sDate);
         void VytvorKopiuKP_TS(string p0, string sDate, string p2, int p3, int p4);
-    }
-}
-
-namespace CALLAZA.FiskalnyModul.Easypos
-{
-    public class CALLAZA_EasyPos2010
-    {
-        public static Hashtable VratHodnotyZRegFM(string p0) { throw new System.NotImplementedException(); }
-    }
-
-    public class CALLAZA_EasyPoseKasa
-    {
-        public static Hashtable VratHodnotyZRegFM(string sErrCode2) { throw new System.NotImplementedException(); }
-        public static class GetValue
-        {
-            public static string B_d1 { get; set; }
-            public static string B_d2 { get; set; }
-            public static string B_hv { get; set; }
-            public static string B_sum { get; set; }
-            public static string B_z0 { get; set; }
-            public static string B_z1 { get; set; }
-            public static string B_z2 { get; set; }
-            public static string DUdocs { get; set; }
-            public static string Doklad { get; set; }
-            public static string Sden_d1 { get; set; }
-            public static string Sden_d1_U { get; set; }
-            public static string Sden_d2 { get; set; }
-            public static string Sden_d2_U { get; set; }
-            public static string Sden_date { get; set; }
-            public static string Sden_docs { get; set; }
-            public static string Sden_docs2 { get; set; }
-            public static string Sden_hv { get; set; }
-            public static string Sden_paragon_docs { get; set; }
-            public static string Sden_plat1 { get; set; }
-            public static string Sden_plat1_U { get; set; }
-            public static string Sden_plat2 { get; set; }
-            public static string Sden_plat2_U { get; set; }
-            public static string Sden_plat3 { get; set; }
-            public static string Sden_plat3_U { get; set; }
-            public static string Sden_plat4 { get; set; }
-            public static string Sden_plat4_U { get; set; }
-            public static string Sden_plat5 { get; set; }
-            public static string Sden_plat5_U { get; set; }
-            public static string Sden_plat6 { get; set; }
-            public static string Sden_plat6_U { get; set; }
-            public static string Sden_sum { get; set; }
-            public static string Sden_z0 { get; set; }
-            public static string Sden_z0_U { get; set; }
-            public static string Sden_z1 { get; set; }
-            public static string Sden_z1_U { get; set; }
-            public static string Sden_z2 { get; set; }
-            public static string Sden_z2_U { get; set; }
-            public static string Skasa { get; set; }
-            public static string Skasa2 { get; set; }
-            public static string hotovost { get; set; }
-            public static string riadok_hlavicky1 { get; set; }
-            public static string riadok_hlavicky10 { get; set; }
-            public static string riadok_hlavicky11 { get; set; }
-            public static string riadok_hlavicky12 { get; set; }
-            public static string riadok_hlavicky13 { get; set; }
-            public static string riadok_hlavicky14 { get; set; }
-            public static string riadok_hlavicky2 { get; set; }
-            public static string riadok_hlavicky3 { get; set; }
-            public static string riadok_hlavicky4 { get; set; }
-            public static string riadok_hlavicky5 { get; set; }
-            public static string riadok_hlavicky6 { get; set; }
-            public static string riadok_hlavicky7 { get; set; }
-            public static string riadok_hlavicky8 { get; set; }
-            public static string riadok_hlavicky9 { get; set; }
-            public static string vydavok { get; set; }
-        }
     }
 }
 
