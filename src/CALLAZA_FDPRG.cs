@@ -1,4 +1,8 @@
 using System;
+using System.Collections;
+using System.Data;
+using CALLAZA.Base;
+using DataTable = System.Data.DataTable;
 using SAPbouiCOM;
 using CALLAZA.Base.Form;
 using CALLAZA.FiskalnyModul;
@@ -8,6 +12,406 @@ namespace CALLAZA.REGPOKLADNA
 {
     public partial class CALLAZA_FDPRG : CALLAZA.Base.Form.CALLAZA_Form
     {
+        #region Declarations (main part)
+
+        private CALLAZA_AddOn callaza_i_clsAddOn = null; //Referencia na triedu Add-On
+
+        //Premenna s nazvom formulara
+        private string callaza_i_sFormName = "CALLAZA_FDPRG";
+        //Premenna s chybovou hlaskou
+        private string callaza_i_sErrMsg = string.Empty;
+
+        private int callaza_i_iSumDec = 0;//Počet desatinných miest pre súhrny
+        private int callaza_i_iPriceDec = 0;//Počet desatinných miest pre jednotkovú cenu
+        private int callaza_i_iQtyDec = 0;//Počet desatinných miest pre množstvá
+        private int callaza_i_iPercentDec = 0;//Počet desatinných miest pre percentá
+        //------------------------------------------------------------------------------------------
+        private int callaza_i_iFMRoundingSum = 2;//Počet desatinných miest pre súhrny (FM format)
+        private int callaza_i_iFMRoundingPrice = 2;//Počet desatinných miest pre jednotkovú cenu (FM format)
+        private int callaza_i_iFMRoundingQty = 2;//Počet desatinných miest pre množstvá (FM format)
+        private int callaza_i_iFMRoundingPercent = 2;//Počet desatinných miest pre percentá (FM format)
+        private int callaza_i_iRoundingCard = 2;//Zaokrúhlenie platby kartou
+        private int callaza_i_iFM_UIDlength = 0;//Dĺžka UID dokladu z FM (eKasa 34)
+
+        //Parametre z FZPRG/SAPFORM (FVPRG_Storno, FDPRG_POPRG)
+        private Hashtable _htParamFZPRG = new Hashtable();
+        private string _sFVPRG_Storno = "N";
+        private string _sFDPRG_POPRG = "";
+        private bool callaza_FDPRG_bStorno = false;//zobrazeny doklad je storno doklad
+        private bool callaza_i_bPartialPayment = false;
+        private bool callaza_i_bStornoBezVT = false;
+
+        //Paragon (doklad vystaveny mimo FM)
+        private string _sPAR = "N";
+        private DateTime _dtDPAR = DateTime.MinValue;
+
+        private string callaza_i_sLCisPokl = "";
+        private string callaza_i_sPokladnik = "";
+        public string CALLAZA_sSysDb1 = "";//Zdrojova tabulka dokladu (OINV, ORIN, ODPI, ODLN, ORDN, VV, KP)
+        public decimal CALLAZA_dCard = 0.0M;
+        public decimal CALLAZA_dBackCash = 0.0M;
+        public decimal CALLAZA_dBackCard = 0.0M;
+        private string sCommand_5 = "";
+
+        //FDGET
+        bool callaza_i_bActivatedGET = false;
+        bool callaza_i_bSelectedGET = false;
+        bool callaza_i_bCanceledGET = false;
+        Hashtable callaza_i_htParamGET = new Hashtable();
+
+        //SqlSource (CALLAZA_FDPRG.xml)
+        private string callaza_i_sSelectBlok = "";
+        private string callaza_i_sSelectBlokR1 = "";
+        private string callaza_i_sSelectPovPOPRG = "";
+        private string callaza_i_sSelectPP_R1 = "";
+        private string callaza_i_sSelectPP_R2 = "";
+        private string callaza_i_sSelectPP_R3 = "";
+        private string callaza_i_sSelectPP_R4 = "";
+        private string callaza_i_sSelectPP_R1_X = "";
+        private string callaza_i_sSelectSercisSarze = "";
+        private string callaza_i_sSelectVerifyPOPRG = "";
+        private string callaza_i_sSelectVerifyPPRGx = "";
+        private string callaza_i_sSelectRezFA = "";
+
+        #endregion
+
+        #region Constructor + Properties (main part)
+
+        /// <summary>
+        /// Vytvori instanciu objektu formulara aplikacie
+        /// </summary>
+        /// <param name="callaza_a_clsAddOn">Referencia na triedu Add-On</param>
+        /// <param name="callaza_a_sFormName">Nazov formulara aplikacie</param>
+        /// <param name="callaza_a_ParentObject">Nadradeny objekt (FZPRG alebo SAPFORM s parametrami dokladu)</param>
+        public CALLAZA_FDPRG(CALLAZA_AddOn callaza_a_clsAddOn, string callaza_a_sFormName, object callaza_a_ParentObject)
+            : base(callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
+        {
+            callaza_i_clsAddOn = callaza_a_clsAddOn;
+
+            if (callaza_a_ParentObject != null)
+            {
+                switch (CALLAZA_p_ParentObject.GetType().FullName)
+                {
+                    case "CALLAZA.REGPOKLADNA.CALLAZA_FZPRG":
+                        _htParamFZPRG = ((CALLAZA_FZPRG)CALLAZA_p_ParentObject).CALLAZA_p_ParamFDPRG;
+                        break;
+                    case "CALLAZA.REGPOKLADNA.CALLAZA_SAPFORM":
+                        _htParamFZPRG = ((CALLAZA_SAPFORM)CALLAZA_p_ParentObject).CALLAZA_p_ParamFDPRG;
+                        break;
+                }
+            }
+
+            callaza_i_sSelectBlok = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 1);
+            callaza_i_sSelectBlokR1 = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 2);
+            callaza_i_sSelectPovPOPRG = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 3);
+            callaza_i_sSelectPP_R1 = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 4);
+            callaza_i_sSelectPP_R2 = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 5);
+            callaza_i_sSelectPP_R3 = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 6);
+            callaza_i_sSelectPP_R4 = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 7);
+            callaza_i_sSelectPP_R1_X = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 8);
+            callaza_i_sSelectSercisSarze = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 9);
+            callaza_i_sSelectVerifyPOPRG = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 10);
+            callaza_i_sSelectVerifyPPRGx = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 11);
+            callaza_i_sSelectRezFA = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(CALLAZA_p_SqlSourceFileName, 12);
+        }
+
+        public CALLAZA_AddOn CALLAZA_p_AddOn
+        {
+            get { return callaza_i_clsAddOn; }
+        }
+
+        public CALLAZA_Bussiness CALLAZA_p_Bussiness
+        {
+            get { return CALLAZA_p_AddOn.CALLAZA_p_Bussiness; }
+        }
+
+        /// <summary>SBO formular (ciel zapisu hodnot)</summary>
+        public Form CALLAZA_p_FormUID
+        {
+            get { return CALLAZA_p_SboForm; }
+        }
+
+        public Hashtable CALLAZA_p_ParamGET
+        {
+            get { return callaza_i_htParamGET; }
+            set { callaza_i_htParamGET = value; }
+        }
+
+        public bool CALLAZA_p_ActivatedGET
+        {
+            get { return callaza_i_bActivatedGET; }
+            set { callaza_i_bActivatedGET = value; }
+        }
+
+        public bool CALLAZA_p_SelectedGET
+        {
+            get { return callaza_i_bSelectedGET; }
+            set { callaza_i_bSelectedGET = value; }
+        }
+
+        public bool CALLAZA_p_CanceledGET
+        {
+            get { return callaza_i_bCanceledGET; }
+            set { callaza_i_bCanceledGET = value; }
+        }
+
+        #endregion
+
+        #region Methods (main part)
+
+        /// <summary>
+        /// Mena pokladnicneho dokladu sa musi zhodovat s menou blocku FM.
+        /// </summary>
+        private bool CALLAZA_m_IsMenaOK(string callaza_a_sMena)
+        {
+            if (callaza_a_sMena == "" || callaza_a_sMena == CALLAZA_Mng_FM.MenaBlocku)
+                return true;
+            callaza_i_sErrMsg = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(callaza_i_sFormName, "CALLAZA_m_IsMenaOK_01");
+            CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg.Replace("%par1%", callaza_a_sMena), 1, "", "", "");
+            return false;
+        }
+
+        /// <summary>
+        /// Stav tlacidiel podla dokladu: storno ("5", "5A") len v rezime storna a pre nestornovany doklad.
+        /// </summary>
+        private void CALLAZA_m_ResetItems()
+        {
+            bool callaza_l_bStornovany = !CALLAZA_p_Bussiness.CALLAZA_m_IsEmpty(CALLAZA_p_Items["CALLAZA_EDTC"].CALLAZA_p_ValueConverted);
+            bool callaza_l_bStorno = _sFVPRG_Storno == "Y" && !callaza_l_bStornovany && !callaza_FDPRG_bStorno;
+            CALLAZA_p_SboForm.Items.Item("5").Enabled = callaza_l_bStorno;
+            CALLAZA_p_SboForm.Items.Item("5A").Enabled = callaza_l_bStorno;
+            CALLAZA_p_SboForm.Items.Item("CALLAZA_BPP").Visible = false;
+            CALLAZA_p_SboForm.Items.Item("CALLAZA_BVV").Visible = false;
+        }
+
+        /// <summary>
+        /// Tabulka SAP dokladu, ktory vznikne stornom dokladu tabulky callaza_a_sObject
+        /// (faktura -> dobropis; pri ciastkovej platbe a storne bez dobropisu ostava faktura).
+        /// </summary>
+        private string CALLAZA_m_GetStornoTable(string callaza_a_sObject, bool callaza_a_bPartialPayment, bool callaza_a_bNastSFBD)
+        {
+            switch (callaza_a_sObject)
+            {
+                case "OINV": return (callaza_a_bPartialPayment || callaza_a_bNastSFBD) ? "OINV" : "ORIN";
+                case "ODLN": return "ORDN";
+                case "ODPI": return "ODPI";
+                default: return callaza_a_sObject;
+            }
+        }
+
+        /// <summary>
+        /// Existuje k poziadavke na zalohu (doklad OPRG) zalohova faktura (platba viazana na doklad)?
+        /// </summary>
+        private bool CALLAZA_m_ExistsDownPaymentInvoice(string callaza_a_sDoklad)
+        {
+            string callaza_l_sOINV = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT U_CALLAZA_OINV FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + CALLAZA_m_ParseInt(callaza_a_sDoklad).ToString());
+            if (CALLAZA_p_Bussiness.CALLAZA_m_IsEmpty(callaza_l_sOINV)) return false;
+            string callaza_l_sCount = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT COUNT(*) FROM RCT2 WHERE InvType='203' AND DocEntry=" + CALLAZA_m_ParseInt(callaza_l_sOINV).ToString());
+            return CALLAZA_m_ParseInt(callaza_l_sCount) > 0;
+        }
+
+        /// <summary>
+        /// Otvorenie uzavretej dodavky nie je cez DI API mozne: vrati true len pre otvorenu dodavku.
+        /// </summary>
+        private bool CALLAZA_m_OpenODLN(string callaza_a_sOldODPK)
+        {
+            string callaza_l_sStatus = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT DocStatus FROM ODLN WHERE DocEntry=" + CALLAZA_m_ParseInt(callaza_a_sOldODPK).ToString());
+            return callaza_l_sStatus == "O";
+        }
+
+        /// <summary>
+        /// Po zapise dokladu do FM sa uzavrie dodavka/vratena dodavka.
+        /// </summary>
+        public void CALLAZA_m_CloseODLNORDN(string callaza_a_sSDBA, string callaza_a_sOINV)
+        {
+            if ((callaza_a_sSDBA != "ODLN" && callaza_a_sSDBA != "ORDN") || !CALLAZA_p_AddOn.CALLAZA_p_ZatvorDodavku) return;
+            SAPbobsCOM.Documents callaza_l_oDoc = (SAPbobsCOM.Documents)CALLAZA_p_SboCompany.GetBusinessObject(callaza_a_sSDBA == "ODLN" ? SAPbobsCOM.BoObjectTypes.oDeliveryNotes : SAPbobsCOM.BoObjectTypes.oReturnNotes);
+            if (callaza_l_oDoc.GetByKey(CALLAZA_m_ParseInt(callaza_a_sOINV)) && callaza_l_oDoc.DocumentStatus != SAPbobsCOM.BoStatus.bost_Close)
+            {
+                if (callaza_l_oDoc.Close() != 0)
+                {
+                    int callaza_l_iErr;
+                    CALLAZA_p_SboCompany.GetLastError(out callaza_l_iErr, out callaza_i_sErrMsg);
+                    CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 1, "", "", "");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Storno SAP dokladu pokladnicneho dokladu: dobropis k fakture / zalohe, vratena dodavka k dodavke
+        /// (riadky s odkazom na povodny doklad). Serie/sarze noveho dokladu idu do callaza_a_htStorno.
+        /// </summary>
+        private bool CALLAZA_m_StornoObject(string callaza_a_sInvNum, string callaza_a_sSeries, decimal callaza_a_rZdifdan, decimal callaza_a_rZzdrobdan, ref Hashtable callaza_a_htStorno)
+        {
+            string callaza_l_sTable = CALLAZA_sSysDb1 == "ODLN" ? "ODLN" : (CALLAZA_sSysDb1 == "ODPI" ? "ODPI" : "OINV");
+            int callaza_l_iBaseType = callaza_l_sTable == "ODLN" ? 15 : (callaza_l_sTable == "ODPI" ? 203 : 13);
+            string callaza_l_sDocEntry = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT DocEntry FROM " + callaza_l_sTable + " WHERE DocNum=" + CALLAZA_m_ParseInt(callaza_a_sInvNum).ToString() +
+                (CALLAZA_p_Bussiness.CALLAZA_m_IsEmpty(callaza_a_sSeries) ? "" : " AND Series=" + CALLAZA_m_ParseInt(callaza_a_sSeries).ToString()));
+            if (CALLAZA_p_Bussiness.CALLAZA_m_IsEmpty(callaza_l_sDocEntry))
+            {
+                callaza_i_sErrMsg = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(callaza_i_sFormName, "CALLAZA_m_StornoObject_01");
+                CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg.Replace("%par1%", callaza_a_sInvNum), 1, "", "", "");
+                return false;
+            }
+
+            SAPbobsCOM.Documents callaza_l_oSrc = (SAPbobsCOM.Documents)CALLAZA_p_SboCompany.GetBusinessObject(callaza_l_sTable == "ODLN" ? SAPbobsCOM.BoObjectTypes.oDeliveryNotes : (callaza_l_sTable == "ODPI" ? SAPbobsCOM.BoObjectTypes.oDownPayments : SAPbobsCOM.BoObjectTypes.oInvoices));
+            if (!callaza_l_oSrc.GetByKey(CALLAZA_m_ParseInt(callaza_l_sDocEntry))) return false;
+
+            SAPbobsCOM.Documents callaza_l_oDest = (SAPbobsCOM.Documents)CALLAZA_p_SboCompany.GetBusinessObject(callaza_l_sTable == "ODLN" ? SAPbobsCOM.BoObjectTypes.oReturns : SAPbobsCOM.BoObjectTypes.oCreditNotes);
+            callaza_l_oDest.CardCode = callaza_l_oSrc.CardCode;
+            callaza_l_oDest.DocDate = DateTime.Now;
+            callaza_l_oDest.TaxDate = DateTime.Now;
+            callaza_l_oDest.DocDueDate = DateTime.Now;
+            callaza_l_oDest.BPL_IDAssignedToInvoice = callaza_l_oSrc.BPL_IDAssignedToInvoice;
+            callaza_l_oDest.Comments = CALLAZA_p_Bussiness.CALLAZA_m_Right("Storno pokladničného dokladu " + CALLAZA_p_Items["CALLAZA_EPRGN"].CALLAZA_p_ValueConverted + " (" + callaza_l_sTable + " " + callaza_a_sInvNum + ")", 254);
+            for (int callaza_l_i = 0; callaza_l_i < callaza_l_oSrc.Lines.Count; callaza_l_i++)
+            {
+                callaza_l_oSrc.Lines.SetCurrentLine(callaza_l_i);
+                if (callaza_l_i > 0) callaza_l_oDest.Lines.Add();
+                callaza_l_oDest.Lines.BaseType = callaza_l_iBaseType;
+                callaza_l_oDest.Lines.BaseEntry = CALLAZA_m_ParseInt(callaza_l_sDocEntry);
+                callaza_l_oDest.Lines.BaseLine = callaza_l_oSrc.Lines.LineNum;
+            }
+            // rozdiel zaokruhlenia povodneho dokladu
+            if (callaza_a_rZzdrobdan != 0) callaza_l_oDest.RoundingDiffAmount = -callaza_a_rZzdrobdan;
+
+            if (callaza_l_oDest.Add() != 0)
+            {
+                int callaza_l_iErr;
+                CALLAZA_p_SboCompany.GetLastError(out callaza_l_iErr, out callaza_i_sErrMsg);
+                CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 1, "", "", "");
+                return false;
+            }
+
+            // Serie a sarze stornovacieho dokladu (riadok -> "co|nr|qy" riadky)
+            string callaza_l_sNewEntry;
+            CALLAZA_p_SboCompany.GetNewObjectCode(out callaza_l_sNewEntry);
+            string callaza_l_sSQL = callaza_i_sSelectSercisSarze.Replace("callaza_parameter1", callaza_l_sTable == "ODLN" ? "16" : "14").Replace("callaza_parameter2", callaza_l_sNewEntry);
+            DataTable callaza_l_dtSN = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_l_sSQL);
+            foreach (DataRow callaza_l_dr in callaza_l_dtSN.Rows)
+            {
+                string callaza_l_sKey = callaza_l_dr["ln"].ToString().PadLeft(3, '0');
+                string callaza_l_sVal = callaza_l_dr["co"].ToString() + "|" + callaza_l_dr["nr"].ToString() + "|" + callaza_l_dr["qy"].ToString() + "\r\n";
+                callaza_a_htStorno[callaza_l_sKey] = (callaza_a_htStorno.ContainsKey(callaza_l_sKey) ? callaza_a_htStorno[callaza_l_sKey].ToString() : "") + callaza_l_sVal;
+            }
+            CALLAZA_p_Bussiness.CALLAZA_m_ReleaseDataTable(callaza_l_dtSN);
+            return true;
+        }
+
+        /// <summary>
+        /// Storno prijatej platby k fakture/zalohe: odchadzajuca platba zakaznikovi na rovnake sumy
+        /// (hotovost na ucet pokladne, karta na ucet karty). Vrati cislo platby (ICP), kluc (ID_SD) a cislo dokladu (ID_PKH).
+        /// </summary>
+        private bool CALLAZA_m_StornoPlatby(string callaza_a_sPlatba, string callaza_a_sPokladna, string callaza_a_sUcet, string callaza_a_sUcetKarta, int callaza_a_iPomA,
+            out string callaza_a_dFM_ICP, out string callaza_a_dFM_ID_SD, out string callaza_a_dFM_ID_PKH, bool callaza_a_bBezDisplay, string callaza_a_sPoznamka)
+        {
+            callaza_a_dFM_ICP = "";
+            callaza_a_dFM_ID_SD = "";
+            callaza_a_dFM_ID_PKH = "";
+
+            DataTable callaza_l_dt = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable("SELECT CardCode, CashSum, TrsfrSum, DocNum FROM ORCT WHERE DocEntry=" + CALLAZA_m_ParseInt(callaza_a_sPlatba).ToString());
+            if (callaza_l_dt.Rows.Count == 0)
+            {
+                callaza_i_sErrMsg = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(callaza_i_sFormName, "CALLAZA_m_StornoPlatby_01");
+                CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg.Replace("%par1%", callaza_a_sPlatba), 1, "", "", "");
+                return false;
+            }
+            DataRow callaza_l_dr = callaza_l_dt.Rows[0];
+            decimal callaza_l_dCash = CALLAZA_m_ParseDecimal(callaza_l_dr["CashSum"].ToString());
+            decimal callaza_l_dCard = CALLAZA_m_ParseDecimal(callaza_l_dr["TrsfrSum"].ToString());
+            CALLAZA_dBackCash = callaza_l_dCash;
+            CALLAZA_dBackCard = callaza_l_dCard;
+
+            SAPbobsCOM.Payments callaza_l_oPay = (SAPbobsCOM.Payments)CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oVendorPayments);
+            callaza_l_oPay.DocObjectCode = SAPbobsCOM.BoPaymentsObjectType.bopot_OutgoingPayments;
+            callaza_l_oPay.DocType = SAPbobsCOM.BoRcptTypes.rCustomer;
+            callaza_l_oPay.CardCode = callaza_l_dr["CardCode"].ToString();
+            callaza_l_oPay.DocDate = DateTime.Now;
+            callaza_l_oPay.DueDate = DateTime.Now;
+            callaza_l_oPay.TaxDate = DateTime.Now;
+            if (callaza_l_dCash != 0)
+            {
+                callaza_l_oPay.CashAccount = callaza_a_sUcet;
+                callaza_l_oPay.CashSum = (double)callaza_l_dCash;
+            }
+            if (callaza_l_dCard != 0)
+            {
+                callaza_l_oPay.TransferAccount = callaza_a_sUcetKarta;
+                callaza_l_oPay.TransferSum = (double)callaza_l_dCard;
+                callaza_l_oPay.TransferDate = DateTime.Now;
+            }
+            callaza_l_oPay.Remarks = CALLAZA_p_Bussiness.CALLAZA_m_Right("Storno platby " + callaza_l_dr["DocNum"].ToString() + " " + callaza_a_sPoznamka, 254);
+            callaza_l_oPay.Address = CALLAZA_p_Bussiness.CALLAZA_m_Right(CALLAZA_p_Bussiness.CALLAZA_m_PaymentAddress() + callaza_a_sPokladna, 254);
+
+            if (callaza_l_oPay.Add() != 0)
+            {
+                int callaza_l_iErr;
+                CALLAZA_p_SboCompany.GetLastError(out callaza_l_iErr, out callaza_i_sErrMsg);
+                CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 1, "", "", "");
+                return false;
+            }
+            CALLAZA_p_SboCompany.GetNewObjectCode(out callaza_a_dFM_ID_SD);
+            callaza_a_dFM_ID_PKH = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT DocNum FROM OVPM WHERE DocEntry=" + CALLAZA_m_ParseInt(callaza_a_dFM_ID_SD).ToString());
+            callaza_a_dFM_ICP = callaza_a_dFM_ID_PKH;
+            return true;
+        }
+
+        /// <summary>
+        /// Storno platby dodavky (platba na ucet s riadkami DPH): odchadzajuca platba s rovnakymi riadkami.
+        /// Vrati kluc novej platby, "0" pri chybe.
+        /// </summary>
+        private string CALLAZA_m_StornoPlatbyODLN(string callaza_a_sPlatba, string callaza_a_sPokladna, int callaza_a_iPomA, out string callaza_a_dFM_ICP)
+        {
+            callaza_a_dFM_ICP = "";
+            string callaza_l_sPlatba = CALLAZA_m_ParseInt(callaza_a_sPlatba).ToString();
+            DataTable callaza_l_dtH = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable("SELECT CashAcct, CashSum, TrsfrAcct, TrsfrSum, DocNum FROM ORCT WHERE DocEntry=" + callaza_l_sPlatba);
+            if (callaza_l_dtH.Rows.Count == 0) return "0";
+            DataRow callaza_l_drH = callaza_l_dtH.Rows[0];
+            CALLAZA_dBackCash = CALLAZA_m_ParseDecimal(callaza_l_drH["CashSum"].ToString());
+            CALLAZA_dBackCard = CALLAZA_m_ParseDecimal(callaza_l_drH["TrsfrSum"].ToString());
+
+            Hashtable callaza_l_htHead = new Hashtable();
+            Hashtable callaza_l_htLines = new Hashtable();
+            CALLAZA_p_Bussiness.CALLAZA_m_PaymentPrepareHead(ref callaza_l_htHead);
+            if (CALLAZA_dBackCash != 0)
+            {
+                callaza_l_htHead["CashAccount"] = callaza_l_drH["CashAcct"].ToString();
+                callaza_l_htHead["CashSum"] = CALLAZA_dBackCash;
+            }
+            if (CALLAZA_dBackCard != 0)
+            {
+                callaza_l_htHead["TransferAccount"] = callaza_l_drH["TrsfrAcct"].ToString();
+                callaza_l_htHead["TransferSum"] = CALLAZA_dBackCard;
+            }
+            callaza_l_htHead["Remarks"] = "Storno platby " + callaza_l_drH["DocNum"].ToString();
+            callaza_l_htHead["Address"] = CALLAZA_p_Bussiness.CALLAZA_m_PaymentAddress() + callaza_a_sPokladna;
+
+            DataTable callaza_l_dtL = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable("SELECT AcctCode, SumApplied, VatGroup, Descrip FROM RCT4 WHERE DocNum=" + callaza_l_sPlatba);
+            int callaza_l_i = 0;
+            foreach (DataRow callaza_l_dr in callaza_l_dtL.Rows)
+            {
+                CALLAZA_p_Bussiness.CALLAZA_m_PaymentPrepareLine(callaza_l_i, ref callaza_l_htLines);
+                string callaza_l_sNum = callaza_l_i.ToString().PadLeft(3, '0');
+                callaza_l_htLines[callaza_l_sNum + "AccountCode"] = callaza_l_dr["AcctCode"].ToString();
+                callaza_l_htLines[callaza_l_sNum + "SumPaid"] = CALLAZA_m_ParseDecimal(callaza_l_dr["SumApplied"].ToString());
+                callaza_l_htLines[callaza_l_sNum + "VatGroup"] = callaza_l_dr["VatGroup"].ToString();
+                callaza_l_htLines[callaza_l_sNum + "Decription"] = callaza_l_dr["Descrip"].ToString();
+                callaza_l_i++;
+            }
+            callaza_l_htHead["LinesCount"] = callaza_l_i;
+
+            string callaza_l_sDocEntry;
+            if (!CALLAZA_p_Bussiness.CALLAZA_m_PaymentAdd("OUT", callaza_a_sPokladna, out callaza_i_sErrMsg, callaza_l_htHead, callaza_l_htLines, out callaza_l_sDocEntry, CALLAZA_p_AddOn.p_DefaultBranch))
+            {
+                CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 1, "", "", "");
+                return "0";
+            }
+            callaza_a_dFM_ICP = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT DocNum FROM OVPM WHERE DocEntry=" + CALLAZA_m_ParseInt(callaza_l_sDocEntry).ToString());
+            return callaza_l_sDocEntry;
+        }
+
+        #endregion
+
         /// <summary>
         /// Fills the receipt screen from the record whose key is in FDPRG_POPRG. The steps run in
         /// order because later ones read item values that the record load and the line fill have
