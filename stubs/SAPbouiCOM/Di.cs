@@ -39,7 +39,6 @@ namespace SAPbouiCOM
             return s;
         }
 
-#if BOBS_READY
         internal static object Connect(string file, string user, out string error)
         {
             error = null;
@@ -103,11 +102,5 @@ namespace SAPbouiCOM
             }
             return int.Parse(c.GetNewObjectKey(), CultureInfo.InvariantCulture);
         }
-#else
-        internal static object Connect(string file, string user, out string error) { error = null; return new object(); }
-        internal static string CompanyName(object company) { return ""; }
-        internal static QueryResult Query(object company, string sql) { throw Err.Make("data API not ready"); }
-        internal static int AddDocument(object company, SAPbobsCOM.BoObjectTypes type, DocData d) { throw Err.Make("data API not ready"); }
-#endif
     }
 }
