@@ -1,40 +1,25 @@
-// Replacement of the maker's framework (CALLAZA.Base): skeleton of the members the add-on uses.
+// Replacement of the maker's framework (CALLAZA.Base): runs a stored procedure (EXEC name 'p1', ...) through the data API and returns its result table or the host's error.
 using System;
 using System.Collections;
 using System.Data;
-using System.IO;
-using System.Text;
-using SAPbouiCOM;
-using SAPbobsCOM;
-using CALLAZA.Base;
 using CALLAZA.Base.AddOn;
-using CALLAZA.Base.BaseForm;
-using CALLAZA.Base.Bussiness;
-using CALLAZA.Base.CodeListSql;
 using CALLAZA.Base.DataSupply;
-using CALLAZA.Base.DBGenerSql;
-using CALLAZA.Base.Form;
-using CALLAZA.Base.Hash;
-using CALLAZA.Base.Item;
-using CALLAZA.Base.Menu;
-using CALLAZA.Base.ProgressBar;
-using CALLAZA.Base.Record;
-using CALLAZA.Base.StoredProcs;
-using CALLAZA.Base.UdfProcessor;
 
 namespace CALLAZA.Base.StoredProcs
 {
     using Company = SAPbobsCOM.Company;
-    using Form = SAPbouiCOM.Form;
-    using Application = SAPbouiCOM.Application;
     using DataTable = System.Data.DataTable;
-    using Items = SAPbouiCOM.Items;
-    using Matrix = SAPbouiCOM.Matrix;
-    using Item = SAPbouiCOM.Item;
-    using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 
+    /// <summary>
+    /// Result of a procedure. IsError: the call failed (ResultTable null, ErrorMsg = the host's error text) or the
+    /// procedure reported an error in its first row (column CALLAZA_LogErrCode not "0"/empty; ErrorMsg from
+    /// CALLAZA_ErrMsg / CALLAZA_LogErrMsg, ResultTable kept).
+    /// </summary>
     public class CALLAZA_ResultSP
     {
+        public CALLAZA_ResultSP() { CALLAZA_p_ErrorMsg = ""; CALLAZA_p_ErrorDescription = ""; }
+        public CALLAZA_ResultSP(bool isError, string errorMsg, string errorDescription, DataTable resultTable)
+        { CALLAZA_p_IsError = isError; CALLAZA_p_ErrorMsg = errorMsg; CALLAZA_p_ErrorDescription = errorDescription; CALLAZA_p_ResultTable = resultTable; }
         public string CALLAZA_p_ErrorDescription { get; set; }
         public string CALLAZA_p_ErrorMsg { get; set; }
         public bool CALLAZA_p_IsError { get; set; }
@@ -43,7 +28,56 @@ namespace CALLAZA.Base.StoredProcs
 
     public class CALLAZA_StoredProc
     {
-        public CALLAZA_StoredProc(CALLAZA_AddOn addOn, Company sboCompany) { throw new System.NotImplementedException(); }
-        public CALLAZA_ResultSP CALLAZA_m_RunSP(string sProcedureName, ArrayList al) { throw new System.NotImplementedException(); }
+        readonly Company callaza_i_Company;
+
+        public CALLAZA_StoredProc(CALLAZA_AddOn addOn, Company sboCompany) { callaza_i_Company = sboCompany; }
+
+        /// <summary>EXEC text: strings quoted ('' doubled), integers as they are, other numbers invariant, null as NULL.</summary>
+        public static string CALLAZA_m_BuildExec(string sProcedureName, ArrayList al)
+        {
+            string s = "EXEC " + sProcedureName;
+            for (int i = 0; al != null && i < al.Count; i++)
+            {
+                object o = al[i];
+                string v;
+                if (o == null || o is DBNull) v = "NULL";
+                else if (o is int || o is long || o is short) v = o.ToString();
+                else if (o is decimal || o is double || o is float) v = ((IFormattable)o).ToString(null, CALLAZA_DI.Inv);
+                else v = "'" + o.ToString().Replace("'", "''") + "'";
+                s += (i == 0 ? " " : ", ") + v;
+            }
+            return s;
+        }
+
+        /// <summary>Runs the procedure inside a DI transaction (joins an open one).</summary>
+        public CALLAZA_ResultSP CALLAZA_m_RunSP(string sProcedureName, ArrayList al) { return CALLAZA_m_RunSP(sProcedureName, al, true); }
+
+        public CALLAZA_ResultSP CALLAZA_m_RunSP(string sProcedureName, ArrayList al, bool bTransaction)
+        {
+            string exec = CALLAZA_m_BuildExec(sProcedureName, al);
+            bool own = bTransaction && !callaza_i_Company.InTransaction;
+            try
+            {
+                if (own) callaza_i_Company.StartTransaction();
+                DataTable dt = CALLAZA_DI.Query(callaza_i_Company, exec);
+                string code = Col(dt, "CALLAZA_LogErrCode");
+                bool err = code != "" && code != "0";
+                if (own) callaza_i_Company.EndTransaction(err ? SAPbobsCOM.BoWfTransOpt.wf_RollBack : SAPbobsCOM.BoWfTransOpt.wf_Commit);
+                if (!err) return new CALLAZA_ResultSP(false, "", "", dt);
+                string msg = Col(dt, "CALLAZA_ErrMsg");
+                if (msg == "") msg = Col(dt, "CALLAZA_LogErrMsg");
+                return new CALLAZA_ResultSP(true, msg, sProcedureName + ": " + msg, dt);
+            }
+            catch (Exception ex)
+            {
+                if (own && callaza_i_Company.InTransaction) callaza_i_Company.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
+                return new CALLAZA_ResultSP(true, ex.Message, exec + "\r\n" + ex.Message, null);
+            }
+        }
+
+        static string Col(DataTable dt, string name)
+        {
+            return dt.Rows.Count > 0 && dt.Columns.Contains(name) ? CALLAZA_DI.ToText(dt.Rows[0][name]).Trim() : "";
+        }
     }
 }
