@@ -49,10 +49,7 @@ namespace CALLAZA.Base.UdfProcessor
                     }
                     vv.Description = descr;
                 }
-                // UserFieldsMD.Update (real data-API member) is called late-bound while the stand-in may not declare it yet.
-                System.Reflection.MethodInfo update = typeof(UserFieldsMD).GetMethod("Update") ?? md.GetType().GetMethod("Update", Type.EmptyTypes);
-                if (update == null) throw new NotSupportedException("CALLAZA_UdfProcessor :: the data API has no UserFieldsMD.Update");
-                if ((int)update.Invoke(md, null) != 0) throw new Exception("CALLAZA_UdfProcessor :: " + table + ".U_" + name + " :: " + CALLAZA_DI.LastError(company));
+                if (md.Update() != 0) throw new Exception("CALLAZA_UdfProcessor :: " + table + ".U_" + name + " :: " + CALLAZA_DI.LastError(company));
             }
         }
     }

@@ -30,6 +30,7 @@ namespace SAPbobsCOM
         ValidValuesMD ValidValues { get; }
         int FieldID { get; }
         int Add();
+        int Update();
         bool GetByKey(string TableName, int FieldID);
     }
 
@@ -156,6 +157,21 @@ namespace SAPbobsCOM
                     c.Q("INSERT INTO UFD1 (TableID, FieldID, IndexID, FldValue, Descr) VALUES (@p0,@p1,@p2,@p3,@p4)", physical, id, k++, v[0], v[1]);
                 FieldID = id;
                 c.SetNewKey(physical + "\t" + id);
+                return 0;
+            });
+        }
+
+        /// <summary>Stores the description and valid values of the field read by GetByKey.</summary>
+        public int Update()
+        {
+            if (FieldID < 0) return c.SetError(-2028, "No matching records found");
+            return c.Atomic(() =>
+            {
+                c.Q("UPDATE CUFD SET Descr=@p0 WHERE TableID=@p1 AND FieldID=@p2", Description ?? "", TableName, FieldID);
+                c.Q("DELETE FROM UFD1 WHERE TableID=@p0 AND FieldID=@p1", TableName, FieldID);
+                int k = 0;
+                foreach (var v in vv.L.Where(x => x[0] != ""))
+                    c.Q("INSERT INTO UFD1 (TableID, FieldID, IndexID, FldValue, Descr) VALUES (@p0,@p1,@p2,@p3,@p4)", TableName, FieldID, k++, v[0], v[1]);
                 return 0;
             });
         }

@@ -1,0 +1,62 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace CALLAZA.Tests
+{
+    /// <summary>
+    /// Starts the add-on as the README does (mono, first argument = host connection string) on a company file of its
+    /// own, feeds the host console with command lines and returns everything the program printed.
+    /// </summary>
+    public sealed class AddOnProcess : IDisposable
+    {
+        public string Folder { get; private set; }
+        public string CompanyFile { get { return Path.Combine(Folder, "company.db"); } }
+        public string FiscalFolder { get { return Path.Combine(Folder, "FM"); } }
+
+        public AddOnProcess()
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "regpokladna-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+        }
+
+        public static string ExePath
+        {
+            get
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (dir != null && !File.Exists(Path.Combine(dir, "REGPOKLADNA.sln"))) dir = Path.GetDirectoryName(dir);
+                return Path.Combine(dir, "src", "bin", "Debug", "CALLAZA.REGPOKLADNA.exe");
+            }
+        }
+
+        /// <summary>Runs the add-on as user <paramref name="user"/> with the given console lines; returns its output.</summary>
+        public string Run(string user, params string[] lines)
+        {
+            var psi = new ProcessStartInfo("mono", "\"" + ExePath + "\" \"db=" + CompanyFile + ";user=" + user + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                WorkingDirectory = Folder
+            };
+            psi.EnvironmentVariables["CALLAZA_FM_DIR"] = FiscalFolder;
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var p = Process.Start(psi))
+            {
+                var err = p.StandardError.ReadToEndAsync();
+                var output = p.StandardOutput.ReadToEndAsync();
+                foreach (string line in lines) p.StandardInput.WriteLine(line);
+                p.StandardInput.Close();
+                if (!p.WaitForExit(60000)) { p.Kill(); throw new TimeoutException("add-on did not end:\n" + output.Result); }
+                return output.Result + err.Result;
+            }
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+}
