@@ -1,49 +1,53 @@
-// Replacement of the maker's framework (CALLAZA.Base): skeleton of the members the add-on uses.
+// Replacement of the maker's framework (CALLAZA.Base): demo flag (CALLAZA_DEMO) and message texts (CALLAZA_Lang).
 using System;
 using System.Collections;
-using System.Data;
 using System.IO;
-using System.Text;
-using SAPbouiCOM;
-using SAPbobsCOM;
-using CALLAZA.Base;
-using CALLAZA.Base.AddOn;
-using CALLAZA.Base.BaseForm;
-using CALLAZA.Base.Bussiness;
-using CALLAZA.Base.CodeListSql;
-using CALLAZA.Base.DataSupply;
-using CALLAZA.Base.DBGenerSql;
-using CALLAZA.Base.Form;
-using CALLAZA.Base.Hash;
-using CALLAZA.Base.Item;
-using CALLAZA.Base.Menu;
-using CALLAZA.Base.ProgressBar;
-using CALLAZA.Base.Record;
-using CALLAZA.Base.StoredProcs;
-using CALLAZA.Base.UdfProcessor;
 
 namespace CALLAZA.Base
 {
-    using Company = SAPbobsCOM.Company;
-    using Form = SAPbouiCOM.Form;
-    using Application = SAPbouiCOM.Application;
-    using DataTable = System.Data.DataTable;
-    using Items = SAPbouiCOM.Items;
-    using Matrix = SAPbouiCOM.Matrix;
-    using Item = SAPbouiCOM.Item;
-    using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
-
     public class CALLAZA_DEMO
     {
         public static bool CALLAZA_p_UseDemo { get; set; }
     }
 
-
+    // Message texts: file <Messages folder><form>_<lng>.txt, one "key=text" a line ('#' comment, "\n" = new line).
+    // No texts are shipped: a missing file or key gives the key itself.
     public static class CALLAZA_Lang
     {
-        public static string CALLAZA_p_MessagesLng { get; set; }
-        public static string CALLAZA_m_GetErrMsgBusiness(string sFormName, string p1) { throw new System.NotImplementedException(); }
-        public static string CALLAZA_m_GetErrMsgForm(string sFormName, string p1) { throw new System.NotImplementedException(); }
-        public static string CALLAZA_m_GetErrMsgForm(string addOnCode, string sFormName, string p2) { throw new System.NotImplementedException(); }
+        private static string callaza_i_sDir = "";
+        private static readonly Hashtable callaza_i_htCache = new Hashtable();
+
+        public static string CALLAZA_p_MessagesLng { get; set; } = "SK";
+
+        internal static void CALLAZA_m_Init(string sMessagesDir, string sLng)
+        {
+            lock (callaza_i_htCache) { callaza_i_sDir = sMessagesDir ?? ""; CALLAZA_p_MessagesLng = sLng; callaza_i_htCache.Clear(); }
+        }
+
+        public static string CALLAZA_m_GetErrMsgBusiness(string sFormName, string sKey) { return CALLAZA_m_Get(sFormName, sKey); }
+        public static string CALLAZA_m_GetErrMsgForm(string sFormName, string sKey) { return CALLAZA_m_Get(sFormName, sKey); }
+        public static string CALLAZA_m_GetErrMsgForm(string sAddOnCode, string sFormName, string sKey) { return CALLAZA_m_Get(sFormName, sKey); }
+
+        private static string CALLAZA_m_Get(string sFormName, string sKey)
+        {
+            Hashtable ht;
+            lock (callaza_i_htCache)
+            {
+                string sFile = callaza_i_sDir + sFormName + "_" + CALLAZA_p_MessagesLng + ".txt";
+                ht = (Hashtable)callaza_i_htCache[sFile];
+                if (ht == null)
+                {
+                    ht = new Hashtable();
+                    if (callaza_i_sDir != "" && File.Exists(sFile))
+                        foreach (string sLine in File.ReadAllLines(sFile))
+                        {
+                            int i = sLine.IndexOf('=');
+                            if (i > 0 && !sLine.StartsWith("#")) ht[sLine.Substring(0, i).Trim()] = sLine.Substring(i + 1).Replace("\\n", "\n");
+                        }
+                    callaza_i_htCache[sFile] = ht;
+                }
+            }
+            return (string)ht[sKey] ?? sKey;
+        }
     }
 }

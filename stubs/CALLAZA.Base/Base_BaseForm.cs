@@ -1,46 +1,43 @@
-// Replacement of the maker's framework (CALLAZA.Base): skeleton of the members the add-on uses.
+// Replacement of the maker's framework (CALLAZA.Base): hidden WinForms form that owns a folder dialog; the dialog asks
+// through the host's prompt (no desktop dialog is shown).
 using System;
-using System.Collections;
-using System.Data;
 using System.IO;
-using System.Text;
-using SAPbouiCOM;
-using SAPbobsCOM;
-using CALLAZA.Base;
-using CALLAZA.Base.AddOn;
-using CALLAZA.Base.BaseForm;
-using CALLAZA.Base.Bussiness;
-using CALLAZA.Base.CodeListSql;
-using CALLAZA.Base.DataSupply;
-using CALLAZA.Base.DBGenerSql;
-using CALLAZA.Base.Form;
-using CALLAZA.Base.Hash;
-using CALLAZA.Base.Item;
-using CALLAZA.Base.Menu;
-using CALLAZA.Base.ProgressBar;
-using CALLAZA.Base.Record;
-using CALLAZA.Base.StoredProcs;
-using CALLAZA.Base.UdfProcessor;
+using System.Windows.Forms;
 
 namespace CALLAZA.Base.BaseForm
 {
-    using Company = SAPbobsCOM.Company;
-    using Form = SAPbouiCOM.Form;
-    using Application = SAPbouiCOM.Application;
-    using DataTable = System.Data.DataTable;
-    using Items = SAPbouiCOM.Items;
-    using Matrix = SAPbouiCOM.Matrix;
-    using Item = SAPbouiCOM.Item;
-    using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
-
-    public class CALLAZA_BaseForm
+    public class CALLAZA_BaseForm : System.Windows.Forms.Form
     {
-        public FolderBrowserDialog CALLAZA_p_FolderBrowserDialog { get; set; }
-        public string Name { get; set; }
-        public bool ShowInTaskbar { get; set; }
-        public string Text { get; set; }
-        public void Close() { throw new System.NotImplementedException(); }
-        public void Dispose() { throw new System.NotImplementedException(); }
-        public void Show() { throw new System.NotImplementedException(); }
+        private readonly CALLAZA_FolderDialog callaza_i_clsFBD = new CALLAZA_FolderDialog();
+
+        public CALLAZA_BaseForm()
+        {
+            Opacity = 0;
+            ShowInTaskbar = false;
+            FormBorderStyle = FormBorderStyle.None;
+            StartPosition = FormStartPosition.Manual;
+            Size = new System.Drawing.Size(1, 1);
+        }
+
+        public CALLAZA_FolderDialog CALLAZA_p_FolderBrowserDialog { get { return callaza_i_clsFBD; } }
+    }
+
+    // Folder choice with the members of FolderBrowserDialog the add-on uses, answered on the host's prompt line.
+    public class CALLAZA_FolderDialog : IDisposable
+    {
+        public string Description { get; set; } = "";
+        public string SelectedPath { get; set; } = "";
+
+        public DialogResult ShowDialog()
+        {
+            SAPbouiCOM.Application app = CALLAZA.Base.AddOn.CALLAZA_AddOn.CALLAZA_p_CurrentSboApplication;
+            string s = app == null ? null : app.PromptLine((Description == "" ? "Folder" : Description) + (SelectedPath == "" ? "" : " [" + SelectedPath + "]"));
+            s = (s ?? "").Trim();
+            if (s == "") return DialogResult.Cancel;
+            SelectedPath = Path.IsPathRooted(s) || SelectedPath == "" ? s : Path.Combine(SelectedPath, s);
+            return DialogResult.OK;
+        }
+
+        public void Dispose() { }
     }
 }

@@ -1,41 +1,26 @@
-// Replacement of the maker's framework (CALLAZA.Base): skeleton of the members the add-on uses.
+// Replacement of the maker's framework (CALLAZA.Base): keyed hash (HMAC-SHA256) for licence keys.
 using System;
-using System.Collections;
-using System.Data;
-using System.IO;
+using System.Security.Cryptography;
 using System.Text;
-using SAPbouiCOM;
-using SAPbobsCOM;
-using CALLAZA.Base;
-using CALLAZA.Base.AddOn;
-using CALLAZA.Base.BaseForm;
-using CALLAZA.Base.Bussiness;
-using CALLAZA.Base.CodeListSql;
-using CALLAZA.Base.DataSupply;
-using CALLAZA.Base.DBGenerSql;
-using CALLAZA.Base.Form;
-using CALLAZA.Base.Hash;
-using CALLAZA.Base.Item;
-using CALLAZA.Base.Menu;
-using CALLAZA.Base.ProgressBar;
-using CALLAZA.Base.Record;
-using CALLAZA.Base.StoredProcs;
-using CALLAZA.Base.UdfProcessor;
 
 namespace CALLAZA.Base.Hash
 {
-    using Company = SAPbobsCOM.Company;
-    using Form = SAPbouiCOM.Form;
-    using Application = SAPbouiCOM.Application;
-    using DataTable = System.Data.DataTable;
-    using Items = SAPbouiCOM.Items;
-    using Matrix = SAPbouiCOM.Matrix;
-    using Item = SAPbouiCOM.Item;
-    using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
-
     public class CALLAZA_Hashing
     {
-        public CALLAZA_Hashing(byte[] arrKey, Encoding aSCII) { throw new System.NotImplementedException(); }
-        public string CALLAZA_m_ComputeHash(string sCompanyData) { throw new System.NotImplementedException(); }
+        private readonly byte[] callaza_i_arrKey;
+        private readonly Encoding callaza_i_clsEncoding;
+
+        public CALLAZA_Hashing(byte[] arrKey, Encoding encoding)
+        {
+            callaza_i_arrKey = arrKey;
+            callaza_i_clsEncoding = encoding ?? Encoding.UTF8;
+        }
+
+        // Upper-case hex of HMAC-SHA256(key, data).
+        public string CALLAZA_m_ComputeHash(string sData)
+        {
+            using (HMACSHA256 h = new HMACSHA256(callaza_i_arrKey))
+                return BitConverter.ToString(h.ComputeHash(callaza_i_clsEncoding.GetBytes(sData ?? ""))).Replace("-", "");
+        }
     }
 }
