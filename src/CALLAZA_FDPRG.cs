@@ -98,6 +98,10 @@ namespace CALLAZA.REGPOKLADNA
                     case "CALLAZA.REGPOKLADNA.CALLAZA_SAPFORM":
                         _htParamFZPRG = ((CALLAZA_SAPFORM)CALLAZA_p_ParentObject).CALLAZA_p_ParamFDPRG;
                         break;
+                    case "CALLAZA.REGPOKLADNA.CALLAZA_FDPRG":
+                        //povodny / storno doklad otvoreny linkom CALLAZA_NOPRS
+                        _htParamFZPRG = ((CALLAZA_FDPRG)CALLAZA_p_ParentObject).CALLAZA_p_ParamFDPRG;
+                        break;
                 }
             }
 
