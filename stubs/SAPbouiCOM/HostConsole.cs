@@ -95,6 +95,14 @@ namespace SAPbouiCOM
             {
                 bool quit = false;
                 string line = l;
+                // "wait [seconds]": the user waits for what the add-on does in the background (dialogs, long jobs)
+                string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (w.Length > 0 && w[0].ToLowerInvariant() == "wait")
+                {
+                    double sec;
+                    Thread.Sleep((int)(1000 * (w.Length > 1 && double.TryParse(w[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out sec) ? sec : 1)));
+                    continue;
+                }
                 OnUi(() => quit = Run(line));
                 if (quit) return;
             }
