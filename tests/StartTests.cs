@@ -26,6 +26,24 @@ namespace CALLAZA.Tests
             }
         }
 
+        [Fact]
+        public void UpgradeEntryCreatesTablesAndVersionRowAndNextStartFindsThem()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                Assert.NotEmpty(Company.Query(p.CompanyFile, "SELECT TableName FROM OUTB WHERE TableName='CALLAZA_POPRG'"));
+                Assert.NotEmpty(Company.Query(p.CompanyFile, "SELECT AliasID FROM CUFD WHERE TableID='OINV' AND AliasID='CALLAZA_REF'"));
+                var ver = Company.Query(p.CompanyFile, "SELECT U_CALLAZA_VRAD, U_CALLAZA_VRDB, U_CALLAZA_ACOD FROM [@CALLAZA_VER]");
+                Assert.Equal("1.0.0", ver[0]["U_CALLAZA_VRAD"]);
+                Assert.Equal("RP", ver[0]["U_CALLAZA_ACOD"]);
+
+                string output = p.Run("manager", "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_1", "quit");
+                Assert.Contains("ITEM CALLAZA_EAD1 EDIT (disabled) = 1.0.0", output);
+                Assert.Contains("ITEM CALLAZA_EDB1 EDIT (disabled) = 1.0.0", output);
+            }
+        }
+
         static string LogFile(string folder)
         {
             return Path.Combine(folder, System.DateTime.Now.ToString("yyyyMMdd") + ".LOG");
