@@ -898,7 +898,7 @@ namespace CALLAZA.REGPOKLADNA
                             if (!callaza_lf_bDataSuperDiscount)
                             {
                                 Hashtable callaza_lf_oInvoicesPrices;
-                                callaza_lf_sDocPaym = CALLAZA_m_ZauctujPlatbuDodavkyUZ(callaza_a_sFormTypeEx, callaza_lf_sDocEntr, callaza_a_sMaxID, callaza_lf_sTable, out callaza_lf_oInvoicesPrices);
+                                callaza_lf_sDocPaym = callaza_i_bSaveParagonDOD ? CALLAZA_m_ZauctujPlatbuDodavkyDP(callaza_a_sFormTypeEx, callaza_lf_sDocEntr, callaza_a_sMaxID, callaza_lf_sTable, out callaza_lf_oInvoicesPrices) : CALLAZA_m_ZauctujPlatbuDodavkyUZ(callaza_a_sFormTypeEx, callaza_lf_sDocEntr, callaza_a_sMaxID, callaza_lf_sTable, out callaza_lf_oInvoicesPrices);
 
                                 if (!CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_IsEmpty(callaza_lf_sDocPaym))
                                 {
