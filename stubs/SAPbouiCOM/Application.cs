@@ -41,6 +41,10 @@ namespace SAPbouiCOM
         public string UserName { get { return User; } }
         public string DatabaseName { get { return File; } }
         public object GetDICompany() { return Di; }
+        // Licence numbers the real client reports (read by name by the framework): plain stand-in values.
+        public string InstallationId { get { return "0020000001"; } }
+        public string SystemId { get { return "000000000312345678"; } }
+        public string HardwareKey { get { return "S0000000001"; } }
     }
 
     internal class StatusBarImpl : StatusBar

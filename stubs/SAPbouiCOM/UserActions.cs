@@ -77,9 +77,16 @@ namespace SAPbouiCOM
             bool pressable = t == BoFormItemTypes.it_BUTTON || t == BoFormItemTypes.it_FOLDER || t == BoFormItemTypes.it_CHECK_BOX
                 || t == BoFormItemTypes.it_OPTION_BUTTON || t == BoFormItemTypes.it_LINKED_BUTTON || t == BoFormItemTypes.it_PICTURE;
             if (!pressable) { f.ActiveItemV = it.Uid; return; }
-            if (!Fire(f, BoEventTypes.et_ITEM_PRESSED, true, it.Uid)) { Cancelled(BoEventTypes.et_ITEM_PRESSED, f, it.Uid); return; }
+            // as in the client, a check box shows its new state already in the before-event (undone when cancelled)
+            string oldVal = it.Get();
+            if (t == BoFormItemTypes.it_CHECK_BOX) it.Set(it.IsChecked ? it.ValOff : it.ValOn);
+            if (!Fire(f, BoEventTypes.et_ITEM_PRESSED, true, it.Uid))
+            {
+                if (t == BoFormItemTypes.it_CHECK_BOX) it.Set(oldVal);
+                Cancelled(BoEventTypes.et_ITEM_PRESSED, f, it.Uid); return;
+            }
             bool success = true;
-            if (t == BoFormItemTypes.it_CHECK_BOX) { it.Set(it.IsChecked ? it.ValOff : it.ValOn); Modified(f, it); }
+            if (t == BoFormItemTypes.it_CHECK_BOX) Modified(f, it);
             else if (t == BoFormItemTypes.it_OPTION_BUTTON) { it.SelectOption(); Modified(f, it); }
             else if (t == BoFormItemTypes.it_FOLDER) it.SelectFolder();
             else if (f.Host != null) success = f.Host.Press(it.Uid);
