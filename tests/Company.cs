@@ -18,13 +18,21 @@ namespace CALLAZA.Tests
         {
             if (generated == null)
             {
-                using (var g = new AddOnProcess())
-                {
-                    string output = g.Run("manager", "menu CALLAZA_RP_DBGENER", "press CALLAZA_DBGENER_1 1", "wait 4", "quit");
-                    if (Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_VER]").Count == 0) throw new InvalidOperationException("database not generated:\n" + output);
-                    generated = Path.Combine(Path.GetTempPath(), "regpokladna-db-" + Guid.NewGuid().ToString("N") + ".db");
-                    File.Copy(g.CompanyFile, generated);
-                }
+                // the generation runs on the form's own thread: the user waits for it, longer on a busy machine
+                foreach (string wait in new[] { "wait 8", "wait 30" })
+                    using (var g = new AddOnProcess())
+                    {
+                        string output = g.Run("manager", "menu CALLAZA_RP_DBGENER", "press CALLAZA_DBGENER_1 1", wait, "quit");
+                        if (Query(g.CompanyFile, "SELECT Code FROM OUTB WHERE TableName='CALLAZA_VER'").Count == 0
+                            || Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_VER]").Count == 0)
+                        {
+                            if (wait == "wait 30") throw new InvalidOperationException("database not generated:\n" + output);
+                            continue;
+                        }
+                        generated = Path.Combine(Path.GetTempPath(), "regpokladna-db-" + Guid.NewGuid().ToString("N") + ".db");
+                        File.Copy(g.CompanyFile, generated);
+                        break;
+                    }
             }
             File.Copy(generated, p.CompanyFile, true);
         }
