@@ -122,10 +122,11 @@ namespace CALLAZA.Base.Form
             catch { return null; }   // the select has no such column
         }
 
-        // Stored dates ('yyyy-MM-dd[ 00:00:00]') are shown as the host's date value 'yyyyMMdd'.
+        // Stored dates ('yyyy-MM-dd[ 00:00:00]') are shown as the host's date value 'yyyyMMdd'; an empty date as "".
         internal static string CALLAZA_m_ToItemValue(string v)
         {
             Match m = Regex.Match(v, @"^(\d{4})-(\d{2})-(\d{2})( 00:00:00(\.0+)?)?$");
+            if (m.Success && m.Groups[1].Value == "1899" && m.Groups[2].Value == "12" && m.Groups[3].Value == "30") return "";   // the data API's empty date
             return m.Success ? m.Groups[1].Value + m.Groups[2].Value + m.Groups[3].Value : v;
         }
     }
