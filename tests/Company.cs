@@ -23,7 +23,7 @@ namespace CALLAZA.Tests
                     using (var g = new AddOnProcess())
                     {
                         string output = g.Run("manager", "menu CALLAZA_RP_DBGENER", "press CALLAZA_DBGENER_1 1", wait, "quit");
-                        if (Query(g.CompanyFile, "SELECT Code FROM OUTB WHERE TableName='CALLAZA_VER'").Count == 0
+                        if (Query(g.CompanyFile, "SELECT TableName FROM OUTB WHERE TableName='CALLAZA_VER'").Count == 0
                             || Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_VER]").Count == 0)
                         {
                             if (wait == "wait 30") throw new InvalidOperationException("database not generated:\n" + output);

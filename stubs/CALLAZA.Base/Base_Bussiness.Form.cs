@@ -32,7 +32,16 @@ namespace CALLAZA.Base.Bussiness
         {
             string s = value == null ? "" : Convert.ToString(value, Inv);
             if (sp is EditText) { if (bDbForm) ((EditText)sp).Value = s; else ((EditText)sp).String = s; }
-            else if (sp is ComboBox) { if (s != "") ((ComboBox)sp).Select(s, BoSearchKey.psk_ByValue); }
+            else if (sp is ComboBox)
+            {
+                // a combo filled at run time (e.g. the register numbers) gets the value it is set to
+                ComboBox cb = (ComboBox)sp;
+                if (s == "") return;
+                bool known = false;
+                for (int i = 0; i < cb.ValidValues.Count && !known; i++) known = cb.ValidValues.Item(i).Value == s;
+                if (!known) cb.ValidValues.Add(s, s);
+                cb.Select(s, BoSearchKey.psk_ByValue);
+            }
             else if (sp is CheckBox) ((CheckBox)sp).Checked = value is bool ? (bool)value : (s == "Y" || s.ToUpper() == "TRUE" || s == ((CheckBox)sp).ValOn);
             else if (sp is OptionBtn) ((OptionBtn)sp).Selected = value is bool ? (bool)value : (s == "Y" || s.ToUpper() == "TRUE");
             else if (sp is StaticText) ((StaticText)sp).Caption = s;
