@@ -67,6 +67,12 @@ namespace CALLAZA.REGPOKLADNA
             {
                 // Predajny den
                 case "CALLAZA_RP_Prevzatie":
+                    // Pokladnica uz prevzata (otvoreny zaznam @CALLAZA_POHOT): druhe prevzatie sa odmietne
+                    if (callaza_i_clsAddOn.CALLAZA_p_Bussiness.CALLAZA_m_ExistujePrevzataP())
+                    {
+                        callaza_i_clsAddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(callaza_i_sFormName, "CALLAZA_m_HandleMenu_01"), 1, "", "", "");
+                        return true;
+                    }
                     CALLAZA_GlobalVars.callaza_FDSPR_bPrevzatie = true;
                     callaza_l_sForm = "CALLAZA_FDSPR";
                     break;
