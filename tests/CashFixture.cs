@@ -20,7 +20,12 @@ namespace CALLAZA.Tests
             {
                 using (var g = new AddOnProcess())
                 {
-                    Company.WithDatabase(g);
+                    // the upgrade run waits a fixed time for the generation: on a busy machine it is tried again
+                    for (int i = 0; ; i++)
+                    {
+                        try { Company.WithDatabase(g); break; }
+                        catch (Exception) { if (i == 2) throw; }
+                    }
                     string pc = Environment.MachineName.ToUpper().Replace("'", "''");
                     string cdb = Path.GetFileNameWithoutExtension(g.CompanyFile);
                     Company.Exec(g.CompanyFile, "UPDATE [@CALLAZA_VER] SET U_CALLAZA_VRCL='1'");

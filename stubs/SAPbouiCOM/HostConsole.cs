@@ -62,8 +62,14 @@ namespace SAPbouiCOM
                 waitingAnswers++;
                 try
                 {
-                    while (lines.Count == 0 && !eof) Monitor.Wait(gate);
-                    return lines.Count > 0 ? lines.Dequeue() : null;
+                    while (true)
+                    {
+                        while (lines.Count == 0 && !eof) Monitor.Wait(gate);
+                        if (lines.Count == 0) return null;
+                        string l = lines.Dequeue();
+                        // a "wait" line is the user waiting for the dialog, not its answer
+                        if (!string.Equals(l.Trim().Split(' ')[0], "wait", StringComparison.OrdinalIgnoreCase)) return l;
+                    }
                 }
                 finally { waitingAnswers--; Monitor.PulseAll(gate); }
             }
