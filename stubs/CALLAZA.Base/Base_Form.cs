@@ -63,20 +63,9 @@ namespace CALLAZA.Base.Form
                     CALLAZA_p_Items.CALLAZA_m_Add(ci);
                     if (it.Type == BoFormItemTypes.it_MATRIX) CALLAZA_p_Matrixes.CALLAZA_m_Add(it.UniqueID, new CALLAZA_Matrix(this, (Matrix)it.Specific));
                     if (it.UniqueID.EndsWith("@") && CALLAZA_p_PrimaryKeyItem == null) CALLAZA_p_PrimaryKeyItem = ci;
-                    // A combo defined without valid values takes them from the form's SqlSource statement naming it (combo="<item>").
-                    XmlNode vv = it.Type == BoFormItemTypes.it_COMBO_BOX && ((ComboBox)it.Specific).ValidValues.Count == 0 ? CALLAZA_m_ComboSelect(it.UniqueID) : null;
-                    if (vv != null) CALLAZA_m_SetItemValidValuesDB((ComboBox)it.Specific, vv.InnerText.Trim(), false);
                 }
             }
             if (CALLAZA_p_PrimaryKeyItem == null) CALLAZA_p_PrimaryKeyItem = new CALLAZA_Item(null, "@");   // key held by the form only
-        }
-
-        private XmlNode CALLAZA_m_ComboSelect(string sItemUID)
-        {
-            if (!File.Exists(CALLAZA_p_SqlSourceFileName)) return null;
-            XmlDocument doc = new XmlDocument();
-            doc.Load(CALLAZA_p_SqlSourceFileName);
-            return doc.SelectSingleNode("/SqlSource/Select[@combo='" + sItemUID + "']");
         }
 
         #region properties
