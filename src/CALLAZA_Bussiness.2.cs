@@ -459,7 +459,7 @@ namespace CALLAZA.REGPOKLADNA
          {
             if (callaza_l_sboForm != null)
             {
-               System.Runtime.InteropServices.Marshal.ReleaseComObject(callaza_l_sboForm);
+               Marshal.ReleaseComObject(callaza_l_sboForm);
                callaza_l_sboForm = null;
             }
          }

@@ -201,7 +201,7 @@ namespace CALLAZA.REGPOKLADNA
                 // each section.
                 if (sboDataSource != null)
                 {
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(sboDataSource);
+                    Marshal.ReleaseComObject(sboDataSource);
                     sboDataSource = null;
                 }
             }

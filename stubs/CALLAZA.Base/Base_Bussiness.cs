@@ -75,6 +75,12 @@ namespace CALLAZA.Base.Bussiness
 
         public CALLAZA_Bussiness(CALLAZA_AddOn clsAddOn) { callaza_i_AddOnBase = clsAddOn; }
 
+        // The add-on releases host objects with Marshal.ReleaseComObject; the stand-ins are no COM objects (Mono refuses them).
+        protected static class Marshal
+        {
+            public static int ReleaseComObject(object o) { return System.Runtime.InteropServices.Marshal.IsComObject(o) ? System.Runtime.InteropServices.Marshal.ReleaseComObject(o) : 0; }
+        }
+
         public object CALLAZA_p_AddOnC { get { return callaza_i_AddOnBase; } }
         public CALLAZA_GlobalCrypting CALLAZA_p_GlobalCrypting { get { return callaza_i_Crypting; } }
         public Application CALLAZA_p_SboApplication { get { return callaza_i_AddOnBase.CALLAZA_p_SboApplication; } }

@@ -68,6 +68,12 @@ namespace CALLAZA.Base.Form
             if (CALLAZA_p_PrimaryKeyItem == null) CALLAZA_p_PrimaryKeyItem = new CALLAZA_Item(null, "@");   // key held by the form only
         }
 
+        // The add-on releases host objects with Marshal.ReleaseComObject; the stand-ins are no COM objects (Mono refuses them).
+        protected static class Marshal
+        {
+            public static int ReleaseComObject(object o) { return System.Runtime.InteropServices.Marshal.IsComObject(o) ? System.Runtime.InteropServices.Marshal.ReleaseComObject(o) : 0; }
+        }
+
         #region properties
         public string CALLAZA_p_FormName { get; private set; }
         public object CALLAZA_p_ParentObject { get; private set; }

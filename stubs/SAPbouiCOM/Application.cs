@@ -223,6 +223,7 @@ namespace SAPbouiCOM
             AllMenus[modules.Uid] = modules; AllMenus[data.Uid] = data;
             data.Subs.Add("1281", "Find", BoMenuType.mt_STRING, -1);
             data.Subs.Add("1282", "Add", BoMenuType.mt_STRING, -1);
+            data.Subs.Add("5892", "Payment Means", BoMenuType.mt_STRING, -1);
         }
 
         internal object DiCompany { get { return Comp.Di; } }

@@ -21,6 +21,7 @@ namespace SAPbouiCOM
         internal double DiscPrcnt;
         internal bool Reserve, DownPaymentRequest;
         internal readonly List<DocLine> Lines = new List<DocLine>();
+        internal readonly Dictionary<string, string> Udf = new Dictionary<string, string>();   // user fields of the header
     }
     internal class DocLine { internal string ItemCode, VatGroup, Description; internal double Quantity, Price; }
 
@@ -86,6 +87,7 @@ namespace SAPbouiCOM
             if (!string.IsNullOrEmpty(d.Comments)) doc.Comments = d.Comments;
             if (d.DiscPrcnt != 0) doc.DiscountPercent = d.DiscPrcnt;
             if (d.DownPaymentRequest) doc.DownPaymentType = SAPbobsCOM.DownPaymentTypeEnum.dptRequest;
+            foreach (var u in d.Udf) doc.UserFields.Fields.Item(u.Key).Value = u.Value;
             for (int i = 0; i < d.Lines.Count; i++)
             {
                 if (i > 0) doc.Lines.Add();

@@ -54,9 +54,9 @@ namespace SAPbouiCOM
                     "<item uid=\"38\" type=\"127\"><specific><columns><action type=\"add\">" + Col("0", "#", "", null, false) +
                     Col("1", "Item No.", l, "ItemCode") + Col("3", "Description", l, "Dscription") + Col("11", "Quantity", l, "Quantity") +
                     Col("212", "UoM", l, "unitMsr", false) + Col("14", "Unit Price", l, "PriceBefDi") + Col("17", "Price after Discount", l, "Price", false) +
-                    Col("18", "Tax Code", l, "VatGroup") + Col("20", "Gross Price", l, "PriceAfVAT", false) + Col("21", "Total (LC)", l, "LineTotal", false) +
+                    Col("18", "Tax Code", l, "VatGroup", type: 113) + Col("20", "Gross Price", l, "PriceAfVAT", false) + Col("21", "Total (LC)", l, "LineTotal", false) +
                     Col("288", "Gross Total", l, "GTotal", false) + Col("29", "G/L Account", l, "AcctCode", false) +
-                    Col("2", "", l, "BaseRef", false, visible: false) + Col("43", "", l, "BaseType", false, visible: false) +
+                    Col("39", "", l, null, false, visible: false) + Col("2", "", l, "BaseRef", false, visible: false) + Col("43", "", l, "BaseType", false, visible: false) +
                     Col("45", "", l, "BaseEntry", false, visible: false) + Col("46", "", l, "BaseLine", false, visible: false) +
                     "</action></columns></specific></item>" +
                     Item("1", 4, "Add") + Item("2", 4, "Cancel") + "</action></items></form>";
@@ -73,7 +73,12 @@ namespace SAPbouiCOM
             var f = new FormImpl(app, app.NewFormUid(), type);
             Batch.BuildForm(f, doc.DocumentElement, true);
             f.Host = new HostDocument(f, d);
-            if (d != null) f.Host.NewDocument();
+            if (d != null)
+            {
+                var vat = f.ItemsV.Find("38", true).Matrix.Cols.Find("18").VVs;   // tax code: a combo of the VAT groups
+                foreach (var r in Di.Query(app.DiCompany, "SELECT Code, Name FROM OVTG ORDER BY Code").Rows) vat.Add(Di.Text(r[0]), Di.Text(r[1]));
+                f.Host.NewDocument();
+            }
             else { f.ItemsV.Find("6", true).SelectFolder(); }
             return f;
         }
@@ -189,6 +194,7 @@ namespace SAPbouiCOM
                 DueDate = Date(h.GetValue("DocDueDate", 0)), DiscPrcnt = N(h.GetValue("DiscPrcnt", 0)),
                 Reserve = d[0] == "60091", DownPaymentRequest = d[0] == "65308"
             };
+            foreach (var c in h.Columns) if (c.StartsWith("U_", StringComparison.Ordinal) && h.GetValue(c, 0) != "") doc.Udf[c] = h.GetValue(c, 0);
             for (int r = 1; r <= m.RowCount; r++)
                 if (m.Cell("1", r) != "")
                     doc.Lines.Add(new DocLine { ItemCode = m.Cell("1", r), Quantity = N(m.Cell("11", r)), Price = N(m.Cell("14", r)), VatGroup = m.Cell("18", r) });

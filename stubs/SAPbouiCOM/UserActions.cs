@@ -51,6 +51,7 @@ namespace SAPbouiCOM
             {
                 if (m.Uid == "1282") f.Mode = BoFormMode.fm_ADD_MODE;
                 else if (m.Uid == "1281") f.Mode = BoFormMode.fm_FIND_MODE;
+                else if (m.Uid == "5892" && f.TypeExV != "146") UserOpen("146");   // payment means of the document
             }
             FireMenu(m.Uid, false);
         }
