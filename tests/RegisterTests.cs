@@ -62,7 +62,8 @@ namespace CALLAZA.Tests
             {
                 RegisterFixture.Registered(p);
                 string output = p.Run("manager", "2", "menus", "menu CALLAZA_RP_Stav", "show CALLAZA_FDSTAV_1",
-                                      "menu CALLAZA_RP_Deinit", "show CALLAZA_FDDEI_2", "press CALLAZA_FDDEI_2 3", "", "", "menus", "quit");
+                                      "press CALLAZA_FDSTAV_1 CALLAZA_BTM", "set CALLAZA_FDGET_2 CALLAZA_EP409P 2", "set CALLAZA_FDGET_2 CALLAZA_EP407P 3", "press CALLAZA_FDGET_2 1",
+                                      "menu CALLAZA_RP_Deinit", "show CALLAZA_FDDEI_3", "press CALLAZA_FDDEI_3 3", "", "", "menus", "quit");
 
                 // found by this PC's name, compared with the device: nothing to ask or to rewrite
                 Assert.DoesNotContain("m_GetInitInfo_01", output);
@@ -76,6 +77,11 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_EVFM EDIT (disabled) = " + RegisterFixture.Device(p, "version"), output);
                 Assert.Equal(Amount(output, "CALLAZA_EHOT"), Amount(output, "CALLAZA_EHOTF"));
                 Assert.Equal(Amount(output, "CALLAZA_ETRZ"), Amount(output, "CALLAZA_ETRZF"));
+                // coin count printed on the device as a non-fiscal slip: 2 x 5 + 3 x 1
+                Assert.Contains("FORM CLOSED CALLAZA_FDGET_2", output);
+                string paper = System.IO.File.ReadAllText(System.IO.Path.Combine(p.FiscalFolder, "paper.txt"));
+                Assert.Contains("CALLAZA_m_TlacMincovky_01", paper);
+                Assert.Contains("13.00 EUR", paper);
 
                 Assert.Contains("ITEM CALLAZA_ESN EDIT (disabled) = " + RegisterFixture.Device(p, "serial"), output);
                 Assert.Contains("MESSAGE: CALLAZA_m_Deinicializacia_04", output);
