@@ -8,7 +8,8 @@ namespace CALLAZA.Tests
     /// A company with this PC's cash register initialised through the program: the add-on's database (upgrade entry),
     /// the code-list version in the version row as the code-list import writes it, a general-settings row with a
     /// posting mode, then manager initialises the register from the service menu (FVSERVIS), stores VAT codes and
-    /// accounts in FDREGPO, and one more start lets the code complete the record from the device and store this PC's
+    /// accounts (cash 211000, card 261000, rounding 648000, differences 548000, down payments 324000, deposits 395000)
+    /// in FDREGPO, and one more start lets the code complete the record from the device and store this PC's
     /// name. Made once per run (company file and device files), copied for each test. Afterwards a start as manager
     /// asks only "režim bez fiškálneho modulu?" (answer 2 = with the module) and runs on register 1.
     /// </summary>
@@ -45,6 +46,10 @@ namespace CALLAZA.Tests
             "select CALLAZA_FDREGPO_2 CALLAZA_CV3K V1", "select CALLAZA_FDREGPO_2 CALLAZA_CV3U 343110",
             "select CALLAZA_FDREGPO_2 CALLAZA_CV4K V2", "select CALLAZA_FDREGPO_2 CALLAZA_CV4U 343120",
             "select CALLAZA_FDREGPO_2 CALLAZA_CV5K V1", "select CALLAZA_FDREGPO_2 CALLAZA_CV5U 343110",
+            "press CALLAZA_FDREGPO_2 CALLAZA_FUCT",    // accounts through their choose-from-lists
+            "set CALLAZA_FDREGPO_2 CALLAZA_EUKA 261000", "set CALLAZA_FDREGPO_2 CALLAZA_EUHV 648000",
+            "set CALLAZA_FDREGPO_2 CALLAZA_EUZA 548000", "set CALLAZA_FDREGPO_2 CALLAZA_EUDP 324000",
+            "set CALLAZA_FDREGPO_2 CALLAZA_EUVV 395000",
             "press CALLAZA_FDREGPO_2 1",
             "", "",         // UpdatePokladnica_01, _02
         };

@@ -41,6 +41,8 @@ namespace CALLAZA.Tests
                 Assert.Equal("P-001", r["U_CALLAZA_PLOM"]);
                 Assert.Equal("V2", r["U_CALLAZA_V1K"]);
                 Assert.Equal("343120", r["U_CALLAZA_V1U"]);
+                Assert.Equal("261000", r["U_CALLAZA_UKA"]);
+                Assert.Equal("324000", r["U_CALLAZA_UDP"]);
                 Assert.NotEqual("", Company.Query(p.CompanyFile, "SELECT ISNULL(U_CALLAZA_PDB,'') AS p FROM [@CALLAZA_PNAS]")[0]["p"]);
 
                 // first start on it: connection type for this PC, record completed from the device
