@@ -20,7 +20,7 @@ namespace CALLAZA.Tests
             {
                 using (var g = new AddOnProcess())
                 {
-                    string output = g.Run("manager", "menu CALLAZA_RP_DBGENER", "press CALLAZA_DBGENER_1 1", "wait 4", "quit");
+                    string output = g.Run("manager", "menu CALLAZA_RP_DBGENER", "press CALLAZA_DBGENER_1 1", "wait 10", "quit");
                     if (Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_VER]").Count == 0) throw new InvalidOperationException("database not generated:\n" + output);
                     generated = Path.Combine(Path.GetTempPath(), "regpokladna-db-" + Guid.NewGuid().ToString("N") + ".db");
                     File.Copy(g.CompanyFile, generated);

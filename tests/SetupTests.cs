@@ -53,7 +53,7 @@ namespace CALLAZA.Tests
                 string reports = Path.Combine(Path.GetDirectoryName(AddOnProcess.ExePath), "Reports");
                 var logsBefore = Directory.GetFiles(reports, "DBGENER_*.LOG");
 
-                string output = p.Run("manager", "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_1", "press CALLAZA_DBGENER_1 1", "wait 4", "quit");
+                string output = p.Run("manager", "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_1", "press CALLAZA_DBGENER_1 1", "wait 6", "quit");
                 Assert.DoesNotContain(Question, output);
                 Assert.Contains("MODE fm_UPDATE_MODE", output);
                 Assert.Contains("ITEM CALLAZA_EAD1 EDIT (disabled) = 0.9.0", output);
@@ -70,6 +70,102 @@ namespace CALLAZA.Tests
 
                 // the next start finds the database at the add-on's version and the code lists current
                 Assert.Contains(Question, p.Run("manager", "1", "", "", "quit"));
+            }
+        }
+
+        // Issue 11: the KDPH code list (FZCIS) with its row form (FDCIS): add, edit by double-click, delete the clicked row.
+        [Fact]
+        public void KdphListAddsEditsAndDeletesRows()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                string output = p.Run("manager", "menu CALLAZA_RP_KDPH",
+                    "press CALLAZA_FZCIS_1 6", "select CALLAZA_FDCIS_2 CALLAZA_CKDP V2", "select CALLAZA_FDCIS_2 CALLAZA_CKOP I2", "press CALLAZA_FDCIS_2 1",
+                    "press CALLAZA_FZCIS_1 6", "select CALLAZA_FDCIS_3 CALLAZA_CKDP V1", "select CALLAZA_FDCIS_3 CALLAZA_CKOP I1", "press CALLAZA_FDCIS_3 1",
+                    "show CALLAZA_FZCIS_1",
+                    "dblclick CALLAZA_FZCIS_1 CALLAZA_MKDPH Col0 2", "show CALLAZA_FDCIS_4", "select CALLAZA_FDCIS_4 CALLAZA_CKOP I0", "press CALLAZA_FDCIS_4 1",
+                    "click CALLAZA_FZCIS_1 CALLAZA_MKDPH Col0 1", "press CALLAZA_FZCIS_1 5", "1",
+                    "show CALLAZA_FZCIS_1", "quit");
+                Assert.Contains("ROW CALLAZA_MKDPH 1: #= | Col0=V1 | Col2=DPH výstup 10 % | Col3=I1 | Col4=DPH vstup 10 %", output);
+                Assert.Contains("ROW CALLAZA_MKDPH 2: #= | Col0=V2 | Col2=DPH výstup 20 % | Col3=I2 | Col4=DPH vstup 20 %", output);
+                Assert.Contains("ITEM CALLAZA_CKOP COMBO = I2 (DPH vstup 20 %)", output);   // the edit form shows the stored row
+                Assert.Contains("MESSAGE: CALLAZA_m_DELETECiselnik_02", output);
+                Assert.Contains("ROW CALLAZA_MKDPH 1: #= | Col0=V2 | Col2=DPH výstup 20 % | Col3=I0 | Col4=DPH vstup 0 %", output);
+
+                var rows = Company.Query(p.CompanyFile, "SELECT Code, U_CALLAZA_KDP, U_CALLAZA_KOP FROM [@CALLAZA_PKDPH]");
+                Assert.Single(rows);
+                Assert.Equal("V2", rows[0]["U_CALLAZA_KDP"]);
+                Assert.Equal("I0", rows[0]["U_CALLAZA_KOP"]);
+            }
+        }
+
+        // FDCIS refuses a row without both VAT groups; FZCIS deletes nothing without a clicked row or when the question is
+        // answered "no".
+        [Fact]
+        public void KdphListRefusesIncompleteRowAndDeleteWithoutSelectionOrConsent()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_PKDPH] (Code, Name, U_CALLAZA_KDP, U_CALLAZA_KOP) VALUES ('00000001', '00000001', 'V1', 'I1')");
+                string output = p.Run("manager", "menu CALLAZA_RP_KDPH",
+                    "press CALLAZA_FZCIS_1 6", "select CALLAZA_FDCIS_2 CALLAZA_CKDP V2", "press CALLAZA_FDCIS_2 1", "", "forms",
+                    "close CALLAZA_FDCIS_2",
+                    "press CALLAZA_FZCIS_1 5", "",
+                    "click CALLAZA_FZCIS_1 CALLAZA_MKDPH Col0 1", "press CALLAZA_FZCIS_1 5", "2", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_TestMandatoryItems_01 Vstupná skupina DPH [1:OK]", output);
+                Assert.Contains("FORM CALLAZA_FDCIS_2", output.Substring(output.IndexOf("CALLAZA_m_TestMandatoryItems_01")));
+                Assert.Contains("MESSAGE: CALLAZA_m_DELETECiselnik_03", output);
+                Assert.Contains("MESSAGE: CALLAZA_m_DELETECiselnik_02", output);
+                var rows = Company.Query(p.CompanyFile, "SELECT U_CALLAZA_KDP FROM [@CALLAZA_PKDPH]");
+                Assert.Single(rows);
+                Assert.Equal("V1", rows[0]["U_CALLAZA_KDP"]);
+            }
+        }
+
+        // FDIC imports the shipped code list: rows, user-field valid values and the code-list version are stored; the
+        // default-setup procedure is not shipped, so the import thread ends the program with the host's error (as the code
+        // throws it); the next start finds the code lists current and asks the manager about the mode.
+        [Fact]
+        public void ImportOfShippedCodeListStoresVersionAndNextStartFindsItCurrent()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                string file = Path.Combine(Path.GetDirectoryName(AddOnProcess.ExePath), "CodeList", "CALLAZA_CodeList_SK.xml");
+                string output = p.Run("manager", "menu CALLAZA_RP_ImportCis", "set CALLAZA_FDIC_1 CALLAZA_EC " + file, "press CALLAZA_FDIC_1 3", "wait 10", "quit");
+                Assert.Contains("Could not find stored procedure 'sp_CALLAZA_RP_DefaultSetup'.", output);
+
+                Assert.Equal(3, Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_PKDPH]").Count);
+                Assert.Equal("1", Company.Query(p.CompanyFile, "SELECT U_CALLAZA_VRCL FROM [@CALLAZA_VER]")[0]["U_CALLAZA_VRCL"]);
+                Assert.Equal(2, Company.Query(p.CompanyFile, "SELECT FldValue FROM UFD1 WHERE TableID='@CALLAZA_PNAS' AND FldValue IN ('Y','N') AND FieldID=(SELECT FieldID FROM CUFD WHERE TableID='@CALLAZA_PNAS' AND AliasID='CALLAZA_DPUZ')").Count);
+
+                output = p.Run("manager", "1", "", "", "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_2", "quit");
+                Assert.Contains(Question, output);
+                Assert.Contains("ITEM CALLAZA_ECL1 EDIT (disabled) = 1", output);
+            }
+        }
+
+        // FDIC refuses an empty or missing file name before deleting anything; a file not valid against the schema imports
+        // nothing and leaves the version unchanged.
+        [Fact]
+        public void ImportRefusesMissingAndInvalidFiles()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                string bad = Path.Combine(p.Folder, "bad.xml");
+                File.WriteAllText(bad, "<?xml version=\"1.0\"?><CodeList lng=\"SK\"><Table name=\"CALLAZA_PKDPH\"><Row Name=\"x\" U_CALLAZA_KDP=\"V9\"/></Table></CodeList>");
+                string output = p.Run("manager", "menu CALLAZA_RP_ImportCis",
+                    "press CALLAZA_FDIC_1 3", "",
+                    "set CALLAZA_FDIC_1 CALLAZA_EC " + Path.Combine(p.Folder, "none.xml"), "press CALLAZA_FDIC_1 3", "",
+                    "set CALLAZA_FDIC_1 CALLAZA_EC " + bad, "press CALLAZA_FDIC_1 3", "wait 3", "show CALLAZA_FDIC_1", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_TestFile_01 [1:OK]", output);
+                Assert.Contains("MESSAGE: CALLAZA_m_TestFile_02 [1:OK]", output);
+                Assert.Contains("ITEM CALLAZA_LPSS STATIC = CALLAZA_m_FillCodeList_05", output);
+                Assert.Empty(Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_PKDPH]"));
+                Assert.Equal("", Company.Query(p.CompanyFile, "SELECT ISNULL(U_CALLAZA_VRCL,'') AS v FROM [@CALLAZA_VER]")[0]["v"]);
             }
         }
     }

@@ -194,6 +194,11 @@ namespace SAPbouiCOM
                     a = Args(line, 6, "cell <FormUID> <MatrixUID> <ColUID> <row> <value>");
                     app.UserCell(app.UserForm(a[1]), a[2], a[3], Int(a[4]), a[5]);
                     break;
+                case "click":
+                    a = Split(line, 5);
+                    if (a.Length != 3 && a.Length != 5) throw new UserError("usage: click <FormUID> <ItemUID> [<ColUID> <row>]");
+                    app.UserClick(app.UserForm(a[1]), a[2].Trim(), a.Length == 5 ? a[3] : null, a.Length == 5 ? Int(a[4].Trim()) : 0);
+                    break;
                 case "dblclick":
                     a = Args(line, 5, "dblclick <FormUID> <MatrixUID> <ColUID> <row>");
                     app.UserDblClick(app.UserForm(a[1]), a[2], a[3], Int(a[4].Trim()));

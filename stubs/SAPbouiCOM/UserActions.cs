@@ -219,6 +219,23 @@ namespace SAPbouiCOM
             if (changed && f.Host != null) f.Host.Changed(mUid, col, row);
         }
 
+        /// <summary>A single click on an item, or on a matrix cell (col, row > 0 selects the row).</summary>
+        internal void UserClick(FormImpl f, string uid, string col, int row)
+        {
+            if (col == null) { UserItem(f, uid); Touch(f); }
+            else
+            {
+                var m = UserMatrix(f, uid);
+                if (m.Cols.Find(col) == null) throw new UserError("no column " + col + " in matrix " + uid);
+                if (row < 0 || row > m.RowCount) throw new UserError("matrix " + uid + " has no row " + row);
+                Touch(f);
+            }
+            if (!Fire(f, BoEventTypes.et_CLICK, true, uid, col ?? "", col == null ? -1 : row)) { Cancelled(BoEventTypes.et_CLICK, f, uid); return; }
+            if (col != null && row > 0) UserMatrix(f, uid).SelectRow(row, true, false);
+            else if (col == null) f.ActiveItemV = uid;
+            Fire(f, BoEventTypes.et_CLICK, false, uid, col ?? "", col == null ? -1 : row);
+        }
+
         internal void UserDblClick(FormImpl f, string mUid, string col, int row)
         {
             var m = UserMatrix(f, mUid);
