@@ -168,5 +168,103 @@ namespace CALLAZA.Tests
                 Assert.Equal("", Company.Query(p.CompanyFile, "SELECT ISNULL(U_CALLAZA_VRCL,'') AS v FROM [@CALLAZA_VER]")[0]["v"]);
             }
         }
+
+        const string SettingsRow = "INSERT INTO [@CALLAZA_PNAS] (Code, Name, U_CALLAZA_MOD, U_CALLAZA_TCN, U_CALLAZA_PLA4) VALUES ('00000001', '00000001', 'A', 'N', 'Stravné lístky')";
+
+        // Issue 10: FDNAS shows the stored settings, refuses to close without the posting mode, stores the changes (the
+        // password encoded) and the add-on reads them again at the next start.
+        [Fact]
+        public void GeneralSettingsAreStoredAndReadAgain()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                Company.Exec(p.CompanyFile, SettingsRow);
+                string output = p.Run("manager", "menu CALLAZA_RP_Nastavenia", "show CALLAZA_FDNAS_1",
+                    "close CALLAZA_FDNAS_1", "", "forms",
+                    "select CALLAZA_FDNAS_1 CALLAZA_CDPUZ Y", "press CALLAZA_FDNAS_1 CALLAZA_F2", "set CALLAZA_FDNAS_1 CALLAZA_EPLA5 Poukážky",
+                    "set CALLAZA_FDNAS_1 CALLAZA_EHES1 tajne", "set CALLAZA_FDNAS_1 CALLAZA_EHES2 tajne", "press CALLAZA_FDNAS_1 1",
+                    "close CALLAZA_FDNAS_1", "quit");
+                Assert.Contains("MODE fm_OK_MODE PANE 1", output);
+                Assert.Contains("ITEM CALLAZA_CMOD COMBO = A (Cena s DPH)", output);
+                Assert.Contains("MESSAGE: CALLAZA_m_FORM_CLOSE_BeforeActionTRUE_01 [", output);
+                Assert.Contains("FORM CALLAZA_FDNAS_1 CALLAZA_FDNAS", output.Substring(output.IndexOf("CALLAZA_m_FORM_CLOSE_BeforeActionTRUE_01")));
+                Assert.Contains("FORM CLOSED CALLAZA_FDNAS_1", output);
+                var row = Company.Query(p.CompanyFile, "SELECT U_CALLAZA_DPUZ, U_CALLAZA_PLA4, U_CALLAZA_PLA5, U_CALLAZA_HESA FROM [@CALLAZA_PNAS]")[0];
+                Assert.Equal("Y", row["U_CALLAZA_DPUZ"]);
+                Assert.Equal("Stravné lístky", row["U_CALLAZA_PLA4"]);
+                Assert.Equal("Poukážky", row["U_CALLAZA_PLA5"]);
+                Assert.NotEqual("", row["U_CALLAZA_HESA"]);
+                Assert.DoesNotContain("tajne", (string)row["U_CALLAZA_HESA"]);
+
+                // with the code lists current the start-up initialisation runs: the posting mode is set, so it does not
+                // send the user to the settings
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_VER] SET U_CALLAZA_VRCL='1'");
+                output = p.Run("manager", "1", "", "menu CALLAZA_RP_Nastavenia", "show CALLAZA_FDNAS_1", "quit");
+                Assert.Contains(Question, output);
+                Assert.DoesNotContain("CALLAZA_m_PolozkaUctovanieD_VD_01", output);
+                Assert.Contains("ITEM CALLAZA_CDPUZ COMBO = Y (Platba)", output);
+            }
+        }
+
+        // The privileged-operations password changes only with the right old password and two equal new entries; a
+        // cashier cannot edit the posting mode, so closing without it is only reported.
+        [Fact]
+        public void SettingsPasswordChangeRules()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                Company.Exec(p.CompanyFile, SettingsRow);
+                string output = p.Run("kasa1", "menu CALLAZA_RP_Nastavenia", "show CALLAZA_FDNAS_1", "close CALLAZA_FDNAS_1", "", "forms", "quit");
+                Assert.Contains("ITEM CALLAZA_CDPUZ COMBO (disabled) = ", output);
+                Assert.Contains("MESSAGE: CALLAZA_m_FORM_CLOSE_BeforeActionTRUE_01", output);
+                Assert.Contains("FORM CLOSED CALLAZA_FDNAS_1", output);
+
+                p.Run("manager", "menu CALLAZA_RP_Nastavenia", "select CALLAZA_FDNAS_1 CALLAZA_CDPUZ N", "press CALLAZA_FDNAS_1 CALLAZA_F2",
+                    "set CALLAZA_FDNAS_1 CALLAZA_EHES1 tajne", "set CALLAZA_FDNAS_1 CALLAZA_EHES2 tajne", "press CALLAZA_FDNAS_1 1", "quit");
+                string first = (string)Company.Query(p.CompanyFile, "SELECT U_CALLAZA_HESA FROM [@CALLAZA_PNAS]")[0]["U_CALLAZA_HESA"];
+                Assert.NotEqual("", first);
+
+                output = p.Run("manager", "menu CALLAZA_RP_Nastavenia", "press CALLAZA_FDNAS_1 CALLAZA_F2",
+                    "set CALLAZA_FDNAS_1 CALLAZA_EHES0 zle", "set CALLAZA_FDNAS_1 CALLAZA_EHES1 nove", "set CALLAZA_FDNAS_1 CALLAZA_EHES2 nove", "press CALLAZA_FDNAS_1 1", "");
+                Assert.Contains("MESSAGE: CALLAZA_m_ValidateHESA_01", output);
+                Assert.Equal(first, Company.Query(p.CompanyFile, "SELECT U_CALLAZA_HESA FROM [@CALLAZA_PNAS]")[0]["U_CALLAZA_HESA"]);
+
+                output = p.Run("manager", "menu CALLAZA_RP_Nastavenia", "press CALLAZA_FDNAS_1 CALLAZA_F2",
+                    "set CALLAZA_FDNAS_1 CALLAZA_EHES0 tajne", "set CALLAZA_FDNAS_1 CALLAZA_EHES1 nove", "set CALLAZA_FDNAS_1 CALLAZA_EHES2 nova", "press CALLAZA_FDNAS_1 1", "",
+                    "set CALLAZA_FDNAS_1 CALLAZA_EHES2 nove", "press CALLAZA_FDNAS_1 1", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_ValidateHESA_03", output);
+                string second = (string)Company.Query(p.CompanyFile, "SELECT U_CALLAZA_HESA FROM [@CALLAZA_PNAS]")[0]["U_CALLAZA_HESA"];
+                Assert.NotEqual(first, second);
+                Assert.NotEqual("", second);
+            }
+        }
+
+        // FDNASX stores the report user and the encoded password; a wrong current password is refused; changing the
+        // database login needs the add-on's procedure, which is not shipped.
+        [Fact]
+        public void ExtendedSettingsStoreUserAndEncodedPassword()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                string output = p.Run("manager", "menu CALLAZA_RP_NastaveniaX", "set CALLAZA_FDNASX_1 CALLAZA_ERPTN rptuser", "press CALLAZA_FDNASX_1 1",
+                    "type CALLAZA_FDNASX_1 CALLAZA_ERPT1 Hes1o", "type CALLAZA_FDNASX_1 CALLAZA_ERPT2 Hes1o", "press CALLAZA_FDNASX_1 CALLAZA_BRPTP1",
+                    "show CALLAZA_FDNASX_1",
+                    "type CALLAZA_FDNASX_1 CALLAZA_ERPT0 zle", "type CALLAZA_FDNASX_1 CALLAZA_ERPT1 nove", "type CALLAZA_FDNASX_1 CALLAZA_ERPT2 nove", "press CALLAZA_FDNASX_1 CALLAZA_BRPTP1", "",
+                    "type CALLAZA_FDNASX_1 CALLAZA_ERPT0 Hes1o", "type CALLAZA_FDNASX_1 CALLAZA_ERPT1 nove", "type CALLAZA_FDNASX_1 CALLAZA_ERPT2 nove", "press CALLAZA_FDNASX_1 CALLAZA_BRPTP", "", "quit");
+                Assert.Contains("ITEM CALLAZA_ERPT0 EDIT = *****", output);
+                Assert.Contains("MESSAGE: CALLAZA_m_ValidateNastavenie_01", output);
+                Assert.Contains("Could not find stored procedure 'sp_CALLAZA_RP_VerifyDbUser'.", output);
+                Assert.DoesNotContain("nove", output);
+                var row = Company.Query(p.CompanyFile, "SELECT U_CALLAZA_RPTN, U_CALLAZA_RPTP FROM [@CALLAZA_NAS]");
+                Assert.Single(row);
+                Assert.Equal("rptuser", row[0]["U_CALLAZA_RPTN"]);
+                string stored = (string)row[0]["U_CALLAZA_RPTP"];
+                Assert.NotEqual("", stored);
+                Assert.DoesNotContain("Hes1o", stored);
+            }
+        }
     }
 }

@@ -62,7 +62,7 @@ namespace CALLAZA.Base.Form
                     CALLAZA_Item ci = new CALLAZA_Item(it, it.UniqueID);
                     CALLAZA_p_Items.CALLAZA_m_Add(ci);
                     if (it.Type == BoFormItemTypes.it_MATRIX) CALLAZA_p_Matrixes.CALLAZA_m_Add(it.UniqueID, new CALLAZA_Matrix(this, (Matrix)it.Specific));
-                    if (it.UniqueID.EndsWith("@") && CALLAZA_p_PrimaryKeyItem == null) CALLAZA_p_PrimaryKeyItem = ci;
+                    if (CALLAZA_Items.CALLAZA_m_ColumnOf(it.UniqueID) == "Code" && CALLAZA_p_PrimaryKeyItem == null) CALLAZA_p_PrimaryKeyItem = ci;   // not its label (LBL_..@)
                 }
             }
             if (CALLAZA_p_PrimaryKeyItem == null) CALLAZA_p_PrimaryKeyItem = new CALLAZA_Item(null, "@");   // key held by the form only

@@ -71,7 +71,7 @@ namespace CALLAZA.Base.StoredProcs
             catch (Exception ex)
             {
                 if (own && callaza_i_Company.InTransaction) callaza_i_Company.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
-                return new CALLAZA_ResultSP(true, ex.Message, exec + "\r\n" + ex.Message, null);
+                return new CALLAZA_ResultSP(true, ex.Message, sProcedureName + ": " + ex.Message, null);   // no argument values (passwords)
             }
         }
 
