@@ -266,5 +266,32 @@ namespace CALLAZA.Tests
                 Assert.DoesNotContain("Hes1o", stored);
             }
         }
+
+        // Issue 20: switching the company re-runs the checks on the other company (log lines old/new), switching the
+        // language reloads the menu, server termination writes its stop line and ends the program.
+        [Fact]
+        public void CompanyAndLanguageChangeAndServerTermination()
+        {
+            using (var p = new AddOnProcess())
+            using (var other = new AddOnProcess())
+            {
+                Company.WithDatabase(other);
+                string log = Path.Combine(Path.GetDirectoryName(AddOnProcess.ExePath), "Reports", System.DateTime.Now.ToString("yyyyMMdd") + ".LOG");
+                int before = File.Exists(log) ? File.ReadAllLines(log).Length : 0;
+                string output = p.Run("manager", "company " + other.CompanyFile, "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_1",
+                    "language EN", "menus", "terminate", "menus");
+                Assert.Contains("COMPANY " + other.CompanyFile, output);
+                Assert.Contains("ITEM CALLAZA_EDB1 EDIT (disabled) = 1.0.0", output);   // the checks now see the other company's database
+                Assert.Contains("MODE fm_OK_MODE", output);
+                Assert.Contains("LANGUAGE ln_English", output);
+                Assert.Contains("MENU     CALLAZA_RP_Sprava", output.Substring(output.IndexOf("LANGUAGE ln_English")));
+                var added = File.ReadAllLines(log).Skip(before).ToList();
+                int old = added.FindIndex(l => l.Contains("CompanyChanged (old)"));
+                Assert.True(old >= 0 && added[old + 1].Contains("CompanyChanged (new)"));
+                Assert.Contains(added, l => l.Contains("LanguageChanged (ln_English)"));
+                Assert.Contains(added, l => l.Contains("Stop Add-on (ServerTerminition)"));
+                Assert.DoesNotContain(added, l => l.Contains("Stop Add-on (ShutDown)"));
+            }
+        }
     }
 }

@@ -216,6 +216,9 @@ namespace SAPbouiCOM
                     WriteLine("LANGUAGE " + app.Lang);
                     app.FireApp(BoAppEventTypes.aet_LanguageChanged);
                     break;
+                case "terminate":
+                    app.FireApp(BoAppEventTypes.aet_ServerTerminition);
+                    return true;
                 case "quit":
                 case "exit":
                     app.FireApp(BoAppEventTypes.aet_ShutDown);
