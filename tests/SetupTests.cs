@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -183,14 +184,19 @@ namespace CALLAZA.Tests
                 string output = p.Run("manager", "menu CALLAZA_RP_Nastavenia", "show CALLAZA_FDNAS_1",
                     "close CALLAZA_FDNAS_1", "", "forms",
                     "select CALLAZA_FDNAS_1 CALLAZA_CDPUZ Y", "press CALLAZA_FDNAS_1 CALLAZA_F2", "set CALLAZA_FDNAS_1 CALLAZA_EPLA5 Poukážky",
-                    "set CALLAZA_FDNAS_1 CALLAZA_EHES1 tajne", "set CALLAZA_FDNAS_1 CALLAZA_EHES2 tajne", "press CALLAZA_FDNAS_1 1",
+                    "set CALLAZA_FDNAS_1 CALLAZA_EHES1 tajne", "set CALLAZA_FDNAS_1 CALLAZA_EHES2 tajne",
+                    "press CALLAZA_FDNAS_1 CALLAZA_F3", "press CALLAZA_FDNAS_1 CALLAZA_HMDU", "set CALLAZA_FDNAS_1 CALLAZA_EMDUT 1930",
+                    "press CALLAZA_FDNAS_1 1",
                     "close CALLAZA_FDNAS_1", "quit");
                 Assert.Contains("MODE fm_OK_MODE PANE 1", output);
                 Assert.Contains("ITEM CALLAZA_CMOD COMBO = A (Cena s DPH)", output);
                 Assert.Contains("MESSAGE: CALLAZA_m_FORM_CLOSE_BeforeActionTRUE_01 [", output);
                 Assert.Contains("FORM CALLAZA_FDNAS_1 CALLAZA_FDNAS", output.Substring(output.IndexOf("CALLAZA_m_FORM_CLOSE_BeforeActionTRUE_01")));
                 Assert.Contains("FORM CLOSED CALLAZA_FDNAS_1", output);
-                var row = Company.Query(p.CompanyFile, "SELECT U_CALLAZA_DPUZ, U_CALLAZA_PLA4, U_CALLAZA_PLA5, U_CALLAZA_HESA FROM [@CALLAZA_PNAS]")[0];
+                var row = Company.Query(p.CompanyFile, "SELECT U_CALLAZA_DPUZ, U_CALLAZA_PLA4, U_CALLAZA_PLA5, U_CALLAZA_HESA, U_CALLAZA_MDU, U_CALLAZA_MDUT FROM [@CALLAZA_PNAS]")[0];
+                // the reminder time typed as 1930 is normalised to 19:30 and stored as the host's HHMM time
+                Assert.Equal("Y", row["U_CALLAZA_MDU"]);
+                Assert.Equal(1930, Convert.ToInt32(row["U_CALLAZA_MDUT"]));
                 Assert.Equal("Y", row["U_CALLAZA_DPUZ"]);
                 Assert.Equal("Stravné lístky", row["U_CALLAZA_PLA4"]);
                 Assert.Equal("Poukážky", row["U_CALLAZA_PLA5"]);

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Text;
+using System.Text.RegularExpressions;
 using CALLAZA.Base.DataSupply;
 
 namespace CALLAZA.Base.Record
@@ -73,7 +74,30 @@ namespace CALLAZA.Base.Record
             else { CALLAZA_p_UserFields.Add(sField); CALLAZA_p_UserValues.Add(sValue ?? ""); }
         }
 
-        string Value(int i) { string v = CALLAZA_p_UserValues[i].ToString(); return v == "" ? "NULL" : CALLAZA_DI.Quote(v); }
+        string Value(int i)
+        {
+            string v = CALLAZA_p_UserValues[i].ToString();
+            if (v == "") return "NULL";
+            // a time field (type D, subtype T) holds the host's HHMM number of the "HH:MM" shown
+            Match m = Regex.Match(v, @"^(\d{1,2}):(\d{2})$");
+            if (m.Success && TimeFields.Contains(CALLAZA_p_UserFields[i].ToString().ToUpperInvariant())) return (int.Parse(m.Groups[1].Value) * 100 + int.Parse(m.Groups[2].Value)).ToString();
+            return CALLAZA_DI.Quote(v);
+        }
+
+        ArrayList callaza_i_alTimeFields;
+        ArrayList TimeFields
+        {
+            get
+            {
+                if (callaza_i_alTimeFields == null)
+                {
+                    callaza_i_alTimeFields = new ArrayList();
+                    foreach (DataRow dr in CALLAZA_DI.Query(callaza_i_Company, "SELECT AliasID FROM CUFD WHERE TableID=" + CALLAZA_DI.Quote("@" + CALLAZA_p_TableName) + " AND TypeID='D' AND EditType='T'").Rows)
+                        callaza_i_alTimeFields.Add("U_" + CALLAZA_DI.ToText(dr[0]).ToUpperInvariant());
+                }
+                return callaza_i_alTimeFields;
+            }
+        }
 
         string Table { get { return "[@" + CALLAZA_p_TableName + "]"; } }
 
