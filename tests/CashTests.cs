@@ -7,16 +7,9 @@ namespace CALLAZA.Tests
 {
     public class CashTests
     {
-        // First line: answer to the start-up's box about the device values rewritten into the register row (if shown).
         static string Run(AddOnProcess p, params string[] lines)
         {
-            return p.Run("kasa1", new[] { "" }.Concat(lines).Concat(new[] { "quit" }).ToArray());
-        }
-
-        static string Paper(AddOnProcess p)
-        {
-            string f = Path.Combine(p.FiscalFolder, "paper.txt");
-            return File.Exists(f) ? File.ReadAllText(f) : "";
+            return p.Run("kasa1", lines.Concat(new[] { "quit" }).ToArray());
         }
 
         [Fact]
@@ -24,7 +17,7 @@ namespace CALLAZA.Tests
         {
             using (var p = new AddOnProcess())
             {
-                CashFixture.RegisteredRegister(p);
+                RegisterFixture.Configured(p);
                 string o = Run(p, "menus",
                     "menu CALLAZA_RP_Prevzatie", "press CALLAZA_FDSPR_1 CALLAZA_NVST",
                     "set CALLAZA_FDGET_2 CALLAZA_EP412P 2", "set CALLAZA_FDGET_2 CALLAZA_EP410P 1",
@@ -57,7 +50,7 @@ namespace CALLAZA.Tests
                 Assert.Equal("EUR", row["U_CALLAZA_LC"]);
                 Assert.Equal(DateTime.Today, (DateTime)row["U_CALLAZA_DAOD"]);
 
-                string paper = Paper(p);
+                string paper = RegisterFixture.Paper(p);
                 Assert.Contains("CALLAZA_m_UlozHotovost_01", paper);               // takeover slip with the coin count
                 Assert.Contains("CALLAZA_m_MincovkaEUR_12  2     100.00 EUR", paper);
                 Assert.Contains("CALLAZA_m_UpdateHotovost_01", paper);             // handover slip
@@ -70,10 +63,7 @@ namespace CALLAZA.Tests
         {
             using (var p = new AddOnProcess())
             {
-                CashFixture.RegisteredRegister(p);
-                // register taken over "by hand": the start loads the extended menu
-                Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_POHOT] (Code,Name,U_CALLAZA_OHOT,U_CALLAZA_OPKL,U_CALLAZA_DAPR,U_CALLAZA_TIPR,U_CALLAZA_SCPR,U_CALLAZA_VST,U_CALLAZA_USP,U_CALLAZA_LC) " +
-                    "VALUES ('00000001','00000001',1,1,'" + DateTime.Today.ToString("yyyyMMdd") + "',800,0,0,N'kasa1',N'EUR')");
+                RegisterFixture.TakenOver(p);   // the start loads the extended menu
                 string o = Run(p,
                     "menu CALLAZA_RP_Vklad", "press CALLAZA_FDVV_1 1", "",
                     "set CALLAZA_FDVV_1 CALLAZA_ESUM 50", "press CALLAZA_FDVV_1 1", "press CALLAZA_FDVV_1 1", "",
@@ -87,12 +77,12 @@ namespace CALLAZA.Tests
                 Assert.Empty(Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_POPRG]"));
             }
         }
-            [Fact]
+        [Fact]
         public void TenderCorrectionNeedsThePasswordAndStoresNewTotalsInTheDevice()
         {
             using (var p = new AddOnProcess())
             {
-                CashFixture.RegisteredRegister(p);
+                RegisterFixture.Configured(p);
                 Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_HESA='" + new CALLAZA.Base.Bussiness.CALLAZA_GlobalCrypting().CALLAZA_m_EncryptDataG("A", "tajne") + "'");
                 string o = Run(p,
                     "menu CALLAZA_RP_Korekcia", "press CALLAZA_FDKOR_1 CALLAZA_BHESA", "set CALLAZA_FDKOR_1 CALLAZA_EHESA zle", "",
@@ -115,9 +105,8 @@ namespace CALLAZA.Tests
         {
             using (var p = new AddOnProcess())
             {
-                CashFixture.RegisteredRegister(p);
-                string ini = Path.Combine(p.FiscalFolder, "device.ini");
-                File.WriteAllText(ini, File.ReadAllText(ini).Replace("clock_offset=0", "clock_offset=3600"));
+                RegisterFixture.Configured(p);
+                RegisterFixture.SetDevice(p, "clock_offset", "3600");
                 string tape = Path.Combine(p.FiscalFolder, "KP_" + DateTime.Today.ToString("yyyyMMdd") + ".TX");
                 string o = Run(p,
                     "menu CALLAZA_RP_NastavCas",
@@ -137,7 +126,7 @@ namespace CALLAZA.Tests
         {
             using (var p = new AddOnProcess())
             {
-                CashFixture.RegisteredRegister(p);
+                RegisterFixture.Configured(p);
                 Func<int, string> d = n => DateTime.Today.AddDays(n).ToString("yyyyMMdd");
                 Company.Exec(p.CompanyFile, "INSERT INTO ODLN (DocEntry,DocNum,ObjType,DocType,CANCELED,DocStatus,DocDate,CardCode,DocCur,DocTotal) VALUES " +
                     "(1,1,'15','I','N','O','" + d(-10) + "','C0001','EUR',10),(2,2,'15','I','N','O','" + d(-6) + "','C0001','EUR',20),(3,3,'15','I','N','O','" + d(0) + "','C0001','EUR',30)");

@@ -6,8 +6,9 @@ using Xunit;
 namespace CALLAZA.Tests
 {
     // Daily closing (FDDUM) and its lists (FVDU -> FZDU -> FDDU); interval closing (FDMUM) and its lists (FVMU -> FZMU -> FDMU).
-    // Every run starts with "" answering the start-up notice that the register row was re-read from the device; an
-    // interval closing on a register with receipts asks first whether to go on ("1" = yes).
+    // All start from register 1 taken over by kasa1 (RegisterFixture.TakenOver); receipts are printed on its device through
+    // the device library and their rows inserted as the sale would store them. An interval closing on a register with
+    // receipts asks first whether to go on ("1" = yes).
     public class ClosingTests
     {
         const string Allocation = "Could not find stored procedure 'sp_CALLAZA_RP_AllocatePODUZ'";
@@ -16,10 +17,17 @@ namespace CALLAZA.Tests
         static AddOnProcess WithReceipts(bool bCard, params decimal[] sums)
         {
             var p = new AddOnProcess();
-            ClosingFixture.Registered(p);
-            for (int i = 0; i < sums.Length; i++)
-                ClosingFixture.ReceiptRow(p, i + 1, ClosingFixture.PrintReceipt(p, sums[i], bCard), sums[i], bCard, true);
+            RegisterFixture.TakenOver(p);
+            foreach (decimal sum in sums) Receipt(p, sum, bCard, true);
             return p;
+        }
+
+        // A receipt of one line (23 % VAT) printed on the device and its row as the sale would store it, today.
+        static void Receipt(AddOnProcess p, decimal sum, bool bCard, bool bPosted)
+        {
+            string uid;
+            int no = RegisterFixture.PrintReceipt(p, sum, bCard, out uid);
+            ReceiptFixture.Receipt(p, no, Today, sum, Math.Round(sum * 23 / 123, 2), bCard ? 0 : sum, bCard ? sum : 0, "N", uid, bPosted);
         }
 
         [Fact]
@@ -27,9 +35,9 @@ namespace CALLAZA.Tests
         {
             using (var p = WithReceipts(true, 10m, 5.5m))
             {
-                string output = p.Run("kasa1", "", "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_1 3", "",
+                string output = p.Run("kasa1", "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_1 3", "",
                     "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_2 3", "", "quit");
-                string paper = ClosingFixture.Paper(p);
+                string paper = RegisterFixture.Paper(p);
                 int x = paper.IndexOf("PRIEBEŽNÁ UZÁVIERKA (X)"), z = paper.IndexOf("DENNÁ UZÁVIERKA (Z)");
                 Assert.True(x > 0 && z > x, output + paper);
                 Assert.Matches(@"Obrat dňa:\s+15\.50", paper.Substring(x, z - x));
@@ -45,11 +53,11 @@ namespace CALLAZA.Tests
         {
             using (var p = new AddOnProcess())
             {
-                ClosingFixture.Registered(p);
-                ClosingFixture.ReceiptRow(p, 1, ClosingFixture.PrintReceipt(p, 10m, true), 10m, true, false);
-                string output = p.Run("kasa1", "", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "show CALLAZA_FZPRG_2", "quit");
+                RegisterFixture.TakenOver(p);
+                Receipt(p, 10m, true, false);
+                string output = p.Run("kasa1", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "show CALLAZA_FZPRG_2", "quit");
                 Assert.Contains("FORM OPENED CALLAZA_FZPRG_2", output);
-                Assert.DoesNotContain("DENNÁ UZÁVIERKA", ClosingFixture.Paper(p));
+                Assert.DoesNotContain("DENNÁ UZÁVIERKA", RegisterFixture.Paper(p));
             }
         }
 
@@ -62,11 +70,11 @@ namespace CALLAZA.Tests
                     Company.Exec(p.CompanyFile, "INSERT INTO ODLN (DocEntry, DocNum, ObjType, DocStatus, DocDate, CardCode, DocTotal) VALUES (1, 501, '15', 'O', '" + Today + "', 'C0000', 10)");
                     Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_SDBA='ODLN', U_CALLAZA_OINV=1");
                     Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_SPAR=" + spar);
-                    string output = p.Run("kasa1", "", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "1", "", "quit");
+                    string output = p.Run("kasa1", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "1", "", "quit");
                     Assert.Contains("CALLAZA_m_KontrolaPredDU_02", output);
                     Assert.Contains("501", output);
                     Assert.Contains(spar == 4 ? "CALLAZA_m_KontrolaPredDU_08" : "CALLAZA_m_KontrolaPredDU_09", output);
-                    Assert.Equal(spar == 4, ClosingFixture.Paper(p).Contains("DENNÁ UZÁVIERKA (Z)"));
+                    Assert.Equal(spar == 4, RegisterFixture.Paper(p).Contains("DENNÁ UZÁVIERKA (Z)"));
                 }
         }
 
@@ -75,11 +83,11 @@ namespace CALLAZA.Tests
         {
             using (var p = WithReceipts(true, 10m))
             {
-                p.Run("kasa1", "", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "", "quit");   // closing 1 on the device
+                p.Run("kasa1", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "", "quit");   // closing 1 on the device
                 ClosingFixture.ClosingRow(p, 1, 1, Today, false, 10m, 0);
                 ClosingFixture.ClosingRow(p, 2, 0, Today, true, 4m, 0);
                 ClosingFixture.ClosingRow(p, 3, 7, "20000105", false, 9m, 0);
-                string output = p.Run("kasa1", "", "menu CALLAZA_RP_DUPrehlad", "press CALLAZA_FVDU_1 3", "show CALLAZA_FZDU_2",
+                string output = p.Run("kasa1", "menu CALLAZA_RP_DUPrehlad", "press CALLAZA_FVDU_1 3", "show CALLAZA_FZDU_2",
                     "dblclick CALLAZA_FZDU_2 CALLAZA_MODUZ Col0 2", "show CALLAZA_FDDU_3", "close CALLAZA_FDDU_3",
                     "press CALLAZA_FZDU_2 CALLAZA_BC", "close CALLAZA_FZDU_2",
                     "press CALLAZA_FVDU_1 CALLAZA_HPRED", "press CALLAZA_FVDU_1 3", "show CALLAZA_FZDU_4", "quit");
@@ -88,7 +96,7 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_ENUZ EDIT (disabled) = 1", output);
                 Assert.Contains("ITEM CALLAZA_NOPKL LINK", output);
                 Assert.Contains("ITEM CALLAZA_NOMUZ LINK", output);
-                string paper = ClosingFixture.Paper(p);
+                string paper = RegisterFixture.Paper(p);
                 Assert.Contains("KÓPIA UZÁVIERKY", paper);
                 Assert.Contains("Uzávierka č. 1", paper.Substring(paper.IndexOf("KÓPIA UZÁVIERKY")));
                 string interim = output.Substring(output.IndexOf("FORM CALLAZA_FZDU_4"));
@@ -102,11 +110,11 @@ namespace CALLAZA.Tests
         {
             using (var p = WithReceipts(false, 10m, 5.5m, 2m))
             {
-                string output = p.Run("kasa1", "", "menu CALLAZA_RP_MUTlac",
+                string output = p.Run("kasa1", "menu CALLAZA_RP_MUTlac",
                     "set CALLAZA_FDMUM_1 CALLAZA_EDAT1 " + Today, "set CALLAZA_FDMUM_1 CALLAZA_EDAT2 " + Today, "press CALLAZA_FDMUM_1 3", "1",
                     "menu CALLAZA_RP_MUTlac", "press CALLAZA_FDMUM_2 CALLAZA_OMI",
                     "set CALLAZA_FDMUM_2 CALLAZA_EDOK1 2", "set CALLAZA_FDMUM_2 CALLAZA_EDOK2 3", "press CALLAZA_FDMUM_2 3", "1", "quit");
-                string paper = ClosingFixture.Paper(p);
+                string paper = RegisterFixture.Paper(p);
                 int d = paper.IndexOf("INTERVALOVÁ UZÁVIERKA - " + DateTime.Now.ToString("dd.MM.yyyy")), n = paper.IndexOf("INTERVALOVÁ UZÁVIERKA - doklady 2 až 3");
                 Assert.True(d > 0 && n > d, output + paper);
                 Assert.Contains("Počet dokladov: 3", paper.Substring(d, n - d));
@@ -122,12 +130,12 @@ namespace CALLAZA.Tests
             using (var p = WithReceipts(false, 10m))
             {
                 string yesterday = DateTime.Now.AddDays(-1).ToString("yyyyMMdd");
-                string output = p.Run("kasa1", "", "menu CALLAZA_RP_MUTlac",
+                string output = p.Run("kasa1", "menu CALLAZA_RP_MUTlac",
                     "set CALLAZA_FDMUM_1 CALLAZA_EDAT1 " + Today, "set CALLAZA_FDMUM_1 CALLAZA_EDAT2 " + yesterday, "press CALLAZA_FDMUM_1 3", "1", "",
                     "press CALLAZA_FDMUM_1 CALLAZA_OMI", "set CALLAZA_FDMUM_1 CALLAZA_EDOK1 3", "set CALLAZA_FDMUM_1 CALLAZA_EDOK2 1", "press CALLAZA_FDMUM_1 3", "1", "",
                     "set CALLAZA_FDMUM_1 CALLAZA_EDOK1 ", "press CALLAZA_FDMUM_1 3", "1", "", "quit");
                 Assert.Equal(3, Regex.Matches(output, "MESSAGE: CALLAZA_m_ITEM_PRESSED_BeforeActionFALSE_01").Count);
-                Assert.DoesNotContain("INTERVALOVÁ", ClosingFixture.Paper(p));
+                Assert.DoesNotContain("INTERVALOVÁ", RegisterFixture.Paper(p));
             }
         }
 
@@ -136,11 +144,11 @@ namespace CALLAZA.Tests
         {
             using (var p = new AddOnProcess())
             {
-                ClosingFixture.Registered(p);
+                RegisterFixture.TakenOver(p);
                 ClosingFixture.ClosingRow(p, 1, 1, Today, false, 10m, 7);
                 ClosingFixture.ClosingRow(p, 2, 2, Today, false, 5.5m, 7);
                 ClosingFixture.ClosingRow(p, 3, 3, Today, false, 3m, 0);
-                string output = p.Run("kasa1", "", "menu CALLAZA_RP_MUPrehlad", "press CALLAZA_FVMU_1 3", "show CALLAZA_FZMU_2",
+                string output = p.Run("kasa1", "menu CALLAZA_RP_MUPrehlad", "press CALLAZA_FVMU_1 3", "show CALLAZA_FZMU_2",
                     "dblclick CALLAZA_FZMU_2 CALLAZA_MOMUZ Col0 1", "show CALLAZA_FDMU_3", "press CALLAZA_FDMU_3 CALLAZA_NOPKL", "quit");
                 Assert.Contains("CALLAZA_MOMUZ MATRIX = 1 rows", output);
                 Assert.Contains("ROW CALLAZA_MOMUZ 1: Col0=7 | Col1=1", output);

@@ -1,24 +1,21 @@
 // Receipt list and detail (issue 17): FVPRG filter -> FZPRG list with sums -> FDPRG detail, copy, storno.
-using System.IO;
 using Xunit;
 
 namespace CALLAZA.Tests
 {
     public class ReceiptTests
     {
-        const string Uid1 = "O-11111111111111111111111111111111";
-
         static AddOnProcess Prepare()
         {
             var p = new AddOnProcess();
-            ReceiptFixture.RegisteredRegister(p);
-            string today = ReceiptFixture.Today, old = System.DateTime.Today.AddDays(-3).ToString("yyyyMMdd");
-            ReceiptFixture.Receipt(p, 1, today, 12.3m, 2.3m, 12.3m, 0m, "N", Uid1);
+            RegisterFixture.TakenOver(p);
+            string today = ReceiptFixture.Today, old = System.DateTime.Today.AddDays(-3).ToString("yyyyMMdd"), uid;
+            RegisterFixture.PrintReceipt(p, 12.3m, false, out uid);    // receipt 1 on the device, so that a copy can be printed
+            ReceiptFixture.Receipt(p, 1, today, 12.3m, 2.3m, 12.3m, 0m, "N", uid);
             ReceiptFixture.Line(p, 1, 1, "Tovar A", 2m, 5m);
             ReceiptFixture.Receipt(p, 2, today, 24.6m, 4.6m, 4.6m, 20m, "Y", "");
             ReceiptFixture.Line(p, 2, 1, "Tovar B", 4m, 5m);
             ReceiptFixture.Receipt(p, 3, old, 100m, 0m, 100m, 0m, "N", "");
-            ReceiptFixture.Printed(p, 1, Uid1, "POKLADNICNY DOKLAD c. 1");
             return p;
         }
 
@@ -27,7 +24,7 @@ namespace CALLAZA.Tests
         {
             using (var p = Prepare())
             {
-                string output = p.Run("kasa1", "", "menu CALLAZA_RP_Doklady", "", "press CALLAZA_FVPRG_1 3", "show CALLAZA_FZPRG_2",
+                string output = p.Run("kasa1", "menu CALLAZA_RP_Doklady", "", "press CALLAZA_FVPRG_1 3", "show CALLAZA_FZPRG_2",
                     "dblclick CALLAZA_FZPRG_2 CALLAZA_MOPRG Col0 1", "show CALLAZA_FDPRG_3", "press CALLAZA_FDPRG_3 7", "", "show CALLAZA_FDPRG_3", "quit");
 
                 Assert.Contains("ITEM CALLAZA_MOPRG MATRIX = 2 rows", output);   // receipt 3 is outside today's dates
@@ -42,7 +39,12 @@ namespace CALLAZA.Tests
                 Assert.Contains("ROW CALLAZA_MPRG1 1: Col0=T | Col1=1 | Col2=Tovar A | Col3=2", output);
                 Assert.Contains("ITEM CALLAZA_ECOPY EDIT (disabled) = 1", output);
 
-                Assert.Contains("KÓPIA DOKLADU\r\nPOKLADNICNY DOKLAD c. 1", File.ReadAllText(Path.Combine(p.FiscalFolder, "paper.txt")));
+                string paper = RegisterFixture.Paper(p), uid = (string)Company.Query(p.CompanyFile, "SELECT U_CALLAZA_UID FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=1")[0]["U_CALLAZA_UID"];
+                int copy = paper.IndexOf("KÓPIA DOKLADU\r\n");
+                Assert.True(copy > 0, paper);                                     // after the receipt itself
+                Assert.Contains("POKLADNIČNÝ DOKLAD", paper.Substring(copy));
+                Assert.Contains("Doklad č. 1 ", paper.Substring(copy));
+                Assert.Contains("UID: " + uid, paper.Substring(copy));
                 Assert.Equal(1, Company.Query(p.CompanyFile, "SELECT U_CALLAZA_COPY FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=1")[0]["U_CALLAZA_COPY"]);
             }
         }
@@ -52,7 +54,7 @@ namespace CALLAZA.Tests
         {
             using (var p = Prepare())
             {
-                string output = p.Run("kasa1", "", "menu CALLAZA_RP_Doklady", "", "press CALLAZA_FVPRG_1 CALLAZA_HCANC", "press CALLAZA_FVPRG_1 3",
+                string output = p.Run("kasa1", "menu CALLAZA_RP_Doklady", "", "press CALLAZA_FVPRG_1 CALLAZA_HCANC", "press CALLAZA_FVPRG_1 3",
                     "show CALLAZA_FZPRG_2", "quit");
 
                 Assert.Contains("ITEM CALLAZA_MOPRG MATRIX = 1 rows", output);
@@ -66,7 +68,7 @@ namespace CALLAZA.Tests
         {
             using (var p = Prepare())
             {
-                string output = p.Run("kasa1", "", "menu CALLAZA_RP_Storno", "", "press CALLAZA_FVPRG_1 3",
+                string output = p.Run("kasa1", "menu CALLAZA_RP_Storno", "", "press CALLAZA_FVPRG_1 3",
                     "dblclick CALLAZA_FZPRG_2 CALLAZA_MOPRG Col0 2", "press CALLAZA_FDPRG_3 5", "press CALLAZA_FDGET_4 1", "",
                     "press CALLAZA_FVPRG_1 3", "dblclick CALLAZA_FZPRG_5 CALLAZA_MOPRG Col0 1", "press CALLAZA_FDPRG_6 5", "press CALLAZA_FDGET_7 1", "1", "",
                     "quit");

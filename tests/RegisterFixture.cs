@@ -1,6 +1,11 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Xml;
+using CALLAZA.FiskalnyModul.Easypos;
 
 namespace CALLAZA.Tests
 {
@@ -15,8 +20,6 @@ namespace CALLAZA.Tests
     /// </summary>
     public static class RegisterFixture
     {
-        static string cachedFolder;
-
         /// <summary>Company with the database, code-list version and general settings row (posting mode Y/N).</summary>
         public static void Prepared(AddOnProcess p, string postingMode = "Y")
         {
@@ -60,28 +63,84 @@ namespace CALLAZA.Tests
         /// </summary>
         public static void Registered(AddOnProcess p)
         {
-            if (cachedFolder == null)
+            FromTemplate("registered", p, g =>
+            {
+                Prepared(g);
+                var lines = new List<string>(InitialiseLines) { "quit" };
+                string output = g.Run("manager", lines.ToArray());
+                if (Company.Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_POPKL]").Count != 1) throw new InvalidOperationException("register not initialised:\n" + output);
+                // first start on it: connection type asked once more (this PC's name is stored), record completed from the device
+                output += g.Run("manager", "2", "1", "", "quit");
+                if (Company.Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_POPKL] WHERE U_CALLAZA_USRC=N'" + Environment.MachineName.ToUpper().Replace("'", "''") + "'").Count != 1)
+                    throw new InvalidOperationException("register not found at start:\n" + output);
+            });
+        }
+
+        /// <summary>
+        /// Registered, then set up for the sale, cash and closing jobs. Through the program (manager): FDNAS prices with
+        /// VAT (MOD A, JCD), FDREGPO card payments (KAR). FDNAS has no items for the rest, so they are written into its
+        /// settings row: FISKAL on invoices and deliveries (FAK, DOD), takeover/handover slips with the coin count
+        /// (TPOP, TMIN), closing differences recorded, not posted (NZR), item property 1 marks down-payment items (ZALO;
+        /// the receipt detail and its copy read it).
+        /// </summary>
+        public static void Configured(AddOnProcess p)
+        {
+            FromTemplate("configured", p, g =>
+            {
+                Registered(g);
+                string output = g.Run("manager", "2",
+                    "menu CALLAZA_RP_Nastavenia", "select CALLAZA_FDNAS_1 CALLAZA_CMOD A", "press CALLAZA_FDNAS_1 CALLAZA_HJCD", "press CALLAZA_FDNAS_1 1", "close CALLAZA_FDNAS_1",
+                    "menu CALLAZA_RP_NastavPokl", "press CALLAZA_FDREGPO_2 CALLAZA_FOPT", "press CALLAZA_FDREGPO_2 CALLAZA_HKAR", "press CALLAZA_FDREGPO_2 1",
+                    "", "",        // UpdatePokladnica_01, _02
+                    "quit");
+                if (Company.Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_PNAS] WHERE U_CALLAZA_MOD='A' AND U_CALLAZA_JCD='Y'").Count != 1
+                    || Company.Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_POPKL] WHERE U_CALLAZA_KAR='Y'").Count != 1)
+                    throw new InvalidOperationException("settings not stored:\n" + output);
+                Company.Exec(g.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_FAK='Y', U_CALLAZA_DOD='Y', U_CALLAZA_TPOP='Y', U_CALLAZA_TMIN='Y', U_CALLAZA_NZR='Y', U_CALLAZA_ZALO='1'");
+            });
+        }
+
+        /// <summary>
+        /// Configured, and register 1 taken over by kasa1 in FDSPR (menu "Prevzatie pokladnice", no starting cash; the
+        /// slip is printed), then one start that brings the register record in line with the device.
+        /// </summary>
+        public static void TakenOver(AddOnProcess p)
+        {
+            FromTemplate("takenover", p, g =>
+            {
+                Configured(g);
+                string output = g.Run("kasa1", "menu CALLAZA_RP_Prevzatie", "set CALLAZA_FDSPR_1 CALLAZA_EVST 0", "press CALLAZA_FDSPR_1 3", "", "quit");
+                if (!output.Contains("MESSAGE: Pokladnica číslo 1 bola úspešne prevzatá.")
+                    || Company.Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_POHOT] WHERE U_CALLAZA_USP='kasa1' AND U_CALLAZA_DAOD IS NULL").Count != 1)
+                    throw new InvalidOperationException("register not taken over:\n" + output);
+                // the slip used device memory: one more start rewrites the register record from the device (free memory)
+                output = g.Run("kasa1", "", "quit");
+                if (!output.Contains("CALLAZA_m_NastavGlobPokladnica_07")) throw new InvalidOperationException("record not rewritten:\n" + output);
+            });
+        }
+
+        // Each state is made once per run (company file and device files) and copied into p.
+        static readonly Dictionary<string, string> templates = new Dictionary<string, string>();
+
+        static void FromTemplate(string name, AddOnProcess p, Action<AddOnProcess> make)
+        {
+            string folder;
+            if (!templates.TryGetValue(name, out folder))
             {
                 using (var g = new AddOnProcess())
                 {
-                    Prepared(g);
-                    var lines = new System.Collections.Generic.List<string>(InitialiseLines) { "quit" };
-                    string output = g.Run("manager", lines.ToArray());
-                    if (Company.Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_POPKL]").Count != 1) throw new InvalidOperationException("register not initialised:\n" + output);
-                    // first start on it: connection type asked once more (this PC's name is stored), record completed from the device
-                    output += g.Run("manager", "2", "1", "", "quit");
-                    if (Company.Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_POPKL] WHERE U_CALLAZA_USRC=N'" + Environment.MachineName.ToUpper().Replace("'", "''") + "'").Count != 1)
-                        throw new InvalidOperationException("register not found at start:\n" + output);
-                    string folder = Path.Combine(Path.GetTempPath(), "regpokladna-reg-" + Guid.NewGuid().ToString("N"));
+                    make(g);
+                    folder = Path.Combine(Path.GetTempPath(), "regpokladna-" + name + "-" + Guid.NewGuid().ToString("N"));
                     Directory.CreateDirectory(Path.Combine(folder, "FM"));
                     File.Copy(g.CompanyFile, Path.Combine(folder, "company.db"));
                     foreach (string f in Directory.GetFiles(g.FiscalFolder)) File.Copy(f, Path.Combine(folder, "FM", Path.GetFileName(f)));
-                    cachedFolder = folder;
                 }
+                templates[name] = folder;
             }
-            File.Copy(Path.Combine(cachedFolder, "company.db"), p.CompanyFile, true);
+            File.Copy(Path.Combine(folder, "company.db"), p.CompanyFile, true);
             Directory.CreateDirectory(p.FiscalFolder);
-            foreach (string f in Directory.GetFiles(Path.Combine(cachedFolder, "FM"))) File.Copy(f, Path.Combine(p.FiscalFolder, Path.GetFileName(f)), true);
+            foreach (string f in Directory.GetFiles(p.FiscalFolder)) File.Delete(f);
+            foreach (string f in Directory.GetFiles(Path.Combine(folder, "FM"))) File.Copy(f, Path.Combine(p.FiscalFolder, Path.GetFileName(f)), true);
         }
 
         /// <summary>A value of the device stand-in's settings file (device.ini) of p.</summary>
@@ -99,6 +158,32 @@ namespace CALLAZA.Tests
             string[] lines = File.ReadAllLines(file);
             for (int i = 0; i < lines.Length; i++) if (lines[i].StartsWith(key + "=")) lines[i] = key + "=" + value;
             File.WriteAllLines(file, lines);
+        }
+
+        /// <summary>What the device stand-in of p has printed (paper.txt; "" before the first print).</summary>
+        public static string Paper(AddOnProcess p)
+        {
+            string f = Path.Combine(p.FiscalFolder, "paper.txt");
+            return File.Exists(f) ? File.ReadAllText(f) : "";
+        }
+
+        /// <summary>
+        /// Prints a receipt of one line (23 % VAT, price with VAT) paid in cash or by card on p's device through the
+        /// device library, as the sale would after its number allocation (not shipped); returns its number and UID.
+        /// </summary>
+        public static int PrintReceipt(AddOnProcess p, decimal dPrice, bool bCard, out string uid)
+        {
+            Environment.SetEnvironmentVariable("CALLAZA_FM_DIR", p.FiscalFolder);
+            var dt = new DataTable();
+            foreach (string c in new[] { "ln", "text", "pk", "jc", "sdph", "kodfm" }) dt.Columns.Add(c);
+            dt.Rows.Add("1", "Tovar", "1", dPrice.ToString(CultureInfo.InvariantCulture), "23", "");
+            var ht = new Hashtable { { "0", "" }, { CALLAZA_EasyPoseKasa.GetValue.Doklad, "" } };
+            new CALLAZA_EasyPoseKasa().TlacParagonFM(dt, "", "PB", null, bCard ? new[] { "0", dPrice.ToString(CultureInfo.InvariantCulture) } : null, "", ref ht, null, true, false, "", "");
+            if ((string)ht["0"] != "0") throw new InvalidOperationException("device error " + ht["0"]);
+            var x = new XmlDocument();
+            x.Load(Path.Combine(p.FiscalFolder, "state.xml"));
+            uid = x.DocumentElement.SelectSingleNode("LastUID").InnerText;
+            return int.Parse((string)ht[CALLAZA_EasyPoseKasa.GetValue.Doklad]);
         }
 
         // The code-list version the add-on expects (its embedded CALLAZA_Addon.xml), as the code-list import stores it.

@@ -20,7 +20,7 @@ namespace CALLAZA.Tests
         {
             using (var p = new AddOnProcess())
             {
-                SaleFixture.TakenOverRegister(p);
+                RegisterFixture.TakenOver(p);
                 string output = p.Run("kasa1", Lines("F_1", "133", 1, "set DLG CALLAZA_ESUMK 1.5", "set DLG CALLAZA_ECASH 3")
                     .Concat(Lines("F_3", "140", 2, "set DLG CALLAZA_ECASH 5")).Concat(new[] { "quit" }).ToArray());
 
@@ -58,7 +58,7 @@ namespace CALLAZA.Tests
             foreach (var c in cases)
                 using (var p = new AddOnProcess())
                 {
-                    SaleFixture.TakenOverRegister(p);
+                    RegisterFixture.TakenOver(p);
                     if (c.Item1 != "") Company.Exec(p.CompanyFile, c.Item1);
                     string output = p.Run("kasa1", c.Item2);
                     Assert.Contains(c.Item3, output);
