@@ -1,0 +1,129 @@
+// Receipt detail CALLAZA_FDPRG (issue 17): late print of a receipt the device did not print, values typed by hand
+// after a device error (FDGET pane 5), deposit/withdrawal posted afterwards (CALLAZA_BVV), payment cancellation refused
+// without a payment (CALLAZA_BPP).
+using System.IO;
+using Xunit;
+
+namespace CALLAZA.Tests
+{
+    public class ReceiptDetailTests
+    {
+        /// <summary>This PC's register (RegisterFixture) with receipt 1 (invoice receipt, 12.30 EUR cash) not printed by the device.</summary>
+        static AddOnProcess Prepare()
+        {
+            var p = new AddOnProcess();
+            RegisterFixture.Registered(p);
+            ReceiptFixture.Receipt(p, 1, ReceiptFixture.Today, 12.3m, 2.3m, 12.3m, 0m, "N", "");
+            ReceiptFixture.Line(p, 1, 1, "Tovar A", 2m, 5m);
+            Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='N', U_CALLAZA_PRNT='N', U_CALLAZA_USER='manager' WHERE U_CALLAZA_OPRG=1");
+            return p;
+        }
+
+        /// <summary>Manager starts, opens today's receipts and the detail of row <paramref name="row"/> (FDPRG_3), then the given lines.</summary>
+        static string Run(AddOnProcess p, int row, params string[] lines)
+        {
+            var all = new System.Collections.Generic.List<string> { "2", "menu CALLAZA_RP_Doklady", "", "press CALLAZA_FVPRG_1 3",
+                "dblclick CALLAZA_FZPRG_2 CALLAZA_MOPRG Col0 " + row };
+            all.AddRange(lines);
+            all.Add("quit");
+            return p.Run("manager", all.ToArray());
+        }
+
+        static Dictionary Row(AddOnProcess p, int oprg)
+        {
+            return new Dictionary(Company.Query(p.CompanyFile, "SELECT * FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + oprg)[0]);
+        }
+
+        class Dictionary : System.Collections.Generic.Dictionary<string, object>
+        {
+            public Dictionary(System.Collections.Generic.IDictionary<string, object> d) : base(d, System.StringComparer.OrdinalIgnoreCase) { }
+            public string S(string k) { return System.Convert.ToString(this[k], System.Globalization.CultureInfo.InvariantCulture); }
+        }
+
+        [Fact]
+        public void LatePrintPrintsReceiptOnDeviceAndWritesDeviceValuesBack()
+        {
+            using (var p = Prepare())
+            {
+                string output = Run(p, 1, "show CALLAZA_FDPRG_3", "press CALLAZA_FDPRG_3 8", "show CALLAZA_FDPRG_3");
+
+                Assert.Contains("ITEM CALLAZA_CZAUC COMBO (disabled) = N (Nie)", output);
+                Assert.Contains("ITEM 8 BUTTON = Tlač na FM", output);
+                string paper = File.ReadAllText(Path.Combine(p.FiscalFolder, "paper.txt"));
+                Assert.Contains("Tovar A", paper);
+                Assert.Contains("  2 x 5.00                       10.00 23% LL", paper);
+                Assert.Contains("SPOLU                            12.30 EUR", paper);
+                var r = Row(p, 1);
+                Assert.Equal("U", r.S("U_CALLAZA_ZAUC"));
+                Assert.Equal("U", r.S("U_CALLAZA_PRNT"));
+                Assert.StartsWith("O-", r.S("U_CALLAZA_UID"));
+                Assert.Contains("UID: " + r.S("U_CALLAZA_UID"), paper);
+                Assert.Equal(12.3, (double)r["U_CALLAZA_SDEN"], 2);
+                // the detail is reloaded: printed now, so no late print but storno offered
+                Assert.Contains("ITEM CALLAZA_CZAUC COMBO (disabled) = U (Ručne)", output);
+                Assert.DoesNotContain("ITEM 8 BUTTON = Tlač na FM", output.Substring(output.LastIndexOf("FORM CALLAZA_FDPRG_3")));
+            }
+        }
+
+        [Fact]
+        public void DeviceErrorAtLatePrintTakesTheValuesTypedByHand()
+        {
+            using (var p = Prepare())
+            {
+                RegisterFixture.SetDevice(p, "error", "17");
+                string output = Run(p, 1, "press CALLAZA_FDPRG_3 8", "", "1", "show CALLAZA_FDGET_4",
+                    "set CALLAZA_FDGET_4 CALLAZA_EP501 7", "set CALLAZA_FDGET_4 CALLAZA_EP509 O-ABCDEF", "press CALLAZA_FDGET_4 1", "show CALLAZA_FDPRG_3");
+
+                Assert.Contains("MESSAGE: Chyba 17: chyba zariadenia [1:OK]", output);
+                Assert.Contains("MESSAGE: Bola kópia dokladu vytlačená správne? [1:&Áno 2:&Nie]", output);
+                // pane 5 offers the receipt's own values
+                Assert.Contains("MODE fm_OK_MODE PANE 5", output);
+                Assert.Contains("ITEM CALLAZA_EP502 EDIT = 12.3", output);
+                Assert.Contains("ITEM CALLAZA_EP504Z EDIT = 10", output);
+                Assert.Contains("ITEM CALLAZA_EP504D EDIT = 2.3", output);
+                Assert.Contains("FORM CLOSED CALLAZA_FDGET_4", output);
+                Assert.False(File.Exists(Path.Combine(p.FiscalFolder, "paper.txt")) && File.ReadAllText(Path.Combine(p.FiscalFolder, "paper.txt")).Contains("Tovar A"));
+                var r = Row(p, 1);
+                Assert.Equal("7", r.S("U_CALLAZA_PRGN"));
+                Assert.Equal("O-ABCDEF", r.S("U_CALLAZA_UID"));
+                Assert.Equal("U", r.S("U_CALLAZA_ZAUC"));
+                Assert.Contains("ITEM CALLAZA_EPRGN EDIT (disabled) = 7", output);
+            }
+        }
+
+        [Fact]
+        public void DepositWithoutPaymentIsPostedAfterwardsAndPaymentCancellationNeedsAPayment()
+        {
+            using (var p = Prepare())
+            {
+                string t = ReceiptFixture.Today;
+                Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_POPRG] (Code, Name, U_CALLAZA_OPRG, U_CALLAZA_PRGN, U_CALLAZA_DATE, U_CALLAZA_TIME, U_CALLAZA_OPKL, " +
+                    "U_CALLAZA_LPKL, U_CALLAZA_SDBA, U_CALLAZA_SUMC, U_CALLAZA_SUM, U_CALLAZA_CASH, U_CALLAZA_CANC, U_CALLAZA_ZAUC, U_CALLAZA_PRNT, U_CALLAZA_USER, " +
+                    "U_CALLAZA_CURR, U_CALLAZA_COPY, U_CALLAZA_OPRS, U_CALLAZA_OKPL) VALUES " +
+                    "('00000002', '00000002', 2, 2, '" + t + "', 1010, 1, 1, 'VV', 50, 50, 50, 'N', 'Y', 'Y', 'manager', 'EUR', 0, 0, 0), " +
+                    "('00000003', '00000003', 3, 3, '" + t + "', 1020, 1, 1, 'ORIN', -12.3, -12.3, -12.3, 'S', 'Y', 'Y', 'manager', 'EUR', 0, 1, 2)");
+                string output = Run(p, 2, "show CALLAZA_FDPRG_3", "press CALLAZA_FDPRG_3 CALLAZA_BVV", "1", "show CALLAZA_FDPRG_3",
+                    "dblclick CALLAZA_FZPRG_2 CALLAZA_MOPRG Col0 3", "show CALLAZA_FDPRG_4", "press CALLAZA_FDPRG_4 CALLAZA_BPP", "");
+
+                Assert.Contains("ITEM CALLAZA_LINVN STATIC = Vklad/Výber", output);
+                Assert.Contains("ITEM CALLAZA_BVV BUTTON = Zaúčtovať VV", output);
+                Assert.Contains("MESSAGE: CALLAZA_m_ZauctujVV_02 [1:", output);
+                var pay = Company.Query(p.CompanyFile, "SELECT DocEntry, CashAcct, CashSum, Ref2 FROM ORCT");
+                Assert.Single(pay);
+                Assert.Equal("211000", pay[0]["CashAcct"]);
+                Assert.Equal(50.0, (double)pay[0]["CashSum"], 2);
+                Assert.Equal("VV:+", pay[0]["Ref2"]);
+                var r = Row(p, 2);
+                Assert.Equal(pay[0]["DocEntry"].ToString(), r.S("U_CALLAZA_RCTN"));
+                Assert.Equal("Y", r.S("U_CALLAZA_DPD"));
+                Assert.Contains("ITEM CALLAZA_ERCTN EDIT (disabled) = " + pay[0]["DocEntry"], output);
+
+                // storno row whose payment was not cancelled (OKPL 2) but without a payment to cancel
+                Assert.Contains("FORM CALLAZA_FDPRG_4 CALLAZA_FDPRG Pokladničný doklad (storno)", output);
+                Assert.Contains("ITEM CALLAZA_BPP BUTTON", output);
+                Assert.Contains("MESSAGE: CALLAZA_m_ZrusPlatbu_01 [1:OK]", output);
+                Assert.Single(Company.Query(p.CompanyFile, "SELECT DocEntry FROM ORCT"));
+            }
+        }
+    }
+}
