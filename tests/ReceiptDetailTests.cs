@@ -1,6 +1,6 @@
 // Receipt detail CALLAZA_FDPRG (issue 17): late print of a receipt the device did not print, values typed by hand
 // after a device error (FDGET pane 5), deposit/withdrawal posted afterwards (CALLAZA_BVV), payment cancellation refused
-// without a payment (CALLAZA_BPP).
+// without a payment (CALLAZA_BPP), storno buttons only for an open receipt, link from a storno row to its original.
 using System.IO;
 using Xunit;
 
@@ -124,6 +124,45 @@ namespace CALLAZA.Tests
                 Assert.Contains("MESSAGE: CALLAZA_m_ZrusPlatbu_01 [1:OK]", output);
                 Assert.Single(Company.Query(p.CompanyFile, "SELECT DocEntry FROM ORCT"));
             }
+        }
+
+        [Fact]
+        public void StornoOfferedOnlyForOpenReceiptAndLinkOpensOriginalOfStornoRow()
+        {
+            using (var p = Prepare())
+            {
+                string t = ReceiptFixture.Today;
+                // receipt 3 cancelled by storno row 4, as the storno writes them (original: CANC Y, DTC, OPRS = storno row)
+                Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_POPRG] (Code, Name, U_CALLAZA_OPRG, U_CALLAZA_PRGN, U_CALLAZA_DATE, U_CALLAZA_TIME, U_CALLAZA_OPKL, " +
+                    "U_CALLAZA_LPKL, U_CALLAZA_SDBA, U_CALLAZA_SUMC, U_CALLAZA_SUM, U_CALLAZA_CASH, U_CALLAZA_CANC, U_CALLAZA_ZAUC, U_CALLAZA_PRNT, U_CALLAZA_USER, " +
+                    "U_CALLAZA_CURR, U_CALLAZA_COPY, U_CALLAZA_OPRS, U_CALLAZA_OKPL, U_CALLAZA_DTC) VALUES " +
+                    "('00000003', '00000003', 3, 3, '" + t + "', 1020, 1, 1, 'OINV', 12.3, 12.3, 12.3, 'Y', 'Y', 'Y', 'manager', 'EUR', 0, 4, 0, '" + t + "'), " +
+                    "('00000004', '00000004', 4, 4, '" + t + "', 1030, 1, 1, 'ORIN', -12.3, -12.3, -12.3, 'S', 'Y', 'Y', 'manager', 'EUR', 0, 3, 0, NULL)");
+                string output = p.Run("manager", "2", "menu CALLAZA_RP_Storno", "", "press CALLAZA_FVPRG_1 3",
+                    "dblclick CALLAZA_FZPRG_2 CALLAZA_MOPRG Col0 3", "press CALLAZA_FDPRG_3 CALLAZA_NOPRS", "show CALLAZA_FDPRG_3", "show CALLAZA_FDPRG_4",
+                    "press CALLAZA_FVPRG_1 3", "dblclick CALLAZA_FZPRG_5 CALLAZA_MOPRG Col0 1", "show CALLAZA_FDPRG_6", "quit");
+
+                string storno = Between(output, "FORM CALLAZA_FDPRG_3 ", "FORM CALLAZA_FDPRG_4 ");
+                Assert.Contains("Pokladničný doklad (storno)", storno);
+                Assert.Contains("ITEM CALLAZA_EOPRG EDIT (disabled) = 4", storno);
+                Assert.Contains("ITEM 5 BUTTON (disabled) = Storno", storno);
+                Assert.Contains("FORM OPENED CALLAZA_FDPRG_4", output);   // the link opens the original receipt
+                string original = Between(output, "FORM CALLAZA_FDPRG_4 ", "FORM OPENED CALLAZA_FZPRG_5");
+                Assert.Contains("ITEM CALLAZA_EOPRG EDIT (disabled) = 3", original);
+                Assert.Contains("ITEM CALLAZA_EDTC EDIT (disabled) = " + t, original);
+                Assert.Contains("ITEM 5 BUTTON (disabled) = Storno", original);
+                Assert.Contains("ITEM 5A BUTTON (disabled) = Storno bez FM", original);
+                string open = output.Substring(output.IndexOf("FORM CALLAZA_FDPRG_6 "));
+                Assert.Contains("ITEM CALLAZA_EOPRG EDIT (disabled) = 1", open);
+                Assert.Contains("ITEM 5 BUTTON = Storno", open);
+                Assert.Contains("ITEM 5A BUTTON = Storno bez FM", open);
+            }
+        }
+
+        static string Between(string s, string from, string to)
+        {
+            int i = s.IndexOf(from), j = s.IndexOf(to, i + 1);
+            return s.Substring(i, j - i);
         }
     }
 }
