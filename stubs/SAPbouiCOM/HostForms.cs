@@ -50,7 +50,7 @@ namespace SAPbouiCOM
                     Item("10", 16, "", h, "DocDate") + Item("12", 16, "", h, "DocDueDate") + Item("63", 16, "", h, "DocCur", enabled: false) +
                     Item("16", 118, "", h, "Comments") + Item("222", 16, "", null, null, enabled: false) + Item("17", 8, "") +
                     Item("22", 16, "", null, null, enabled: false) + Item("24", 16, "", h, "DiscPrcnt") + Item("27", 16, "", h, "VatSum", enabled: false) +
-                    Item("29", 16, "", h, "DocTotal", enabled: false) + Item("31", 16, "", h, "DpmAmnt", visible: false) + Item("33", 16, "", h, "DpmPrcnt", visible: false) +
+                    Item("29", 16, "", h, "DocTotal", enabled: false) + Item("31", 16, "", h, "DpmAmnt", visible: type == "65308") + Item("33", 16, "", h, "DpmPrcnt", visible: type == "65308") +
                     "<item uid=\"38\" type=\"127\"><specific><columns><action type=\"add\">" + Col("0", "#", "", null, false) +
                     Col("1", "Item No.", l, "ItemCode") + Col("3", "Description", l, "Dscription") + Col("11", "Quantity", l, "Quantity") +
                     Col("212", "UoM", l, "unitMsr", false) + Col("14", "Unit Price", l, "PriceBefDi") + Col("17", "Price after Discount", l, "Price", false) +
