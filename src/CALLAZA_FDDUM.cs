@@ -508,6 +508,9 @@ namespace CALLAZA.REGPOKLADNA
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP616", decimal.Zero);
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP617", decimal.Zero);
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP618", sDoklad);
+                        // CALLAZA_FDGET shows and stores rate 5 (EP619 base, EP620 VAT) too; the device does not report it here.
+                        this.CALLAZA_p_ParamGET.Add("CALLAZA_EP619", decimal.Zero);
+                        this.CALLAZA_p_ParamGET.Add("CALLAZA_EP620", decimal.Zero);
                         string sNZM = this.CALLAZA_p_Items["CALLAZA_ENZM"].CALLAZA_p_ValueConverted;
                         // An empty field becomes the SQL literal NULL. A non-numeric value throws
                         // FormatException and ends up in the catch below.
@@ -640,6 +643,9 @@ namespace CALLAZA.REGPOKLADNA
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP616", this.CALLAZA_m_ParseDecimal(htPostData["47"].ToString()));
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP617", this.CALLAZA_m_ParseDecimal(htPostData["48"].ToString()));
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP618", sDoklad);
+                        // CALLAZA_FDGET shows and stores rate 5 (EP619 base, EP620 VAT) too; the device does not report it here.
+                        this.CALLAZA_p_ParamGET.Add("CALLAZA_EP619", decimal.Zero);
+                        this.CALLAZA_p_ParamGET.Add("CALLAZA_EP620", decimal.Zero);
                         string sNZM = this.CALLAZA_p_Items["CALLAZA_ENZM"].CALLAZA_p_ValueConverted;
                         sNZM = this.CALLAZA_m_NumericOrNull(sNZM);
                         this.CALLAZA_p_ParamGET.Add("U_CALLAZA_HVDU", htPostData["49"].ToString());
@@ -1203,6 +1209,9 @@ namespace CALLAZA.REGPOKLADNA
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP616", decimal.Zero);
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP617", decimal.Zero);
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP618", sDoklad);
+                        // CALLAZA_FDGET shows and stores rate 5 (EP619 base, EP620 VAT) too; the device does not report it here.
+                        this.CALLAZA_p_ParamGET.Add("CALLAZA_EP619", decimal.Zero);
+                        this.CALLAZA_p_ParamGET.Add("CALLAZA_EP620", decimal.Zero);
                         string sNZM = this.CALLAZA_p_Items["CALLAZA_ENZM"].CALLAZA_p_ValueConverted;
                         sNZM = this.CALLAZA_m_NumericOrNull(sNZM);
                         this.CALLAZA_p_ParamGET.Add("U_CALLAZA_HVDU", htPostData[CALLAZA_EasyPoseKasa.GetValue.Sden_hv].ToString());
@@ -1461,6 +1470,9 @@ namespace CALLAZA.REGPOKLADNA
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP616", this.CALLAZA_m_ParseDecimal(htPostData["47"].ToString()));
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP617", this.CALLAZA_m_ParseDecimal(htPostData["48"].ToString()));
                         this.CALLAZA_p_ParamGET.Add("CALLAZA_EP618", sDoklad);
+                        // CALLAZA_FDGET shows and stores rate 5 (EP619 base, EP620 VAT) too; the device does not report it here.
+                        this.CALLAZA_p_ParamGET.Add("CALLAZA_EP619", decimal.Zero);
+                        this.CALLAZA_p_ParamGET.Add("CALLAZA_EP620", decimal.Zero);
                         string sNZM = this.CALLAZA_p_Items["CALLAZA_ENZM"].CALLAZA_p_ValueConverted;
                         sNZM = this.CALLAZA_m_NumericOrNull(sNZM);
                         this.CALLAZA_p_ParamGET.Add("U_CALLAZA_HVDU", htPostData["49"].ToString());

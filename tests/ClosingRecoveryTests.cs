@@ -1,0 +1,148 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using CALLAZA.FiskalnyModul.Easypos;
+using Xunit;
+
+namespace CALLAZA.Tests
+{
+    // Daily closing beyond its main path: the cash withdrawal offered before a full closing (FDVV from FDDUM), the
+    // closing's values typed by hand when the device's answer is lost (FDGET pane 6), the later posting of a closing's
+    // differences (FDDU "BZAUC"). The register is this PC's, initialised through the program (RegisterFixture) and
+    // taken over by kasa1 through FDSPR; receipts are printed on the device stand-in and stored as the sale stores them.
+    // A start after receipts first shows the notice that the register row was re-read from the device ("").
+    public class ClosingRecoveryTests
+    {
+        static readonly string Today = DateTime.Now.ToString("yyyyMMdd");
+
+        static void TakenOver(AddOnProcess p)
+        {
+            RegisterFixture.Registered(p);
+            string o = p.Run("kasa1", "menu CALLAZA_RP_Prevzatie", "set CALLAZA_FDSPR_1 CALLAZA_EVST 0", "press CALLAZA_FDSPR_1 3", "", "quit");
+            if (!o.Contains("MESSAGE: Pokladnica číslo 1 bola úspešne prevzatá.")) throw new InvalidOperationException("no takeover:\n" + o);
+        }
+
+        // A receipt of one line (23 % VAT) printed on p's device, in cash or by card, and its row as the sale stores it (posted).
+        static void Receipt(AddOnProcess p, int iOPRG, decimal dPrice, bool bCard)
+        {
+            Environment.SetEnvironmentVariable("CALLAZA_FM_DIR", p.FiscalFolder);
+            string s = dPrice.ToString(CultureInfo.InvariantCulture);
+            var dt = new DataTable();
+            foreach (string c in new[] { "ln", "text", "pk", "jc", "sdph", "kodfm" }) dt.Columns.Add(c);
+            dt.Rows.Add("1", "Tovar", "1", s, "23", "");
+            var ht = new Hashtable { { "0", "" }, { CALLAZA_EasyPoseKasa.GetValue.Doklad, "" } };
+            new CALLAZA_EasyPoseKasa().TlacParagonFM(dt, "", "PB", null, bCard ? new[] { "0", s } : null, "", ref ht, null, true, false, "", "");
+            if ((string)ht["0"] != "0") throw new InvalidOperationException("device error " + ht["0"]);
+            Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_POPRG] (Code, Name, U_CALLAZA_OPRG, U_CALLAZA_OPKL, U_CALLAZA_LPKL, U_CALLAZA_SDBA, U_CALLAZA_PRGN, U_CALLAZA_SUM, U_CALLAZA_CASH, U_CALLAZA_CARD, " +
+                "U_CALLAZA_ZAUC, U_CALLAZA_PRNT, U_CALLAZA_CANC, U_CALLAZA_DATE, U_CALLAZA_TIME, U_CALLAZA_USER) VALUES ('" + iOPRG + "', '" + iOPRG + "', " + iOPRG + ", 1, 1, 'OINV', " +
+                ht[CALLAZA_EasyPoseKasa.GetValue.Doklad] + ", " + s + ", " + (bCard ? "0" : s) + ", " + (bCard ? s : "0") + ", 'Y', 'Y', 'N', '" + Today + "', 1000, 'kasa1')");
+        }
+
+        static AddOnProcess WithReceipts()
+        {
+            var p = new AddOnProcess();
+            TakenOver(p);
+            Receipt(p, 1, 10m, false);
+            Receipt(p, 2, 5.5m, true);
+            return p;
+        }
+
+        // An unposted full closing of register 1 with differences: sum = base + VAT (rate 1).
+        static void ClosingRow(AddOnProcess p, int iODUZ, decimal dSum, decimal dBase, decimal dVat)
+        {
+            Func<decimal, string> n = d => d.ToString(CultureInfo.InvariantCulture);
+            Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_PODUZ] (Code, Name, U_CALLAZA_ODUZ, U_CALLAZA_OPKL, U_CALLAZA_NUZ, U_CALLAZA_DATE, U_CALLAZA_TIME, U_CALLAZA_NZM, U_CALLAZA_DSF, " +
+                "U_CALLAZA_USER, U_CALLAZA_PRED, U_CALLAZA_VFM, U_CALLAZA_NPRG, U_CALLAZA_RDDU, U_CALLAZA_RZDU0, U_CALLAZA_RZDU1, U_CALLAZA_RZDU2, U_CALLAZA_RZDU3, U_CALLAZA_RZDU4, U_CALLAZA_RZDU5, " +
+                "U_CALLAZA_RVDU, U_CALLAZA_RVDU2, U_CALLAZA_RVDU3, U_CALLAZA_RVDU4, U_CALLAZA_RVDU5, U_CALLAZA_OMUZ, U_CALLAZA_ZAUC, U_CALLAZA_UPGR) VALUES ('" + iODUZ + "', '" + iODUZ + "', " + iODUZ +
+                ", 1, " + iODUZ + ", '" + Today + "', 1800, 1, 15.5, 'kasa1', 'N', '35010', 2, " + n(dSum) + ", 0, " + n(dBase) + ", 0, 0, 0, 0, " + n(dVat) + ", 0, 0, 0, 0, 0, 'N', 70)");
+        }
+
+        static string Paper(AddOnProcess p)
+        {
+            string f = Path.Combine(p.FiscalFolder, "paper.txt");
+            return File.Exists(f) ? File.ReadAllText(f) : "";
+        }
+
+        static int Seq(string output, params string[] parts)
+        {
+            int at = 0;
+            foreach (string s in parts) { at = output.IndexOf(s, at, StringComparison.Ordinal); if (at < 0) return -1; at += s.Length; }
+            return at;
+        }
+
+        [Fact]
+        public void FullClosingOffersTheCashWithdrawalWhoseOkGoesOnToPrintTheClosingUpToAllocation()
+        {
+            using (var p = WithReceipts())
+            {
+                // OK in update mode only switches FDVV to OK mode (the host's button 1); the second OK withdraws and closes it
+                string o = p.Run("kasa1", "", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "show CALLAZA_FDVV_2",
+                    "press CALLAZA_FDVV_2 1", "show CALLAZA_FDVV_2", "press CALLAZA_FDVV_2 1", "", "", "", "quit");
+                Assert.Contains("ITEM CALLAZA_EHOT2 EDIT = 10.00", o);          // the cash of the drawer offered
+                Assert.Contains("ITEM CALLAZA_EDISP EDIT (disabled) = 10.00", o);
+                Assert.Contains("MODE fm_OK_MODE", o.Substring(o.LastIndexOf("FORM CALLAZA_FDVV_2")));
+                Assert.True(Seq(o, "sp_CALLAZA_RP_AllocatePOPRG", "FORM CLOSED CALLAZA_FDVV_2", "sp_CALLAZA_RP_AllocatePODUZ",
+                    "FORM CLOSED CALLAZA_FDDUM_1", "sp_CALLAZA_RP_AllocatePOPRG") > 0, o);   // withdrawal, closing, cash carried over
+                Assert.Contains("DENNÁ UZÁVIERKA (Z)", Paper(p));
+                Assert.Empty(Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_PODUZ]"));
+                Assert.Equal(2, Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_POPRG]").Count);
+            }
+        }
+
+        [Fact]
+        public void LostClosingAnswerOffersTheValuesInFdgetPane6AndItsOkStoresThemUpToAllocation()
+        {
+            using (var p = WithReceipts())
+            {
+                RegisterFixture.SetDevice(p, "error", "3");                      // every device command fails
+                string o = p.Run("kasa1", "", "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_1 3", "", "2",   // "no": nothing to type
+                    "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_3 3", "", "1", "show CALLAZA_FDGET_5",
+                    "set CALLAZA_FDGET_5 CALLAZA_EP608 15.5", "press CALLAZA_FDGET_5 1", "", "quit");
+                Assert.Contains("MESSAGE: Chyba 3:", o);
+                Assert.True(Seq(o, "FORM OPENED CALLAZA_FDBLK_2", "MESSAGE: CALLAZA_m_DisplayLastRecordFM_01", "FORM CLOSED CALLAZA_FDDUM_1", "FORM OPENED CALLAZA_FDDUM_3") > 0, o);
+                Assert.DoesNotContain("FORM OPENED CALLAZA_FDGET_2", o);
+                string get = o.Substring(o.IndexOf("FORM CALLAZA_FDGET_5"));
+                Assert.Contains("MODE fm_OK_MODE PANE 6", get);
+                Assert.Contains("ITEM CALLAZA_EP603 EDIT = 15.50", get);           // the device's day turnover before the closing
+                Assert.Contains("ITEM CALLAZA_EP610 EDIT = 12.60", get);           // base and VAT of 23 %
+                Assert.Contains("ITEM CALLAZA_EP611 EDIT = 2.90", get);
+                Assert.Contains("ITEM CALLAZA_EP620 EDIT = 0", get);
+                Assert.True(Seq(get, "sp_CALLAZA_RP_AllocatePODUZ", "FORM CLOSED CALLAZA_FDGET_5") > 0, o);
+                Assert.DoesNotContain("UZÁVIERKA (X)", Paper(p));
+                Assert.Empty(Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_PODUZ]"));
+            }
+        }
+
+        [Fact]
+        public void ClosingDifferencesArePostedLaterAsJournalEntryUnlessSettingNzrBarsIt()
+        {
+            using (var p = new AddOnProcess())
+            {
+                TakenOver(p);
+                ClosingRow(p, 1, 0.05m, 0.04m, 0.01m);
+                ClosingRow(p, 2, 0.05m, 0.04m, 0.01m);
+                string o = p.Run("kasa1", "menu CALLAZA_RP_DUPrehlad", "press CALLAZA_FVDU_1 3", "dblclick CALLAZA_FZDU_2 CALLAZA_MODUZ Col0 1",
+                    "press CALLAZA_FDDU_3 CALLAZA_BZAUC", "", "show CALLAZA_FDDU_3", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_ITEM_PRESSED_BeforeActionFALSE_01", o);
+                Assert.Contains("ITEM CALLAZA_EODUZ EDIT (disabled) = 2", o);
+                Assert.Contains("ITEM CALLAZA_EZAUC EDIT (disabled) = Y", o);
+                Assert.Contains("ITEM CALLAZA_BZAUC BUTTON (disabled)", o);
+                var je = Company.Query(p.CompanyFile, "SELECT Account, Debit, Credit, VatGroup FROM JDT1 ORDER BY Line_ID");
+                Assert.Equal(new[] { "261000 0.05 0", "648000 0 0.04", "343120 0 0.01" },
+                    je.Select(r => r["Account"] + " " + Convert.ToDecimal(r["Debit"]).ToString("0.##", CultureInfo.InvariantCulture) + " " + Convert.ToDecimal(r["Credit"]).ToString("0.##", CultureInfo.InvariantCulture)));
+                Assert.Equal("V2", je[2]["VatGroup"]);
+                var row = Company.Query(p.CompanyFile, "SELECT U_CALLAZA_ZAUC, U_CALLAZA_RVAT, U_CALLAZA_DPD FROM [@CALLAZA_PODUZ] WHERE Code='2'").Single();   // the list shows the newest first
+                Assert.Equal("Y", row["U_CALLAZA_ZAUC"]);
+                Assert.Equal(Convert.ToDouble(Company.Query(p.CompanyFile, "SELECT TransId FROM OJDT").Single()["TransId"]), Convert.ToDouble(row["U_CALLAZA_RVAT"]));
+
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_NZR='Y'");
+                o = p.Run("kasa1", "menu CALLAZA_RP_DUPrehlad", "press CALLAZA_FVDU_1 3", "dblclick CALLAZA_FZDU_2 CALLAZA_MODUZ Col0 2", "show CALLAZA_FDDU_3", "quit");
+                Assert.Contains("ITEM CALLAZA_EODUZ EDIT (disabled) = 1", o);
+                Assert.Contains("ITEM CALLAZA_BZAUC BUTTON (disabled)", o);
+            }
+        }
+    }
+}
