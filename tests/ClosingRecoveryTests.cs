@@ -11,8 +11,9 @@ namespace CALLAZA.Tests
 {
     // Daily closing beyond its main path: the cash withdrawal offered before a full closing (FDVV from FDDUM), the
     // closing's values typed by hand when the device's answer is lost (FDGET pane 6), the later posting of a closing's
-    // differences (FDDU "BZAUC"). The register is this PC's, initialised through the program (RegisterFixture) and
-    // taken over by kasa1 through FDSPR; receipts are printed on the device stand-in and stored as the sale stores them.
+    // differences (FDDU "BZAUC"), the recovery of a closing the database lacks (FZDU "BZU", EasyPos 2010 only, panes
+    // 7-8). The register is this PC's, initialised through the program (RegisterFixture) and taken over by kasa1 through
+    // FDSPR; receipts are printed on the device stand-in and stored as the sale stores them.
     // A start after receipts first shows the notice that the register row was re-read from the device ("").
     public class ClosingRecoveryTests
     {
@@ -142,6 +143,26 @@ namespace CALLAZA.Tests
                 o = p.Run("kasa1", "menu CALLAZA_RP_DUPrehlad", "press CALLAZA_FVDU_1 3", "dblclick CALLAZA_FZDU_2 CALLAZA_MODUZ Col0 2", "show CALLAZA_FDDU_3", "quit");
                 Assert.Contains("ITEM CALLAZA_EODUZ EDIT (disabled) = 1", o);
                 Assert.Contains("ITEM CALLAZA_BZAUC BUTTON (disabled)", o);
+            }
+        }
+
+        [Fact]
+        public void EasyPos2010RecoversAMissingClosingThroughFdgetPanes7And8UpToAllocation()
+        {
+            using (var p = new AddOnProcess())
+            {
+                TakenOver(p);
+                RegisterFixture.SetDevice(p, "version", "20100");                // an EasyPos 2010 device: FZDU shows "BZU"
+                string o = p.Run("kasa1", "", "", "menu CALLAZA_RP_DUPrehlad", "press CALLAZA_FVDU_1 3", "show CALLAZA_FZDU_2",
+                    "press CALLAZA_FZDU_2 CALLAZA_BZU", "show CALLAZA_FDGET_3", "set CALLAZA_FDGET_3 CALLAZA_EP701 1", "press CALLAZA_FDGET_3 1",
+                    "show CALLAZA_FDGET_4", "set CALLAZA_FDGET_4 CALLAZA_EP802 " + Today, "set CALLAZA_FDGET_4 CALLAZA_EP803 18", "press CALLAZA_FDGET_4 1", "", "quit");
+                Assert.Contains("ITEM CALLAZA_BZU BUTTON = ", o);
+                Assert.Contains("MODE fm_OK_MODE PANE 7", o);                     // number of the missing closing
+                string get = o.Substring(o.IndexOf("FORM CALLAZA_FDGET_4"));
+                Assert.Contains("MODE fm_OK_MODE PANE 8", get);                   // its values read from the device, date and time typed
+                Assert.Contains("ITEM CALLAZA_EP801 EDIT (disabled) = 1", get);
+                Assert.True(Seq(get, "FORM CLOSED CALLAZA_FDGET_4", "sp_CALLAZA_RP_AllocatePODUZ") > 0, o);
+                Assert.Empty(Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_PODUZ]"));
             }
         }
     }
