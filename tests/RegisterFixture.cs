@@ -194,5 +194,30 @@ namespace CALLAZA.Tests
             x.Load(src);
             return x.SelectSingleNode("//clversion/version").InnerText.Trim();
         }
+
+        /// <summary>Version of the device stand-in set up as an EasyPos 2010 device (below 30001: the 2010 library).</summary>
+        public const string Version2010 = "20100";
+
+        /// <summary>Device files of p with the stand-in's defaults, the device set up as an EasyPos 2010 device.</summary>
+        public static void Device2010(AddOnProcess p)
+        {
+            Environment.SetEnvironmentVariable("CALLAZA_FM_DIR", p.FiscalFolder);
+            new CALLAZA_EasyPos2010().StartLibProcedure();
+            SetDevice(p, "version", Version2010);
+        }
+
+        /// <summary>As Registered, on a 2010 device (Device2010): initialised in FVSERVIS, one start stores this PC's name.</summary>
+        public static void Registered2010(AddOnProcess p)
+        {
+            FromTemplate("registered2010", p, g =>
+            {
+                Prepared(g);
+                Device2010(g);
+                var lines = new List<string>(InitialiseLines) { "quit" };
+                string output = g.Run("manager", lines.ToArray()) + g.Run("manager", "2", "1", "quit");
+                if (Company.Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_POPKL] WHERE U_CALLAZA_VFM='" + Version2010 + "' AND U_CALLAZA_USRC=N'" + Environment.MachineName.ToUpper().Replace("'", "''") + "'").Count != 1)
+                    throw new InvalidOperationException("2010 register not initialised:\n" + output);
+            });
+        }
     }
 }
