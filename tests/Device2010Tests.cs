@@ -40,6 +40,8 @@ namespace CALLAZA.Tests
                 Assert.DoesNotContain("CALLAZA_m_NastavGlobPokladnica_", output);   // record and device agree
                 Assert.DoesNotContain("CALLAZA_m_HandleProdDB_", output);           // production database, device not in test mode
                 Assert.DoesNotContain("POZOR", output);
+                // no other message: the service-date check reads the register's empty service date
+                Assert.Equal(2, output.Split('\n').Count(l => l.StartsWith("MESSAGE:")));
                 Assert.Equal(Environment.MachineName.ToUpper(), Company.Query(p.CompanyFile, "SELECT U_CALLAZA_USRC FROM [@CALLAZA_POPKL]")[0]["U_CALLAZA_USRC"]);
 
                 // taken over by kasa1, one cash receipt on the device (2010 library) and its row in the database
@@ -55,6 +57,85 @@ namespace CALLAZA.Tests
                 Assert.Equal(Amount(output, "CALLAZA_EHOT"), Amount(output, "CALLAZA_EHOTF"));
                 Assert.Equal(Amount(output, "CALLAZA_ETRZ"), Amount(output, "CALLAZA_ETRZF"));
             }
+        }
+
+        // CALLAZA_m_HandleProdDB2010: the register's production database against the device's test mode, switched on the
+        // device through NastavTestRezim; refusing to switch leaves the add-on in the mode without the fiscal module.
+        [Fact]
+        public void ProductionOrTestDatabaseSwitchesTheDevicesTestModeOrRunsWithoutIt()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.Registered2010(p);
+                // production database, device left in test mode: switched off
+                SetTest(p, true);
+                string output = p.Run("manager", "2", "1", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_HandleProdDB_08", output);
+                Assert.False(Test(p));
+                Assert.Contains(Reminder, output);
+
+                // the company is a copy of the production database: the device is switched to test mode
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_PDB='PRODUKCIA'");
+                output = p.Run("manager", "2", "1", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_HandleProdDB_06", output);
+                Assert.True(Test(p));
+                // test database, device in test mode: only told
+                output = p.Run("manager", "2", "", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_HandleProdDB_07", output);
+                Assert.True(Test(p));
+
+                // refused: the device stays in production, the add-on runs without the fiscal module (no reminder at shutdown)
+                SetTest(p, false);
+                output = p.Run("manager", "2", "2", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_HandleProdDB_06", output);
+                Assert.False(Test(p));
+                Assert.DoesNotContain(Reminder, output);
+            }
+        }
+
+        // Issue 20: shutdown shows the daily-closing reminder on the status bar only when running with the device; never
+        // in the mode without the fiscal module and never on an eKasa device.
+        [Fact]
+        public void ShutdownRemindsOfDailyClosingOnlyWithThe2010Device()
+        {
+            using (var p = new AddOnProcess())
+            using (var e = new AddOnProcess())
+            {
+                RegisterFixture.Registered2010(p);
+                string log = Path.Combine(Path.GetDirectoryName(AddOnProcess.ExePath), "Reports", DateTime.Now.ToString("yyyyMMdd") + ".LOG");
+                int before = File.Exists(log) ? File.ReadAllLines(log).Length : 0;
+                string output = p.Run("manager", "2", "quit");
+                Assert.Contains(Reminder, output);
+                Assert.True(output.IndexOf(Reminder) > output.IndexOf("STATUS Success: CALLAZA_m_InitializeEasyPos_01"));
+                Assert.Contains(File.ReadAllLines(log).Skip(before), l => l.Contains("Stop Add-on (ShutDown)"));
+
+                // mode without the fiscal module
+                output = p.Run("manager", "1", "", "quit");
+                Assert.Contains("MESSAGE: V tomto režime nemožno vytvárať pokladničné doklady", output);
+                Assert.DoesNotContain(Reminder, output);
+
+                // the same start on an eKasa device
+                RegisterFixture.Registered(e);
+                output = e.Run("manager", "2", "quit");
+                Assert.Contains("STATUS Success: CALLAZA_m_InitializeEasyPos_01", output);
+                Assert.DoesNotContain(Reminder, output);
+            }
+        }
+
+        // Test mode of p's device through the 2010 library (status word, key 1).
+        static bool Test(AddOnProcess p)
+        {
+            Environment.SetEnvironmentVariable("CALLAZA_FM_DIR", p.FiscalFolder);
+            var ht = new Hashtable { { "1", "" } };
+            new CALLAZA_EasyPos2010().NacitajHodnotyZapisaneNaFM(ref ht);
+            return bool.Parse((string)CALLAZA_EasyPos2010.VratHodnotyZRegFM((string)ht["1"])["TS"]);
+        }
+
+        static void SetTest(AddOnProcess p, bool test)
+        {
+            Environment.SetEnvironmentVariable("CALLAZA_FM_DIR", p.FiscalFolder);
+            var ht = new Hashtable { { "1", "" } };
+            new CALLAZA_EasyPos2010().NastavTestRezim(test, "", ref ht);
         }
 
         static decimal Rate(AddOnProcess p, string key)
