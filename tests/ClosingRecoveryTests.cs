@@ -1,10 +1,6 @@
 using System;
-using System.Collections;
-using System.Data;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using CALLAZA.FiskalnyModul.Easypos;
 using Xunit;
 
 namespace CALLAZA.Tests
@@ -12,59 +8,19 @@ namespace CALLAZA.Tests
     // Daily closing beyond its main path: the cash withdrawal offered before a full closing (FDVV from FDDUM), the
     // closing's values typed by hand when the device's answer is lost (FDGET pane 6), the later posting of a closing's
     // differences (FDDU "BZAUC"), the recovery of a closing the database lacks (FZDU "BZU", EasyPos 2010 only, panes
-    // 7-8). The register is this PC's, initialised through the program (RegisterFixture) and taken over by kasa1 through
-    // FDSPR; receipts are printed on the device stand-in and stored as the sale stores them.
-    // A start after receipts first shows the notice that the register row was re-read from the device ("").
+    // 7-8). Register 1 is taken over by kasa1 (RegisterFixture.TakenOver); receipts are printed on the device stand-in and
+    // stored as the sale stores them (ReceiptFixture.Printed).
     public class ClosingRecoveryTests
     {
-        static readonly string Today = DateTime.Now.ToString("yyyyMMdd");
-
-        static void TakenOver(AddOnProcess p)
-        {
-            RegisterFixture.Registered(p);
-            string o = p.Run("kasa1", "menu CALLAZA_RP_Prevzatie", "set CALLAZA_FDSPR_1 CALLAZA_EVST 0", "press CALLAZA_FDSPR_1 3", "", "quit");
-            if (!o.Contains("MESSAGE: Pokladnica číslo 1 bola úspešne prevzatá.")) throw new InvalidOperationException("no takeover:\n" + o);
-        }
-
-        // A receipt of one line (23 % VAT) printed on p's device, in cash or by card, and its row as the sale stores it (posted).
-        static void Receipt(AddOnProcess p, int iOPRG, decimal dPrice, bool bCard)
-        {
-            Environment.SetEnvironmentVariable("CALLAZA_FM_DIR", p.FiscalFolder);
-            string s = dPrice.ToString(CultureInfo.InvariantCulture);
-            var dt = new DataTable();
-            foreach (string c in new[] { "ln", "text", "pk", "jc", "sdph", "kodfm" }) dt.Columns.Add(c);
-            dt.Rows.Add("1", "Tovar", "1", s, "23", "");
-            var ht = new Hashtable { { "0", "" }, { CALLAZA_EasyPoseKasa.GetValue.Doklad, "" } };
-            new CALLAZA_EasyPoseKasa().TlacParagonFM(dt, "", "PB", null, bCard ? new[] { "0", s } : null, "", ref ht, null, true, false, "", "");
-            if ((string)ht["0"] != "0") throw new InvalidOperationException("device error " + ht["0"]);
-            Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_POPRG] (Code, Name, U_CALLAZA_OPRG, U_CALLAZA_OPKL, U_CALLAZA_LPKL, U_CALLAZA_SDBA, U_CALLAZA_PRGN, U_CALLAZA_SUM, U_CALLAZA_CASH, U_CALLAZA_CARD, " +
-                "U_CALLAZA_ZAUC, U_CALLAZA_PRNT, U_CALLAZA_CANC, U_CALLAZA_DATE, U_CALLAZA_TIME, U_CALLAZA_USER) VALUES ('" + iOPRG + "', '" + iOPRG + "', " + iOPRG + ", 1, 1, 'OINV', " +
-                ht[CALLAZA_EasyPoseKasa.GetValue.Doklad] + ", " + s + ", " + (bCard ? "0" : s) + ", " + (bCard ? s : "0") + ", 'Y', 'Y', 'N', '" + Today + "', 1000, 'kasa1')");
-        }
+        static readonly string Today = ReceiptFixture.Today;
 
         static AddOnProcess WithReceipts()
         {
             var p = new AddOnProcess();
-            TakenOver(p);
-            Receipt(p, 1, 10m, false);
-            Receipt(p, 2, 5.5m, true);
+            RegisterFixture.TakenOver(p);
+            ReceiptFixture.Printed(p, 10m, false);
+            ReceiptFixture.Printed(p, 5.5m, true);
             return p;
-        }
-
-        // An unposted full closing of register 1 with differences: sum = base + VAT (rate 1).
-        static void ClosingRow(AddOnProcess p, int iODUZ, decimal dSum, decimal dBase, decimal dVat)
-        {
-            Func<decimal, string> n = d => d.ToString(CultureInfo.InvariantCulture);
-            Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_PODUZ] (Code, Name, U_CALLAZA_ODUZ, U_CALLAZA_OPKL, U_CALLAZA_NUZ, U_CALLAZA_DATE, U_CALLAZA_TIME, U_CALLAZA_NZM, U_CALLAZA_DSF, " +
-                "U_CALLAZA_USER, U_CALLAZA_PRED, U_CALLAZA_VFM, U_CALLAZA_NPRG, U_CALLAZA_RDDU, U_CALLAZA_RZDU0, U_CALLAZA_RZDU1, U_CALLAZA_RZDU2, U_CALLAZA_RZDU3, U_CALLAZA_RZDU4, U_CALLAZA_RZDU5, " +
-                "U_CALLAZA_RVDU, U_CALLAZA_RVDU2, U_CALLAZA_RVDU3, U_CALLAZA_RVDU4, U_CALLAZA_RVDU5, U_CALLAZA_OMUZ, U_CALLAZA_ZAUC, U_CALLAZA_UPGR) VALUES ('" + iODUZ + "', '" + iODUZ + "', " + iODUZ +
-                ", 1, " + iODUZ + ", '" + Today + "', 1800, 1, 15.5, 'kasa1', 'N', '35010', 2, " + n(dSum) + ", 0, " + n(dBase) + ", 0, 0, 0, 0, " + n(dVat) + ", 0, 0, 0, 0, 0, 'N', 70)");
-        }
-
-        static string Paper(AddOnProcess p)
-        {
-            string f = Path.Combine(p.FiscalFolder, "paper.txt");
-            return File.Exists(f) ? File.ReadAllText(f) : "";
         }
 
         static int Seq(string output, params string[] parts)
@@ -80,14 +36,14 @@ namespace CALLAZA.Tests
             using (var p = WithReceipts())
             {
                 // OK in update mode only switches FDVV to OK mode (the host's button 1); the second OK withdraws and closes it
-                string o = p.Run("kasa1", "", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "show CALLAZA_FDVV_2",
+                string o = p.Run("kasa1", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "show CALLAZA_FDVV_2",
                     "press CALLAZA_FDVV_2 1", "show CALLAZA_FDVV_2", "press CALLAZA_FDVV_2 1", "", "", "", "quit");
                 Assert.Contains("ITEM CALLAZA_EHOT2 EDIT = 10.00", o);          // the cash of the drawer offered
                 Assert.Contains("ITEM CALLAZA_EDISP EDIT (disabled) = 10.00", o);
                 Assert.Contains("MODE fm_OK_MODE", o.Substring(o.LastIndexOf("FORM CALLAZA_FDVV_2")));
                 Assert.True(Seq(o, "sp_CALLAZA_RP_AllocatePOPRG", "FORM CLOSED CALLAZA_FDVV_2", "sp_CALLAZA_RP_AllocatePODUZ",
                     "FORM CLOSED CALLAZA_FDDUM_1", "sp_CALLAZA_RP_AllocatePOPRG") > 0, o);   // withdrawal, closing, cash carried over
-                Assert.Contains("DENNÁ UZÁVIERKA (Z)", Paper(p));
+                Assert.Contains("DENNÁ UZÁVIERKA (Z)", RegisterFixture.Paper(p));
                 Assert.Empty(Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_PODUZ]"));
                 Assert.Equal(2, Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_POPRG]").Count);
             }
@@ -99,7 +55,7 @@ namespace CALLAZA.Tests
             using (var p = WithReceipts())
             {
                 RegisterFixture.SetDevice(p, "error", "3");                      // every device command fails
-                string o = p.Run("kasa1", "", "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_1 3", "", "2",   // "no": nothing to type
+                string o = p.Run("kasa1", "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_1 3", "", "2",   // "no": nothing to type
                     "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_3 3", "", "1", "show CALLAZA_FDGET_5",
                     "set CALLAZA_FDGET_5 CALLAZA_EP608 15.5", "press CALLAZA_FDGET_5 1", "", "quit");
                 Assert.Contains("MESSAGE: Chyba 3:", o);
@@ -112,7 +68,7 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_EP611 EDIT = 2.90", get);
                 Assert.Contains("ITEM CALLAZA_EP620 EDIT = 0", get);
                 Assert.True(Seq(get, "sp_CALLAZA_RP_AllocatePODUZ", "FORM CLOSED CALLAZA_FDGET_5") > 0, o);
-                Assert.DoesNotContain("UZÁVIERKA (X)", Paper(p));
+                Assert.DoesNotContain("UZÁVIERKA (X)", RegisterFixture.Paper(p));
                 Assert.Empty(Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_PODUZ]"));
             }
         }
@@ -122,9 +78,13 @@ namespace CALLAZA.Tests
         {
             using (var p = new AddOnProcess())
             {
-                TakenOver(p);
-                ClosingRow(p, 1, 0.05m, 0.04m, 0.01m);
-                ClosingRow(p, 2, 0.05m, 0.04m, 0.01m);
+                RegisterFixture.TakenOver(p);
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_NZR='N'");
+                // two unposted full closings with differences: sum = base + VAT (rate 1)
+                ClosingFixture.ClosingRow(p, 1, 1, Today, false, 15.5m, 0);
+                ClosingFixture.ClosingRow(p, 2, 2, Today, false, 15.5m, 0);
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PODUZ] SET U_CALLAZA_RDDU=0.05, U_CALLAZA_RZDU0=0, U_CALLAZA_RZDU1=0.04, U_CALLAZA_RZDU2=0, U_CALLAZA_RZDU3=0, " +
+                    "U_CALLAZA_RZDU4=0, U_CALLAZA_RZDU5=0, U_CALLAZA_RVDU=0.01, U_CALLAZA_RVDU2=0, U_CALLAZA_RVDU3=0, U_CALLAZA_RVDU4=0, U_CALLAZA_RVDU5=0, U_CALLAZA_UPGR=70");
                 string o = p.Run("kasa1", "menu CALLAZA_RP_DUPrehlad", "press CALLAZA_FVDU_1 3", "dblclick CALLAZA_FZDU_2 CALLAZA_MODUZ Col0 1",
                     "press CALLAZA_FDDU_3 CALLAZA_BZAUC", "", "show CALLAZA_FDDU_3", "quit");
                 Assert.Contains("MESSAGE: CALLAZA_m_ITEM_PRESSED_BeforeActionFALSE_01", o);
@@ -151,8 +111,8 @@ namespace CALLAZA.Tests
         {
             using (var p = new AddOnProcess())
             {
-                TakenOver(p);
-                RegisterFixture.SetDevice(p, "version", "20100");                // an EasyPos 2010 device: FZDU shows "BZU"
+                RegisterFixture.TakenOver(p);
+                RegisterFixture.SetDevice(p, "version", "20100");                // an EasyPos 2010 device: FZDU shows "BZU"; the start re-reads the register record ("", "")
                 string o = p.Run("kasa1", "", "", "menu CALLAZA_RP_DUPrehlad", "press CALLAZA_FVDU_1 3", "show CALLAZA_FZDU_2",
                     "press CALLAZA_FZDU_2 CALLAZA_BZU", "show CALLAZA_FDGET_3", "set CALLAZA_FDGET_3 CALLAZA_EP701 1", "press CALLAZA_FDGET_3 1",
                     "show CALLAZA_FDGET_4", "set CALLAZA_FDGET_4 CALLAZA_EP802 " + Today, "set CALLAZA_FDGET_4 CALLAZA_EP803 18", "press CALLAZA_FDGET_4 1", "", "quit");

@@ -12,22 +12,14 @@ namespace CALLAZA.Tests
     public class ClosingTests
     {
         const string Allocation = "Could not find stored procedure 'sp_CALLAZA_RP_AllocatePODUZ'";
-        static readonly string Today = DateTime.Now.ToString("yyyyMMdd");
+        static readonly string Today = ReceiptFixture.Today;
 
         static AddOnProcess WithReceipts(bool bCard, params decimal[] sums)
         {
             var p = new AddOnProcess();
             RegisterFixture.TakenOver(p);
-            foreach (decimal sum in sums) Receipt(p, sum, bCard, true);
+            foreach (decimal sum in sums) ReceiptFixture.Printed(p, sum, bCard);
             return p;
-        }
-
-        // A receipt of one line (23 % VAT) printed on the device and its row as the sale would store it, today.
-        static void Receipt(AddOnProcess p, decimal sum, bool bCard, bool bPosted)
-        {
-            string uid;
-            int no = RegisterFixture.PrintReceipt(p, sum, bCard, out uid);
-            ReceiptFixture.Receipt(p, no, Today, sum, Math.Round(sum * 23 / 123, 2), bCard ? 0 : sum, bCard ? sum : 0, "N", uid, bPosted);
         }
 
         [Fact]
@@ -54,7 +46,7 @@ namespace CALLAZA.Tests
             using (var p = new AddOnProcess())
             {
                 RegisterFixture.TakenOver(p);
-                Receipt(p, 10m, true, false);
+                ReceiptFixture.Printed(p, 10m, true, false);
                 string output = p.Run("kasa1", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "show CALLAZA_FZPRG_2", "quit");
                 Assert.Contains("FORM OPENED CALLAZA_FZPRG_2", output);
                 Assert.DoesNotContain("DENNÁ UZÁVIERKA", RegisterFixture.Paper(p));

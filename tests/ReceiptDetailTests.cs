@@ -1,7 +1,10 @@
 // Receipt detail CALLAZA_FDPRG (issue 17): late print of a receipt the device did not print, values typed by hand
 // after a device error (FDGET pane 5), deposit/withdrawal posted afterwards (CALLAZA_BVV), payment cancellation refused
 // without a payment (CALLAZA_BPP), storno buttons only for an open receipt, link from a storno row to its original.
-using System.IO;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Xunit;
 
 namespace CALLAZA.Tests
@@ -22,22 +25,18 @@ namespace CALLAZA.Tests
         /// <summary>Manager starts, opens today's receipts and the detail of row <paramref name="row"/> (FDPRG_3), then the given lines.</summary>
         static string Run(AddOnProcess p, int row, params string[] lines)
         {
-            var all = new System.Collections.Generic.List<string> { "2", "menu CALLAZA_RP_Doklady", "", "press CALLAZA_FVPRG_1 3",
+            var all = new List<string> { "2", "menu CALLAZA_RP_Doklady", "", "press CALLAZA_FVPRG_1 3",
                 "dblclick CALLAZA_FZPRG_2 CALLAZA_MOPRG Col0 " + row };
             all.AddRange(lines);
             all.Add("quit");
             return p.Run("manager", all.ToArray());
         }
 
-        static Dictionary Row(AddOnProcess p, int oprg)
+        /// <summary>Columns of receipt row <paramref name="oprg"/> as text.</summary>
+        static Dictionary<string, string> Row(AddOnProcess p, int oprg)
         {
-            return new Dictionary(Company.Query(p.CompanyFile, "SELECT * FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + oprg)[0]);
-        }
-
-        class Dictionary : System.Collections.Generic.Dictionary<string, object>
-        {
-            public Dictionary(System.Collections.Generic.IDictionary<string, object> d) : base(d, System.StringComparer.OrdinalIgnoreCase) { }
-            public string S(string k) { return System.Convert.ToString(this[k], System.Globalization.CultureInfo.InvariantCulture); }
+            return Company.Query(p.CompanyFile, "SELECT * FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + oprg).Single()
+                .ToDictionary(c => c.Key, c => Convert.ToString(c.Value, CultureInfo.InvariantCulture), StringComparer.OrdinalIgnoreCase);
         }
 
         [Fact]
@@ -49,16 +48,16 @@ namespace CALLAZA.Tests
 
                 Assert.Contains("ITEM CALLAZA_CZAUC COMBO (disabled) = N (Nie)", output);
                 Assert.Contains("ITEM 8 BUTTON = Tlač na FM", output);
-                string paper = File.ReadAllText(Path.Combine(p.FiscalFolder, "paper.txt"));
+                string paper = RegisterFixture.Paper(p);
                 Assert.Contains("Tovar A", paper);
                 Assert.Contains("  2 x 5.00                       10.00 23% LL", paper);
                 Assert.Contains("SPOLU                            12.30 EUR", paper);
                 var r = Row(p, 1);
-                Assert.Equal("U", r.S("U_CALLAZA_ZAUC"));
-                Assert.Equal("U", r.S("U_CALLAZA_PRNT"));
-                Assert.StartsWith("O-", r.S("U_CALLAZA_UID"));
-                Assert.Contains("UID: " + r.S("U_CALLAZA_UID"), paper);
-                Assert.Equal(12.3, (double)r["U_CALLAZA_SDEN"], 2);
+                Assert.Equal("U", r["U_CALLAZA_ZAUC"]);
+                Assert.Equal("U", r["U_CALLAZA_PRNT"]);
+                Assert.StartsWith("O-", r["U_CALLAZA_UID"]);
+                Assert.Contains("UID: " + r["U_CALLAZA_UID"], paper);
+                Assert.Equal(12.3, double.Parse(r["U_CALLAZA_SDEN"], CultureInfo.InvariantCulture), 2);
                 // the detail is reloaded: printed now, so no late print but storno offered
                 Assert.Contains("ITEM CALLAZA_CZAUC COMBO (disabled) = U (Ručne)", output);
                 Assert.DoesNotContain("ITEM 8 BUTTON = Tlač na FM", output.Substring(output.LastIndexOf("FORM CALLAZA_FDPRG_3")));
@@ -82,11 +81,11 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_EP504Z EDIT = 10", output);
                 Assert.Contains("ITEM CALLAZA_EP504D EDIT = 2.3", output);
                 Assert.Contains("FORM CLOSED CALLAZA_FDGET_4", output);
-                Assert.False(File.Exists(Path.Combine(p.FiscalFolder, "paper.txt")) && File.ReadAllText(Path.Combine(p.FiscalFolder, "paper.txt")).Contains("Tovar A"));
+                Assert.DoesNotContain("Tovar A", RegisterFixture.Paper(p));
                 var r = Row(p, 1);
-                Assert.Equal("7", r.S("U_CALLAZA_PRGN"));
-                Assert.Equal("O-ABCDEF", r.S("U_CALLAZA_UID"));
-                Assert.Equal("U", r.S("U_CALLAZA_ZAUC"));
+                Assert.Equal("7", r["U_CALLAZA_PRGN"]);
+                Assert.Equal("O-ABCDEF", r["U_CALLAZA_UID"]);
+                Assert.Equal("U", r["U_CALLAZA_ZAUC"]);
                 Assert.Contains("ITEM CALLAZA_EPRGN EDIT (disabled) = 7", output);
             }
         }
@@ -114,8 +113,8 @@ namespace CALLAZA.Tests
                 Assert.Equal(50.0, (double)pay[0]["CashSum"], 2);
                 Assert.Equal("VV:+", pay[0]["Ref2"]);
                 var r = Row(p, 2);
-                Assert.Equal(pay[0]["DocEntry"].ToString(), r.S("U_CALLAZA_RCTN"));
-                Assert.Equal("Y", r.S("U_CALLAZA_DPD"));
+                Assert.Equal(pay[0]["DocEntry"].ToString(), r["U_CALLAZA_RCTN"]);
+                Assert.Equal("Y", r["U_CALLAZA_DPD"]);
                 Assert.Contains("ITEM CALLAZA_ERCTN EDIT (disabled) = " + pay[0]["DocEntry"], output);
 
                 // storno row whose payment was not cancelled (OKPL 2) but without a payment to cancel

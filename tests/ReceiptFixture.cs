@@ -20,6 +20,18 @@ namespace CALLAZA.Tests
                 "'kasa1', 'EUR', 0, '" + uid + "', 0)");
         }
 
+        /// <summary>
+        /// A receipt of one line (23 % VAT) printed on p's device in cash or by card (RegisterFixture.PrintReceipt) and its
+        /// row as the sale would store it, today, under the device's number; returns that number.
+        /// </summary>
+        public static int Printed(AddOnProcess p, decimal sum, bool card, bool posted = true)
+        {
+            string uid;
+            int no = RegisterFixture.PrintReceipt(p, sum, card, out uid);
+            Receipt(p, no, Today, sum, Math.Round(sum * 23 / 123, 2), card ? 0 : sum, card ? sum : 0, "N", uid, posted);
+            return no;
+        }
+
         /// <summary>Item line of a receipt (@CALLAZA_PPRG1), 23 % VAT.</summary>
         public static void Line(AddOnProcess p, int oprg, int line, string text, decimal qty, decimal price)
         {

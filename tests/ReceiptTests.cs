@@ -9,9 +9,8 @@ namespace CALLAZA.Tests
         {
             var p = new AddOnProcess();
             RegisterFixture.TakenOver(p);
-            string today = ReceiptFixture.Today, old = System.DateTime.Today.AddDays(-3).ToString("yyyyMMdd"), uid;
-            RegisterFixture.PrintReceipt(p, 12.3m, false, out uid);    // receipt 1 on the device, so that a copy can be printed
-            ReceiptFixture.Receipt(p, 1, today, 12.3m, 2.3m, 12.3m, 0m, "N", uid);
+            string today = ReceiptFixture.Today, old = System.DateTime.Today.AddDays(-3).ToString("yyyyMMdd");
+            ReceiptFixture.Printed(p, 12.3m, false);                   // receipt 1 on the device, so that a copy can be printed
             ReceiptFixture.Line(p, 1, 1, "Tovar A", 2m, 5m);
             ReceiptFixture.Receipt(p, 2, today, 24.6m, 4.6m, 4.6m, 20m, "Y", "");
             ReceiptFixture.Line(p, 2, 1, "Tovar B", 4m, 5m);

@@ -8,39 +8,11 @@ namespace CALLAZA.Tests
 {
     public class SaleDocumentTests
     {
-        static string cachedFolder;
-
-        /// <summary>Registered register (RegisterFixture) with FISKAL on all document types and card payment, taken over by kasa1.</summary>
+        /// <summary>Register 1 taken over by kasa1 (RegisterFixture.TakenOver), FISKAL also on invoices with payment (FAP) and down-payment requests (PNZ).</summary>
         static void TakenOver(AddOnProcess p)
         {
-            if (cachedFolder == null)
-            {
-                using (var g = new AddOnProcess())
-                {
-                    RegisterFixture.Registered(g);
-                    Company.Exec(g.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_FAK='Y',U_CALLAZA_FAP='Y',U_CALLAZA_PNZ='Y',U_CALLAZA_DOD='Y',U_CALLAZA_MOD='A',U_CALLAZA_JCD='Y'");
-                    Company.Exec(g.CompanyFile, "UPDATE [@CALLAZA_POPKL] SET U_CALLAZA_KAR='Y'");
-                    string output = g.Run("kasa1", "", "menu CALLAZA_RP_Prevzatie", "set CALLAZA_FDSPR_1 CALLAZA_EVST 100", "press CALLAZA_FDSPR_1 3", "", "quit");
-                    if (Company.Query(g.CompanyFile, "SELECT Code FROM [@CALLAZA_POHOT]").Count != 1) throw new InvalidOperationException("register not taken over:\n" + output);
-                    string folder = Path.Combine(Path.GetTempPath(), "regpokladna-sale2-" + Guid.NewGuid().ToString("N"));
-                    Directory.CreateDirectory(Path.Combine(folder, "FM"));
-                    File.Copy(g.CompanyFile, Path.Combine(folder, "company.db"));
-                    foreach (string f in Directory.GetFiles(g.FiscalFolder)) File.Copy(f, Path.Combine(folder, "FM", Path.GetFileName(f)));
-                    cachedFolder = folder;
-                }
-            }
-            File.Copy(Path.Combine(cachedFolder, "company.db"), p.CompanyFile, true);
-            Directory.CreateDirectory(p.FiscalFolder);
-            foreach (string f in Directory.GetFiles(Path.Combine(cachedFolder, "FM"))) File.Copy(f, Path.Combine(p.FiscalFolder, Path.GetFileName(f)), true);
-        }
-
-        // One document on the host form of type `type` (form F_n, Payment Means F_n+1, dialog FDPRGM0_k): partner, two lines
-        // (1.50 at 20 % + 2.00 at 10 % = 4.00), FISKAL, the dialog lines, OK and the answers to the boxes that follow.
-        static string[] Sale(string type, int n, int k, string[] dialog, params string[] answers)
-        {
-            string f = "F_" + n, dlg = "CALLAZA_FDPRGM0_" + k;
-            return new[] { "open " + type, "set " + f + " 4 C0001", "cell " + f + " 38 1 1 I001", "cell " + f + " 38 1 2 I002", "press " + f + " FISKAL" }
-                .Concat(dialog.Select(d => d.Replace("DLG", dlg))).Concat(new[] { "press " + dlg + " 3" }).Concat(answers).ToArray();
+            RegisterFixture.TakenOver(p);
+            Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_FAP='Y', U_CALLAZA_PNZ='Y'");
         }
 
         static int Count(string text, string part) { return text.Split(new[] { part }, StringSplitOptions.None).Length - 1; }
@@ -52,13 +24,12 @@ namespace CALLAZA.Tests
             {
                 TakenOver(p);
                 var none = new string[0];
-                string o = p.Run("kasa1", new[] { "" }
-                    .Concat(Sale("60090", 1, 1, none, ""))
-                    .Concat(Sale("60091", 3, 2, none, ""))
-                    .Concat(Sale("179", 5, 3, none, ""))
-                    .Concat(Sale("65308", 7, 4, none, ""))
+                string o = p.Run("kasa1", SaleFixture.Document("60090", 1, 1, none, "")
+                    .Concat(SaleFixture.Document("60091", 3, 2, none, ""))
+                    .Concat(SaleFixture.Document("179", 5, 3, none, ""))
+                    .Concat(SaleFixture.Document("65308", 7, 4, none, ""))
                     // return: 2.50 back on the card with its number, 1.50 in cash; the empty drawer asks (1 = pay out anyway)
-                    .Concat(Sale("180", 9, 5, new[] { "set DLG CALLAZA_ESUMK 2.5", "set DLG CALLAZA_ECNUM 4111222233334444" }, "1", ""))
+                    .Concat(SaleFixture.Document("180", 9, 5, new[] { "set DLG CALLAZA_ESUMK 2.5", "set DLG CALLAZA_ECNUM 4111222233334444" }, "1", ""))
                     .Concat(new[] { "quit" }).ToArray());
 
                 foreach (string t in new[] { "OINV", "ORIN", "ODPI", "ORDN" })
@@ -90,7 +61,7 @@ namespace CALLAZA.Tests
             {
                 TakenOver(p);
                 Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_PLMI='Y', U_CALLAZA_DSP1='Vitajte'");
-                string o = p.Run("kasa1", "", "open 133", "set F_1 4 C0001", "cell F_1 38 1 1 I001", "cell F_1 38 1 2 I002",
+                string o = p.Run("kasa1", "open 133", "set F_1 4 C0001", "cell F_1 38 1 1 I001", "cell F_1 38 1 2 I002",
                     "press F_1 CALLAZA_BFMD", "press F_1 FISKAL",
                     "press CALLAZA_FDPRGM0_1 CALLAZA_NCASH", "set CALLAZA_FDGET_2 CALLAZA_EP410P 1", "set CALLAZA_FDGET_2 CALLAZA_EP407P 2",
                     "press CALLAZA_FDGET_2 1", "show CALLAZA_FDPRGM0_1", "press CALLAZA_FDPRGM0_1 3", "",
@@ -108,7 +79,7 @@ namespace CALLAZA.Tests
                 Assert.Equal("1 1", string.Join(" ", Company.Query(p.CompanyFile, "SELECT DocNum, Series FROM OINV").Single().Values));
                 Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_POPRG] (Code,Name,U_CALLAZA_OPRG,U_CALLAZA_OPKL,U_CALLAZA_SDBA,U_CALLAZA_INVN,U_CALLAZA_SER,U_CALLAZA_SUMC) " +
                     "VALUES ('00000007','00000007',7,1,'OINV','2',1,1.8)");
-                o = p.Run("kasa1", "", "open 133", "set F_1 4 C0001", "cell F_1 38 1 1 I001", "press F_1 FISKAL", "press CALLAZA_FDPRGM0_1 3", "",
+                o = p.Run("kasa1", "open 133", "set F_1 4 C0001", "cell F_1 38 1 1 I001", "press F_1 FISKAL", "press CALLAZA_FDPRGM0_1 3", "",
                     "press F_1 FISKAL", "", "forms", "quit");
                 Assert.Contains("MESSAGE: CALLAZA_m_JeMoznyHDzExistDokl_02", o);
             }

@@ -7,22 +7,14 @@ namespace CALLAZA.Tests
     /// <summary>Cash sale on the host's documents: FISKAL, pre-checks, payment dialog over Payment Means, save after the add.</summary>
     public class SaleTests
     {
-        static string[] Lines(string form, string type, int nDialog, params string[] dialog)
-        {
-            string dlg = "CALLAZA_FDPRGM0_" + nDialog;
-            return new[] { "open " + type, "set " + form + " 4 C0001", "cell " + form + " 38 1 1 I001", "cell " + form + " 38 1 2 I002",
-                "show " + form, "press " + form + " FISKAL", "show " + dlg }
-                .Concat(dialog.Select(d => d.Replace("DLG", dlg))).Concat(new[] { "show " + dlg, "press " + dlg + " 3", "" }).ToArray();
-        }
-
         [Fact]
         public void FiskalPaysInvoiceAndDeliveryThroughPaymentMeansAndSavingStopsAtAllocation()
         {
             using (var p = new AddOnProcess())
             {
                 RegisterFixture.TakenOver(p);
-                string output = p.Run("kasa1", Lines("F_1", "133", 1, "set DLG CALLAZA_ESUMK 1.5", "set DLG CALLAZA_ECASH 3")
-                    .Concat(Lines("F_3", "140", 2, "set DLG CALLAZA_ECASH 5")).Concat(new[] { "quit" }).ToArray());
+                string output = p.Run("kasa1", SaleFixture.Document("133", 1, 1, new[] { "set DLG CALLAZA_ESUMK 1.5", "set DLG CALLAZA_ECASH 3" }, "")
+                    .Concat(SaleFixture.Document("140", 3, 2, new[] { "set DLG CALLAZA_ECASH 5" }, "")).Concat(new[] { "quit" }).ToArray());
 
                 Assert.Contains("ITEM FISKAL BUTTON = Fiškál", output);
                 Assert.Contains("FORM OPENED F_2 146 Payment Means", output);

@@ -17,11 +17,7 @@ namespace CALLAZA.Tests
             using (var p = new AddOnProcess())
             {
                 Company.WithDatabase(p);
-                // code lists not imported yet: mode without the fiscal module, no question; the database itself is up to date
-                string output = p.Run("manager", "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_1", "quit");
-                Assert.DoesNotContain("MESSAGE:", output);
-                Assert.Contains("MODE fm_OK_MODE", output);
-
+                // (code lists not imported yet: no question, see StartTests.UpgradeEntryCreatesTablesAndVersionRowAndNextStartFindsThem)
                 Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_VER] SET U_CALLAZA_VRCL='1'");
                 Assert.Contains(Question, p.Run("manager", "1", "", "", "quit"));
 
@@ -31,7 +27,7 @@ namespace CALLAZA.Tests
 
                 // another language: no question, and the upgrade refuses with the code's message, writing no version row
                 Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_VER] SET U_CALLAZA_LNGM='CZ'");
-                output = p.Run("manager", "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_1", "press CALLAZA_DBGENER_1 1", "wait 2", "show CALLAZA_DBGENER_1", "quit");
+                string output = p.Run("manager", "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_1", "press CALLAZA_DBGENER_1 1", "wait 2", "show CALLAZA_DBGENER_1", "quit");
                 Assert.DoesNotContain(Question, output);
                 Assert.Contains("MODE fm_UPDATE_MODE", output);
                 Assert.Contains("ITEM CALLAZA_EPS EDIT (disabled) = CALLAZA_m_VerifyLngSpec_01", output);

@@ -38,7 +38,10 @@ namespace CALLAZA.Tests
                 Assert.Equal("1.0.0", ver[0]["U_CALLAZA_VRAD"]);
                 Assert.Equal("RP", ver[0]["U_CALLAZA_ACOD"]);
 
+                // code lists not imported yet: mode without the fiscal module, no question; the database itself is up to date
                 string output = p.Run("manager", "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_1", "quit");
+                Assert.DoesNotContain("MESSAGE:", output);
+                Assert.Contains("MODE fm_OK_MODE", output);
                 Assert.Contains("ITEM CALLAZA_EAD1 EDIT (disabled) = 1.0.0", output);
                 Assert.Contains("ITEM CALLAZA_EDB1 EDIT (disabled) = 1.0.0", output);
             }
