@@ -79,7 +79,7 @@ namespace CALLAZA.Tests
             using (var p = new AddOnProcess())
             {
                 RegisterFixture.TakenOver(p);
-                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_NZR='N'");
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_NZR='N'");   // the fixture's settings bar the posting (NZR Y)
                 // two unposted full closings with differences: sum = base + VAT (rate 1)
                 ClosingFixture.ClosingRow(p, 1, 1, Today, false, 15.5m, 0);
                 ClosingFixture.ClosingRow(p, 2, 2, Today, false, 15.5m, 0);
