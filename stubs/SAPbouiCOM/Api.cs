@@ -7,7 +7,6 @@ namespace SAPbouiCOM
     public delegate void _IApplicationEvents_MenuEventEventHandler(ref MenuEvent pVal, out bool BubbleEvent);
     public delegate void _IApplicationEvents_AppEventEventHandler(BoAppEventTypes EventType);
     public delegate void _IApplicationEvents_FormDataEventEventHandler(ref BusinessObjectInfo BusinessObjectInfo, out bool BubbleEvent);
-    public delegate void _IApplicationEvents_RightClickEventEventHandler(ref ContextMenuInfo eventInfo, out bool BubbleEvent);
 
     public interface Application
     {
@@ -18,7 +17,6 @@ namespace SAPbouiCOM
         StatusBar StatusBar { get; }
         bool MetadataAutoRefresh { get; set; }
         object CreateObject(BoCreatableObjectType Object);
-        void SetStatusBarMessage(string Text, BoMessageTime Seconds = BoMessageTime.bmt_Medium, bool IsError = true);
         int MessageBox(string Text, int DefaultBtn = 1, string Btn1Caption = "Ok", string Btn2Caption = "", string Btn3Caption = "");
         void LoadBatchActions(ref string Actions);
         string GetLastBatchResults();
@@ -30,14 +28,12 @@ namespace SAPbouiCOM
         event _IApplicationEvents_MenuEventEventHandler MenuEvent;
         event _IApplicationEvents_AppEventEventHandler AppEvent;
         event _IApplicationEvents_FormDataEventEventHandler FormDataEvent;
-        event _IApplicationEvents_RightClickEventEventHandler RightClickEvent;
     }
 
     public interface Company
     {
         string Name { get; }
         string UserName { get; }
-        string DatabaseName { get; }
         object GetDICompany();
     }
 
@@ -49,7 +45,6 @@ namespace SAPbouiCOM
     public interface Forms : IEnumerable
     {
         int Count { get; }
-        Form ActiveForm { get; }
         Form Item(object Index);
         Form GetForm(string Type, int Count);
     }
@@ -73,7 +68,6 @@ namespace SAPbouiCOM
         bool Checked { get; set; }
         string Image { get; set; }
         Menus SubMenus { get; }
-        void Activate();
     }
 
     public interface MenuCreationParams
@@ -93,11 +87,8 @@ namespace SAPbouiCOM
         BoEventTypes EventType { get; }
         bool BeforeAction { get; }
         bool ActionSuccess { get; }
-        bool InnerEvent { get; }
         string FormUID { get; }
         string FormTypeEx { get; }
-        int FormType { get; }
-        int FormTypeCount { get; }
         int FormMode { get; }
         string ItemUID { get; }
         string ColUID { get; }
@@ -105,7 +96,6 @@ namespace SAPbouiCOM
         int CharPressed { get; }
         BoModifiersEnum Modifiers { get; }
         bool ItemChanged { get; }
-        bool PopUpIndicator { get; }
     }
 
     public interface IChooseFromListEvent
@@ -118,7 +108,6 @@ namespace SAPbouiCOM
     {
         string MenuUID { get; }
         bool BeforeAction { get; }
-        bool InnerEvent { get; }
     }
 
     public interface BusinessObjectInfo
@@ -129,17 +118,6 @@ namespace SAPbouiCOM
         BoEventTypes EventType { get; }
         bool BeforeAction { get; }
         bool ActionSuccess { get; }
-        string ObjectKey { get; }
-    }
-
-    public interface ContextMenuInfo
-    {
-        string FormUID { get; }
-        string ItemUID { get; }
-        string ColUID { get; }
-        int Row { get; }
-        bool BeforeAction { get; }
-        BoEventTypes EventType { get; }
     }
 
     // ---- forms ----
@@ -148,7 +126,6 @@ namespace SAPbouiCOM
         string UniqueID { get; }
         string TypeEx { get; }
         int Type { get; }
-        int TypeCount { get; }
         string Title { get; set; }
         BoFormMode Mode { get; set; }
         int PaneLevel { get; set; }
@@ -156,13 +133,10 @@ namespace SAPbouiCOM
         bool Selected { get; }
         int Left { get; set; }
         int Top { get; set; }
-        int Width { get; set; }
-        int Height { get; set; }
         int ClientWidth { get; set; }
         int ClientHeight { get; set; }
         string ActiveItem { get; set; }
         string DefButton { get; set; }
-        bool AutoManaged { get; set; }
         Items Items { get; }
         IDataSource DataSources { get; }
         ChooseFromListCollection ChooseFromLists { get; }
@@ -171,7 +145,6 @@ namespace SAPbouiCOM
         void Refresh();
         void Select();
         void Update();
-        void Resize(int lWidth, int lHeight);
     }
     public interface Form : IForm { }
 
@@ -193,13 +166,9 @@ namespace SAPbouiCOM
         int Top { get; set; }
         int Width { get; set; }
         int Height { get; set; }
-        int FromPane { get; set; }
-        int ToPane { get; set; }
         string Description { get; set; }
-        string LinkTo { get; set; }
         bool AffectsFormMode { get; set; }
         int BackColor { get; set; }
-        int ForeColor { get; set; }
         int TextStyle { get; set; }
         object Specific { get; }
         void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular);
@@ -224,7 +193,6 @@ namespace SAPbouiCOM
         DataBind DataBind { get; }
         string ChooseFromListUID { get; set; }
         string ChooseFromListAlias { get; set; }
-        int SuppressZeros { get; set; }
     }
 
     public interface StaticText
@@ -245,12 +213,6 @@ namespace SAPbouiCOM
         Item Item { get; }
         BoLinkedObject LinkedObject { get; set; }
         string LinkedObjectType { get; set; }
-    }
-
-    public interface PictureBox
-    {
-        Item Item { get; }
-        string Picture { get; set; }
     }
 
     public interface ValidValue
@@ -285,7 +247,6 @@ namespace SAPbouiCOM
         string Caption { get; set; }
         bool Checked { get; set; }
         string ValOn { get; set; }
-        string ValOff { get; set; }
         DataBind DataBind { get; }
     }
 
@@ -295,23 +256,12 @@ namespace SAPbouiCOM
         string Caption { get; set; }
         bool Selected { get; set; }
         string ValOn { get; set; }
-        string ValOff { get; set; }
         DataBind DataBind { get; }
-        void GroupWith(string ItemUID);
     }
 
-    public interface Folder
-    {
-        Item Item { get; }
-        string Caption { get; set; }
-        bool Selected { get; }
-        int Pane { get; set; }
-        DataBind DataBind { get; }
-        void GroupWith(string ItemUID);
-        void Select();
-    }
+    public interface Folder { }
 
-    public interface Pane { int Level { get; } }
+    public interface Pane { }
 
     // ---- matrix ----
     public interface IMatrix
@@ -320,20 +270,12 @@ namespace SAPbouiCOM
         Columns Columns { get; }
         int RowCount { get; }
         void AddRow(int RowCount = 1, int Position = -1);
-        void DeleteRow(int Row);
         void Clear();
         void GetLineData(int Row);
-        void SetLineData(int Row);
-        void LoadFromDataSource();
-        void FlushToDataSource();
-        void SelectRow(int Row, bool Select, bool MultiSelect);
-        bool IsRowSelected(int Row);
-        int GetNextSelectedRow(int StartingRow = 0, BoOrderType OrderType = BoOrderType.ot_SelectionOrder);
         void ClearSelections();
         void AutoResizeColumns();
     }
     public interface Matrix : IMatrix { }
-    public enum BoOrderType { ot_SelectionOrder = 0, ot_RowOrder = 1 }
 
     public interface IColumns : IEnumerable
     {
@@ -347,9 +289,7 @@ namespace SAPbouiCOM
     {
         string UniqueID { get; }
         BoFormItemTypes Type { get; }
-        string TitleObject { get; }
         string Title { get; set; }
-        bool Editable { get; set; }
         bool Visible { get; set; }
         int Width { get; set; }
         string Description { get; set; }
@@ -378,7 +318,6 @@ namespace SAPbouiCOM
     {
         IDBDataSources DBDataSources { get; }
         UserDataSources UserDataSources { get; }
-        DataTables DataTables { get; }
     }
 
     public interface IDBDataSources : IEnumerable
@@ -398,8 +337,6 @@ namespace SAPbouiCOM
         void SetValue(object Index, int RecordNumber, string NewVal);
         void Query(Conditions pConditions = null);
         void Clear();
-        void InsertRecord(int RecordNumber);
-        void RemoveRecord(int RecordNumber);
     }
     public interface DBDataSource : IDBDataSource { }
 
@@ -420,43 +357,9 @@ namespace SAPbouiCOM
         string ValueEx { get; set; }
     }
 
-    public interface DataTables : IEnumerable
-    {
-        int Count { get; }
-        DataTable Item(object Index);
-        DataTable Add(string UniqueID);
-    }
-
     public interface DataTable
     {
-        string UniqueID { get; }
-        DataColumns Columns { get; }
-        DataRows Rows { get; }
-        bool IsEmpty { get; }
         object GetValue(object Column, int rowIndex);
-        void SetValue(object Column, int rowIndex, object Value);
-        void ExecuteQuery(string Query);
-        void Clear();
-    }
-
-    public interface DataColumns : IEnumerable
-    {
-        int Count { get; }
-        DataColumn Item(object Index);
-        DataColumn Add(string UID, BoFieldsType ColFieldType, int MaxLength = 0);
-    }
-
-    public interface DataColumn
-    {
-        string Name { get; }
-        BoFieldsType Type { get; }
-    }
-
-    public interface DataRows
-    {
-        int Count { get; }
-        void Add(int Count = 1);
-        void Remove(int Row);
     }
 
     public interface Conditions : IEnumerable
@@ -471,10 +374,6 @@ namespace SAPbouiCOM
         string Alias { get; set; }
         BoConditionOperation Operation { get; set; }
         string CondVal { get; set; }
-        string CondEndVal { get; set; }
-        BoConditionRelationship Relationship { get; set; }
-        int BracketOpenNum { get; set; }
-        int BracketCloseNum { get; set; }
     }
 
     public interface ChooseFromListCreationParams

@@ -24,7 +24,7 @@ namespace SAPbouiCOM
             var app = AppImpl.Current ?? new AppImpl();
             app.ConnectCompany(db, user);
             AppImpl.Current = app;
-            if (HostConsole.AutoStart) HostConsole.Start();
+            HostConsole.Start();
         }
         public Application GetApplication(int Id = -1)
         {
@@ -39,7 +39,6 @@ namespace SAPbouiCOM
         internal object Di;
         public string Name { get { return NameV; } }
         public string UserName { get { return User; } }
-        public string DatabaseName { get { return File; } }
         public object GetDICompany() { return Di; }
         // Licence numbers the real client reports (read by name by the framework): plain stand-in values.
         public string InstallationId { get { return "0020000001"; } }
@@ -78,7 +77,6 @@ namespace SAPbouiCOM
         public bool Checked { get; set; }
         public string Image { get; set; }
         public Menus SubMenus { get { return Subs; } }
-        public void Activate() { App.ActivateMenuItem(Uid); }
     }
 
     /// <summary>A menu's sub-entries; the application's collection (owner null) finds and removes entries anywhere.</summary>
@@ -126,7 +124,6 @@ namespace SAPbouiCOM
         readonly AppImpl app;
         internal FormsImpl(AppImpl a) { app = a; }
         public int Count { get { return app.Open.Count; } }
-        public Form ActiveForm { get { var f = app.ActiveFormImpl; if (f == null) throw Err.Make("Form - No active form"); return f; } }
         public Form Item(object Index)
         {
             FormImpl f = null;
@@ -146,19 +143,16 @@ namespace SAPbouiCOM
 
     internal class ItemEventImpl : ItemEvent, IChooseFromListEvent
     {
-        internal BoEventTypes Type; internal bool Before, Success, Inner, Changed;
+        internal BoEventTypes Type; internal bool Before, Success, Changed;
         internal string Form = "", FormTypeExV = "", Item = "", Col = "", CflUid = "";
-        internal int FormTypeV, FormCount, Mode, RowV = -1, Char;
+        internal int Mode, RowV = -1, Char;
         internal BoModifiersEnum Mods;
         internal DataTable Selected;
         public BoEventTypes EventType { get { return Type; } }
         public bool BeforeAction { get { return Before; } }
         public bool ActionSuccess { get { return Success; } }
-        public bool InnerEvent { get { return Inner; } }
         public string FormUID { get { return Form; } }
         public string FormTypeEx { get { return FormTypeExV; } }
-        public int FormType { get { return FormTypeV; } }
-        public int FormTypeCount { get { return FormCount; } }
         public int FormMode { get { return Mode; } }
         public string ItemUID { get { return Item; } }
         public string ColUID { get { return Col; } }
@@ -166,7 +160,6 @@ namespace SAPbouiCOM
         public int CharPressed { get { return Char; } }
         public BoModifiersEnum Modifiers { get { return Mods; } }
         public bool ItemChanged { get { return Changed; } }
-        public bool PopUpIndicator { get { return false; } }
         public string ChooseFromListUID { get { return CflUid; } }
         public DataTable SelectedObjects { get { return Selected; } }
     }
@@ -176,12 +169,11 @@ namespace SAPbouiCOM
         internal string Uid; internal bool Before;
         public string MenuUID { get { return Uid; } }
         public bool BeforeAction { get { return Before; } }
-        public bool InnerEvent { get { return false; } }
     }
 
     internal class BusinessObjectInfoImpl : BusinessObjectInfo
     {
-        internal string Form = "", FormTypeExV = "", ObjType = "", Key = "";
+        internal string Form = "", FormTypeExV = "", ObjType = "";
         internal BoEventTypes EvType; internal bool Before, Success;
         public string FormUID { get { return Form; } }
         public string FormTypeEx { get { return FormTypeExV; } }
@@ -189,18 +181,6 @@ namespace SAPbouiCOM
         public BoEventTypes EventType { get { return EvType; } }
         public bool BeforeAction { get { return Before; } }
         public bool ActionSuccess { get { return Success; } }
-        public string ObjectKey { get { return Key; } }
-    }
-
-    internal class ContextMenuInfoImpl : ContextMenuInfo
-    {
-        internal string Form = "", Item = "", Col = ""; internal int RowV = -1; internal bool Before;
-        public string FormUID { get { return Form; } }
-        public string ItemUID { get { return Item; } }
-        public string ColUID { get { return Col; } }
-        public int Row { get { return RowV; } }
-        public bool BeforeAction { get { return Before; } }
-        public BoEventTypes EventType { get { return BoEventTypes.et_RIGHT_CLICK; } }
     }
 
     internal partial class AppImpl : Application
@@ -255,10 +235,6 @@ namespace SAPbouiCOM
                 default: throw Err.Make("CreateObject - not supported by the stand-in: " + Object);
             }
         }
-        public void SetStatusBarMessage(string Text, BoMessageTime Seconds = BoMessageTime.bmt_Medium, bool IsError = true)
-        {
-            status.SetText(Text, Seconds, IsError ? BoStatusBarMessageType.smt_Error : BoStatusBarMessageType.smt_Warning);
-        }
         public int MessageBox(string Text, int DefaultBtn = 1, string Btn1Caption = "Ok", string Btn2Caption = "", string Btn3Caption = "")
         {
             var btns = new[] { Btn1Caption, Btn2Caption, Btn3Caption }.TakeWhile(b => !string.IsNullOrEmpty(b)).ToList();
@@ -294,7 +270,6 @@ namespace SAPbouiCOM
         public event _IApplicationEvents_MenuEventEventHandler MenuEvent;
         public event _IApplicationEvents_AppEventEventHandler AppEvent;
         public event _IApplicationEvents_FormDataEventEventHandler FormDataEvent;
-        public event _IApplicationEvents_RightClickEventEventHandler RightClickEvent;
 
         internal void Forget(MenuItemImpl m) { AllMenus.Remove(m.Uid); foreach (var s in m.Subs.List) Forget(s); }
         internal FormImpl Find(string uid) { return Open.FirstOrDefault(f => f.Uid == uid); }
@@ -315,77 +290,47 @@ namespace SAPbouiCOM
         {
             var e = new ItemEventImpl
             {
-                Type = t, Before = before, Success = !before && success, Form = f.Uid, FormTypeExV = f.TypeExV, FormTypeV = f.Type,
-                FormCount = f.TypeCountV, Mode = (int)f.ModeV, Item = item ?? "", Col = col ?? "", RowV = row, Char = ch, Changed = changed
+                Type = t, Before = before, Success = !before && success, Form = f.Uid, FormTypeExV = f.TypeExV,
+                Mode = (int)f.ModeV, Item = item ?? "", Col = col ?? "", RowV = row, Char = ch, Changed = changed
             };
             if (more != null) more(e);
-            var h = ItemEvent;
-            if (h == null) return true;
-            bool ok = true;
-            foreach (_IApplicationEvents_ItemEventEventHandler d in h.GetInvocationList())
-            {
-                ItemEvent ev = e; bool b = true;
-                try { d(f.Uid, ref ev, out b); } catch (Exception ex) { Report(ex); }
-                if (!b) ok = false;
-            }
-            return ok || !before;
+            return Raise(ItemEvent, before, (Delegate d, out bool b) => { ItemEvent ev = e; ((_IApplicationEvents_ItemEventEventHandler)d)(f.Uid, ref ev, out b); });
         }
 
         internal bool FireMenu(string uid, bool before)
         {
-            var h = MenuEvent;
-            if (h == null) return true;
-            bool ok = true;
-            foreach (_IApplicationEvents_MenuEventEventHandler d in h.GetInvocationList())
-            {
-                MenuEvent ev = new MenuEventImpl { Uid = uid, Before = before }; bool b = true;
-                try { d(ref ev, out b); } catch (Exception ex) { Report(ex); }
-                if (!b) ok = false;
-            }
-            return ok || !before;
+            return Raise(MenuEvent, before, (Delegate d, out bool b) =>
+            { MenuEvent ev = new MenuEventImpl { Uid = uid, Before = before }; ((_IApplicationEvents_MenuEventEventHandler)d)(ref ev, out b); });
         }
 
-        internal bool FireData(FormImpl f, BoEventTypes t, bool before, string objType, string key, bool success)
+        internal bool FireData(FormImpl f, BoEventTypes t, bool before, string objType, bool success)
         {
-            var h = FormDataEvent;
-            if (h == null) return true;
-            bool ok = true;
-            foreach (_IApplicationEvents_FormDataEventEventHandler d in h.GetInvocationList())
+            return Raise(FormDataEvent, before, (Delegate d, out bool b) =>
             {
                 BusinessObjectInfo ev = new BusinessObjectInfoImpl
-                {
-                    Form = f.Uid, FormTypeExV = f.TypeExV, ObjType = objType, EvType = t, Before = before, Success = !before && success,
-                    Key = key == null ? "" : "<?xml version=\"1.0\" encoding=\"UTF-16\" ?><DocumentParams><DocEntry>" + key + "</DocEntry></DocumentParams>"
-                };
-                bool b = true;
-                try { d(ref ev, out b); } catch (Exception ex) { Report(ex); }
-                if (!b) ok = false;
-            }
-            return ok || !before;
-        }
-
-        internal bool FireRightClick(FormImpl f, string item, string col, int row, bool before)
-        {
-            var h = RightClickEvent;
-            if (h == null) return true;
-            bool ok = true;
-            foreach (_IApplicationEvents_RightClickEventEventHandler d in h.GetInvocationList())
-            {
-                ContextMenuInfo ev = new ContextMenuInfoImpl { Form = f.Uid, Item = item, Col = col, RowV = row, Before = before }; bool b = true;
-                try { d(ref ev, out b); } catch (Exception ex) { Report(ex); }
-                if (!b) ok = false;
-            }
-            return ok || !before;
+                { Form = f.Uid, FormTypeExV = f.TypeExV, ObjType = objType, EvType = t, Before = before, Success = !before && success };
+                ((_IApplicationEvents_FormDataEventEventHandler)d)(ref ev, out b);
+            });
         }
 
         internal void FireApp(BoAppEventTypes t)
         {
-            var h = AppEvent;
-            if (h == null) return;
-            foreach (_IApplicationEvents_AppEventEventHandler d in h.GetInvocationList())
+            Raise(AppEvent, false, (Delegate d, out bool b) => { b = true; ((_IApplicationEvents_AppEventEventHandler)d)(t); });
+        }
+
+        delegate void Call(Delegate d, out bool bubble);
+        /// <summary>Calls every handler of an event; false when one cancelled a before-action event.</summary>
+        static bool Raise(Delegate h, bool before, Call call)
+        {
+            if (h == null) return true;
+            bool ok = true;
+            foreach (Delegate d in h.GetInvocationList())
             {
-                try { d(t); } catch (Exception ex) { Report(ex); }
+                bool b = true;
+                try { call(d, out b); } catch (Exception ex) { Report(ex); }
+                if (!b) ok = false;
             }
+            return ok || !before;
         }
 
         // ---------------- forms: open, activate, close ----------------

@@ -91,19 +91,12 @@ namespace SAPbouiCOM
             f.CW = I(fe, "client_width", I(fe, "width", f.CW + 16) - 16);
             f.CH = I(fe, "client_height", I(fe, "height", f.CH + 38) - 38);
             if (A(fe, "default_button") != null) f.DefButtonV = A(fe, "default_button");
-            f.AutoManagedV = B(fe, "AutoManaged", f.AutoManagedV);
             var ds = Child(fe, "datasources");
             foreach (var d in Actions(Child(ds, "dbdatasources"), "datasource"))
                 f.Ds.Dbds.Add(A(d.Value, "tablename") ?? "");
             foreach (var d in Actions(Child(ds, "userdatasources"), "datasource"))
                 if (f.Ds.Uds.Find(A(d.Value, "uid")) == null)
                     f.Ds.Uds.Add(A(d.Value, "uid"), (BoDataType)I(d.Value, "type", 9), I(d.Value, "size", 254));
-            foreach (var d in Actions(Child(ds, "DataTables"), "DataTable"))
-            {
-                var t = (DataTableImpl)f.Ds.Tables.Add(A(d.Value, "Uid") ?? A(d.Value, "UniqueID"));
-                var q = Child(d.Value, "Query");
-                if (q != null && q.InnerText.Trim() != "") t.ExecuteQuery(q.InnerText);
-            }
             foreach (var c in Actions(Child(fe, "ChooseFromListCollection"), "ChooseFromList"))
             {
                 if (f.Cfls.Find(A(c.Value, "UniqueID")) != null) continue;
@@ -154,7 +147,6 @@ namespace SAPbouiCOM
             it.WidthV = I(ie, "width", it.WidthV); it.HeightV = I(ie, "height", it.HeightV);
             it.VisibleV = B(ie, "visible", it.VisibleV); it.EnabledV = B(ie, "enabled", it.EnabledV);
             it.FromP = I(ie, "from_pane", it.FromP); it.ToP = I(ie, "to_pane", it.ToP);
-            if (A(ie, "linkto") != null) it.LinkToV = A(ie, "linkto");
             if (A(ie, "description") != null) it.DescriptionV = A(ie, "description");
             it.AffectsMode = B(ie, "AffectsFormMode", it.AffectsMode);
             var sp = Child(ie, "specific");
@@ -166,7 +158,6 @@ namespace SAPbouiCOM
             if (A(sp, "val_on", "ValOn") != null) it.ValOn = A(sp, "val_on", "ValOn");
             if (A(sp, "val_off", "ValOff") != null) it.ValOff = A(sp, "val_off", "ValOff");
             if (A(sp, "linkedObject", "LinkedObjectType") != null) it.LinkedType = A(sp, "linkedObject", "LinkedObjectType");
-            if (A(sp, "picture") != null) it.Picture = A(sp, "picture");
             it.AffectsMode = B(sp, "AffectsFormMode", it.AffectsMode);
             if (it.TypeV == BoFormItemTypes.it_FOLDER)
             {

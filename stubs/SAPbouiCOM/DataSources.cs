@@ -1,11 +1,9 @@
-// Stand-in of the ERP client's UI API (SAPbouiCOM): form data sources (DB, user, data tables), query conditions
-// and choose-from-lists; DB data sources and data tables read the company through the data API stand-in.
+// Stand-in of the ERP client's UI API (SAPbouiCOM): form data sources (DB, user), query conditions, choose-from-lists
+// and the rows a list hands over; DB data sources and lists read the company through the data API stand-in.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Text;
 
 namespace SAPbouiCOM
 {
@@ -13,11 +11,9 @@ namespace SAPbouiCOM
     {
         internal readonly DbdsCollection Dbds = new DbdsCollection();
         internal readonly UdsCollection Uds = new UdsCollection();
-        internal readonly DataTablesImpl Tables = new DataTablesImpl();
         internal DataSourcesImpl(FormImpl f) { }
         public IDBDataSources DBDataSources { get { return Dbds; } }
         public UserDataSources UserDataSources { get { return Uds; } }
-        public DataTables DataTables { get { return Tables; } }
     }
 
     internal class DbdsCollection : DBDataSources
@@ -90,11 +86,6 @@ namespace SAPbouiCOM
             }
         }
         public void Clear() { Rows.Clear(); OffsetV = 0; }
-        public void InsertRecord(int RecordNumber)
-        {
-            if (RecordNumber < 0 || RecordNumber > Rows.Count) RecordNumber = Rows.Count;
-            Rows.Insert(RecordNumber, NewRow());
-        }
         public void RemoveRecord(int RecordNumber)
         {
             if (RecordNumber < 0 || RecordNumber >= Rows.Count) throw Err.Make("DBDataSource - Invalid record number");
@@ -137,93 +128,25 @@ namespace SAPbouiCOM
         public string ValueEx { get { return Val; } set { Val = value ?? ""; } }
     }
 
-    internal class DataTablesImpl : DataTables
+    /// <summary>The rows a choose-from-list hands over (SelectedObjects).</summary>
+    internal class DataTableImpl : DataTable
     {
-        internal readonly List<DataTableImpl> List = new List<DataTableImpl>();
-        public int Count { get { return List.Count; } }
-        public DataTable Item(object Index)
-        {
-            DataTableImpl t = null;
-            if (Index is int) { int i = (int)Index; if (i >= 0 && i < List.Count) t = List[i]; }
-            else t = List.FirstOrDefault(x => x.Uid == Convert.ToString(Index));
-            if (t == null) throw Err.Make("DataTables - Invalid data table (" + Index + ")");
-            return t;
-        }
-        public DataTable Add(string UniqueID)
-        {
-            if (List.Any(x => x.Uid == UniqueID)) throw Err.Make("DataTables - Already exists (" + UniqueID + ")");
-            var t = new DataTableImpl(UniqueID);
-            List.Add(t);
-            return t;
-        }
-        public IEnumerator GetEnumerator() { return List.GetEnumerator(); }
-    }
-
-    internal class DataTableImpl : DataTable, DataColumns, DataRows
-    {
-        internal readonly string Uid;
-        internal readonly List<DataColumnImpl> Cols = new List<DataColumnImpl>();
+        internal readonly List<string> Cols = new List<string>();
         internal readonly List<object[]> RowList = new List<object[]>();
-        internal DataTableImpl(string uid) { Uid = uid; }
-        public string UniqueID { get { return Uid; } }
-        public DataColumns Columns { get { return this; } }
-        public DataRows Rows { get { return this; } }
-        public bool IsEmpty { get { return RowList.Count == 0; } }
-        int ColIndex(object c)
-        {
-            int i = c is int ? (int)c : Cols.FindIndex(x => string.Equals(x.NameV, Convert.ToString(c), StringComparison.OrdinalIgnoreCase));
-            if (i < 0 || i >= Cols.Count) throw Err.Make("DataTable - Invalid column (" + c + ")");
-            return i;
-        }
         public object GetValue(object Column, int rowIndex)
         {
-            int c = ColIndex(Column);
+            int c = Column is int ? (int)Column : Cols.FindIndex(x => string.Equals(x, Convert.ToString(Column), StringComparison.OrdinalIgnoreCase));
+            if (c < 0 || c >= Cols.Count) throw Err.Make("DataTable - Invalid column (" + Column + ")");
             if (rowIndex < 0 || rowIndex >= RowList.Count) throw Err.Make("DataTable - Row out of range (" + rowIndex + ")");
             return RowList[rowIndex][c] ?? "";
         }
-        public void SetValue(object Column, int rowIndex, object Value)
-        {
-            int c = ColIndex(Column);
-            if (rowIndex < 0 || rowIndex >= RowList.Count) throw Err.Make("DataTable - Row out of range (" + rowIndex + ")");
-            RowList[rowIndex][c] = Value;
-        }
-        public void ExecuteQuery(string Query)
+        internal void ExecuteQuery(string Query)
         {
             var res = Di.Query(AppImpl.Current.DiCompany, Query);
             Cols.Clear(); RowList.Clear();
-            foreach (var c in res.Columns) Cols.Add(new DataColumnImpl { NameV = c, TypeV = BoFieldsType.ft_AlphaNumeric });
-            for (int i = 0; i < res.Columns.Count; i++)
-            {
-                var first = res.Rows.Select(r => r[i]).FirstOrDefault(v => v != null && !(v is DBNull));
-                if (first is int || first is long || first is short) Cols[i].TypeV = BoFieldsType.ft_Integer;
-                else if (first is double || first is decimal || first is float) Cols[i].TypeV = BoFieldsType.ft_Float;
-                else if (first is DateTime) Cols[i].TypeV = BoFieldsType.ft_Date;
-            }
+            Cols.AddRange(res.Columns);
             foreach (var r in res.Rows) RowList.Add(r.Select(v => v is DBNull ? null : v).ToArray());
         }
-        public void Clear() { Cols.Clear(); RowList.Clear(); }
-        // DataColumns
-        int DataColumns.Count { get { return Cols.Count; } }
-        public DataColumn Item(object Index) { return Cols[ColIndex(Index)]; }
-        public DataColumn Add(string UID, BoFieldsType ColFieldType, int MaxLength = 0)
-        {
-            var c = new DataColumnImpl { NameV = UID, TypeV = ColFieldType };
-            Cols.Add(c);
-            for (int i = 0; i < RowList.Count; i++) { var a = RowList[i]; Array.Resize(ref a, Cols.Count); RowList[i] = a; }
-            return c;
-        }
-        public IEnumerator GetEnumerator() { return Cols.GetEnumerator(); }
-        // DataRows
-        int DataRows.Count { get { return RowList.Count; } }
-        public void Add(int Count = 1) { for (int i = 0; i < Count; i++) RowList.Add(new object[Cols.Count]); }
-        public void Remove(int Row) { RowList.RemoveAt(Row); }
-    }
-
-    internal class DataColumnImpl : DataColumn
-    {
-        internal string NameV; internal BoFieldsType TypeV;
-        public string Name { get { return NameV; } }
-        public BoFieldsType Type { get { return TypeV; } }
     }
 
     internal class ConditionsImpl : Conditions
@@ -234,54 +157,19 @@ namespace SAPbouiCOM
         public Condition Add() { var c = new CondImpl(); List.Add(c); return c; }
         public IEnumerator GetEnumerator() { return List.GetEnumerator(); }
 
-        static string Q(string v) { return "'" + (v ?? "").Replace("'", "''") + "'"; }
-        /// <summary>SQL WHERE text of the conditions ("" when none).</summary>
+        /// <summary>SQL WHERE text of the conditions ("" when none): the add-on sets only co_EQUAL conditions joined by AND.</summary>
         internal static string Where(ConditionsImpl cs)
         {
-            if (cs == null || cs.List.Count == 0) return "";
-            var sb = new StringBuilder();
-            for (int i = 0; i < cs.List.Count; i++)
-            {
-                var c = cs.List[i];
-                if (i > 0) sb.Append(cs.List[i - 1].Rel == BoConditionRelationship.cr_OR ? " OR " : " AND ");
-                sb.Append(new string('(', Math.Max(0, c.Open)));
-                string a = "[" + c.AliasV + "]";
-                switch (c.Op)
-                {
-                    case BoConditionOperation.co_GRATER_THAN: sb.Append(a + " > " + Q(c.Val)); break;
-                    case BoConditionOperation.co_LESS_THAN: sb.Append(a + " < " + Q(c.Val)); break;
-                    case BoConditionOperation.co_GRATER_EQUAL: sb.Append(a + " >= " + Q(c.Val)); break;
-                    case BoConditionOperation.co_LESS_EQUAL: sb.Append(a + " <= " + Q(c.Val)); break;
-                    case BoConditionOperation.co_NOT_EQUAL: sb.Append(a + " <> " + Q(c.Val)); break;
-                    case BoConditionOperation.co_CONTAIN: sb.Append(a + " LIKE " + Q("%" + c.Val + "%")); break;
-                    case BoConditionOperation.co_NOT_CONTAIN: sb.Append(a + " NOT LIKE " + Q("%" + c.Val + "%")); break;
-                    case BoConditionOperation.co_START: sb.Append(a + " LIKE " + Q(c.Val + "%")); break;
-                    case BoConditionOperation.co_END: sb.Append(a + " LIKE " + Q("%" + c.Val)); break;
-                    case BoConditionOperation.co_BETWEEN: sb.Append(a + " BETWEEN " + Q(c.Val) + " AND " + Q(c.EndVal)); break;
-                    case BoConditionOperation.co_NOT_BETWEEN: sb.Append(a + " NOT BETWEEN " + Q(c.Val) + " AND " + Q(c.EndVal)); break;
-                    case BoConditionOperation.co_IS_NULL: sb.Append(a + " IS NULL"); break;
-                    case BoConditionOperation.co_NOT_NULL: sb.Append(a + " IS NOT NULL"); break;
-                    default: sb.Append(a + " = " + Q(c.Val)); break;
-                }
-                sb.Append(new string(')', Math.Max(0, c.Close)));
-            }
-            return sb.ToString();
+            return cs == null ? "" : string.Join(" AND ", cs.List.Select(c => "[" + c.AliasV + "] = '" + c.Val.Replace("'", "''") + "'"));
         }
     }
 
     internal class CondImpl : Condition
     {
-        internal string AliasV = "", Val = "", EndVal = "";
-        internal BoConditionOperation Op = BoConditionOperation.co_EQUAL;
-        internal BoConditionRelationship Rel;
-        internal int Open, Close;
+        internal string AliasV = "", Val = "";
         public string Alias { get { return AliasV; } set { AliasV = value ?? ""; } }
-        public BoConditionOperation Operation { get { return Op; } set { Op = value; } }
+        public BoConditionOperation Operation { get; set; } = BoConditionOperation.co_EQUAL;
         public string CondVal { get { return Val; } set { Val = value ?? ""; } }
-        public string CondEndVal { get { return EndVal; } set { EndVal = value ?? ""; } }
-        public BoConditionRelationship Relationship { get { return Rel; } set { Rel = value; } }
-        public int BracketOpenNum { get { return Open; } set { Open = value; } }
-        public int BracketCloseNum { get { return Close; } set { Close = value; } }
     }
 
     internal class CflParams : ChooseFromListCreationParams
@@ -323,7 +211,7 @@ namespace SAPbouiCOM
         public Conditions GetConditions()
         {
             var c = new ConditionsImpl();
-            foreach (var x in Conds.List) c.List.Add((CondImpl)x.MemberwiseCloneCond());
+            foreach (var x in Conds.List) c.List.Add(new CondImpl { AliasV = x.AliasV, Val = x.Val, Operation = x.Operation });
             return c;
         }
         public void SetConditions(Conditions Conditions) { Conds = (Conditions as ConditionsImpl) ?? new ConditionsImpl(); }
@@ -340,14 +228,6 @@ namespace SAPbouiCOM
                 case "12": table = "OUSR"; key = "USER_CODE"; return true;
                 default: table = key = null; return false;
             }
-        }
-    }
-
-    internal static class CondClone
-    {
-        internal static CondImpl MemberwiseCloneCond(this CondImpl c)
-        {
-            return new CondImpl { AliasV = c.AliasV, Val = c.Val, EndVal = c.EndVal, Op = c.Op, Rel = c.Rel, Open = c.Open, Close = c.Close };
         }
     }
 }

@@ -39,7 +39,6 @@ namespace SAPbouiCOM
     public enum BoMenuType { mt_STRING = 1, mt_POPUP = 2, mt_SEPERATOR = 3 }
     public enum BoCreatableObjectType { cot_MenuCreationParams = 0, cot_FormCreationParams = 1, cot_Conditions = 2, cot_ChooseFromListCreationParams = 3 }
     public enum BoModifiersEnum { mt_None = 0, mt_SHIFT = 512, mt_ALT = 2048, mt_CTRL = 4096 }
-    public enum BoFormBorderStyle { fbs_Sizable = 0, fbs_FixedNoTitle = 3, fbs_Fixed = 4, fbs_Floating = 6 }
     public enum BoLanguages
     {
         ln_Hebrew = 1, ln_Spanish_Ar = 2, ln_English = 3, ln_Polish = 5, ln_English_Sg = 6, ln_Spanish_Pa = 7, ln_English_Gb = 8,

@@ -1,5 +1,5 @@
 // Stand-in of the ERP client's UI API (SAPbouiCOM): forms, items and the item kinds (edit, static, button, combo,
-// check box, option button, folder, linked button, picture); values live in the item or in its bound data source.
+// check box, option button, linked button); values live in the item or in its bound data source.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -19,7 +19,7 @@ namespace SAPbouiCOM
         internal string Uid, TypeExV, TitleV = "";
         internal int TypeCountV = 1, Pane = 1, LeftV, TopV, CW = 400, CH = 300, FreezeCount;
         internal BoFormMode ModeV = BoFormMode.fm_OK_MODE;
-        internal bool VisibleV = true, Closing, ForceClose, Closed, AutoManagedV;
+        internal bool VisibleV = true, Closing, ForceClose, Closed;
         internal string ActiveItemV = "", DefButtonV = "";
         internal readonly ItemsImpl ItemsV;
         internal readonly DataSourcesImpl Ds;
@@ -33,7 +33,6 @@ namespace SAPbouiCOM
         public string UniqueID { get { return Uid; } }
         public string TypeEx { get { return TypeExV; } }
         public int Type { get { int t; return int.TryParse(TypeExV, out t) ? t : 0; } }
-        public int TypeCount { get { return TypeCountV; } }
         public string Title { get { return TitleV; } set { TitleV = value ?? ""; } }
         public BoFormMode Mode
         {
@@ -49,13 +48,10 @@ namespace SAPbouiCOM
         public bool Selected { get { return App.ActiveFormImpl == this; } }
         public int Left { get { return LeftV; } set { LeftV = value; } }
         public int Top { get { return TopV; } set { TopV = value; } }
-        public int Width { get { return CW + 16; } set { CW = value - 16; } }
-        public int Height { get { return CH + 38; } set { CH = value - 38; } }
         public int ClientWidth { get { return CW; } set { CW = value; } }
         public int ClientHeight { get { return CH; } set { CH = value; } }
         public string ActiveItem { get { return ActiveItemV; } set { ItemsV.Find(value, true); ActiveItemV = value; } }
         public string DefButton { get { return DefButtonV; } set { DefButtonV = value ?? ""; } }
-        public bool AutoManaged { get { return AutoManagedV; } set { AutoManagedV = value; } }
         public Items Items { get { Check(); return ItemsV; } }
         public IDataSource DataSources { get { Check(); return Ds; } }
         public ChooseFromListCollection ChooseFromLists { get { return Cfls; } }
@@ -64,7 +60,6 @@ namespace SAPbouiCOM
         public void Refresh() { }
         public void Select() { Check(); if (!VisibleV) VisibleV = true; App.ActivateNow(this); }
         public void Update() { }
-        public void Resize(int lWidth, int lHeight) { CW += lWidth; CH += lHeight; }
         void Check() { if (Closed) throw Err.Make("Form - Invalid Form"); }
 
         /// <summary>Item shown at the current pane (visible flag and pane range).</summary>
@@ -134,9 +129,9 @@ namespace SAPbouiCOM
         internal readonly string Uid;
         internal readonly BoFormItemTypes TypeV;
         internal bool VisibleV = true, EnabledV = true, AffectsMode = true, IsPassword, OptSelected, FolderSelected;
-        internal int LeftV, TopV, WidthV = 80, HeightV = 14, FromP, ToP, Back = -1, Fore = -1, Style, FolderPane;
-        internal string DescriptionV = "", LinkToV = "", Caption = "", Val = "", ValOn = "Y", ValOff = "N";
-        internal string CflUid = "", CflAlias = "", Picture = "", LinkedType = "";
+        internal int LeftV, TopV, WidthV = 80, HeightV = 14, FromP, ToP, Back = -1, Style, FolderPane;
+        internal string DescriptionV = "", Caption = "", Val = "", ValOn = "Y", ValOff = "N";
+        internal string CflUid = "", CflAlias = "", LinkedType = "";
         internal readonly BindImpl BindV = new BindImpl();
         internal readonly ValidValuesImpl VVs = new ValidValuesImpl();
         internal List<ItemImpl> Group;
@@ -157,13 +152,9 @@ namespace SAPbouiCOM
         public int Top { get { return TopV; } set { TopV = value; } }
         public int Width { get { return WidthV; } set { WidthV = value; } }
         public int Height { get { return HeightV; } set { HeightV = value; } }
-        public int FromPane { get { return FromP; } set { FromP = value; } }
-        public int ToPane { get { return ToP; } set { ToP = value; } }
         public string Description { get { return DescriptionV; } set { DescriptionV = value ?? ""; } }
-        public string LinkTo { get { return LinkToV; } set { LinkToV = value ?? ""; } }
         public bool AffectsFormMode { get { return AffectsMode; } set { AffectsMode = value; } }
         public int BackColor { get { return Back; } set { Back = value; } }
-        public int ForeColor { get { return Fore; } set { Fore = value; } }
         public int TextStyle { get { return Style; } set { Style = value; } }
         public object Specific
         {
@@ -178,9 +169,7 @@ namespace SAPbouiCOM
                     case BoFormItemTypes.it_COMBO_BOX: specific = new SpCombo(this); break;
                     case BoFormItemTypes.it_CHECK_BOX: specific = new SpCheck(this); break;
                     case BoFormItemTypes.it_OPTION_BUTTON: specific = new SpOption(this); break;
-                    case BoFormItemTypes.it_FOLDER: specific = new SpFolder(this); break;
                     case BoFormItemTypes.it_LINKED_BUTTON: specific = new SpLinked(this); break;
-                    case BoFormItemTypes.it_PICTURE: specific = new SpPicture(this); break;
                     case BoFormItemTypes.it_MATRIX: case BoFormItemTypes.it_GRID: specific = Matrix; break;
                     default: specific = new SpStatic(this); break;
                 }
@@ -295,7 +284,6 @@ namespace SAPbouiCOM
         public bool IsPassword { get { return H.OwnerItem.IsPassword; } set { H.OwnerItem.IsPassword = value; } }
         public string ChooseFromListUID { get { return H.OwnerItem.CflUid; } set { H.OwnerItem.CflUid = value ?? ""; } }
         public string ChooseFromListAlias { get { return H.OwnerItem.CflAlias; } set { H.OwnerItem.CflAlias = value ?? ""; } }
-        public int SuppressZeros { get; set; }
     }
 
     internal class SpStatic : SpBase, StaticText
@@ -325,12 +313,6 @@ namespace SAPbouiCOM
         public string LinkedObjectType { get { return H.OwnerItem.LinkedType; } set { H.OwnerItem.LinkedType = value ?? ""; } }
     }
 
-    internal class SpPicture : SpBase, PictureBox
-    {
-        internal SpPicture(ItemImpl i) : base(i) { }
-        public string Picture { get { return H.OwnerItem.Picture; } set { H.OwnerItem.Picture = value ?? ""; } }
-    }
-
     internal class SpCombo : SpBase, ComboBox
     {
         internal SpCombo(IHolder h) : base(h) { }
@@ -351,9 +333,8 @@ namespace SAPbouiCOM
     {
         internal SpCheck(IHolder h) : base(h) { }
         public string Caption { get { return H.OwnerItem.Caption; } set { H.OwnerItem.Caption = value ?? ""; } }
-        public bool Checked { get { return H.Get() == ValOn; } set { H.Set(value ? ValOn : ValOff); } }
+        public bool Checked { get { return H.Get() == ValOn; } set { H.Set(value ? ValOn : H.OwnerItem.ValOff); } }
         public string ValOn { get { return H.OwnerItem.ValOn; } set { H.OwnerItem.ValOn = value ?? ""; } }
-        public string ValOff { get { return H.OwnerItem.ValOff; } set { H.OwnerItem.ValOff = value ?? ""; } }
     }
 
     internal class SpOption : SpBase, OptionBtn
@@ -367,18 +348,5 @@ namespace SAPbouiCOM
             set { if (value) I.SelectOption(); else { I.OptSelected = false; if (I.BindV.Bound && I.Get() == I.ValOn) I.Set(I.ValOff); } }
         }
         public string ValOn { get { return I.ValOn; } set { I.ValOn = value ?? ""; } }
-        public string ValOff { get { return I.ValOff; } set { I.ValOff = value ?? ""; } }
-        public void GroupWith(string ItemUID) { I.JoinGroup(ItemUID); }
-    }
-
-    internal class SpFolder : SpBase, Folder
-    {
-        internal SpFolder(ItemImpl i) : base(i) { }
-        ItemImpl I { get { return H.OwnerItem; } }
-        public string Caption { get { return I.Caption; } set { I.Caption = value ?? ""; } }
-        public bool Selected { get { return I.FolderSelected; } }
-        public int Pane { get { return I.FolderPane; } set { I.FolderPane = value; } }
-        public void GroupWith(string ItemUID) { I.JoinGroup(ItemUID); }
-        public void Select() { I.SelectFolder(); }
     }
 }

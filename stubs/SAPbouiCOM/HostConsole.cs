@@ -1,5 +1,5 @@
 // Stand-in of the ERP client's UI API (SAPbouiCOM): the console through which a person (or a test) plays the host's
-// user - one command a line from In, output on Out; answers of message boxes and prompts come from the same input.
+// user - one command a line from stdin, output on stdout; answers of message boxes and prompts come from the same input.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,22 +9,16 @@ using System.Threading;
 
 namespace SAPbouiCOM
 {
-    public static class HostConsole
+    internal static class HostConsole
     {
-        static TextReader input = Console.In;
-        static TextWriter output = TextWriter.Synchronized(Console.Out);
+        static readonly TextReader input = Console.In;
+        static readonly TextWriter output = TextWriter.Synchronized(Console.Out);
         static readonly object gate = new object();
         static readonly Queue<string> lines = new Queue<string>();
         static bool pumping, eof, started;
         static int waitingAnswers;
         static SynchronizationContext ui;
 
-        /// <summary>Command and answer input (default: stdin).</summary>
-        public static TextReader In { get { return input; } set { input = value ?? TextReader.Null; } }
-        /// <summary>Console output (default: stdout).</summary>
-        public static TextWriter Out { get { return output; } set { output = TextWriter.Synchronized(value ?? TextWriter.Null); } }
-        /// <summary>When true, SboGuiApi.Connect starts the console thread reading In.</summary>
-        public static bool AutoStart = true;
 
         internal static void WriteLine(string s) { output.WriteLine(s); output.Flush(); }
         internal static void WriteError(string s) { try { Console.Error.WriteLine(s); } catch { } }
@@ -114,9 +108,6 @@ namespace SAPbouiCOM
             }
             OnUi(() => Run("quit"));
         }
-
-        /// <summary>Runs one console command synchronously on the calling thread.</summary>
-        public static void Execute(string commandLine) { Run(commandLine); }
 
         static bool Run(string commandLine)
         {

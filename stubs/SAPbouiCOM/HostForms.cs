@@ -182,7 +182,7 @@ namespace SAPbouiCOM
         {
             if (d == null || uid != "1" || f.ModeV != BoFormMode.fm_ADD_MODE) return true;
             var app = f.App;
-            if (!app.FireData(f, BoEventTypes.et_FORM_DATA_ADD, true, d[4], null, false))
+            if (!app.FireData(f, BoEventTypes.et_FORM_DATA_ADD, true, d[4], false))
             {
                 HostConsole.WriteLine("CANCELLED et_FORM_DATA_ADD " + f.Uid);
                 return false;
@@ -207,12 +207,12 @@ namespace SAPbouiCOM
             catch (Exception e)
             {
                 app.StatusBar.SetText(e.Message, BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Error);
-                app.FireData(f, BoEventTypes.et_FORM_DATA_ADD, false, d[4], null, false);
+                app.FireData(f, BoEventTypes.et_FORM_DATA_ADD, false, d[4], false);
                 return false;
             }
             Load(key);
             justAdded = true;
-            app.FireData(f, BoEventTypes.et_FORM_DATA_ADD, false, d[4], key.ToString(Inv), true);
+            app.FireData(f, BoEventTypes.et_FORM_DATA_ADD, false, d[4], true);
             app.StatusBar.SetText("Operation completed successfully", BoMessageTime.bmt_Short, BoStatusBarMessageType.smt_Success);
             return true;
         }

@@ -1,5 +1,5 @@
 // Stand-in of the ERP client's UI API (SAPbouiCOM): matrix, its columns and cells; rows hold their own values and
-// move to/from the bound data sources by LoadFromDataSource/FlushToDataSource/GetLineData/SetLineData/AddRow.
+// move to/from the bound data sources by LoadFromDataSource/FlushToDataSource/GetLineData/AddRow.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +12,6 @@ namespace SAPbouiCOM
         internal readonly ItemImpl ItemV;
         internal readonly ColumnsImpl Cols;
         internal readonly List<Dictionary<string, string>> Rows = new List<Dictionary<string, string>>();
-        internal readonly List<int> Sel = new List<int>();
         internal MatrixImpl(ItemImpl i) { ItemV = i; Cols = new ColumnsImpl(this); }
         FormImpl F { get { return ItemV.Form; } }
         public Item Item { get { return ItemV; } }
@@ -48,8 +47,7 @@ namespace SAPbouiCOM
                 if (Position < 0 || Position >= Rows.Count) Rows.Add(r); else Rows.Insert(Position + i, r);
             }
         }
-        public void DeleteRow(int Row) { Cell("", Row); Rows.RemoveAt(Row - 1); Sel.Remove(Row); }
-        public void Clear() { Rows.Clear(); Sel.Clear(); }
+        public void Clear() { Rows.Clear(); }
         public void GetLineData(int Row)
         {
             Cell("", Row);
@@ -60,16 +58,11 @@ namespace SAPbouiCOM
                 else { var d = F.Ds.Dbds.Find(c.BindV.Table); if (d != null) { d.Ensure(Row); d.SetValue(c.BindV.AliasV, Row - 1, v); d.OffsetV = Row - 1; } }
             }
         }
-        public void SetLineData(int Row)
-        {
-            Cell("", Row);
-            foreach (var kv in FromSources(Row - 1)) Rows[Row - 1][kv.Key] = kv.Value;
-        }
         public void LoadFromDataSource()
         {
             var d = Cols.List.Where(c => c.BindV.Bound && c.BindV.Table != "").Select(c => F.Ds.Dbds.Find(c.BindV.Table)).FirstOrDefault(x => x != null);
             int n = d != null ? d.Size : Rows.Count;
-            Rows.Clear(); Sel.Clear();
+            Rows.Clear();
             for (int i = 0; i < n; i++) Rows.Add(FromSources(i));
         }
         public void FlushToDataSource()
@@ -86,21 +79,7 @@ namespace SAPbouiCOM
                         d.SetValue(c.BindV.AliasV, r - 1, Cell(c.Uid, r));
             }
         }
-        public void SelectRow(int Row, bool Select, bool MultiSelect)
-        {
-            if (!MultiSelect) Sel.Clear();
-            Sel.Remove(Row);
-            if (Select) Sel.Add(Row);
-        }
-        public bool IsRowSelected(int Row) { return Sel.Contains(Row); }
-        public int GetNextSelectedRow(int StartingRow = 0, BoOrderType OrderType = BoOrderType.ot_SelectionOrder)
-        {
-            var l = OrderType == BoOrderType.ot_RowOrder ? Sel.OrderBy(x => x).ToList() : Sel;
-            if (StartingRow <= 0) return l.Count > 0 ? l[0] : -1;
-            int i = l.IndexOf(StartingRow);
-            return i >= 0 && i + 1 < l.Count ? l[i + 1] : -1;
-        }
-        public void ClearSelections() { Sel.Clear(); }
+        public void ClearSelections() { }
         public void AutoResizeColumns() { }
     }
 
@@ -142,9 +121,7 @@ namespace SAPbouiCOM
         internal ColumnImpl(MatrixImpl m, string uid, BoFormItemTypes t) { M = m; Uid = uid; TypeV = t; }
         public string UniqueID { get { return Uid; } }
         public BoFormItemTypes Type { get { return TypeV; } }
-        public string TitleObject { get { return TitleV; } }
         public string Title { get { return TitleV; } set { TitleV = value ?? ""; } }
-        public bool Editable { get { return EditableV; } set { EditableV = value; } }
         public bool Visible { get { return VisibleV; } set { VisibleV = value; } }
         public int Width { get { return WidthV; } set { WidthV = value; } }
         public string Description { get { return DescriptionV; } set { DescriptionV = value ?? ""; } }
@@ -183,7 +160,7 @@ namespace SAPbouiCOM
                 }
             }
         }
-        public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0) { c.M.SelectRow(row, true, false); }
+        public void Click(BoCellClickType ClickType = BoCellClickType.ct_Regular, int Modifiers = 0) { }
         public string Get() { return c.M.Cell(c.Uid, row); }
         public void Set(string v) { c.M.SetCell(c.Uid, row, v); }
         public ItemImpl OwnerItem { get { return c.M.ItemV; } }
@@ -198,6 +175,5 @@ namespace SAPbouiCOM
         public string Caption { get { return c.TitleV; } set { } }
         public bool Checked { get { return H.Get() == c.ValOn; } set { H.Set(value ? c.ValOn : c.ValOff); } }
         public string ValOn { get { return c.ValOn; } set { c.ValOn = value ?? ""; } }
-        public string ValOff { get { return c.ValOff; } set { c.ValOff = value ?? ""; } }
     }
 }

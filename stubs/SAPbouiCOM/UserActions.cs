@@ -136,7 +136,7 @@ namespace SAPbouiCOM
             {
                 string alias = it.CflAlias != "" ? it.CflAlias : key, w = ConditionsImpl.Where(cfl.Conds);
                 string q = "'" + value.Replace("'", "''");
-                dt = new DataTableImpl(cfl.Uid);
+                dt = new DataTableImpl();
                 foreach (var cond in new[] { "[" + alias + "] = " + q + "'", "[" + alias + "] LIKE " + q + "%'" })
                 {
                     dt.ExecuteQuery("SELECT * FROM [" + table + "] WHERE " + cond + (w == "" ? "" : " AND (" + w + ")") + " ORDER BY [" + key + "]");
@@ -227,7 +227,7 @@ namespace SAPbouiCOM
             if (changed && f.Host != null) f.Host.Changed(mUid, col, row);
         }
 
-        /// <summary>A single click on an item, or on a matrix cell (col, row > 0 selects the row).</summary>
+        /// <summary>A single click on an item, or on a matrix cell.</summary>
         internal void UserClick(FormImpl f, string uid, string col, int row)
         {
             if (col == null) { UserItem(f, uid); Touch(f); }
@@ -239,8 +239,7 @@ namespace SAPbouiCOM
                 Touch(f);
             }
             if (!Fire(f, BoEventTypes.et_CLICK, true, uid, col ?? "", col == null ? -1 : row)) { Cancelled(BoEventTypes.et_CLICK, f, uid); return; }
-            if (col != null && row > 0) UserMatrix(f, uid).SelectRow(row, true, false);
-            else if (col == null) f.ActiveItemV = uid;
+            if (col == null) f.ActiveItemV = uid;
             Fire(f, BoEventTypes.et_CLICK, false, uid, col ?? "", col == null ? -1 : row);
         }
 
@@ -251,7 +250,6 @@ namespace SAPbouiCOM
             if (row < 0 || row > m.RowCount) throw new UserError("matrix " + mUid + " has no row " + row);
             Touch(f);
             if (!Fire(f, BoEventTypes.et_CLICK, true, mUid, col, row)) { Cancelled(BoEventTypes.et_CLICK, f, mUid); return; }
-            if (row > 0) m.SelectRow(row, true, false);
             Fire(f, BoEventTypes.et_CLICK, false, mUid, col, row);
             if (!Fire(f, BoEventTypes.et_DOUBLE_CLICK, true, mUid, col, row)) { Cancelled(BoEventTypes.et_DOUBLE_CLICK, f, mUid); return; }
             Fire(f, BoEventTypes.et_DOUBLE_CLICK, false, mUid, col, row);
