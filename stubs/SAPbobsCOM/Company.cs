@@ -2,34 +2,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Mono.Data.Sqlite;
 
 namespace SAPbobsCOM
 {
+    /// <summary>The add-on calls only GetLastError through the interface.</summary>
     public interface ICompany
     {
-        string Server { get; set; }
-        string CompanyDB { get; set; }
-        string UserName { get; set; }
-        string Password { get; set; }
-        string CompanyName { get; }
-        bool Connected { get; }
-        BoDataServerTypes DbServerType { get; set; }
-        bool InTransaction { get; }
-        int UserSignature { get; }
-        int Version { get; }
-        int Connect();
-        void Disconnect();
-        void StartTransaction();
-        void EndTransaction(BoWfTransOpt wfTransOpt);
-        object GetBusinessObject(BoObjectTypes objectTypes);
-        CompanyService GetCompanyService();
         void GetLastError(out int errCode, out string errMsg);
-        int GetLastErrorCode();
-        string GetLastErrorDescription();
-        void GetNewObjectCode(out string key);
-        string GetNewObjectKey();
     }
 
     /// <summary>One open company file, shared by every Company object of this process that connects to it.</summary>
@@ -177,8 +159,7 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oIncomingPayments:
                 case BoObjectTypes.oVendorPayments: return new PaymentsObj(this, (int)objectTypes);
                 case BoObjectTypes.oJournalEntries: return new JournalEntriesObj(this);
-                case BoObjectTypes.oChartOfAccounts: return new ChartOfAccountsObj(this);
-                case BoObjectTypes.oItems: return new ItemsObj(this);
+                case BoObjectTypes.oChartOfAccounts: return new ChartOfAccountsObj();
                 case BoObjectTypes.oUserTables: return new UserTablesMDObj(this);
                 case BoObjectTypes.oUserFields: return new UserFieldsMDObj(this);
             }
@@ -188,7 +169,6 @@ namespace SAPbobsCOM
         public CompanyService GetCompanyService() { Con.GetType(); return new CompanyServiceObj(this); }
 
         public void GetLastError(out int errCode, out string errMsg) { errCode = callaza_i_iErrCode; errMsg = callaza_i_sErrMsg; }
-        public int GetLastErrorCode() { return callaza_i_iErrCode; }
         public string GetLastErrorDescription() { return callaza_i_sErrMsg; }
         public void GetNewObjectCode(out string key) { key = callaza_i_sNewKey; }
         public string GetNewObjectKey() { return callaza_i_sNewKey; }
@@ -205,6 +185,48 @@ namespace SAPbobsCOM
             return r != null && r.Rows.Count > 0 ? r.Rows[0][0] : null;
         }
 
+        internal static double R2(double v) { return Math.Round(v, 2, MidpointRounding.AwayFromZero); }
+        internal static KeyValuePair<string, object> KV(string k, object v) { return new KeyValuePair<string, object>(k, v); }
+
+        internal void Insert(string table, List<KeyValuePair<string, object>> cols)
+        {
+            Q("INSERT INTO [" + table + "] (" + string.Join(",", cols.Select(x => "[" + x.Key + "]")) + ") VALUES (" +
+                string.Join(",", cols.Select((x, i) => "@p" + i)) + ")", cols.Select(x => x.Value).ToArray());
+        }
+
+        /// <summary>Refuses a posting date outside an open posting period.</summary>
+        internal void CheckPeriod(DateTime date)
+        {
+            if (Q("SELECT 1 FROM OFPR WHERE F_RefDate<=@p0 AND T_RefDate>=@p0 AND PeriodStat='N'", SqlAdapter.DateText(date)).Rows.Count == 0)
+                throw new BoError(-5002, "Date deviates from permissible range (" + SqlAdapter.DateText(date) + ")");
+        }
+
+        /// <summary>Takes the next number of the series (0 = the object's first open series); returns the number.</summary>
+        internal int NextNumber(int obj, ref int series)
+        {
+            var ser = series == 0
+                ? Q("SELECT Series, NextNumber FROM NNM1 WHERE ObjectCode=@p0 AND Locked='N' ORDER BY Series LIMIT 1", obj.ToString())
+                : Q("SELECT Series, NextNumber FROM NNM1 WHERE ObjectCode=@p0 AND Series=@p1 AND Locked='N'", obj.ToString(), series);
+            if (ser.Rows.Count == 0) throw new BoError(-5002, "Invalid document series " + series + " for object " + obj);
+            series = (int)SqlAdapter.ToDouble(ser.Rows[0][0]);
+            Q("UPDATE NNM1 SET NextNumber=NextNumber+1 WHERE Series=@p0", series);
+            return (int)SqlAdapter.ToDouble(ser.Rows[0][1]);
+        }
+
+        internal void CheckAccount(string a)
+        {
+            if (Q("SELECT 1 FROM OACT WHERE AcctCode=@p0 AND Postable='Y'", a).Rows.Count == 0) throw new BoError(-5002, "Invalid account code '" + a + "'");
+        }
+
+        /// <summary>Rate of a tax group (0 for none); an unknown group is refused.</summary>
+        internal double VatRate(string group)
+        {
+            if (group == "") return 0;
+            var r = Scalar("SELECT Rate FROM OVTG WHERE Code=@p0", group);
+            if (r == null) throw new BoError(-5002, "Invalid tax group '" + group + "'");
+            return SqlAdapter.ToDouble(r);
+        }
+
         /// <summary>Runs work atomically (savepoint inside the company's transaction); returns 0 or the error code it set.</summary>
         internal int Atomic(Func<int> work)
         {
@@ -219,6 +241,21 @@ namespace SAPbobsCOM
             if (rc == 0) SetError(0, "");
             return rc;
         }
+    }
+
+    /// <summary>A host line collection: Add appends a line and makes it current, SetCurrentLine moves to one.</summary>
+    internal class Lines<T>
+    {
+        internal readonly List<T> L = new List<T>();
+        readonly Func<T> make;
+        protected int cur = -1;
+        internal Lines(Func<T> make, bool first) { this.make = make; if (first) Add(); }
+        protected T C { get { if (cur < 0 || cur >= L.Count) throw new COMException("Invalid row", -1); return L[cur]; } }
+        public int Count { get { return L.Count; } }
+        public void Add() { L.Add(make()); cur = L.Count - 1; }
+        public void SetCurrentLine(int LineNum) { if (LineNum < 0 || LineNum >= L.Count) throw new COMException("Invalid row", -1); cur = LineNum; }
+        /// <summary>Lines read back from the company (one empty line when none).</summary>
+        internal void Reset(IEnumerable<T> lines) { L.Clear(); L.AddRange(lines); if (L.Count == 0) Add(); cur = 0; }
     }
 
     /// <summary>A host error (code, message) raised inside a business object.</summary>

@@ -1,4 +1,4 @@
-// Stand-in of the ERP client's data API (SAPbobsCOM): company service (admin info from OADM, posting periods from OFPR/OACP), chart of accounts, items.
+// Stand-in of the ERP client's data API (SAPbobsCOM): company service (admin info from OADM, posting periods from OFPR/OACP).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -20,9 +20,7 @@ namespace SAPbobsCOM
         string Country { get; }
         string PrintingHeader { get; }
         string PhoneNumber1 { get; }
-        string PhoneNumber2 { get; }
         string LocalCurrency { get; }
-        string SystemCurrency { get; }
         BoYesNoEnum DirectIndirectRate { get; }
         string FederalTaxID { get; }
         string FederalTaxID2 { get; }
@@ -32,8 +30,6 @@ namespace SAPbobsCOM
         int RateAccuracy { get; }
         int AccuracyofQuantities { get; }
         int PercentageAccuracy { get; }
-        int MeasuringAccuracy { get; }
-        int QueryAccuracy { get; }
         BoYesNoEnum EnableBranches { get; }
         BoYesNoEnum DisplayPriceforPriceOnly { get; }
         string TaxDefinitionforVatitem { get; }
@@ -63,19 +59,8 @@ namespace SAPbobsCOM
         string InvoicePaymentBP { get; }
     }
 
-    public interface ChartOfAccounts
-    {
-        string Code { get; }
-        string Name { get; }
-        bool GetByKey(string Code);
-    }
-
-    public interface Items
-    {
-        string ItemCode { get; }
-        string ItemName { get; }
-        bool GetByKey(string ItemCode);
-    }
+    public interface ChartOfAccounts { }
+    public interface Items { }
 
     internal static class Row
     {
@@ -98,9 +83,7 @@ namespace SAPbobsCOM
         public string Country { get { return Row.S(r, "Country"); } }
         public string PrintingHeader { get { return Row.S(r, "PrintHeadr"); } }
         public string PhoneNumber1 { get { return Row.S(r, "Phone1"); } }
-        public string PhoneNumber2 { get { return Row.S(r, "Phone2"); } }
         public string LocalCurrency { get { return Row.S(r, "MainCurncy"); } }
-        public string SystemCurrency { get { return Row.S(r, "SysCurrncy"); } }
         public BoYesNoEnum DirectIndirectRate { get { return Row.YN(r, "DirectRate"); } }
         public string FederalTaxID { get { return Row.S(r, "TaxIdNum"); } }
         public string FederalTaxID2 { get { return Row.S(r, "TaxIdNum2"); } }
@@ -110,8 +93,6 @@ namespace SAPbobsCOM
         public int RateAccuracy { get { return Row.I(r, "RateDec"); } }
         public int AccuracyofQuantities { get { return Row.I(r, "QtyDec"); } }
         public int PercentageAccuracy { get { return Row.I(r, "PercentDec"); } }
-        public int MeasuringAccuracy { get { return Row.I(r, "MeasureDec"); } }
-        public int QueryAccuracy { get { return Row.I(r, "QueryDec"); } }
         public BoYesNoEnum EnableBranches { get { return Row.YN(r, "MltpBrnchs"); } }
         public BoYesNoEnum DisplayPriceforPriceOnly { get { return Row.YN(r, "DspPrcOnly"); } }
         public string TaxDefinitionforVatitem { get { return Row.S(r, "VatItmDef"); } }
@@ -176,33 +157,6 @@ namespace SAPbobsCOM
         }
     }
 
-    internal class ChartOfAccountsObj : ChartOfAccounts
-    {
-        readonly Company c;
-        public ChartOfAccountsObj(Company company) { c = company; Code = ""; Name = ""; }
-        public string Code { get; private set; }
-        public string Name { get; private set; }
-        public bool GetByKey(string Code)
-        {
-            var r = c.Q("SELECT AcctCode, AcctName FROM OACT WHERE AcctCode=@p0", Code);
-            if (r.Rows.Count == 0) { c.SetError(-2028, "No matching records found"); return false; }
-            this.Code = Convert.ToString(r.Rows[0][0]); Name = Convert.ToString(r.Rows[0][1]);
-            return true;
-        }
-    }
-
-    internal class ItemsObj : Items
-    {
-        readonly Company c;
-        public ItemsObj(Company company) { c = company; ItemCode = ""; ItemName = ""; }
-        public string ItemCode { get; private set; }
-        public string ItemName { get; private set; }
-        public bool GetByKey(string ItemCode)
-        {
-            var r = c.Q("SELECT ItemCode, ItemName FROM OITM WHERE ItemCode=@p0", ItemCode);
-            if (r.Rows.Count == 0) { c.SetError(-2028, "No matching records found"); return false; }
-            this.ItemCode = Convert.ToString(r.Rows[0][0]); ItemName = Convert.ToString(r.Rows[0][1]);
-            return true;
-        }
-    }
+    /// <summary>The add-on only asks for the object (a permission check).</summary>
+    internal class ChartOfAccountsObj : ChartOfAccounts { }
 }

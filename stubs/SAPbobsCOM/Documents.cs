@@ -18,18 +18,15 @@ namespace SAPbobsCOM
         string CardCode { get; set; }
         string CardName { get; set; }
         string Address { get; set; }
-        string NumAtCard { get; set; }
         string DocCurrency { get; set; }
         DateTime DocDate { get; set; }
         DateTime DocDueDate { get; set; }
         DateTime TaxDate { get; set; }
         DateTime VatDate { get; set; }
         string Comments { get; set; }
-        string JournalMemo { get; set; }
         object DiscountPercent { get; set; }
         object DocTotal { get; set; }
         double VatSum { get; }
-        double PaidToDate { get; }
         object DownPaymentAmount { get; set; }
         object DownPaymentPercentage { get; set; }
         DownPaymentTypeEnum DownPaymentType { get; set; }
@@ -46,7 +43,6 @@ namespace SAPbobsCOM
         bool GetByKey(int DocEntry);
         int Update();
         int Close();
-        int Cancel();
     }
 
     public interface Document_Lines
@@ -54,23 +50,17 @@ namespace SAPbobsCOM
         int Count { get; }
         object LineNum { get; }
         object ItemCode { get; set; }
-        string ItemDescription { get; set; }
         object Quantity { get; set; }
         object UnitPrice { get; set; }
         double Price { get; set; }
-        double PriceAfterVAT { get; }
         double DiscountPercent { get; set; }
         double LineTotal { get; set; }
         string VatGroup { get; set; }
-        double TaxTotal { get; }
         object Rate { get; set; }
-        string Currency { get; set; }
         string AccountCode { get; set; }
-        string WarehouseCode { get; set; }
         int BaseType { get; set; }
         int BaseEntry { get; set; }
         object BaseLine { get; set; }
-        BoStatus LineStatus { get; }
         UserFields UserFields { get; }
         void Add();
         void SetCurrentLine(int LineNum);
@@ -104,77 +94,47 @@ namespace SAPbobsCOM
         public double Quantity, UnitPrice, Price, DiscPrcnt, LineTotal, VatPrcnt, VatSum, Rate, PriceAfVAT;
         public bool PriceSet, UnitPriceSet, TotalSet;
         public int BaseType = -1, BaseEntry, BaseLine = -1;
-        public string LineStatus = "O";
         public UserFieldsObj Udf;
     }
 
-    internal class DocLinesObj : Document_Lines
+    internal class DocLinesObj : Lines<DocLine>, Document_Lines
     {
-        internal readonly List<DocLine> L = new List<DocLine>();
-        int cur;
-        readonly Func<UserFieldsObj> newUdf;
-        public DocLinesObj(Func<UserFieldsObj> udf) { newUdf = udf; L.Add(new DocLine { Udf = udf() }); }
-        DocLine C { get { return L[cur]; } }
-        internal void Reset(List<DocLine> lines) { L.Clear(); L.AddRange(lines); if (L.Count == 0) L.Add(new DocLine { Udf = newUdf() }); cur = 0; }
-
-        public int Count { get { return L.Count; } }
+        public DocLinesObj(Func<UserFieldsObj> udf) : base(() => new DocLine { Udf = udf() }, true) { }
         public object LineNum { get { return C.LineNum < 0 ? cur : C.LineNum; } }
         public object ItemCode { get { return C.ItemCode; } set { C.ItemCode = value == null ? "" : Convert.ToString(value, SqlAdapter.Inv); } }
-        public string ItemDescription { get { return C.Dscription; } set { C.Dscription = value ?? ""; } }
         public object Quantity { get { return C.Quantity; } set { C.Quantity = SqlAdapter.ToDouble(value); } }
         public object UnitPrice { get { return C.UnitPrice; } set { C.UnitPrice = SqlAdapter.ToDouble(value); C.UnitPriceSet = true; } }
         public double Price { get { return C.Price; } set { C.Price = value; C.PriceSet = true; } }
-        public double PriceAfterVAT { get { return C.PriceAfVAT; } }
         public double DiscountPercent { get { return C.DiscPrcnt; } set { C.DiscPrcnt = value; } }
         public double LineTotal { get { return C.LineTotal; } set { C.LineTotal = value; C.TotalSet = true; } }
         public string VatGroup { get { return C.VatGroup; } set { C.VatGroup = value ?? ""; } }
-        public double TaxTotal { get { return C.VatSum; } }
         public object Rate { get { return C.Rate; } set { C.Rate = SqlAdapter.ToDouble(value); } }
-        public string Currency { get { return C.Currency; } set { C.Currency = value ?? ""; } }
         public string AccountCode { get { return C.AcctCode; } set { C.AcctCode = value ?? ""; } }
-        public string WarehouseCode { get { return C.WhsCode; } set { C.WhsCode = value ?? ""; } }
         public int BaseType { get { return C.BaseType; } set { C.BaseType = value; } }
         public int BaseEntry { get { return C.BaseEntry; } set { C.BaseEntry = value; } }
         public object BaseLine { get { return C.BaseLine; } set { C.BaseLine = (int)SqlAdapter.ToDouble(value); } }
-        public BoStatus LineStatus { get { return C.LineStatus == "C" ? BoStatus.bost_Close : BoStatus.bost_Open; } }
         public UserFields UserFields { get { return C.Udf; } }
-        public void Add() { L.Add(new DocLine { Udf = newUdf() }); cur = L.Count - 1; }
-        public void SetCurrentLine(int LineNum)
-        {
-            if (LineNum < 0 || LineNum >= L.Count) throw new COMException("Invalid row", -1);
-            cur = LineNum;
-        }
     }
 
     internal class SpecLine { public int After; public string Text = ""; public BoDocSpecialLineType Type; }
 
-    internal class SpecLinesObj : Document_SpecialLines
+    internal class SpecLinesObj : Lines<SpecLine>, Document_SpecialLines
     {
-        internal readonly List<SpecLine> L = new List<SpecLine>();
-        int cur = -1;
-        SpecLine C { get { if (cur < 0 || cur >= L.Count) throw new COMException("Invalid row", -1); return L[cur]; } }
-        public int Count { get { return L.Count; } }
+        public SpecLinesObj() : base(() => new SpecLine(), false) { }
         public object AfterLineNumber { get { return C.After; } set { C.After = (int)SqlAdapter.ToDouble(value); } }
         public string LineText { get { return C.Text; } set { C.Text = value ?? ""; } }
         public BoDocSpecialLineType LineType { get { return C.Type; } set { C.Type = value; } }
-        public void Add() { L.Add(new SpecLine()); cur = L.Count - 1; }
-        public void SetCurrentLine(int LineNum) { if (LineNum < 0 || LineNum >= L.Count) throw new COMException("Invalid row", -1); cur = LineNum; }
     }
 
     internal class ExpLine { public int Code; public double Total; public string Remarks = "", VatGroup = ""; public double VatSum; }
 
-    internal class ExpensesObj : DocumentsAdditionalExpenses
+    internal class ExpensesObj : Lines<ExpLine>, DocumentsAdditionalExpenses
     {
-        internal readonly List<ExpLine> L = new List<ExpLine>();
-        int cur = -1;
-        ExpLine C { get { if (cur < 0 || cur >= L.Count) throw new COMException("Invalid row", -1); return L[cur]; } }
-        public int Count { get { return L.Count; } }
+        public ExpensesObj() : base(() => new ExpLine(), false) { }
         public object ExpenseCode { get { return C.Code; } set { C.Code = (int)SqlAdapter.ToDouble(value); } }
         public double LineTotal { get { return C.Total; } set { C.Total = value; } }
         public string Remarks { get { return C.Remarks; } set { C.Remarks = value ?? ""; } }
         public string VatGroup { get { return C.VatGroup; } set { C.VatGroup = value ?? ""; } }
-        public void Add() { L.Add(new ExpLine()); cur = L.Count - 1; }
-        public void SetCurrentLine(int LineNum) { if (LineNum < 0 || LineNum >= L.Count) throw new COMException("Invalid row", -1); cur = LineNum; }
     }
 
     internal class DocumentsObj : Documents
@@ -211,7 +171,7 @@ namespace SAPbobsCOM
             udf = new UserFieldsObj(c, H);
             lines = new DocLinesObj(() => new UserFieldsObj(c, P + "1"));
             DocDate = DateTime.Today; DocDueDate = DateTime.Today; TaxDate = DateTime.Today; VatDate = DateTime.Today;
-            DocCurrency = ""; CardCode = ""; CardName = ""; Comments = ""; Indicator = ""; Address = ""; NumAtCard = ""; JournalMemo = "";
+            DocCurrency = ""; CardCode = ""; CardName = ""; Comments = ""; Indicator = ""; Address = "";
             DownPaymentType = DownPaymentTypeEnum.dptRequest; BPL_IDAssignedToInvoice = 0;
         }
 
@@ -225,18 +185,15 @@ namespace SAPbobsCOM
         public string CardCode { get; set; }
         public string CardName { get; set; }
         public string Address { get; set; }
-        public string NumAtCard { get; set; }
         public string DocCurrency { get; set; }
         public DateTime DocDate { get; set; }
         public DateTime DocDueDate { get; set; }
         public DateTime TaxDate { get; set; }
         public DateTime VatDate { get; set; }
         public string Comments { get; set; }
-        public string JournalMemo { get; set; }
         public object DiscountPercent { get { return discPrcnt; } set { discPrcnt = SqlAdapter.ToDouble(value); } }
         public object DocTotal { get { return docTotal; } set { docTotal = SqlAdapter.ToDouble(value); totalSet = true; } }
         public double VatSum { get; private set; }
-        public double PaidToDate { get; private set; }
         public object DownPaymentAmount { get { return dpmAmnt; } set { dpmAmnt = SqlAdapter.ToDouble(value); } }
         public object DownPaymentPercentage { get { return dpmPrcnt; } set { dpmPrcnt = SqlAdapter.ToDouble(value); } }
         public DownPaymentTypeEnum DownPaymentType { get; set; }
@@ -250,18 +207,12 @@ namespace SAPbobsCOM
         public DocumentsAdditionalExpenses Expenses { get { return exp; } }
         public UserFields UserFields { get { return udf; } }
 
-        static double R2(double v) { return Math.Round(v, 2, MidpointRounding.AwayFromZero); }
+        static double R2(double v) { return Company.R2(v); }
+        static KeyValuePair<string, object> KV(string k, object v) { return Company.KV(k, v); }
+        void Insert(string table, List<KeyValuePair<string, object>> cols) { c.Insert(table, cols); }
         static string S(object v) { return v == null ? "" : Convert.ToString(v, SqlAdapter.Inv); }
         static double D(object v) { return SqlAdapter.ToDouble(v); }
         static int I(object v) { return (int)SqlAdapter.ToDouble(v); }
-
-        double VatRate(string group)
-        {
-            if (group == "") return 0;
-            var r = c.Scalar("SELECT Rate FROM OVTG WHERE Code=@p0", group);
-            if (r == null) throw new BoError(-5002, "Invalid tax group '" + group + "'");
-            return D(r);
-        }
 
         public int Add()
         {
@@ -274,16 +225,9 @@ namespace SAPbobsCOM
                 if (Address == "") Address = S(bp.Rows[0][1]);
                 string local = S(c.Scalar("SELECT MainCurncy FROM OADM"));
                 if (DocCurrency == "") DocCurrency = local;
-                if (c.Q("SELECT 1 FROM OFPR WHERE F_RefDate<=@p0 AND T_RefDate>=@p0 AND PeriodStat='N'", SqlAdapter.DateText(DocDate)).Rows.Count == 0)
-                    throw new BoError(-5002, "Date deviates from permissible range (" + SqlAdapter.DateText(DocDate) + ")");
-                // series and numbers
-                var ser = Series == 0
-                    ? c.Q("SELECT Series, NextNumber FROM NNM1 WHERE ObjectCode=@p0 AND Locked='N' ORDER BY Series LIMIT 1", obj.ToString())
-                    : c.Q("SELECT Series, NextNumber FROM NNM1 WHERE ObjectCode=@p0 AND Series=@p1 AND Locked='N'", obj.ToString(), Series);
-                if (ser.Rows.Count == 0) throw new BoError(-5002, "Invalid document series " + Series + " for object " + obj);
-                Series = I(ser.Rows[0][0]);
-                int docNum = I(ser.Rows[0][1]);
-                c.Q("UPDATE NNM1 SET NextNumber=NextNumber+1 WHERE Series=@p0", Series);
+                c.CheckPeriod(DocDate);
+                int series = Series, docNum = c.NextNumber(obj, ref series);
+                Series = series;
                 int entry = I(c.Scalar("SELECT IFNULL(MAX(DocEntry),0)+1 FROM " + H));
 
                 // lines
@@ -322,7 +266,7 @@ namespace SAPbobsCOM
                     else if (!l.PriceSet && l.UnitPriceSet) l.Price = l.UnitPrice * (1 - l.DiscPrcnt / 100);
                     else if (!l.PriceSet && l.TotalSet) { l.Price = l.LineTotal / l.Quantity; l.UnitPrice = l.Price; }
                     if (!l.TotalSet) l.LineTotal = R2(l.Quantity * l.Price);
-                    l.VatPrcnt = VatRate(l.VatGroup);
+                    l.VatPrcnt = c.VatRate(l.VatGroup);
                     l.VatSum = R2(l.LineTotal * l.VatPrcnt / 100);
                     l.PriceAfVAT = R2(l.Price * (1 + l.VatPrcnt / 100));
                     if (l.Currency == "") l.Currency = DocCurrency;
@@ -332,7 +276,7 @@ namespace SAPbobsCOM
                 double discSum = R2(sub * discPrcnt / 100);
                 double vatTotal = R2(vat * (1 - discPrcnt / 100));
                 double expTotal = 0;
-                foreach (var e in exp.L) { e.VatSum = R2(e.Total * VatRate(e.VatGroup) / 100); expTotal += e.Total; vatTotal += e.VatSum; }
+                foreach (var e in exp.L) { e.VatSum = R2(e.Total * c.VatRate(e.VatGroup) / 100); expTotal += e.Total; vatTotal += e.VatSum; }
                 double total = R2(sub - discSum + vatTotal + expTotal + (rounding == BoYesNoEnum.tYES ? roundDif : 0));
                 if (obj == 203 && dpmPrcnt > 0 && dpmPrcnt < 100 && !totalSet) total = R2(total * dpmPrcnt / 100);
                 if (totalSet && docTotal != 0) total = R2(docTotal);
@@ -343,12 +287,12 @@ namespace SAPbobsCOM
                     KV("DocType", DocType == BoDocumentTypes.dDocument_Items ? "I" : "S"), KV("CANCELED", "N"), KV("DocStatus", "O"),
                     KV("DocDate", SqlAdapter.DateText(DocDate)), KV("DocDueDate", SqlAdapter.DateText(DocDueDate)),
                     KV("TaxDate", SqlAdapter.DateText(TaxDate)), KV("VatDate", SqlAdapter.DateText(VatDate)),
-                    KV("CardCode", CardCode), KV("CardName", CardName), KV("Address", Address), KV("NumAtCard", NumAtCard),
+                    KV("CardCode", CardCode), KV("CardName", CardName), KV("Address", Address), KV("NumAtCard", ""),
                     KV("DocCur", DocCurrency), KV("DocRate", 1.0), KV("DiscPrcnt", discPrcnt), KV("DiscSum", discSum),
                     KV("VatSum", vatTotal), KV("TotalExpns", expTotal), KV("DocTotal", total), KV("PaidToDate", 0.0),
                     KV("RoundDif", rounding == BoYesNoEnum.tYES ? roundDif : 0), KV("Rounding", rounding == BoYesNoEnum.tYES ? "Y" : "N"),
                     KV("DpmPrcnt", dpmPrcnt), KV("DpmAmnt", obj == 203 ? (dpmAmnt != 0 ? dpmAmnt : total) : dpmAmnt),
-                    KV("Comments", Comments), KV("JrnlMemo", JournalMemo), KV("Indicator", Indicator), KV("TrnspCode", TransportationCode),
+                    KV("Comments", Comments), KV("JrnlMemo", ""), KV("Indicator", Indicator), KV("TrnspCode", TransportationCode),
                     KV("BPLId", BPL_IDAssignedToInvoice), KV("UserSign", c.UserSignature), KV("CreateDate", SqlAdapter.DateText(DateTime.Today)),
                     KV("DocTime", DateTime.Now.Hour * 100 + DateTime.Now.Minute),
                 };
@@ -391,29 +335,21 @@ namespace SAPbobsCOM
             });
         }
 
-        static KeyValuePair<string, object> KV(string k, object v) { return new KeyValuePair<string, object>(k, v); }
-
-        void Insert(string table, List<KeyValuePair<string, object>> cols)
-        {
-            c.Q("INSERT INTO [" + table + "] (" + string.Join(",", cols.Select(x => "[" + x.Key + "]")) + ") VALUES (" +
-                string.Join(",", cols.Select((x, i) => "@p" + i)) + ")", cols.Select(x => x.Value).ToArray());
-        }
-
         public bool GetByKey(int DocEntry)
         {
             var h = c.Q("SELECT * FROM " + H + " WHERE DocEntry=@p0", DocEntry);
             if (h.Rows.Count == 0) { c.SetError(-2028, "No matching records found"); return false; }
-            Func<string, object> g = n => { int i = h.Names.FindIndex(x => string.Equals(x, n, StringComparison.OrdinalIgnoreCase)); return i < 0 ? null : h.Rows[0][i]; };
+            Func<string, object> g = n => Row.Get(h, 0, n);
             this.DocEntry = I(g("DocEntry")); docNum = I(g("DocNum")); Series = I(g("Series"));
             DocType = S(g("DocType")) == "S" ? BoDocumentTypes.dDocument_Service : BoDocumentTypes.dDocument_Items;
             DocumentStatus = S(g("DocStatus")) == "C" ? BoStatus.bost_Close : BoStatus.bost_Open;
             Cancelled = S(g("CANCELED")) == "Y" ? BoYesNoEnum.tYES : BoYesNoEnum.tNO;
-            CardCode = S(g("CardCode")); CardName = S(g("CardName")); Address = S(g("Address")); NumAtCard = S(g("NumAtCard"));
+            CardCode = S(g("CardCode")); CardName = S(g("CardName")); Address = S(g("Address"));
             DocCurrency = S(g("DocCur"));
             DocDate = SqlAdapter.ParseDate(g("DocDate")) ?? DateTime.Today; DocDueDate = SqlAdapter.ParseDate(g("DocDueDate")) ?? DocDate;
             TaxDate = SqlAdapter.ParseDate(g("TaxDate")) ?? DocDate; VatDate = SqlAdapter.ParseDate(g("VatDate")) ?? DocDate;
-            Comments = S(g("Comments")); JournalMemo = S(g("JrnlMemo")); discPrcnt = D(g("DiscPrcnt"));
-            docTotal = D(g("DocTotal")); totalSet = false; VatSum = D(g("VatSum")); PaidToDate = D(g("PaidToDate"));
+            Comments = S(g("Comments")); discPrcnt = D(g("DiscPrcnt"));
+            docTotal = D(g("DocTotal")); totalSet = false; VatSum = D(g("VatSum"));
             dpmAmnt = D(g("DpmAmnt")); dpmPrcnt = D(g("DpmPrcnt"));
             DownPaymentType = S(g("DpmType")) == "I" ? DownPaymentTypeEnum.dptInvoice : DownPaymentTypeEnum.dptRequest;
             rounding = S(g("Rounding")) == "Y" ? BoYesNoEnum.tYES : BoYesNoEnum.tNO; roundDif = D(g("RoundDif"));
@@ -424,7 +360,7 @@ namespace SAPbobsCOM
             var list = new List<DocLine>();
             for (int r = 0; r < ls.Rows.Count; r++)
             {
-                Func<string, object> f = n => { int i = ls.Names.FindIndex(x => string.Equals(x, n, StringComparison.OrdinalIgnoreCase)); return i < 0 ? null : ls.Rows[r][i]; };
+                Func<string, object> f = n => Row.Get(ls, r, n);
                 var l = new DocLine
                 {
                     LineNum = I(f("LineNum")), ItemCode = S(f("ItemCode")), Dscription = S(f("Dscription")), Quantity = D(f("Quantity")),
@@ -432,7 +368,7 @@ namespace SAPbobsCOM
                     VatGroup = S(f("VatGroup")), VatPrcnt = D(f("VatPrcnt")), VatSum = D(f("VatSum")), PriceAfVAT = D(f("PriceAfVAT")),
                     Currency = S(f("Currency")), Rate = D(f("Rate")), AcctCode = S(f("AcctCode")), WhsCode = S(f("WhsCode")),
                     BaseType = f("BaseType") == null ? -1 : I(f("BaseType")), BaseEntry = I(f("BaseEntry")), BaseLine = f("BaseLine") == null ? -1 : I(f("BaseLine")),
-                    LineStatus = S(f("LineStatus")) == "" ? "O" : S(f("LineStatus")), Udf = new UserFieldsObj(c, P + "1")
+                    Udf = new UserFieldsObj(c, P + "1")
                 };
                 l.Udf.Load(ls, r);
                 list.Add(l);
@@ -455,7 +391,7 @@ namespace SAPbobsCOM
             {
                 var cols = new List<KeyValuePair<string, object>>
                 {
-                    KV("Comments", Comments), KV("JrnlMemo", JournalMemo), KV("NumAtCard", NumAtCard), KV("Address", Address),
+                    KV("Comments", Comments), KV("Address", Address),
                     KV("DocDueDate", SqlAdapter.DateText(DocDueDate)), KV("Indicator", Indicator), KV("TrnspCode", TransportationCode),
                 };
                 cols.AddRange(udf.Values(true));
@@ -488,19 +424,5 @@ namespace SAPbobsCOM
             return rc;
         }
 
-        public int Cancel()
-        {
-            if (!loaded) return c.SetError(-5002, "No document is loaded; use GetByKey first");
-            if (Cancelled == BoYesNoEnum.tYES) return c.SetError(-5002, "Document is already cancelled");
-            if (PaidToDate != 0) return c.SetError(-5002, "Cannot cancel a document with payments; cancel the payment first");
-            int rc = c.Atomic(() =>
-            {
-                c.Q("UPDATE " + H + " SET CANCELED='Y', DocStatus='C' WHERE DocEntry=@p0", DocEntry);
-                c.Q("UPDATE " + P + "1 SET LineStatus='C' WHERE DocEntry=@p0", DocEntry);
-                return 0;
-            });
-            if (rc == 0) { Cancelled = BoYesNoEnum.tYES; DocumentStatus = BoStatus.bost_Close; }
-            return rc;
-        }
     }
 }

@@ -20,7 +20,6 @@ namespace SAPbobsCOM
         JournalEntries_Lines Lines { get; }
         UserFields UserFields { get; }
         int Add();
-        bool GetByKey(int JdtNum);
     }
 
     public interface JournalEntries_Lines
@@ -54,12 +53,9 @@ namespace SAPbobsCOM
         public DateTime? RefDate, DueDate, TaxDate, VatDate;
     }
 
-    internal class JeLinesObj : JournalEntries_Lines
+    internal class JeLinesObj : Lines<JeLine>, JournalEntries_Lines
     {
-        internal readonly List<JeLine> L = new List<JeLine> { new JeLine() };
-        int cur;
-        JeLine C { get { return L[cur]; } }
-        public int Count { get { return L.Count; } }
+        public JeLinesObj() : base(() => new JeLine(), true) { }
         public string AccountCode { get { return C.Acct; } set { C.Acct = value ?? ""; } }
         public string ShortName { get { return C.Short; } set { C.Short = value ?? ""; } }
         public string ContraAccount { get { return C.Contra; } set { C.Contra = value ?? ""; } }
@@ -76,16 +72,13 @@ namespace SAPbobsCOM
         public DateTime DueDate { get { return C.DueDate ?? DateTime.Today; } set { C.DueDate = value; } }
         public DateTime TaxDate { get { return C.TaxDate ?? DateTime.Today; } set { C.TaxDate = value; } }
         public DateTime VatDate { get { return C.VatDate ?? DateTime.Today; } set { C.VatDate = value; } }
-        public void Add() { L.Add(new JeLine()); cur = L.Count - 1; }
-        public void SetCurrentLine(int LineNum) { if (LineNum < 0 || LineNum >= L.Count) throw new COMException("Invalid row", -1); cur = LineNum; }
     }
 
     internal class JournalEntriesObj : JournalEntries
     {
         readonly Company c;
-        JeLinesObj lines = new JeLinesObj();
+        readonly JeLinesObj lines = new JeLinesObj();
         UserFieldsObj udf;
-        bool loaded;
 
         public JournalEntriesObj(Company company)
         {
@@ -106,24 +99,16 @@ namespace SAPbobsCOM
         public JournalEntries_Lines Lines { get { return lines; } }
         public UserFields UserFields { get { return udf; } }
 
-        static double R2(double v) { return Math.Round(v, 2, MidpointRounding.AwayFromZero); }
-        static KeyValuePair<string, object> KV(string k, object v) { return new KeyValuePair<string, object>(k, v); }
-
-        void Insert(string table, List<KeyValuePair<string, object>> cols)
-        {
-            c.Q("INSERT INTO [" + table + "] (" + string.Join(",", cols.Select(x => "[" + x.Key + "]")) + ") VALUES (" +
-                string.Join(",", cols.Select((x, i) => "@p" + i)) + ")", cols.Select(x => x.Value).ToArray());
-        }
+        static double R2(double v) { return Company.R2(v); }
+        static KeyValuePair<string, object> KV(string k, object v) { return Company.KV(k, v); }
 
         public int Add()
         {
-            if (loaded) return c.SetError(-5002, "Journal entry already exists");
             return c.Atomic(() =>
             {
                 var used = lines.L.Where(l => l.Acct != "" || l.Short != "" || l.Debit != 0 || l.Credit != 0).ToList();
                 if (used.Count < 2) throw new BoError(-5002, "A journal entry must have at least two rows");
-                if (c.Q("SELECT 1 FROM OFPR WHERE F_RefDate<=@p0 AND T_RefDate>=@p0 AND PeriodStat='N'", SqlAdapter.DateText(ReferenceDate)).Rows.Count == 0)
-                    throw new BoError(-5002, "Date deviates from permissible range (" + SqlAdapter.DateText(ReferenceDate) + ")");
+                c.CheckPeriod(ReferenceDate);
                 foreach (var l in used)
                 {
                     if (l.Acct == "" && l.Short != "")
@@ -132,8 +117,8 @@ namespace SAPbobsCOM
                         if (bp.Rows.Count > 0) l.Acct = Convert.ToString(bp.Rows[0][0]); else l.Acct = l.Short;
                     }
                     if (l.Short == "") l.Short = l.Acct;
-                    if (c.Q("SELECT 1 FROM OACT WHERE AcctCode=@p0 AND Postable='Y'", l.Acct).Rows.Count == 0) throw new BoError(-5002, "Invalid account code '" + l.Acct + "'");
-                    if (l.Vat != "" && c.Q("SELECT 1 FROM OVTG WHERE Code=@p0", l.Vat).Rows.Count == 0) throw new BoError(-5002, "Invalid tax group '" + l.Vat + "'");
+                    c.CheckAccount(l.Acct);
+                    c.VatRate(l.Vat);
                     if (l.Debit != 0 && l.Credit != 0) throw new BoError(-5002, "A row cannot have both debit and credit amounts");
                 }
                 double debit = R2(used.Sum(l => l.Debit)), credit = R2(used.Sum(l => l.Credit));
@@ -148,11 +133,11 @@ namespace SAPbobsCOM
                     KV("UserSign", c.UserSignature), KV("CreateDate", SqlAdapter.DateText(DateTime.Today)),
                 };
                 cols.AddRange(udf.Values(false));
-                Insert("OJDT", cols);
+                c.Insert("OJDT", cols);
                 int n = 0;
                 foreach (var l in used)
                 {
-                    Insert("JDT1", new List<KeyValuePair<string, object>>
+                    c.Insert("JDT1", new List<KeyValuePair<string, object>>
                     {
                         KV("TransId", id), KV("Line_ID", n++), KV("Account", l.Acct), KV("ShortName", l.Short), KV("ContraAct", l.Contra),
                         KV("Debit", l.Debit), KV("Credit", l.Credit), KV("BaseSum", l.BaseSum), KV("VatGroup", l.Vat), KV("LineMemo", l.Memo != "" ? l.Memo : Memo),
@@ -169,26 +154,5 @@ namespace SAPbobsCOM
             });
         }
 
-        public bool GetByKey(int JdtNum)
-        {
-            var h = c.Q("SELECT * FROM OJDT WHERE TransId=@p0", JdtNum);
-            if (h.Rows.Count == 0) { c.SetError(-2028, "No matching records found"); return false; }
-            Func<string, object> g = n => { int i = h.Names.FindIndex(x => string.Equals(x, n, StringComparison.OrdinalIgnoreCase)); return i < 0 ? null : h.Rows[0][i]; };
-            this.JdtNum = JdtNum;
-            ReferenceDate = SqlAdapter.ParseDate(g("RefDate")) ?? DateTime.Today; DueDate = SqlAdapter.ParseDate(g("DueDate")) ?? ReferenceDate;
-            TaxDate = SqlAdapter.ParseDate(g("TaxDate")) ?? ReferenceDate; VatDate = SqlAdapter.ParseDate(g("VatDate")) ?? ReferenceDate;
-            Memo = Convert.ToString(g("Memo")); Reference = Convert.ToString(g("Ref1")); Reference2 = Convert.ToString(g("Ref2")); ProjectCode = Convert.ToString(g("Project"));
-            udf = new UserFieldsObj(c, "OJDT"); udf.Load(h, 0);
-            lines = new JeLinesObj(); lines.L.Clear();
-            foreach (var r in c.Q("SELECT Account, ShortName, ContraAct, Debit, Credit, BaseSum, VatGroup, LineMemo, Ref3Line, ProfitCode, Project, BPLId FROM JDT1 WHERE TransId=@p0 ORDER BY Line_ID", JdtNum).Rows)
-                lines.L.Add(new JeLine
-                {
-                    Acct = Convert.ToString(r[0]), Short = Convert.ToString(r[1]), Contra = Convert.ToString(r[2]), Debit = SqlAdapter.ToDouble(r[3]), Credit = SqlAdapter.ToDouble(r[4]),
-                    BaseSum = SqlAdapter.ToDouble(r[5]), Vat = Convert.ToString(r[6]), Memo = Convert.ToString(r[7]), Ref3 = Convert.ToString(r[8]), Ocr = Convert.ToString(r[9]),
-                    Prj = Convert.ToString(r[10]), BPLId = (int)SqlAdapter.ToDouble(r[11])
-                });
-            loaded = true;
-            return true;
-        }
     }
 }

@@ -42,7 +42,6 @@ namespace SAPbobsCOM
         int Add();
         bool GetByKey(int DocEntry);
         int Update();
-        int Cancel();
     }
 
     public interface Payments_Invoices
@@ -71,31 +70,23 @@ namespace SAPbobsCOM
     internal class PayInv { public int DocEntry; public BoRcptInvTypes Type = BoRcptInvTypes.it_Invoice; public double Sum; }
     internal class PayAcc { public string Acct = "", Descr = "", Vat = "", Ocr = "", Prj = ""; public double Sum; }
 
-    internal class PayInvoicesObj : Payments_Invoices
+    internal class PayInvoicesObj : Lines<PayInv>, Payments_Invoices
     {
-        internal readonly List<PayInv> L = new List<PayInv> { new PayInv() };
-        int cur;
-        public int Count { get { return L.Count; } }
-        public int DocEntry { get { return L[cur].DocEntry; } set { L[cur].DocEntry = value; } }
-        public BoRcptInvTypes InvoiceType { get { return L[cur].Type; } set { L[cur].Type = value; } }
-        public double SumApplied { get { return L[cur].Sum; } set { L[cur].Sum = value; } }
-        public void Add() { L.Add(new PayInv()); cur = L.Count - 1; }
-        public void SetCurrentLine(int LineNum) { if (LineNum < 0 || LineNum >= L.Count) throw new COMException("Invalid row", -1); cur = LineNum; }
+        public PayInvoicesObj() : base(() => new PayInv(), true) { }
+        public int DocEntry { get { return C.DocEntry; } set { C.DocEntry = value; } }
+        public BoRcptInvTypes InvoiceType { get { return C.Type; } set { C.Type = value; } }
+        public double SumApplied { get { return C.Sum; } set { C.Sum = value; } }
     }
 
-    internal class PayAccountsObj : Payments_Accounts
+    internal class PayAccountsObj : Lines<PayAcc>, Payments_Accounts
     {
-        internal readonly List<PayAcc> L = new List<PayAcc> { new PayAcc() };
-        int cur;
-        public int Count { get { return L.Count; } }
-        public string AccountCode { get { return L[cur].Acct; } set { L[cur].Acct = value ?? ""; } }
-        public string Decription { get { return L[cur].Descr; } set { L[cur].Descr = value ?? ""; } }
-        public double SumPaid { get { return L[cur].Sum; } set { L[cur].Sum = value; } }
-        public string VatGroup { get { return L[cur].Vat; } set { L[cur].Vat = value ?? ""; } }
-        public string ProfitCenter { get { return L[cur].Ocr; } set { L[cur].Ocr = value ?? ""; } }
-        public string ProjectCode { get { return L[cur].Prj; } set { L[cur].Prj = value ?? ""; } }
-        public void Add() { L.Add(new PayAcc()); cur = L.Count - 1; }
-        public void SetCurrentLine(int LineNum) { if (LineNum < 0 || LineNum >= L.Count) throw new COMException("Invalid row", -1); cur = LineNum; }
+        public PayAccountsObj() : base(() => new PayAcc(), true) { }
+        public string AccountCode { get { return C.Acct; } set { C.Acct = value ?? ""; } }
+        public string Decription { get { return C.Descr; } set { C.Descr = value ?? ""; } }
+        public double SumPaid { get { return C.Sum; } set { C.Sum = value; } }
+        public string VatGroup { get { return C.Vat; } set { C.Vat = value ?? ""; } }
+        public string ProfitCenter { get { return C.Ocr; } set { C.Ocr = value ?? ""; } }
+        public string ProjectCode { get { return C.Prj; } set { C.Prj = value ?? ""; } }
     }
 
     internal class PaymentsObj : Payments
@@ -150,26 +141,15 @@ namespace SAPbobsCOM
         public Payments_Accounts AccountPayments { get { return acc; } }
         public UserFields UserFields { get { return udf; } }
 
-        static double R2(double v) { return Math.Round(v, 2, MidpointRounding.AwayFromZero); }
+        static double R2(double v) { return Company.R2(v); }
         static string S(object v) { return v == null ? "" : Convert.ToString(v, SqlAdapter.Inv); }
-        static KeyValuePair<string, object> KV(string k, object v) { return new KeyValuePair<string, object>(k, v); }
+        static KeyValuePair<string, object> KV(string k, object v) { return Company.KV(k, v); }
 
         /// <summary>VAT added to an account row (its SumPaid is the net amount).</summary>
         double Vat(PayAcc a)
         {
             if (ApplyVAT != BoYesNoEnum.tYES || a.Vat == "") return 0;
-            return R2(a.Sum * SqlAdapter.ToDouble(c.Scalar("SELECT Rate FROM OVTG WHERE Code=@p0", a.Vat)) / 100);
-        }
-
-        void CheckAccount(string a)
-        {
-            if (c.Q("SELECT 1 FROM OACT WHERE AcctCode=@p0 AND Postable='Y'", a).Rows.Count == 0) throw new BoError(-5002, "Invalid account code '" + a + "'");
-        }
-
-        void Insert(string table, List<KeyValuePair<string, object>> cols)
-        {
-            c.Q("INSERT INTO [" + table + "] (" + string.Join(",", cols.Select(x => "[" + x.Key + "]")) + ") VALUES (" +
-                string.Join(",", cols.Select((x, i) => "@p" + i)) + ")", cols.Select(x => x.Value).ToArray());
+            return R2(a.Sum * c.VatRate(a.Vat) / 100);
         }
 
         public int Add()
@@ -184,10 +164,9 @@ namespace SAPbobsCOM
                     if (bp.Rows.Count == 0) throw new BoError(-10, "Invalid BP code '" + CardCode + "'");
                     if (CardName == "") CardName = S(bp.Rows[0][0]);
                 }
-                if (c.Q("SELECT 1 FROM OFPR WHERE F_RefDate<=@p0 AND T_RefDate>=@p0 AND PeriodStat='N'", SqlAdapter.DateText(DocDate)).Rows.Count == 0)
-                    throw new BoError(-5002, "Date deviates from permissible range (" + SqlAdapter.DateText(DocDate) + ")");
-                if (CashSum != 0) CheckAccount(CashAccount);
-                if (TransferSum != 0) CheckAccount(TransferAccount);
+                c.CheckPeriod(DocDate);
+                if (CashSum != 0) c.CheckAccount(CashAccount);
+                if (TransferSum != 0) c.CheckAccount(TransferAccount);
                 double total = R2(CashSum + TransferSum);
                 if (total <= 0) throw new BoError(-5002, "Enter payment amount");
                 var invs = typ == "A" ? new List<PayInv>() : inv.L.Where(x => x.DocEntry > 0).ToList();
@@ -195,7 +174,7 @@ namespace SAPbobsCOM
                 if (typ == "A")
                 {
                     if (accs.Count == 0) throw new BoError(-5002, "Enter at least one G/L account row");
-                    foreach (var a in accs) { CheckAccount(a.Acct); if (a.Vat != "" && c.Q("SELECT 1 FROM OVTG WHERE Code=@p0", a.Vat).Rows.Count == 0) throw new BoError(-5002, "Invalid tax group '" + a.Vat + "'"); }
+                    foreach (var a in accs) { c.CheckAccount(a.Acct); c.VatRate(a.Vat); }
                     double gross = R2(accs.Sum(a => a.Sum + Vat(a)));
                     if (Math.Abs(gross - total) > 0.005) throw new BoError(-5002, "Payment total (" + total + ") does not equal the sum of the account rows (" + gross + ")");
                 }
@@ -204,13 +183,8 @@ namespace SAPbobsCOM
                     double applied = R2(invs.Sum(x => x.Sum));
                     if (applied - total > 0.005) throw new BoError(-5002, "Amount applied to documents (" + applied + ") exceeds the payment total (" + total + ")");
                 }
-                var ser = Series == 0
-                    ? c.Q("SELECT Series, NextNumber FROM NNM1 WHERE ObjectCode=@p0 AND Locked='N' ORDER BY Series LIMIT 1", obj.ToString())
-                    : c.Q("SELECT Series, NextNumber FROM NNM1 WHERE ObjectCode=@p0 AND Series=@p1 AND Locked='N'", obj.ToString(), Series);
-                if (ser.Rows.Count == 0) throw new BoError(-5002, "Invalid document series " + Series + " for object " + obj);
-                Series = (int)SqlAdapter.ToDouble(ser.Rows[0][0]);
-                int num = (int)SqlAdapter.ToDouble(ser.Rows[0][1]);
-                c.Q("UPDATE NNM1 SET NextNumber=NextNumber+1 WHERE Series=@p0", Series);
+                int series = Series, num = c.NextNumber(obj, ref series);
+                Series = series;
                 int entry = (int)SqlAdapter.ToDouble(c.Scalar("SELECT IFNULL(MAX(DocEntry),0)+1 FROM " + H));
                 string cur = DocCurrency != "" ? DocCurrency : S(c.Scalar("SELECT MainCurncy FROM OADM"));
                 var cols = new List<KeyValuePair<string, object>>
@@ -218,7 +192,7 @@ namespace SAPbobsCOM
                     KV("DocEntry", entry), KV("DocNum", num), KV("Series", Series), KV("ObjType", obj.ToString()), KV("DocType", typ),
                     KV("Canceled", "N"), KV("DocDate", SqlAdapter.DateText(DocDate)), KV("DocDueDate", SqlAdapter.DateText(DueDate)),
                     KV("TaxDate", SqlAdapter.DateText(TaxDate)), KV("VatDate", SqlAdapter.DateText(VatDate)),
-                    KV("CardCode", typ == "A" ? CardCode : CardCode), KV("CardName", CardName), KV("Address", Address), KV("DocCurr", cur),
+                    KV("CardCode", CardCode), KV("CardName", CardName), KV("Address", Address), KV("DocCurr", cur),
                     KV("CashAcct", CashAccount), KV("CashSum", CashSum), KV("TrsfrAcct", TransferAccount), KV("TrsfrSum", TransferSum),
                     KV("TrsfrDate", TransferSum != 0 ? SqlAdapter.DateText(TransferDate) : null), KV("TrsfrRef", TransferReference),
                     KV("DocTotal", total), KV("Ref1", Reference1 != "" ? Reference1 : num.ToString()), KV("Ref2", Reference2),
@@ -227,7 +201,7 @@ namespace SAPbobsCOM
                     KV("DocTime", DateTime.Now.Hour * 100 + DateTime.Now.Minute),
                 };
                 cols.AddRange(udf.Values(false));
-                Insert(H, cols);
+                c.Insert(H, cols);
                 int n = 0;
                 foreach (var x in invs)
                 {
@@ -239,7 +213,7 @@ namespace SAPbobsCOM
                     if (S(d.Rows[0][3]) == "Y") throw new BoError(-5002, "Document " + dt + " " + x.DocEntry + " is cancelled");
                     double open = R2(SqlAdapter.ToDouble(d.Rows[0][0]) - SqlAdapter.ToDouble(d.Rows[0][1]));
                     if (x.Sum - open > 0.005) throw new BoError(-5002, "Amount applied (" + x.Sum + ") exceeds the open amount (" + open + ") of " + dt + " " + x.DocEntry);
-                    Insert(P + "2", new List<KeyValuePair<string, object>> { KV("DocNum", entry), KV("InvoiceId", n++), KV("DocEntry", x.DocEntry), KV("InvType", t.ToString()), KV("SumApplied", x.Sum), KV("DocLine", 0), KV("ObjType", obj.ToString()) });
+                    c.Insert(P + "2", new List<KeyValuePair<string, object>> { KV("DocNum", entry), KV("InvoiceId", n++), KV("DocEntry", x.DocEntry), KV("InvType", t.ToString()), KV("SumApplied", x.Sum), KV("DocLine", 0), KV("ObjType", obj.ToString()) });
                     c.Q("UPDATE " + dt + " SET PaidToDate=PaidToDate+@p0 WHERE DocEntry=@p1", x.Sum, x.DocEntry);
                     if (t == 13 || t == 14 || t == 203)
                         c.Q("UPDATE " + dt + " SET DocStatus='C' WHERE DocEntry=@p0 AND PaidToDate>=DocTotal-0.005", x.DocEntry);
@@ -247,9 +221,8 @@ namespace SAPbobsCOM
                 n = 0;
                 foreach (var a in accs)
                 {
-                    double rate = a.Vat == "" ? 0 : SqlAdapter.ToDouble(c.Scalar("SELECT Rate FROM OVTG WHERE Code=@p0", a.Vat));
-                    double vat = Vat(a);
-                    Insert(P + "4", new List<KeyValuePair<string, object>> { KV("DocNum", entry), KV("LineId", n++), KV("AcctCode", a.Acct), KV("SumApplied", a.Sum), KV("Descrip", a.Descr), KV("VatGroup", a.Vat), KV("VatPrcnt", rate), KV("VatAmnt", vat), KV("OcrCode", a.Ocr), KV("Project", a.Prj) });
+                    double rate = c.VatRate(a.Vat), vat = Vat(a);
+                    c.Insert(P + "4", new List<KeyValuePair<string, object>> { KV("DocNum", entry), KV("LineId", n++), KV("AcctCode", a.Acct), KV("SumApplied", a.Sum), KV("Descrip", a.Descr), KV("VatGroup", a.Vat), KV("VatPrcnt", rate), KV("VatAmnt", vat), KV("OcrCode", a.Ocr), KV("Project", a.Prj) });
                 }
                 c.SetNewKey(entry);
                 DocEntry = entry; DocNum = num;
@@ -261,7 +234,7 @@ namespace SAPbobsCOM
         {
             var h = c.Q("SELECT * FROM " + H + " WHERE DocEntry=@p0", DocEntry);
             if (h.Rows.Count == 0) { c.SetError(-2028, "No matching records found"); return false; }
-            Func<string, object> g = n => { int i = h.Names.FindIndex(x => string.Equals(x, n, StringComparison.OrdinalIgnoreCase)); return i < 0 ? null : h.Rows[0][i]; };
+            Func<string, object> g = n => Row.Get(h, 0, n);
             this.DocEntry = DocEntry; DocNum = (int)SqlAdapter.ToDouble(g("DocNum")); Series = (int)SqlAdapter.ToDouble(g("Series"));
             string t = S(g("DocType")); DocType = t == "A" ? BoRcptTypes.rAccount : t == "S" ? BoRcptTypes.rSupplier : BoRcptTypes.rCustomer;
             CardCode = S(g("CardCode")); CardName = S(g("CardName")); Address = S(g("Address")); DocCurrency = S(g("DocCurr"));
@@ -273,14 +246,12 @@ namespace SAPbobsCOM
             ApplyVAT = S(g("ApplyVAT")) == "Y" ? BoYesNoEnum.tYES : BoYesNoEnum.tNO; BPLID = (int)SqlAdapter.ToDouble(g("BPLId"));
             Cancelled = S(g("Canceled")) == "Y" ? BoYesNoEnum.tYES : BoYesNoEnum.tNO;
             udf = new UserFieldsObj(c, H); udf.Load(h, 0);
-            inv = new PayInvoicesObj(); inv.L.Clear();
-            foreach (var r in c.Q("SELECT DocEntry, InvType, SumApplied FROM " + P + "2 WHERE DocNum=@p0 ORDER BY InvoiceId", DocEntry).Rows)
-                inv.L.Add(new PayInv { DocEntry = (int)SqlAdapter.ToDouble(r[0]), Type = (BoRcptInvTypes)(int)SqlAdapter.ToDouble(r[1]), Sum = SqlAdapter.ToDouble(r[2]) });
-            if (inv.L.Count == 0) inv.L.Add(new PayInv());
-            acc = new PayAccountsObj(); acc.L.Clear();
-            foreach (var r in c.Q("SELECT AcctCode, SumApplied, Descrip, VatGroup, OcrCode, Project FROM " + P + "4 WHERE DocNum=@p0 ORDER BY LineId", DocEntry).Rows)
-                acc.L.Add(new PayAcc { Acct = S(r[0]), Sum = SqlAdapter.ToDouble(r[1]), Descr = S(r[2]), Vat = S(r[3]), Ocr = S(r[4]), Prj = S(r[5]) });
-            if (acc.L.Count == 0) acc.L.Add(new PayAcc());
+            inv = new PayInvoicesObj();
+            inv.Reset(c.Q("SELECT DocEntry, InvType, SumApplied FROM " + P + "2 WHERE DocNum=@p0 ORDER BY InvoiceId", DocEntry).Rows
+                .Select(r => new PayInv { DocEntry = (int)SqlAdapter.ToDouble(r[0]), Type = (BoRcptInvTypes)(int)SqlAdapter.ToDouble(r[1]), Sum = SqlAdapter.ToDouble(r[2]) }));
+            acc = new PayAccountsObj();
+            acc.Reset(c.Q("SELECT AcctCode, SumApplied, Descrip, VatGroup, OcrCode, Project FROM " + P + "4 WHERE DocNum=@p0 ORDER BY LineId", DocEntry).Rows
+                .Select(r => new PayAcc { Acct = S(r[0]), Sum = SqlAdapter.ToDouble(r[1]), Descr = S(r[2]), Vat = S(r[3]), Ocr = S(r[4]), Prj = S(r[5]) }));
             loaded = true;
             return true;
         }
@@ -299,22 +270,5 @@ namespace SAPbobsCOM
             });
         }
 
-        public int Cancel()
-        {
-            if (!loaded) return c.SetError(-5002, "No payment is loaded; use GetByKey first");
-            if (Cancelled == BoYesNoEnum.tYES) return c.SetError(-5002, "Payment is already cancelled");
-            int rc = c.Atomic(() =>
-            {
-                foreach (var x in inv.L.Where(i => i.DocEntry > 0))
-                {
-                    string dt = DocumentsObj.Tables[(int)x.Type][0];
-                    c.Q("UPDATE " + dt + " SET PaidToDate=PaidToDate-@p0, DocStatus=CASE WHEN CANCELED='N' THEN 'O' ELSE DocStatus END WHERE DocEntry=@p1", x.Sum, x.DocEntry);
-                }
-                c.Q("UPDATE " + H + " SET Canceled='Y' WHERE DocEntry=@p0", DocEntry);
-                return 0;
-            });
-            if (rc == 0) Cancelled = BoYesNoEnum.tYES;
-            return rc;
-        }
     }
 }

@@ -9,10 +9,8 @@ namespace SAPbobsCOM
     public interface Field
     {
         string Name { get; }
-        string Description { get; }
         object Value { get; set; }
         BoFieldTypes Type { get; }
-        int Size { get; }
     }
 
     public interface Fields
@@ -28,23 +26,16 @@ namespace SAPbobsCOM
 
     public interface Recordset
     {
-        int RecordCount { get; }
         bool EoF { get; }
-        bool BoF { get; }
         Fields Fields { get; }
         void DoQuery(string QueryStr);
-        void MoveFirst();
         void MoveNext();
-        void MovePrevious();
-        void MoveLast();
     }
 
     internal class FieldObj : Field
     {
         public string Name { get; set; }
-        public string Description { get { return Name; } }
         public BoFieldTypes Type { get; set; }
-        public int Size { get; set; }
         public Func<object> Getter;
         public object Stored;
         public bool Changed;
@@ -115,9 +106,8 @@ namespace SAPbobsCOM
 
         public RecordsetObj(Company company) { c = company; }
 
-        public int RecordCount { get { return r == null ? 0 : r.Rows.Count; } }
+        int RecordCount { get { return r == null ? 0 : r.Rows.Count; } }
         public bool EoF { get { return RecordCount == 0 || pos >= RecordCount; } }
-        public bool BoF { get { return RecordCount == 0 || pos < 0; } }
         public Fields Fields { get { return fields; } }
 
         public void DoQuery(string QueryStr)
@@ -139,16 +129,13 @@ namespace SAPbobsCOM
                 var t = FieldObj.TypeOf(r.DeclTypes[i], sample);
                 fields.List.Add(new FieldObj
                 {
-                    Name = r.Names[i], Type = t, Size = t == BoFieldTypes.db_Alpha ? 254 : 11,
+                    Name = r.Names[i], Type = t,
                     Getter = () => FieldObj.Typed(pos >= 0 && pos < r.Rows.Count ? r.Rows[pos][k] : null, t)
                 });
             }
         }
 
-        public void MoveFirst() { pos = 0; }
         public void MoveNext() { if (pos < RecordCount) pos++; }
-        public void MovePrevious() { if (pos >= 0) pos--; }
-        public void MoveLast() { pos = RecordCount - 1; }
     }
 
     /// <summary>U_ columns of one table row as the host's UserFields.</summary>
@@ -165,7 +152,7 @@ namespace SAPbobsCOM
                 string name = Convert.ToString(row[1]);
                 if (!name.StartsWith("U_", StringComparison.Ordinal)) continue;
                 var t = FieldObj.TypeOf(Convert.ToString(row[2]), null);
-                f.List.Add(new FieldObj { Name = name, Type = t, Stored = FieldObj.Typed(null, t), Size = 254 });
+                f.List.Add(new FieldObj { Name = name, Type = t, Stored = FieldObj.Typed(null, t) });
             }
         }
 

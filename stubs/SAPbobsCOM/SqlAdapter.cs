@@ -34,7 +34,7 @@ namespace SAPbobsCOM
         }
 
         static readonly string[] Hints = { "NOLOCK", "TABLOCKX", "TABLOCK", "ROWLOCK", "UPDLOCK", "HOLDLOCK", "READPAST", "READUNCOMMITTED", "PAGLOCK", "XLOCK" };
-        static readonly string[] StringFuncs = { "TCONVERTS", "TLEFT", "TRIGHT", "SUBSTR", "LTRIM", "RTRIM", "UPPER", "LOWER", "REPLACE", "TSPACE", "TREPLICATE", "CHAR", "NCHAR", "TRIM" };
+        static readonly string[] StringFuncs = { "TCONVERTS", "TLEFT", "TRIGHT", "SUBSTR", "LTRIM", "RTRIM", "UPPER", "LOWER", "REPLACE", "CHAR", "NCHAR", "TRIM" };
         static readonly string[] ChainBreak = { ",", "(", "=", "<", ">", "<=", ">=", "<>", "!=", "AND", "OR", "NOT", "WHEN", "THEN", "ELSE", "END", "CASE", "SELECT", "FROM", "WHERE", "AS", "ON", "SET", "BY", "IN", "LIKE", "IS", "VALUES", "BETWEEN", "HAVING", "JOIN", "UNION" };
 
         // ---------- lexer ----------
@@ -136,11 +136,8 @@ namespace SAPbobsCOM
                     case "SUBSTRING": t[i] = new Tok(K.Word, "SUBSTR"); break;
                     case "LEFT": t[i] = new Tok(K.Word, "TLEFT"); break;
                     case "RIGHT": t[i] = new Tok(K.Word, "TRIGHT"); break;
-                    case "SPACE": t[i] = new Tok(K.Word, "TSPACE"); break;
-                    case "REPLICATE": t[i] = new Tok(K.Word, "TREPLICATE"); break;
-                    case "CHARINDEX": t[i] = new Tok(K.Word, "TCHARINDEX"); break;
-                    case "DATEADD": case "DATEDIFF": case "DATEPART":
-                        t[i] = new Tok(K.Word, "T" + w);
+                    case "DATEDIFF":
+                        t[i] = new Tok(K.Word, "TDATEDIFF");
                         if (i + 2 < t.Count && t[i + 2].Kind == K.Word) t[i + 2] = new Tok(K.Str, t[i + 2].Text.ToLowerInvariant());
                         break;
                     case "CONVERT":
@@ -484,42 +481,6 @@ namespace SAPbobsCOM
         }
     }
 
-    [SqliteFunction(Name = "TSPACE", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal class FnSpace : SqliteFunction
-    {
-        public override object Invoke(object[] a) { return new string(' ', Math.Max(0, (int)SqlAdapter.ToDouble(a[0]))); }
-    }
-
-    [SqliteFunction(Name = "TREPLICATE", Arguments = 2, FuncType = FunctionType.Scalar)]
-    internal class FnReplicate : SqliteFunction
-    {
-        public override object Invoke(object[] a) { return string.Concat(Enumerable.Repeat(FnConvert.Text(a[0]), Math.Max(0, (int)SqlAdapter.ToDouble(a[1])))); }
-    }
-
-    [SqliteFunction(Name = "TCHARINDEX", Arguments = -1, FuncType = FunctionType.Scalar)]
-    internal class FnCharIndex : SqliteFunction
-    {
-        public override object Invoke(object[] a)
-        {
-            string f = FnConvert.Text(a[0]), s = FnConvert.Text(a[1]);
-            int st = a.Length > 2 ? Math.Max(1, (int)SqlAdapter.ToDouble(a[2])) : 1;
-            if (st > s.Length) return 0L;
-            return (long)(s.IndexOf(f, st - 1, StringComparison.OrdinalIgnoreCase) + 1);
-        }
-    }
-
-    [SqliteFunction(Name = "FLOOR", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal class FnFloor : SqliteFunction
-    {
-        public override object Invoke(object[] a) { return a[0] == null || a[0] is DBNull ? null : (object)Math.Floor(SqlAdapter.ToDouble(a[0])); }
-    }
-
-    [SqliteFunction(Name = "CEILING", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal class FnCeiling : SqliteFunction
-    {
-        public override object Invoke(object[] a) { return a[0] == null || a[0] is DBNull ? null : (object)Math.Ceiling(SqlAdapter.ToDouble(a[0])); }
-    }
-
     [SqliteFunction(Name = "OBJECT_ID", Arguments = -1, FuncType = FunctionType.Scalar)]
     internal class FnObjectId : SqliteFunction
     {
@@ -532,45 +493,6 @@ namespace SAPbobsCOM
         public override object Invoke(object[] a) { return null; }
     }
 
-    [SqliteFunction(Name = "YEAR", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal class FnYear : SqliteFunction
-    {
-        public override object Invoke(object[] a) { var d = SqlAdapter.ParseDate(a[0]); return d == null ? null : (object)(long)d.Value.Year; }
-    }
-
-    [SqliteFunction(Name = "MONTH", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal class FnMonth : SqliteFunction
-    {
-        public override object Invoke(object[] a) { var d = SqlAdapter.ParseDate(a[0]); return d == null ? null : (object)(long)d.Value.Month; }
-    }
-
-    [SqliteFunction(Name = "DAY", Arguments = 1, FuncType = FunctionType.Scalar)]
-    internal class FnDay : SqliteFunction
-    {
-        public override object Invoke(object[] a) { var d = SqlAdapter.ParseDate(a[0]); return d == null ? null : (object)(long)d.Value.Day; }
-    }
-
-    [SqliteFunction(Name = "TDATEADD", Arguments = 3, FuncType = FunctionType.Scalar)]
-    internal class FnDateAdd : SqliteFunction
-    {
-        public override object Invoke(object[] a)
-        {
-            var d = SqlAdapter.ParseDate(a[2]); if (d == null) return null;
-            int n = (int)SqlAdapter.ToDouble(a[1]); var x = d.Value;
-            switch (Convert.ToString(a[0]))
-            {
-                case "year": case "yy": case "yyyy": x = x.AddYears(n); break;
-                case "month": case "mm": case "m": x = x.AddMonths(n); break;
-                case "week": case "wk": case "ww": x = x.AddDays(7 * n); break;
-                case "hour": case "hh": x = x.AddHours(n); break;
-                case "minute": case "mi": case "n": x = x.AddMinutes(n); break;
-                case "second": case "ss": case "s": x = x.AddSeconds(n); break;
-                default: x = x.AddDays(n); break;
-            }
-            return SqlAdapter.DateTimeText(x);
-        }
-    }
-
     [SqliteFunction(Name = "TDATEDIFF", Arguments = 3, FuncType = FunctionType.Scalar)]
     internal class FnDateDiff : SqliteFunction
     {
@@ -578,35 +500,7 @@ namespace SAPbobsCOM
         {
             var d1 = SqlAdapter.ParseDate(a[1]); var d2 = SqlAdapter.ParseDate(a[2]);
             if (d1 == null || d2 == null) return null;
-            DateTime x = d1.Value, y = d2.Value;
-            switch (Convert.ToString(a[0]))
-            {
-                case "year": case "yy": case "yyyy": return (long)(y.Year - x.Year);
-                case "month": case "mm": case "m": return (long)((y.Year - x.Year) * 12 + y.Month - x.Month);
-                case "hour": case "hh": return (long)(y.Date - x.Date).TotalHours + y.Hour - x.Hour;
-                case "minute": case "mi": case "n": return (long)Math.Floor((new DateTime(y.Year, y.Month, y.Day, y.Hour, y.Minute, 0) - new DateTime(x.Year, x.Month, x.Day, x.Hour, x.Minute, 0)).TotalMinutes);
-                case "second": case "ss": case "s": return (long)Math.Floor((y - x).TotalSeconds);
-                default: return (long)(y.Date - x.Date).TotalDays;
-            }
-        }
-    }
-
-    [SqliteFunction(Name = "TDATEPART", Arguments = 2, FuncType = FunctionType.Scalar)]
-    internal class FnDatePart : SqliteFunction
-    {
-        public override object Invoke(object[] a)
-        {
-            var d = SqlAdapter.ParseDate(a[1]); if (d == null) return null; var x = d.Value;
-            switch (Convert.ToString(a[0]))
-            {
-                case "year": case "yy": case "yyyy": return (long)x.Year;
-                case "month": case "mm": case "m": return (long)x.Month;
-                case "hour": case "hh": return (long)x.Hour;
-                case "minute": case "mi": case "n": return (long)x.Minute;
-                case "second": case "ss": case "s": return (long)x.Second;
-                case "weekday": case "dw": return (long)x.DayOfWeek + 1;
-                default: return (long)x.Day;
-            }
+            return (long)(d2.Value.Date - d1.Value.Date).TotalDays;   // the add-on counts days only
         }
     }
 
@@ -633,20 +527,8 @@ namespace SAPbobsCOM
             {
                 string s;
                 var d = (v is string && style >= 0) ? SqlAdapter.ParseDate(v) : null;
-                if (d != null)
-                {
-                    switch (style)
-                    {
-                        case 112: s = d.Value.ToString("yyyyMMdd", SqlAdapter.Inv); break;
-                        case 104: s = d.Value.ToString("dd.MM.yyyy", SqlAdapter.Inv); break;
-                        case 103: s = d.Value.ToString("dd/MM/yyyy", SqlAdapter.Inv); break;
-                        case 101: s = d.Value.ToString("MM/dd/yyyy", SqlAdapter.Inv); break;
-                        case 102: s = d.Value.ToString("yyyy.MM.dd", SqlAdapter.Inv); break;
-                        case 108: case 8: s = d.Value.ToString("HH:mm:ss", SqlAdapter.Inv); break;
-                        case 23: s = d.Value.ToString("yyyy-MM-dd", SqlAdapter.Inv); break;
-                        default: s = SqlAdapter.DateTimeText(d.Value); break;
-                    }
-                }
+                // the add-on's only style is 112 (yyyyMMdd)
+                if (d != null) s = style == 112 ? d.Value.ToString("yyyyMMdd", SqlAdapter.Inv) : SqlAdapter.DateTimeText(d.Value);
                 else s = Text(v);
                 int p = type.IndexOf('('); int len;
                 if (p > 0 && int.TryParse(type.Substring(p + 1).TrimEnd(')'), out len) && s.Length > len) s = s.Substring(0, len);
@@ -655,9 +537,7 @@ namespace SAPbobsCOM
             }
             if (baseType == "DATE" || baseType.Contains("DATETIME"))
             {
-                DateTime? d = null;
-                if (style == 104 || style == 103) { DateTime x; if (DateTime.TryParseExact(Text(v).Trim(), new[] { "dd.MM.yyyy", "d.M.yyyy", "dd/MM/yyyy" }, SqlAdapter.Inv, DateTimeStyles.None, out x)) d = x; }
-                if (d == null) d = SqlAdapter.ParseDate(v);
+                DateTime? d = SqlAdapter.ParseDate(v);
                 if (d == null) return null;
                 return baseType == "DATE" ? SqlAdapter.DateText(d.Value) : SqlAdapter.DateTimeText(d.Value);
             }

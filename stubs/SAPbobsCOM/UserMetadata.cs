@@ -12,7 +12,6 @@ namespace SAPbobsCOM
         string TableDescription { get; set; }
         BoUTBTableType TableType { get; set; }
         int Add();
-        bool GetByKey(string TableName);
     }
 
     public interface UserFieldsMD
@@ -25,10 +24,7 @@ namespace SAPbobsCOM
         int EditSize { get; set; }
         int Size { get; set; }
         string DefaultValue { get; set; }
-        BoYesNoEnum Mandatory { get; set; }
-        string LinkedTable { get; set; }
         ValidValuesMD ValidValues { get; }
-        int FieldID { get; }
         int Add();
         int Update();
         bool GetByKey(string TableName, int FieldID);
@@ -65,26 +61,13 @@ namespace SAPbobsCOM
                 return 0;
             });
         }
-
-        public bool GetByKey(string TableName)
-        {
-            var r = c.Q("SELECT TableName, Descr, ObjectType FROM OUTB WHERE TableName=@p0", (TableName ?? "").TrimStart('@'));
-            if (r.Rows.Count == 0) { c.SetError(-2028, "No matching records found"); return false; }
-            this.TableName = Convert.ToString(r.Rows[0][0]); TableDescription = Convert.ToString(r.Rows[0][1]);
-            TableType = (BoUTBTableType)(int)SqlAdapter.ToDouble(r.Rows[0][2]);
-            return true;
-        }
     }
 
-    internal class ValidValuesMDObj : ValidValuesMD
+    internal class ValidValuesMDObj : Lines<string[]>, ValidValuesMD
     {
-        internal readonly List<string[]> L = new List<string[]> { new[] { "", "" } };
-        int cur;
-        public int Count { get { return L.Count; } }
-        public string Value { get { return L[cur][0]; } set { L[cur][0] = value ?? ""; } }
-        public string Description { get { return L[cur][1]; } set { L[cur][1] = value ?? ""; } }
-        public void Add() { L.Add(new[] { "", "" }); cur = L.Count - 1; }
-        public void SetCurrentLine(int LineNum) { if (LineNum < 0 || LineNum >= L.Count) throw new COMException("Invalid row", -1); cur = LineNum; }
+        public ValidValuesMDObj() : base(() => new[] { "", "" }, true) { }
+        public string Value { get { return C[0]; } set { C[0] = value ?? ""; } }
+        public string Description { get { return C[1]; } set { C[1] = value ?? ""; } }
     }
 
     internal class UserFieldsMDObj : UserFieldsMD
@@ -94,8 +77,8 @@ namespace SAPbobsCOM
 
         public UserFieldsMDObj(Company company)
         {
-            c = company; TableName = ""; Name = ""; Description = ""; DefaultValue = ""; LinkedTable = "";
-            Type = BoFieldTypes.db_Alpha; SubType = BoFldSubTypes.st_None; Mandatory = BoYesNoEnum.tNO; FieldID = -1;
+            c = company; TableName = ""; Name = ""; Description = ""; DefaultValue = "";
+            Type = BoFieldTypes.db_Alpha; SubType = BoFldSubTypes.st_None; FieldID = -1;
         }
 
         public string TableName { get; set; }
@@ -106,10 +89,8 @@ namespace SAPbobsCOM
         public int EditSize { get; set; }
         public int Size { get { return EditSize; } set { EditSize = value; } }
         public string DefaultValue { get; set; }
-        public BoYesNoEnum Mandatory { get; set; }
-        public string LinkedTable { get; set; }
         public ValidValuesMD ValidValues { get { return vv; } }
-        public int FieldID { get; private set; }
+        int FieldID;
 
         static readonly string[] TypeIds = { "A", "M", "N", "D", "B" };
 
@@ -151,7 +132,7 @@ namespace SAPbobsCOM
                 int id = (int)SqlAdapter.ToDouble(c.Scalar("SELECT IFNULL(MAX(FieldID),-1)+1 FROM CUFD WHERE TableID=@p0", physical));
                 string sub = SubType == BoFldSubTypes.st_None ? "" : ((char)(int)SubType).ToString();
                 c.Q("INSERT INTO CUFD ([TableID], [FieldID], [AliasID], [Descr], [TypeID], [EditType], [SizeID], [EditSize], [Dflt], [NotNull], [RTable]) VALUES (@p0,@p1,@p2,@p3,@p4,@p5,@p6,@p7,@p8,@p9,@p10)",
-                    physical, id, n, Description ?? "", TypeIds[(int)Type], sub, EditSize, EditSize, dflt == "" ? null : dflt, Mandatory == BoYesNoEnum.tYES ? "Y" : "N", LinkedTable ?? "");
+                    physical, id, n, Description ?? "", TypeIds[(int)Type], sub, EditSize, EditSize, dflt == "" ? null : dflt, "N", "");
                 int k = 0;
                 foreach (var v in vv.L.Where(x => x[0] != ""))
                     c.Q("INSERT INTO UFD1 (TableID, FieldID, IndexID, FldValue, Descr) VALUES (@p0,@p1,@p2,@p3,@p4)", physical, id, k++, v[0], v[1]);
@@ -178,18 +159,15 @@ namespace SAPbobsCOM
 
         public bool GetByKey(string TableName, int FieldID)
         {
-            var r = c.Q("SELECT [TableID], [FieldID], [AliasID], [Descr], [TypeID], [EditType], [EditSize], [Dflt], [NotNull], [RTable] FROM CUFD WHERE TableID=@p0 AND FieldID=@p1", TableName, FieldID);
+            var r = c.Q("SELECT [TableID], [FieldID], [AliasID], [Descr], [TypeID], [EditType], [EditSize], [Dflt] FROM CUFD WHERE TableID=@p0 AND FieldID=@p1", TableName, FieldID);
             if (r.Rows.Count == 0) { c.SetError(-2028, "No matching records found"); return false; }
             var x = r.Rows[0];
             this.TableName = Convert.ToString(x[0]); this.FieldID = FieldID; Name = Convert.ToString(x[2]); Description = Convert.ToString(x[3]);
             Type = (BoFieldTypes)Math.Max(0, Array.IndexOf(TypeIds, Convert.ToString(x[4])));
             string sub = Convert.ToString(x[5] ?? ""); SubType = sub == "" ? BoFldSubTypes.st_None : (BoFldSubTypes)sub[0];
-            EditSize = (int)SqlAdapter.ToDouble(x[6]); DefaultValue = Convert.ToString(x[7] ?? ""); Mandatory = Convert.ToString(x[8]) == "Y" ? BoYesNoEnum.tYES : BoYesNoEnum.tNO;
-            LinkedTable = Convert.ToString(x[9] ?? "");
-            vv = new ValidValuesMDObj(); vv.L.Clear();
-            foreach (var v in c.Q("SELECT FldValue, Descr FROM UFD1 WHERE TableID=@p0 AND FieldID=@p1 ORDER BY IndexID", TableName, FieldID).Rows)
-                vv.L.Add(new[] { Convert.ToString(v[0]), Convert.ToString(v[1]) });
-            if (vv.L.Count == 0) vv.L.Add(new[] { "", "" });
+            EditSize = (int)SqlAdapter.ToDouble(x[6]); DefaultValue = Convert.ToString(x[7] ?? "");
+            vv = new ValidValuesMDObj();
+            vv.Reset(c.Q("SELECT FldValue, Descr FROM UFD1 WHERE TableID=@p0 AND FieldID=@p1 ORDER BY IndexID", TableName, FieldID).Rows.Select(v => new[] { Convert.ToString(v[0]), Convert.ToString(v[1]) }));
             return true;
         }
     }
