@@ -34,7 +34,6 @@ namespace CALLAZA.Base.AddOn
         {
             CALLAZA_p_AddOnName = sAddOnName;
             CALLAZA_p_AddOnPrefix = sAddOnPrefix;
-            CALLAZA_p_ConnectMode = sConnectMode;
             CALLAZA_p_AddOnCode = sAddOnCode;
             CALLAZA_p_PrefixNamespace = "CALLAZA_";
             CALLAZA_p_PrefixNamespace2 = sPrefixNamespace2;
@@ -47,10 +46,8 @@ namespace CALLAZA.Base.AddOn
             CALLAZA_p_MenuDirectoryPath = CALLAZA_m_Dir(sApplicationStartUpPath, sMenuDirectory);
             CALLAZA_p_CodeListDirectoryPath = CALLAZA_m_Dir(sApplicationStartUpPath, sCodeListDirectory);
             CALLAZA_p_CodeListUdfDirectoryPath = CALLAZA_p_CodeListDirectoryPath;
-            CALLAZA_p_HelpDirectoryPath = CALLAZA_m_Dir(sApplicationStartUpPath, sHelpDirectory);
             CALLAZA_p_MessagesDirectoryPath = CALLAZA_m_Dir(sApplicationStartUpPath, sMessagesDirectory);
             CALLAZA_p_ReportsDirectoryPath = CALLAZA_m_Dir(sApplicationStartUpPath, sReportsDirectory);
-            CALLAZA_p_RptDirectoryPath = CALLAZA_m_Dir(sApplicationStartUpPath, sRptDirectory);
             CALLAZA_p_SchemaDirectoryPath = CALLAZA_m_Dir(sApplicationStartUpPath, sSchemaDirectory);
             CALLAZA_p_SqlSourceDirectoryPath = CALLAZA_m_Dir(sApplicationStartUpPath, sSqlSourceDirectory);
             CALLAZA_p_ImagesDirectoryPath = CALLAZA_m_Dir(sApplicationStartUpPath, sImagesDirectory);
@@ -80,7 +77,6 @@ namespace CALLAZA.Base.AddOn
         public string CALLAZA_p_AddOnName { get; private set; }
         public string CALLAZA_p_AddOnPrefix { get; private set; }
         public string CALLAZA_p_AddOnCode { get; private set; }
-        public string CALLAZA_p_ConnectMode { get; private set; }
         public string CALLAZA_p_AddOnOwner { get; set; }
         public string CALLAZA_p_AddOnVersion { get; set; }
         public bool CALLAZA_p_AddonVersionChanged { get; set; }
@@ -98,10 +94,8 @@ namespace CALLAZA.Base.AddOn
         public string CALLAZA_p_MenuDirectoryPath { get; private set; }
         public string CALLAZA_p_CodeListDirectoryPath { get; private set; }
         public string CALLAZA_p_CodeListUdfDirectoryPath { get; private set; }
-        public string CALLAZA_p_HelpDirectoryPath { get; private set; }
         public string CALLAZA_p_MessagesDirectoryPath { get; private set; }
         public string CALLAZA_p_ReportsDirectoryPath { get; private set; }
-        public string CALLAZA_p_RptDirectoryPath { get; private set; }
         public string CALLAZA_p_SchemaDirectoryPath { get; private set; }
         public string CALLAZA_p_SqlSourceDirectoryPath { get; private set; }
         public string CALLAZA_p_ImagesDirectoryPath { get; private set; }
@@ -148,8 +142,6 @@ namespace CALLAZA.Base.AddOn
         public Hashtable CALLAZA_p_SubModuls { get; set; }
         public DataRow CALLAZA_p_Nast { get; set; }
         public string CALLAZA_p_Message { get; set; }
-        public string CALLAZA_p_MessageYes_Base { get { return CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness("CALLAZA_AddOn", "CALLAZA_MessageYes"); } }
-        public string CALLAZA_p_MessageNo_Base { get { return CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness("CALLAZA_AddOn", "CALLAZA_MessageNo"); } }
         public bool CALLAZA_p_LogMsg { get; set; }
         public string CALLAZA_p_LogMsgFile { get; set; }
         public StreamWriter CALLAZA_p_LogDEBUGDF { get; set; }
@@ -252,37 +244,29 @@ namespace CALLAZA.Base.AddOn
         // File choice through the host's prompt; a relative answer is taken from sPromptDir; "" = cancelled.
         public string CALLAZA_m_OpenFileDialog(string sPromptDir, string sTitle, string sExtension)
         {
-            string s = callaza_i_sboApp.PromptLine((string.IsNullOrEmpty(sTitle) ? "File" : sTitle) + " (*." + sExtension + ") [" + sPromptDir + "]");
-            s = (s ?? "").Trim();
-            return s == "" || Path.IsPathRooted(s) ? s : Path.Combine(sPromptDir ?? "", s);
+            return CALLAZA_m_AskPath((string.IsNullOrEmpty(sTitle) ? "File" : sTitle) + " (*." + sExtension + ")", sPromptDir);
         }
 
         public string CALLAZA_m_FolderBrowserDialog(Environment.SpecialFolder specialFolder, string sTitle)
         {
-            string sRoot = Environment.GetFolderPath(specialFolder);
-            string s = callaza_i_sboApp.PromptLine((string.IsNullOrEmpty(sTitle) ? "Folder" : sTitle) + " [" + sRoot + "]");
+            return CALLAZA_m_AskPath(string.IsNullOrEmpty(sTitle) ? "Folder" : sTitle, Environment.GetFolderPath(specialFolder));
+        }
+
+        // Prints "PROMPT: title [root]" and reads the answer; a relative answer is taken from root; "" = cancelled.
+        internal static string CALLAZA_m_AskPath(string sTitle, string sRoot)
+        {
+            Application app = CALLAZA_p_CurrentSboApplication;
+            string s = app == null ? null : app.PromptLine(sTitle + (string.IsNullOrEmpty(sRoot) ? "" : " [" + sRoot + "]"));
             s = (s ?? "").Trim();
-            return s == "" || Path.IsPathRooted(s) ? s : Path.Combine(sRoot, s);
+            return s == "" || Path.IsPathRooted(s) || string.IsNullOrEmpty(sRoot) ? s : Path.Combine(sRoot, s);
         }
         #endregion
 
         #region helpers
         public void CALLAZA_m_SetCultureInfoUS() { Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US"); }
 
-        // Accepts "1234.5", "1234,5", "1 234,50"; empty or invalid -> 0.
-        public decimal CALLAZA_m_ParseDecimal(string s)
-        {
-            s = (s ?? "").Trim().Replace(" ", "").Replace("\u00A0", "");
-            if (s.IndexOf(',') >= 0) s = s.IndexOf('.') >= 0 ? s.Replace(",", "") : s.Replace(',', '.');
-            decimal d;
-            return decimal.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out d) ? d : 0;
-        }
-
-        public int CALLAZA_m_ParseInt(string s)
-        {
-            decimal d = CALLAZA_m_ParseDecimal(s);
-            return d > int.MaxValue || d < int.MinValue ? 0 : (int)d;
-        }
+        public decimal CALLAZA_m_ParseDecimal(string s) { return Bussiness.CALLAZA_Bussiness.ParseDecimal(s); }
+        public int CALLAZA_m_ParseInt(string s) { return Bussiness.CALLAZA_Bussiness.ParseInt(s); }
 
         public string CALLAZA_m_GetClientNameEV() { return Environment.GetEnvironmentVariable("CLIENTNAME") ?? ""; }
 

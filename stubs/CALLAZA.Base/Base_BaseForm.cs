@@ -1,7 +1,6 @@
 // Replacement of the maker's framework (CALLAZA.Base): hidden WinForms form that owns a folder dialog; the dialog asks
 // through the host's prompt (no desktop dialog is shown).
 using System;
-using System.IO;
 using System.Windows.Forms;
 
 namespace CALLAZA.Base.BaseForm
@@ -30,11 +29,9 @@ namespace CALLAZA.Base.BaseForm
 
         public DialogResult ShowDialog()
         {
-            SAPbouiCOM.Application app = CALLAZA.Base.AddOn.CALLAZA_AddOn.CALLAZA_p_CurrentSboApplication;
-            string s = app == null ? null : app.PromptLine((Description == "" ? "Folder" : Description) + (SelectedPath == "" ? "" : " [" + SelectedPath + "]"));
-            s = (s ?? "").Trim();
+            string s = CALLAZA.Base.AddOn.CALLAZA_AddOn.CALLAZA_m_AskPath(Description == "" ? "Folder" : Description, SelectedPath);
             if (s == "") return DialogResult.Cancel;
-            SelectedPath = Path.IsPathRooted(s) || SelectedPath == "" ? s : Path.Combine(SelectedPath, s);
+            SelectedPath = s;
             return DialogResult.OK;
         }
 

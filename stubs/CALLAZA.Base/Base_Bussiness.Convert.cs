@@ -18,7 +18,7 @@ namespace CALLAZA.Base.Bussiness
         {
             if (callaza_i_sDecSep != null && ReferenceEquals(callaza_i_FormatCompany, CALLAZA_p_SboCompany)) return;
             callaza_i_FormatCompany = CALLAZA_p_SboCompany;
-            callaza_i_sDecSep = AdminValue("DecimalSeparator", ",");
+            callaza_i_sDecSep = AdminValue("DecimalSeparator", ".");
             string sep = AdminValue("DateSeparator", ".");
             string[] templates = { "dd{0}MM{0}yy", "dd{0}MM{0}yyyy", "MM{0}dd{0}yy", "MM{0}dd{0}yyyy", "yyyy{0}MM{0}dd", "dd MMMM yyyy", "yy{0}MM{0}dd" };
             int t;
@@ -50,7 +50,9 @@ namespace CALLAZA.Base.Bussiness
             return t;
         }
 
-        public decimal CALLAZA_m_ParseDecimal(string sValue)
+        /// <summary>Number in display or SQL form ("1 234,50", "1.234,50", "1234.5", "12,50 EUR"); no number gives 0.</summary>
+        public decimal CALLAZA_m_ParseDecimal(string sValue) { return ParseDecimal(sValue); }
+        internal static decimal ParseDecimal(string sValue)
         {
             decimal d;
             if (decimal.TryParse(NormalizeNumber(sValue), NumberStyles.Float, Inv, out d)) return d;
@@ -64,8 +66,13 @@ namespace CALLAZA.Base.Bussiness
             return double.TryParse(NormalizeNumber(sValue), NumberStyles.Float, Inv, out x) ? x : 0d;
         }
 
-        /// <summary>Integer part; "" or no number gives 0.</summary>
-        public int CALLAZA_m_ParseInt(string sValue) { return (int)decimal.Truncate(CALLAZA_m_ParseDecimal(sValue)); }
+        /// <summary>Integer part; "", no number or a number beyond int gives 0.</summary>
+        public int CALLAZA_m_ParseInt(string sValue) { return ParseInt(sValue); }
+        internal static int ParseInt(string sValue)
+        {
+            decimal d = ParseDecimal(sValue);
+            return d > int.MaxValue || d < int.MinValue ? 0 : (int)decimal.Truncate(d);
+        }
 
         /// <summary>Host display number (currency code, group separators allowed) -> SQL "1234.5".</summary>
         public string CALLAZA_m_ConvertNumberSapToSql(string sValue)

@@ -81,7 +81,6 @@ namespace CALLAZA.Base.Bussiness
             public static int ReleaseComObject(object o) { return System.Runtime.InteropServices.Marshal.IsComObject(o) ? System.Runtime.InteropServices.Marshal.ReleaseComObject(o) : 0; }
         }
 
-        public object CALLAZA_p_AddOnC { get { return callaza_i_AddOnBase; } }
         public CALLAZA_GlobalCrypting CALLAZA_p_GlobalCrypting { get { return callaza_i_Crypting; } }
         public Application CALLAZA_p_SboApplication { get { return callaza_i_AddOnBase.CALLAZA_p_SboApplication; } }
         public Company CALLAZA_p_SboCompany { get { return callaza_i_AddOnBase.CALLAZA_p_SboCompany; } }
@@ -142,13 +141,10 @@ namespace CALLAZA.Base.Bussiness
 
         #region Admin info, settings, users, permissions
 
-        // OADM columns for admin-info codes the data API's AdminInfo may not carry.
+        // OADM columns for the admin-info codes the data API's AdminInfo does not carry (the framework's display formats).
         static readonly Dictionary<string, string> callaza_i_OADM = new Dictionary<string, string>
         {
-            { "LocalCurrency", "MainCurncy" }, { "SystemCurrency", "SysCurrncy" }, { "Country", "Country" }, { "CompanyName", "CompnyName" },
-            { "DecimalSeparator", "DecSep" }, { "ThousandsSeparator", "ThousSep" }, { "DateSeparator", "DateSep" }, { "DateTemplate", "DateFormat" },
-            { "TotalsAccuracy", "SumDec" }, { "PriceAccuracy", "PriceDec" }, { "AccuracyofQuantities", "QtyDec" }, { "PercentageAccuracy", "PercentDec" },
-            { "RateAccuracy", "RateDec" }, { "FederalTaxID", "TaxIdNum" }, { "FederalTaxID2", "TaxIdNum2" }, { "DirectIndirectRate", "DirectRate" }
+            { "DecimalSeparator", "DecSep" }, { "DateSeparator", "DateSep" }, { "DateTemplate", "DateFormat" }
         };
 
         /// <summary>

@@ -147,8 +147,7 @@ namespace CALLAZA.Base.DataSupply
         public CALLAZA_DataSupply(Company sboCompany, string sSelect)
         {
             CALLAZA_p_Rows = new CALLAZA_DataSupplyRows();
-            DataTable dt = CALLAZA_DI.Query(sboCompany, sSelect);
-            CALLAZA_p_Table = dt;
+            using (DataTable dt = CALLAZA_DI.Query(sboCompany, sSelect))
             foreach (DataRow dr in dt.Rows)
             {
                 CALLAZA_DataSupplyRow row = new CALLAZA_DataSupplyRow();
@@ -157,8 +156,6 @@ namespace CALLAZA.Base.DataSupply
             }
         }
         public CALLAZA_DataSupplyRows CALLAZA_p_Rows { get; set; }
-        /// <summary>The same result as a DataTable (typed values).</summary>
-        public DataTable CALLAZA_p_Table { get; set; }
-        public void Dispose() { if (CALLAZA_p_Table != null) CALLAZA_p_Table.Dispose(); CALLAZA_p_Table = null; }
+        public void Dispose() { }
     }
 }

@@ -231,15 +231,7 @@ namespace CALLAZA.Base.Form
         // Next free numeric Code of a user table, 8 digits ("00000012").
         private string CALLAZA_m_NewCode(string sTable)
         {
-            long max = 0, n;
-            CALLAZA_DataSupply ds = new CALLAZA_DataSupply(callaza_i_clsForm.CALLAZA_p_SboCompany, "SELECT Code FROM [@" + sTable.TrimStart('@') + "]");
-            try
-            {
-                for (int i = 0; i < ds.CALLAZA_p_Rows.Count; i++)
-                    if (long.TryParse(ds.CALLAZA_p_Rows[i].CALLAZA_p_Columns[0].CALLAZA_p_Value, out n) && n > max) max = n;
-            }
-            finally { ds.Dispose(); }
-            return (max + 1).ToString("00000000");
+            return (CALLAZA_Record.CALLAZA_m_MaxCode(callaza_i_clsForm.CALLAZA_p_SboCompany, sTable) + 1).ToString("00000000");
         }
 
         internal static CALLAZA_RecordResult CALLAZA_m_Result(bool bError, string sDescription)

@@ -26,7 +26,6 @@ namespace CALLAZA.Base.Item
         public StaticText CALLAZA_p_SboStaticText { get { return CALLAZA_m_Is(BoFormItemTypes.it_STATIC) ? (StaticText)callaza_i_sboItem.Specific : null; } }
 
         internal bool CALLAZA_m_Is(BoFormItemTypes t) { return callaza_i_sboItem != null && callaza_i_sboItem.Type == t; }
-        internal bool CALLAZA_p_IsEdit { get { return CALLAZA_m_Is(BoFormItemTypes.it_EDIT) || CALLAZA_m_Is(BoFormItemTypes.it_EXTEDIT); } }
 
         // Value as shown (edit text, combo value, check "Y"/"N", caption).
         public string CALLAZA_p_Value

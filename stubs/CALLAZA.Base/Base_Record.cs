@@ -109,12 +109,15 @@ namespace CALLAZA.Base.Record
         }
 
         /// <summary>Next free numeric Code (max numeric Code + 1).</summary>
-        public string CALLAZA_m_NewCode()
+        public string CALLAZA_m_NewCode() { return (CALLAZA_m_MaxCode(callaza_i_Company, CALLAZA_p_TableName) + 1).ToString(); }
+
+        /// <summary>Largest numeric Code of user table sTable (with or without "@"), 0 when none.</summary>
+        internal static long CALLAZA_m_MaxCode(SAPbobsCOM.Company company, string sTable)
         {
             long max = 0, v;
-            foreach (DataRow dr in CALLAZA_DI.Query(callaza_i_Company, "SELECT Code FROM " + Table).Rows)
+            foreach (DataRow dr in CALLAZA_DI.Query(company, "SELECT Code FROM [@" + sTable.TrimStart('@') + "]").Rows)
                 if (long.TryParse(CALLAZA_DI.ToText(dr[0]).Trim(), out v) && v > max) max = v;
-            return (max + 1).ToString();
+            return max;
         }
 
         /// <summary>INSERT; an empty Code gets CALLAZA_m_NewCode(), an empty Name the Code.</summary>

@@ -1,4 +1,4 @@
-// Replacement of the maker's framework (CALLAZA.Base): runs a stored procedure (EXEC name 'p1', ...) through the data API and returns its result table or the host's error.
+// Replacement of the maker's framework (CALLAZA.Base): runs a stored procedure (EXEC name 'p1', ...) through the data API and returns the host's error (no procedure exists).
 using System;
 using System.Collections;
 using System.Data;
@@ -10,11 +10,7 @@ namespace CALLAZA.Base.StoredProcs
     using Company = SAPbobsCOM.Company;
     using DataTable = System.Data.DataTable;
 
-    /// <summary>
-    /// Result of a procedure. IsError: the call failed (ResultTable null, ErrorMsg = the host's error text) or the
-    /// procedure reported an error in its first row (column CALLAZA_LogErrCode not "0"/empty; ErrorMsg from
-    /// CALLAZA_ErrMsg / CALLAZA_LogErrMsg, ResultTable kept).
-    /// </summary>
+    /// <summary>Result of a procedure. IsError: the call failed (ResultTable null, ErrorMsg = the host's error text).</summary>
     public class CALLAZA_ResultSP
     {
         public CALLAZA_ResultSP() { CALLAZA_p_ErrorMsg = ""; CALLAZA_p_ErrorDescription = ""; }
@@ -52,32 +48,19 @@ namespace CALLAZA.Base.StoredProcs
         /// <summary>Runs the procedure inside a DI transaction (joins an open one).</summary>
         public CALLAZA_ResultSP CALLAZA_m_RunSP(string sProcedureName, ArrayList al) { return CALLAZA_m_RunSP(sProcedureName, al, true); }
 
+        // The add-on's procedures are not shipped: the data API answers EXEC with the host's error, which is returned.
         public CALLAZA_ResultSP CALLAZA_m_RunSP(string sProcedureName, ArrayList al, bool bTransaction)
         {
-            string exec = CALLAZA_m_BuildExec(sProcedureName, al);
             bool own = bTransaction && !callaza_i_Company.InTransaction;
+            string msg = "";
             try
             {
                 if (own) callaza_i_Company.StartTransaction();
-                DataTable dt = CALLAZA_DI.Query(callaza_i_Company, exec);
-                string code = Col(dt, "CALLAZA_LogErrCode");
-                bool err = code != "" && code != "0";
-                if (own) callaza_i_Company.EndTransaction(err ? SAPbobsCOM.BoWfTransOpt.wf_RollBack : SAPbobsCOM.BoWfTransOpt.wf_Commit);
-                if (!err) return new CALLAZA_ResultSP(false, "", "", dt);
-                string msg = Col(dt, "CALLAZA_ErrMsg");
-                if (msg == "") msg = Col(dt, "CALLAZA_LogErrMsg");
-                return new CALLAZA_ResultSP(true, msg, sProcedureName + ": " + msg, dt);
+                CALLAZA_DI.Query(callaza_i_Company, CALLAZA_m_BuildExec(sProcedureName, al));
             }
-            catch (Exception ex)
-            {
-                if (own && callaza_i_Company.InTransaction) callaza_i_Company.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
-                return new CALLAZA_ResultSP(true, ex.Message, sProcedureName + ": " + ex.Message, null);   // no argument values (passwords)
-            }
-        }
-
-        static string Col(DataTable dt, string name)
-        {
-            return dt.Rows.Count > 0 && dt.Columns.Contains(name) ? CALLAZA_DI.ToText(dt.Rows[0][name]).Trim() : "";
+            catch (Exception ex) { msg = ex.Message; }
+            if (own && callaza_i_Company.InTransaction) callaza_i_Company.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
+            return new CALLAZA_ResultSP(true, msg, sProcedureName + ": " + msg, null);   // no argument values (passwords)
         }
     }
 }
