@@ -169,6 +169,7 @@ namespace SAPbouiCOM
                     case BoFormItemTypes.it_COMBO_BOX: specific = new SpCombo(this); break;
                     case BoFormItemTypes.it_CHECK_BOX: specific = new SpCheck(this); break;
                     case BoFormItemTypes.it_OPTION_BUTTON: specific = new SpOption(this); break;
+                    case BoFormItemTypes.it_FOLDER: specific = new SpFolder(this); break;
                     case BoFormItemTypes.it_LINKED_BUTTON: specific = new SpLinked(this); break;
                     case BoFormItemTypes.it_MATRIX: case BoFormItemTypes.it_GRID: specific = Matrix; break;
                     default: specific = new SpStatic(this); break;
@@ -312,6 +313,8 @@ namespace SAPbouiCOM
         }
         public string LinkedObjectType { get { return H.OwnerItem.LinkedType; } set { H.OwnerItem.LinkedType = value ?? ""; } }
     }
+
+    internal class SpFolder : SpBase, Folder { internal SpFolder(ItemImpl i) : base(i) { } }
 
     internal class SpCombo : SpBase, ComboBox
     {
