@@ -5,35 +5,33 @@ using System.Data;
 
 namespace CALLAZA.FiskalnyModul.Easypos
 {
-    public class CALLAZA_EasyPos2010 : IFiskalnyModul2010
+    /// <summary>What both libraries do alike; the eKasa flag selects the device's answers of that library.</summary>
+    public abstract class CALLAZA_EasyPos
     {
-        public CALLAZA_EasyPos2010() { }
+        private readonly bool callaza_i_bKasa;
+        protected CALLAZA_EasyPos(bool bKasa) { callaza_i_bKasa = bKasa; }
         public int StartLibProcedure() { return CALLAZA_FM_Zariadenie.CALLAZA_m_Start(); }
         public static Hashtable VratHodnotyZRegFM(string sRegister) { return CALLAZA_FM_Zariadenie.CALLAZA_m_Register(sRegister); }
-        public void NacitajHodnotyZapisaneNaFM(ref Hashtable ht) { CALLAZA_FM_Zariadenie.CALLAZA_m_Citaj(ht, false); }
-        public void NacitajHodnotyZapisaneNaFM_TS(ref Hashtable ht, string sPath, string sName, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Citaj(ht, false); }
+        public void NacitajHodnotyZapisaneNaFM(ref Hashtable ht) { CALLAZA_FM_Zariadenie.CALLAZA_m_Citaj(ht, callaza_i_bKasa); }
+        public void NacitajHodnotyZapisaneNaFM_TS(ref Hashtable ht, string sPath, string sName, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Citaj(ht, callaza_i_bKasa); }
         public void TlacParagonFM(DataTable dtRiadky, string sMOD, string sName, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htHodnoty, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand, string sLog)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(false, dtRiadky, sMOD, sCashCard, sRetPreFM, htHodnoty, htSercisSarze, bJCD, bSKRE, sAfterCommand, false); }
+        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(false, dtRiadky, sMOD, sCashCard, sRetPreFM, htHodnoty, htSercisSarze, bJCD, bSKRE, sAfterCommand, callaza_i_bKasa); }
         public void TlacParagonFM_TS(DataTable dtRiadky, string sMOD, string sPath, string sName, int iLoop, int iAttempts, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htHodnoty, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand, string sLog)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(false, dtRiadky, sMOD, sCashCard, sRetPreFM, htHodnoty, htSercisSarze, bJCD, bSKRE, sAfterCommand, false); }
+        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(false, dtRiadky, sMOD, sCashCard, sRetPreFM, htHodnoty, htSercisSarze, bJCD, bSKRE, sAfterCommand, callaza_i_bKasa); }
         public void StornoParagonuFM(DataTable dtRiadky, string sMOD, string sName, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htZdanenie, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(true, dtRiadky, sMOD, sCashCard, sRetPreFM, htZdanenie, htSercisSarze, bJCD, bSKRE, sAfterCommand, false); }
+        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(true, dtRiadky, sMOD, sCashCard, sRetPreFM, htZdanenie, htSercisSarze, bJCD, bSKRE, sAfterCommand, callaza_i_bKasa); }
         public void StornoParagonuFM_TS(DataTable dtRiadky, string sMOD, string sPath, string sName, int iLoop, int iAttempts, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htZdanenie, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(true, dtRiadky, sMOD, sCashCard, sRetPreFM, htZdanenie, htSercisSarze, bJCD, bSKRE, sAfterCommand, false); }
-        public void KopiaParagonFM(string sName, string sKodFM) { CALLAZA_FM_Zariadenie.CALLAZA_m_Kopia(sKodFM, null, false); }
-        public void KopiaParagonFM_TS(string sName, string sKodFM, string sPath, int iLoop, int iAttempts, ref Hashtable htZdanenie) { CALLAZA_FM_Zariadenie.CALLAZA_m_Kopia(sKodFM, htZdanenie, false); }
+        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(true, dtRiadky, sMOD, sCashCard, sRetPreFM, htZdanenie, htSercisSarze, bJCD, bSKRE, sAfterCommand, callaza_i_bKasa); }
+        public void KopiaParagonFM(string sName, string sKodFM) { CALLAZA_FM_Zariadenie.CALLAZA_m_Kopia(sKodFM, null, callaza_i_bKasa); }
+        public void KopiaParagonFM_TS(string sName, string sKodFM, string sPath, int iLoop, int iAttempts, ref Hashtable htZdanenie) { CALLAZA_FM_Zariadenie.CALLAZA_m_Kopia(sKodFM, htZdanenie, callaza_i_bKasa); }
         public void TlacPoslednyParagonFM(string sName) { CALLAZA_FM_Zariadenie.CALLAZA_m_PoslednyParagon(); }
         public void TlacPoslednyParagonFM_TS(string sName, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_PoslednyParagon(); }
-        public void TlacUzavierkaFM(string sName, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS) { CALLAZA_FM_Zariadenie.CALLAZA_m_Uzavierka(sDoklUzav, htPostData, htResult, sIDS_DS, false); }
-        public void TlacUzavierkaFM_TS(string sName, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Uzavierka(sDoklUzav, htPostData, htResult, sIDS_DS, false); }
+        public void TlacUzavierkaFM(string sName, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS) { CALLAZA_FM_Zariadenie.CALLAZA_m_Uzavierka(sDoklUzav, htPostData, htResult, sIDS_DS, callaza_i_bKasa); }
+        public void TlacUzavierkaFM_TS(string sName, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Uzavierka(sDoklUzav, htPostData, htResult, sIDS_DS, callaza_i_bKasa); }
         public void KopiaDU(string sName, string sKey) { CALLAZA_FM_Zariadenie.CALLAZA_m_KopiaDU(sKey); }
         public void KopiaDU_TS(string sName, string sKey, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_KopiaDU(sKey); }
-        public void VkladVyber(string sName, ref Hashtable htPostData, decimal dSuma, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_VkladVyber(dSuma, sIDS_DS, sMemoText, htPostData, htResult, false); }
-        public void VkladVyber_TS(string sName, ref Hashtable htPostData, decimal dSuma, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText, string sPath, int iLoop, int iAttempts)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_VkladVyber(dSuma, sIDS_DS, sMemoText, htPostData, htResult, false); }
-        public void KorekciaPlatidiel(string sName, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string sLog, bool bPrint) { CALLAZA_FM_Zariadenie.CALLAZA_m_Korekcia(alVstupneHodnoty, htParamsIn, htParamsOut, false); }
-        public void KorekciaPlatidiel_TS(string sName, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string sLog, bool bPrint, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Korekcia(alVstupneHodnoty, htParamsIn, htParamsOut, false); }
+        public void KorekciaPlatidiel(string sName, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string sLog, bool bPrint) { CALLAZA_FM_Zariadenie.CALLAZA_m_Korekcia(alVstupneHodnoty, htParamsIn, htParamsOut, callaza_i_bKasa); }
+        public void KorekciaPlatidiel_TS(string sName, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string sLog, bool bPrint, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Korekcia(alVstupneHodnoty, htParamsIn, htParamsOut, callaza_i_bKasa); }
         public void TlacText(string sName, ArrayList aPrintBuffer) { CALLAZA_FM_Zariadenie.CALLAZA_m_Text(aPrintBuffer); }
         public void TlacText_TS(string sName, ArrayList aPrintBuffer, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Text(aPrintBuffer); }
         public void OtvorSuplik(string sName) { CALLAZA_FM_Zariadenie.CALLAZA_m_Suplik(); }
@@ -42,52 +40,29 @@ namespace CALLAZA.FiskalnyModul.Easypos
         public void Display_TS(string sName, string sRow1t, string sRow2t, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Display(sRow1t, sRow2t); }
         public bool NastavCas(string sPassword, string sName) { return CALLAZA_FM_Zariadenie.CALLAZA_m_NastavCas(); }
         public bool NastavCas_TS(string sPassword, string sName, string sPath, int iLoop, int iAttempts) { return CALLAZA_FM_Zariadenie.CALLAZA_m_NastavCas(); }
-        public void NastavTestRezim(bool bTest, string sName, ref Hashtable htVratProm) { CALLAZA_FM_Zariadenie.CALLAZA_m_TestRezim(bTest, htVratProm); }
-        public void NastavTestRezim_TS(bool bTest, string sName, ref Hashtable htVratProm, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_TestRezim(bTest, htVratProm); }
         public void VytvorKopiuKP(string sName, string sDate) { CALLAZA_FM_Zariadenie.CALLAZA_m_KopiaKP(sDate); }
         public void VytvorKopiuKP_TS(string sName, string sDate, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_KopiaKP(sDate); }
     }
 
-    public class CALLAZA_EasyPoseKasa : IFiskalnyModuleKasa
+    public class CALLAZA_EasyPos2010 : CALLAZA_EasyPos, IFiskalnyModul2010
     {
-        public CALLAZA_EasyPoseKasa() { }
-        public int StartLibProcedure() { return CALLAZA_FM_Zariadenie.CALLAZA_m_Start(); }
-        public static Hashtable VratHodnotyZRegFM(string sRegister) { return CALLAZA_FM_Zariadenie.CALLAZA_m_Register(sRegister); }
+        public CALLAZA_EasyPos2010() : base(false) { }
+        public void VkladVyber(string sName, ref Hashtable htPostData, decimal dSuma, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText)
+        { CALLAZA_FM_Zariadenie.CALLAZA_m_VkladVyber(dSuma, sIDS_DS, sMemoText, htPostData, htResult, false); }
+        public void VkladVyber_TS(string sName, ref Hashtable htPostData, decimal dSuma, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText, string sPath, int iLoop, int iAttempts)
+        { CALLAZA_FM_Zariadenie.CALLAZA_m_VkladVyber(dSuma, sIDS_DS, sMemoText, htPostData, htResult, false); }
+        public void NastavTestRezim(bool bTest, string sName, ref Hashtable htVratProm) { CALLAZA_FM_Zariadenie.CALLAZA_m_TestRezim(bTest, htVratProm); }
+        public void NastavTestRezim_TS(bool bTest, string sName, ref Hashtable htVratProm, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_TestRezim(bTest, htVratProm); }
+    }
+
+    public class CALLAZA_EasyPoseKasa : CALLAZA_EasyPos, IFiskalnyModuleKasa
+    {
+        public CALLAZA_EasyPoseKasa() : base(true) { }
         public string GetError(string sRet) { return CALLAZA_FM_Zariadenie.CALLAZA_m_Chyba(sRet); }
-        public void NacitajHodnotyZapisaneNaFM(ref Hashtable ht) { CALLAZA_FM_Zariadenie.CALLAZA_m_Citaj(ht, true); }
-        public void NacitajHodnotyZapisaneNaFM_TS(ref Hashtable ht, string sPath, string sName, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Citaj(ht, true); }
-        public void TlacParagonFM(DataTable dtRiadky, string sMOD, string sName, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htHodnoty, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand, string sLog)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(false, dtRiadky, sMOD, sCashCard, sRetPreFM, htHodnoty, htSercisSarze, bJCD, bSKRE, sAfterCommand, true); }
-        public void TlacParagonFM_TS(DataTable dtRiadky, string sMOD, string sPath, string sName, int iLoop, int iAttempts, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htHodnoty, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand, string sLog)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(false, dtRiadky, sMOD, sCashCard, sRetPreFM, htHodnoty, htSercisSarze, bJCD, bSKRE, sAfterCommand, true); }
-        public void StornoParagonuFM(DataTable dtRiadky, string sMOD, string sName, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htZdanenie, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(true, dtRiadky, sMOD, sCashCard, sRetPreFM, htZdanenie, htSercisSarze, bJCD, bSKRE, sAfterCommand, true); }
-        public void StornoParagonuFM_TS(DataTable dtRiadky, string sMOD, string sPath, string sName, int iLoop, int iAttempts, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htZdanenie, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand)
-        { CALLAZA_FM_Zariadenie.CALLAZA_m_Paragon(true, dtRiadky, sMOD, sCashCard, sRetPreFM, htZdanenie, htSercisSarze, bJCD, bSKRE, sAfterCommand, true); }
-        public void KopiaParagonFM(string sName, string sKodFM) { CALLAZA_FM_Zariadenie.CALLAZA_m_Kopia(sKodFM, null, true); }
-        public void KopiaParagonFM_TS(string sName, string sKodFM, string sPath, int iLoop, int iAttempts, ref Hashtable htZdanenie) { CALLAZA_FM_Zariadenie.CALLAZA_m_Kopia(sKodFM, htZdanenie, true); }
-        public void TlacPoslednyParagonFM(string sName) { CALLAZA_FM_Zariadenie.CALLAZA_m_PoslednyParagon(); }
-        public void TlacPoslednyParagonFM_TS(string sName, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_PoslednyParagon(); }
-        public void TlacUzavierkaFM(string sName, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS) { CALLAZA_FM_Zariadenie.CALLAZA_m_Uzavierka(sDoklUzav, htPostData, htResult, sIDS_DS, true); }
-        public void TlacUzavierkaFM_TS(string sName, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Uzavierka(sDoklUzav, htPostData, htResult, sIDS_DS, true); }
-        public void KopiaDU(string sName, string sKey) { CALLAZA_FM_Zariadenie.CALLAZA_m_KopiaDU(sKey); }
-        public void KopiaDU_TS(string sName, string sKey, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_KopiaDU(sKey); }
         public void VkladVyber(string sName, ref Hashtable htPostData, decimal dSuma, string sTitles, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText)
         { CALLAZA_FM_Zariadenie.CALLAZA_m_VkladVyber(dSuma, sIDS_DS, sMemoText, htPostData, htResult, true); }
         public void VkladVyber_TS(string sName, ref Hashtable htPostData, decimal dSuma, string sTitles, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText, string sPath, int iLoop, int iAttempts)
         { CALLAZA_FM_Zariadenie.CALLAZA_m_VkladVyber(dSuma, sIDS_DS, sMemoText, htPostData, htResult, true); }
-        public void KorekciaPlatidiel(string sName, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string sLog, bool bPrint) { CALLAZA_FM_Zariadenie.CALLAZA_m_Korekcia(alVstupneHodnoty, htParamsIn, htParamsOut, true); }
-        public void KorekciaPlatidiel_TS(string sName, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string sLog, bool bPrint, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Korekcia(alVstupneHodnoty, htParamsIn, htParamsOut, true); }
-        public void TlacText(string sName, ArrayList aPrintBuffer) { CALLAZA_FM_Zariadenie.CALLAZA_m_Text(aPrintBuffer); }
-        public void TlacText_TS(string sName, ArrayList aPrintBuffer, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Text(aPrintBuffer); }
-        public void OtvorSuplik(string sName) { CALLAZA_FM_Zariadenie.CALLAZA_m_Suplik(); }
-        public void OtvorSuplik_TS(string sName, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Suplik(); }
-        public void Display(string sName, string sRow1t, string sRow2t) { CALLAZA_FM_Zariadenie.CALLAZA_m_Display(sRow1t, sRow2t); }
-        public void Display_TS(string sName, string sRow1t, string sRow2t, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_Display(sRow1t, sRow2t); }
-        public bool NastavCas(string sPassword, string sName) { return CALLAZA_FM_Zariadenie.CALLAZA_m_NastavCas(); }
-        public bool NastavCas_TS(string sPassword, string sName, string sPath, int iLoop, int iAttempts) { return CALLAZA_FM_Zariadenie.CALLAZA_m_NastavCas(); }
-        public void VytvorKopiuKP(string sName, string sDate) { CALLAZA_FM_Zariadenie.CALLAZA_m_KopiaKP(sDate); }
-        public void VytvorKopiuKP_TS(string sName, string sDate, string sPath, int iLoop, int iAttempts) { CALLAZA_FM_Zariadenie.CALLAZA_m_KopiaKP(sDate); }
 
         /// <summary>Numeric keys of the eKasa values (layout of version 35001 and later; the add-on reassigns them for older versions).</summary>
         public static class GetValue
