@@ -1,3 +1,4 @@
+using System.IO;
 using System;
 using System.Globalization;
 using System.Linq;
@@ -55,11 +56,16 @@ namespace CALLAZA.Tests
             using (var p = WithReceipts())
             {
                 RegisterFixture.SetDevice(p, "error", "3");                      // every device command fails
-                string o = p.Run("kasa1", "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_1 3", "", "2",   // "no": nothing to type
+                string o = p.Run("kasa1", "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_1 3", "", "show CALLAZA_FDBLK_2", "2",   // "no": nothing to type
                     "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_3 3", "", "1", "show CALLAZA_FDGET_5",
                     "set CALLAZA_FDGET_5 CALLAZA_EP608 15.5", "press CALLAZA_FDGET_5 1", "", "quit");
                 Assert.Contains("MESSAGE: Chyba 3:", o);
                 Assert.True(Seq(o, "FORM OPENED CALLAZA_FDBLK_2", "MESSAGE: CALLAZA_m_DisplayLastRecordFM_01", "FORM CLOSED CALLAZA_FDDUM_1", "FORM OPENED CALLAZA_FDDUM_3") > 0, o);
+                // behind the question FDBLK shows the last document the device printed (EASYPOS.LDX beside the exe)
+                string ldx = File.ReadAllText(Path.Combine(Path.GetDirectoryName(AddOnProcess.ExePath), "EASYPOS.LDX"));
+                Assert.Contains("ITEM CALLAZA_T EXTEDIT", o);
+                string line = ldx.Split('\n').Select(l => l.Trim()).First(l => l.Length > 0 && l.All(c => c < 128));
+                Assert.Contains(line, o.Substring(o.IndexOf("ITEM CALLAZA_T EXTEDIT")));
                 Assert.DoesNotContain("FORM OPENED CALLAZA_FDGET_2", o);
                 string get = o.Substring(o.IndexOf("FORM CALLAZA_FDGET_5"));
                 Assert.Contains("MODE fm_OK_MODE PANE 6", get);

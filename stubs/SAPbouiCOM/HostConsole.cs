@@ -60,9 +60,16 @@ namespace SAPbouiCOM
                     {
                         while (lines.Count == 0 && !eof) Monitor.Wait(gate);
                         if (lines.Count == 0) return null;
-                        // a "wait" line is the user waiting for the dialog, not its answer
+                        // a "wait" line is the user waiting for the dialog, a "show" line the user looking at a form
+                        // behind it: neither is its answer
                         string l = lines.Dequeue();
-                        if (l.Trim().Split(' ')[0].ToLowerInvariant() != "wait") return l;
+                        string cmd = l.Trim().Split(' ')[0].ToLowerInvariant();
+                        if (cmd == "show")
+                        {
+                            try { Show(AppImpl.Current.UserForm(l.Trim().Substring(4).Trim())); } catch (Exception e) { WriteLine("ERROR: " + e.Message); }
+                            continue;
+                        }
+                        if (cmd != "wait") return l;
                     }
                 }
                 finally { waitingAnswers--; Monitor.PulseAll(gate); }
