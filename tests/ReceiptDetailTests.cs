@@ -1,6 +1,8 @@
 // Receipt detail CALLAZA_FDPRG (issue 17): late print of a receipt the device did not print, values typed by hand
 // after a device error (FDGET pane 5), deposit/withdrawal posted afterwards (CALLAZA_BVV), payment cancellation refused
-// without a payment (CALLAZA_BPP), storno buttons only for an open receipt, link from a storno row to its original.
+// without a payment (CALLAZA_BPP), storno buttons only for an open receipt, link from a storno row to its original,
+// storno of a card receipt refused without the register's card account; CALLAZA_FDRIA: opening-cash records of the
+// register from the state window's cash detail.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -155,6 +157,51 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_EOPRG EDIT (disabled) = 1", open);
                 Assert.Contains("ITEM 5 BUTTON = Storno", open);
                 Assert.Contains("ITEM 5A BUTTON = Storno bez FM", open);
+            }
+        }
+
+        [Fact]
+        public void StateWindowCashDetailLinksToOpeningCashRecordsOfThisRegister()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.TakenOver(p);   // kasa1's opening-cash record 1 of register 1
+                Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_POHOT] (Code, Name, U_CALLAZA_OHOT, U_CALLAZA_OPKL, U_CALLAZA_VST, U_CALLAZA_LC, U_CALLAZA_USP) " +
+                    "VALUES ('00000009', '00000009', 9, 2, 70, 'EUR', 'manager')");   // another register's record
+                string output = p.Run("kasa1", "menu CALLAZA_RP_Stav", "press CALLAZA_FDSTAV_1 CALLAZA_NHOT",
+                    "press CALLAZA_FDGET_2 CALLAZA_NP101L", "show CALLAZA_FDRIA_3", "quit");
+
+                string ria = output.Substring(output.IndexOf("FORM CALLAZA_FDRIA_3 CALLAZA_FDRIA Vstupná hotovosť"));
+                Assert.Contains("MODE fm_OK_MODE PANE 5", ria);
+                Assert.Contains("ITEM CALLAZA_EOHOT EDIT (disabled) = 1", ria);
+                Assert.Contains("ITEM CALLAZA_EOPKL EDIT (disabled) = 1", ria);
+                Assert.Contains("ITEM CALLAZA_EDAPR EDIT (disabled) = " + ReceiptFixture.Today, ria);
+                Assert.Contains("ITEM CALLAZA_EVST EDIT (disabled) = 0", ria);
+                Assert.Contains("ITEM CALLAZA_EUSP EDIT (disabled) = kasa1", ria);
+                Assert.DoesNotContain("ITEM CALLAZA_EPRG1", ria);   // receipt-line items are on pane 1
+            }
+        }
+
+        [Fact]
+        public void StornoRefusesCardReceiptWhenRegisterHasNoCardAccount()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.TakenOver(p);
+                ReceiptFixture.Receipt(p, 1, ReceiptFixture.Today, 12.3m, 2.3m, 12.3m, 0m, "N", "");
+                ReceiptFixture.Receipt(p, 2, ReceiptFixture.Today, 24.6m, 4.6m, 0m, 24.6m, "N", "");
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_POPKL] SET U_CALLAZA_UKA=NULL");
+                string output = p.Run("kasa1", "", "menu CALLAZA_RP_Storno", "", "press CALLAZA_FVPRG_1 3",
+                    "dblclick CALLAZA_FZPRG_2 CALLAZA_MOPRG Col0 2", "press CALLAZA_FDPRG_3 5", "press CALLAZA_FDGET_4 1", "",
+                    "press CALLAZA_FVPRG_1 3", "dblclick CALLAZA_FZPRG_5 CALLAZA_MOPRG Col0 1", "press CALLAZA_FDPRG_6 5", "press CALLAZA_FDGET_7 1", "2",
+                    "quit");
+
+                Assert.Contains("Skontrolujte si, prosím, nastavenie účtov", output);   // the start only warns
+                Assert.Contains("MESSAGE: V databáze nie je záznam o účtoch pôvodnej pokladne č. 1 !", output);
+                Assert.Equal(1, output.Split(new[] { "o účtoch pôvodnej pokladne" }, StringSplitOptions.None).Length - 1);
+                // a cash receipt needs only the cash account: its storno goes on to the confirmation
+                Assert.Contains("stornovaný pokladničný doklad č. 1 [1:&Áno 2:&Nie]", output);
+                Assert.Equal(2, Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_CANC='N'").Count);
             }
         }
 
