@@ -1,4 +1,4 @@
-// Tests of the EasyPos 2010 device type (issues 12 and 20 on the device stand-in set up with a version below 30001).
+// Tests of the EasyPos 2010 device type (the device stand-in set up with a version below 30001).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ namespace CALLAZA.Tests
     {
         const string Reminder = "STATUS Error: CALLAZA_m_PripomienkaDU_01";
 
-        // Issue 12 on a 2010 device: FVSERVIS reads the registration through the 2010 library, the next start finds the
+        // On a 2010 device: FVSERVIS reads the registration through the 2010 library, the next start finds the
         // register by the device's serial number and finds it equal to the device, FDSTAV shows database and device values.
         [Fact]
         public void ManagerInitialises2010RegisterNextStartComparesItAndStatusAgrees()
@@ -93,7 +93,7 @@ namespace CALLAZA.Tests
             }
         }
 
-        // Issue 20: shutdown shows the daily-closing reminder on the status bar only when running with the device; never
+        // Shutdown shows the daily-closing reminder on the status bar only when running with the device; never
         // in the mode without the fiscal module and never on an eKasa device.
         [Fact]
         public void ShutdownRemindsOfDailyClosingOnlyWithThe2010Device()

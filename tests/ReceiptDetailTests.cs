@@ -1,4 +1,4 @@
-// Receipt detail CALLAZA_FDPRG (issue 17): late print of a receipt the device did not print, values typed by hand
+// Receipt detail CALLAZA_FDPRG: late print of a receipt the device did not print, values typed by hand
 // after a device error (FDGET pane 5), deposit/withdrawal posted afterwards (CALLAZA_BVV), payment cancellation refused
 // without a payment (CALLAZA_BPP), storno buttons only for an open receipt, link from a storno row to its original,
 // storno of a card receipt refused without the register's card account; CALLAZA_FDRIA: opening-cash records of the

@@ -1,4 +1,4 @@
-// Test data of the receipt jobs: receipt rows inserted by the test (issue 17), as the sale would store them after its
+// Test data of the receipt jobs: receipt rows inserted by the test, as the sale would store them after its
 // number allocation (the allocation procedure is not shipped).
 using System;
 

@@ -1,4 +1,4 @@
-// Receipt list and detail (issue 17): FVPRG filter -> FZPRG list with sums -> FDPRG detail, copy, storno.
+// Receipt list and detail: FVPRG filter -> FZPRG list with sums -> FDPRG detail, copy, storno.
 using Xunit;
 
 namespace CALLAZA.Tests

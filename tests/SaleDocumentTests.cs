@@ -1,4 +1,4 @@
-// Tests of the cash sale on the host's other document types (issue 18).
+// Tests of the cash sale on the host's other document types.
 using System;
 using System.IO;
 using System.Linq;

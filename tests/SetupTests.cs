@@ -70,7 +70,7 @@ namespace CALLAZA.Tests
             }
         }
 
-        // Issue 11: the KDPH code list (FZCIS) with its row form (FDCIS): add, edit by double-click, delete the clicked row.
+        // The KDPH code list (FZCIS) with its row form (FDCIS): add, edit by double-click, delete the clicked row.
         [Fact]
         public void KdphListAddsEditsAndDeletesRows()
         {
@@ -168,7 +168,7 @@ namespace CALLAZA.Tests
 
         const string SettingsRow = "INSERT INTO [@CALLAZA_PNAS] (Code, Name, U_CALLAZA_MOD, U_CALLAZA_TCN, U_CALLAZA_PLA4) VALUES ('00000001', '00000001', 'A', 'N', 'Stravné lístky')";
 
-        // Issue 10: FDNAS shows the stored settings, refuses to close without the posting mode, stores the changes (the
+        // FDNAS shows the stored settings, refuses to close without the posting mode, stores the changes (the
         // password encoded) and the add-on reads them again at the next start.
         [Fact]
         public void GeneralSettingsAreStoredAndReadAgain()
@@ -269,7 +269,7 @@ namespace CALLAZA.Tests
             }
         }
 
-        // Issue 20: switching the company re-runs the checks on the other company (log lines old/new), switching the
+        // Switching the company re-runs the checks on the other company (log lines old/new), switching the
         // language reloads the menu, server termination writes its stop line and ends the program.
         [Fact]
         public void CompanyAndLanguageChangeAndServerTermination()

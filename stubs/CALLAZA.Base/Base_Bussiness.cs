@@ -43,12 +43,10 @@ namespace CALLAZA.Base.Bussiness
             }
         }
 
-        /// <summary>Decrypts a string, or the text of a Stream, made by CALLAZA_m_EncryptDataG.</summary>
+        /// <summary>Decrypts a string made by CALLAZA_m_EncryptDataG; decodes nothing else (a resource Stream gives "").</summary>
         public string CALLAZA_m_DecryptDataG(string sKeyId, object oData)
         {
             string s = oData as string;
-            Stream st = oData as Stream;
-            if (st != null) using (StreamReader r = new StreamReader(st, Encoding.UTF8, true, 1024, true)) s = r.ReadToEnd();
             try
             {
                 byte[] all = Convert.FromBase64String((s ?? "").Trim());

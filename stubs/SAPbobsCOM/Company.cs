@@ -154,7 +154,6 @@ namespace SAPbobsCOM
                 case BoObjectTypes.oCreditNotes:
                 case BoObjectTypes.oDeliveryNotes:
                 case BoObjectTypes.oReturns:
-                case BoObjectTypes.oOrders:
                 case BoObjectTypes.oDownPayments: return new DocumentsObj(this, (int)objectTypes);
                 case BoObjectTypes.oIncomingPayments:
                 case BoObjectTypes.oVendorPayments: return new PaymentsObj(this, (int)objectTypes);

@@ -143,7 +143,7 @@ namespace SAPbobsCOM
         internal static readonly Dictionary<int, string[]> Tables = new Dictionary<int, string[]>
         {
             { 13, new[] { "OINV", "INV" } }, { 14, new[] { "ORIN", "RIN" } }, { 15, new[] { "ODLN", "DLN" } },
-            { 16, new[] { "ORDN", "RDN" } }, { 17, new[] { "ORDR", "RDR" } }, { 203, new[] { "ODPI", "DPI" } },
+            { 16, new[] { "ORDN", "RDN" } }, { 203, new[] { "ODPI", "DPI" } },
         };
 
         readonly Company c;

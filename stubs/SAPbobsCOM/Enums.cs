@@ -11,7 +11,7 @@ namespace SAPbobsCOM
     public enum BoObjectTypes
     {
         oChartOfAccounts = 1, oBusinessPartners = 2, oItems = 4, oVatGroups = 5, oUsers = 12,
-        oInvoices = 13, oCreditNotes = 14, oDeliveryNotes = 15, oReturns = 16, oReturnNotes = 16, oOrders = 17,
+        oInvoices = 13, oCreditNotes = 14, oDeliveryNotes = 15, oReturns = 16, oReturnNotes = 16,
         oIncomingPayments = 24, oJournalEntries = 30, oVendorPayments = 46,
         oUserFields = 152, oUserTables = 153, oDownPayments = 203, BoRecordset = 300
     }

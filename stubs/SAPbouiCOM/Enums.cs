@@ -29,13 +29,11 @@ namespace SAPbouiCOM
         co_NONE = 0, co_EQUAL = 1, co_GRATER_THAN = 2, co_LESS_THAN = 3, co_GRATER_EQUAL = 4, co_LESS_EQUAL = 5, co_NOT_EQUAL = 6,
         co_CONTAIN = 7, co_NOT_CONTAIN = 8, co_START = 9, co_END = 10, co_BETWEEN = 11, co_NOT_BETWEEN = 12, co_IS_NULL = 13, co_NOT_NULL = 14
     }
-    public enum BoConditionRelationship { cr_NONE = 0, cr_AND = 98, cr_OR = 99 }
     public enum BoDataType
     {
         dt_LONG_NUMBER = 0, dt_SHORT_NUMBER = 1, dt_QUANTITY = 2, dt_PRICE = 3, dt_RATE = 4, dt_MEASURE = 5, dt_SUM = 6,
         dt_PERCENT = 7, dt_LONG_TEXT = 8, dt_SHORT_TEXT = 9, dt_DATE = 10
     }
-    public enum BoFieldsType { ft_NotDefined = 0, ft_AlphaNumeric = 1, ft_Integer = 2, ft_Text = 3, ft_Date = 4, ft_Float = 5 }
     public enum BoMenuType { mt_STRING = 1, mt_POPUP = 2, mt_SEPERATOR = 3 }
     public enum BoCreatableObjectType { cot_MenuCreationParams = 0, cot_FormCreationParams = 1, cot_Conditions = 2, cot_ChooseFromListCreationParams = 3 }
     public enum BoModifiersEnum { mt_None = 0, mt_SHIFT = 512, mt_ALT = 2048, mt_CTRL = 4096 }
@@ -51,6 +49,6 @@ namespace SAPbouiCOM
     {
         lf_None = -1, lf_UserDefinedObject = 0, lf_GLAccounts = 1, lf_BusinessPartner = 2, lf_Items = 4, lf_VatGroup = 5,
         lf_User = 12, lf_Invoice = 13, lf_InvoiceCreditMemo = 14, lf_DeliveryNotes = 15, lf_DeliveryNotesReturns = 16,
-        lf_Order = 17, lf_Receipt = 24, lf_JournalPosting = 30, lf_VendorPayment = 46
+        lf_Receipt = 24, lf_JournalPosting = 30, lf_VendorPayment = 46
     }
 }
