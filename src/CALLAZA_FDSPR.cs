@@ -508,7 +508,8 @@ namespace CALLAZA.REGPOKLADNA
                     callaza_l_sSql2 = callaza_l_sSql2.Replace("callaza_parameter2", callaza_l_sDAOD);
                     callaza_l_sSql2 = callaza_l_sSql2.Replace("callaza_parameter3", callaza_l_sSEC);
                     string callaza_l_sSum_Hotovost = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord(callaza_l_sSql2);
-                    string callaza_l_sPVYS = (callaza_i_dEPVYS + CALLAZA_m_ParseDecimal(callaza_l_sSum_Hotovost)).ToString();
+                    callaza_i_dSPU = CALLAZA_m_ParseDecimal(callaza_l_sSum_Hotovost);
+                    string callaza_l_sPVYS = (callaza_i_dEPVYS += callaza_i_dSPU).ToString();
                     CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(CALLAZA_p_SboForm, "CALLAZA_EPVYS", CALLAZA_p_Bussiness.CALLAZA_m_ConvertNumberSqlToSap(callaza_l_sPVYS));
                     CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(CALLAZA_p_SboForm, "CALLAZA_ESPU", CALLAZA_p_Bussiness.CALLAZA_m_ConvertNumberSqlToSap(callaza_l_sSum_Hotovost));
                 }

@@ -18,6 +18,8 @@ namespace CALLAZA.Tests
             using (var p = new AddOnProcess())
             {
                 RegisterFixture.Configured(p);
+                ReceiptFixture.Receipt(p, 1, ReceiptFixture.Today, 12.10m, 2.26m, 12.10m, 0, "N", "");
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_TIME=2359");   // a cash receipt after the takeover
                 string o = Run(p, "menus",
                     "menu CALLAZA_RP_Prevzatie", "press CALLAZA_FDSPR_1 CALLAZA_NVST",
                     "set CALLAZA_FDGET_2 CALLAZA_EP412P 2", "set CALLAZA_FDGET_2 CALLAZA_EP410P 1",
@@ -35,16 +37,17 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_EVST EDIT = 110", o);                 // coin count 2 x 50 + 1 x 10
                 Assert.Contains("MESSAGE: Pokladnica číslo 1 bola úspešne prevzatá.", o);
                 Assert.Contains("MESSAGE: CALLAZA_m_HandleMenu_01", o);           // second takeover refused
-                Assert.Contains("ITEM CALLAZA_EPVYS EDIT (disabled) = 110", o);
-                Assert.Contains("ITEM CALLAZA_EROZ EDIT (disabled) = -5.5", o);
+                Assert.Contains("ITEM CALLAZA_EPVYS EDIT (disabled) = 122.1", o);
+                Assert.Contains("ITEM CALLAZA_EROZ EDIT (disabled) = -17.6", o);
                 Assert.Contains("MESSAGE: Pokladnica bola úspešne odovzdaná.", o);
 
                 var row = Company.Query(p.CompanyFile, "SELECT * FROM [@CALLAZA_POHOT]").Single();
                 Assert.Equal(1, Convert.ToInt32(row["U_CALLAZA_OPKL"]));
                 Assert.Equal(110.0, Convert.ToDouble(row["U_CALLAZA_VST"]));
                 Assert.Equal(104.5, Convert.ToDouble(row["U_CALLAZA_VYS"]));
-                Assert.Equal(110.0, Convert.ToDouble(row["U_CALLAZA_PVYS"]));
-                Assert.Equal(-5.5, Convert.ToDouble(row["U_CALLAZA_ROZ"]));
+                Assert.Equal(12.1, Convert.ToDouble(row["U_CALLAZA_SPU"]));
+                Assert.Equal(122.1, Convert.ToDouble(row["U_CALLAZA_PVYS"]));
+                Assert.Equal(-17.6, Convert.ToDouble(row["U_CALLAZA_ROZ"]));
                 Assert.Equal("kasa1", row["U_CALLAZA_USP"]);
                 Assert.Equal("kasa1", row["U_CALLAZA_USO"]);
                 Assert.Equal("EUR", row["U_CALLAZA_LC"]);
