@@ -141,12 +141,14 @@ namespace CALLAZA.Tests
                 ClosingFixture.ClosingRow(p, 2, 2, Today, false, 5.5m, 7);
                 ClosingFixture.ClosingRow(p, 3, 3, Today, false, 3m, 0);
                 string output = p.Run("kasa1", "menu CALLAZA_RP_MUPrehlad", "press CALLAZA_FVMU_1 3", "show CALLAZA_FZMU_2",
-                    "dblclick CALLAZA_FZMU_2 CALLAZA_MOMUZ Col0 1", "show CALLAZA_FDMU_3", "press CALLAZA_FDMU_3 CALLAZA_NOPKL", "quit");
+                    "dblclick CALLAZA_FZMU_2 CALLAZA_MOMUZ Col0 1", "show CALLAZA_FDMU_3", "press CALLAZA_FDMU_3 CALLAZA_NOPKL",
+                    "set CALLAZA_FVMU_1 CALLAZA_ECISMU 2", "press CALLAZA_FVMU_1 3", "show CALLAZA_FZMU_5", "quit");
                 Assert.Contains("CALLAZA_MOMUZ MATRIX = 1 rows", output);
                 Assert.Contains("ROW CALLAZA_MOMUZ 1: Col0=7 | Col1=1", output);
                 Assert.Contains("ITEM CALLAZA_EPOCET EDIT (disabled) = 2", output);
                 Assert.Contains("ITEM CALLAZA_EDSF EDIT (disabled) = 15.5", output);
                 Assert.Contains("FORM OPENED CALLAZA_FDREGPO_4", output);
+                Assert.Contains("Col4=1 | Col5=2 | Col6=2 | Col7=15.5", output.Substring(output.IndexOf("FORM CALLAZA_FZMU_5")));   // closing 2 lists its interval closing whole
             }
         }
     }
