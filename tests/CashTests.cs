@@ -125,16 +125,17 @@ namespace CALLAZA.Tests
         }
 
         [Fact]
-        public void OpenDeliveriesAndReturnsUpToTheDateAreClosedLaterOnesStayOpen()
+        public void OpenDeliveriesAndReturnsOfTheRegisterUpToTheDateAreClosedLaterOrHostOnesStayOpen()
         {
             using (var p = new AddOnProcess())
             {
                 RegisterFixture.Configured(p);
                 Func<int, string> d = n => DateTime.Today.AddDays(n).ToString("yyyyMMdd");
-                Company.Exec(p.CompanyFile, "INSERT INTO ODLN (DocEntry,DocNum,ObjType,DocType,CANCELED,DocStatus,DocDate,CardCode,DocCur,DocTotal) VALUES " +
-                    "(1,1,'15','I','N','O','" + d(-10) + "','C0001','EUR',10),(2,2,'15','I','N','O','" + d(-6) + "','C0001','EUR',20),(3,3,'15','I','N','O','" + d(0) + "','C0001','EUR',30)");
-                Company.Exec(p.CompanyFile, "INSERT INTO ORDN (DocEntry,DocNum,ObjType,DocType,CANCELED,DocStatus,DocDate,CardCode,DocCur,DocTotal) VALUES " +
-                    "(1,1,'16','I','N','O','" + d(-1) + "','C0001','EUR',5)");
+                Company.Exec(p.CompanyFile, "INSERT INTO ODLN (DocEntry,DocNum,ObjType,DocType,CANCELED,DocStatus,DocDate,CardCode,DocCur,DocTotal,U_CALLAZA_REF) VALUES " +
+                    "(1,1,'15','I','N','O','" + d(-10) + "','C0001','EUR',10,'1:20200101120000000'),(2,2,'15','I','N','O','" + d(-6) + "','C0001','EUR',20,'POPRG-2')," +
+                    "(3,3,'15','I','N','O','" + d(0) + "','C0001','EUR',30,'1:20200101120000001'),(4,4,'15','I','N','O','" + d(-8) + "','C0001','EUR',40,NULL)");   // 4: entered in the host
+                Company.Exec(p.CompanyFile, "INSERT INTO ORDN (DocEntry,DocNum,ObjType,DocType,CANCELED,DocStatus,DocDate,CardCode,DocCur,DocTotal,U_CALLAZA_REF) VALUES " +
+                    "(1,1,'16','I','N','O','" + d(-1) + "','C0001','EUR',5,'POPRG-3')");
                 string upTo = DateTime.Today.AddDays(-5).ToString("dd.MM.yyyy");
                 string o = Run(p,
                     "menu CALLAZA_RP_ZatvorDodavky", "press CALLAZA_FVZD_1 3", "",
@@ -146,7 +147,7 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_ESD EDIT (disabled) = 0", o);                   // nothing left to close
                 Assert.Contains("ITEM CALLAZA_ESVD EDIT (disabled) = 0", o);                  // the return is later than the date
                 var st = Company.Query(p.CompanyFile, "SELECT DocEntry, DocStatus FROM ODLN ORDER BY DocEntry").Select(r => (string)r["DocStatus"]).ToArray();
-                Assert.Equal(new[] { "C", "C", "O" }, st);
+                Assert.Equal(new[] { "C", "C", "O", "O" }, st);
                 Assert.Equal("O", Company.Query(p.CompanyFile, "SELECT DocStatus FROM ORDN")[0]["DocStatus"]);
             }
         }
