@@ -18,6 +18,8 @@ namespace CALLAZA.Tests
             using (var p = new AddOnProcess())
             {
                 RegisterFixture.Configured(p);
+                ReceiptFixture.Receipt(p, 1, ReceiptFixture.Today, 12.10m, 2.26m, 12.10m, 0, "N", "");
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_TIME=2359");   // a cash receipt after the takeover
                 string o = Run(p, "menus",
                     "menu CALLAZA_RP_Prevzatie", "press CALLAZA_FDSPR_1 CALLAZA_NVST",
                     "set CALLAZA_FDGET_2 CALLAZA_EP412P 2", "set CALLAZA_FDGET_2 CALLAZA_EP410P 1",
@@ -35,16 +37,17 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_EVST EDIT = 110", o);                 // coin count 2 x 50 + 1 x 10
                 Assert.Contains("MESSAGE: Pokladnica číslo 1 bola úspešne prevzatá.", o);
                 Assert.Contains("MESSAGE: CALLAZA_m_HandleMenu_01", o);           // second takeover refused
-                Assert.Contains("ITEM CALLAZA_EPVYS EDIT (disabled) = 110", o);
-                Assert.Contains("ITEM CALLAZA_EROZ EDIT (disabled) = -5.5", o);
+                Assert.Contains("ITEM CALLAZA_EPVYS EDIT (disabled) = 122.1", o);
+                Assert.Contains("ITEM CALLAZA_EROZ EDIT (disabled) = -17.6", o);
                 Assert.Contains("MESSAGE: Pokladnica bola úspešne odovzdaná.", o);
 
                 var row = Company.Query(p.CompanyFile, "SELECT * FROM [@CALLAZA_POHOT]").Single();
                 Assert.Equal(1, Convert.ToInt32(row["U_CALLAZA_OPKL"]));
                 Assert.Equal(110.0, Convert.ToDouble(row["U_CALLAZA_VST"]));
                 Assert.Equal(104.5, Convert.ToDouble(row["U_CALLAZA_VYS"]));
-                Assert.Equal(110.0, Convert.ToDouble(row["U_CALLAZA_PVYS"]));
-                Assert.Equal(-5.5, Convert.ToDouble(row["U_CALLAZA_ROZ"]));
+                Assert.Equal(12.1, Convert.ToDouble(row["U_CALLAZA_SPU"]));
+                Assert.Equal(122.1, Convert.ToDouble(row["U_CALLAZA_PVYS"]));
+                Assert.Equal(-17.6, Convert.ToDouble(row["U_CALLAZA_ROZ"]));
                 Assert.Equal("kasa1", row["U_CALLAZA_USP"]);
                 Assert.Equal("kasa1", row["U_CALLAZA_USO"]);
                 Assert.Equal("EUR", row["U_CALLAZA_LC"]);
@@ -122,16 +125,17 @@ namespace CALLAZA.Tests
         }
 
         [Fact]
-        public void OpenDeliveriesAndReturnsUpToTheDateAreClosedLaterOnesStayOpen()
+        public void OpenDeliveriesAndReturnsOfTheRegisterUpToTheDateAreClosedLaterOrHostOnesStayOpen()
         {
             using (var p = new AddOnProcess())
             {
                 RegisterFixture.Configured(p);
                 Func<int, string> d = n => DateTime.Today.AddDays(n).ToString("yyyyMMdd");
-                Company.Exec(p.CompanyFile, "INSERT INTO ODLN (DocEntry,DocNum,ObjType,DocType,CANCELED,DocStatus,DocDate,CardCode,DocCur,DocTotal) VALUES " +
-                    "(1,1,'15','I','N','O','" + d(-10) + "','C0001','EUR',10),(2,2,'15','I','N','O','" + d(-6) + "','C0001','EUR',20),(3,3,'15','I','N','O','" + d(0) + "','C0001','EUR',30)");
-                Company.Exec(p.CompanyFile, "INSERT INTO ORDN (DocEntry,DocNum,ObjType,DocType,CANCELED,DocStatus,DocDate,CardCode,DocCur,DocTotal) VALUES " +
-                    "(1,1,'16','I','N','O','" + d(-1) + "','C0001','EUR',5)");
+                Company.Exec(p.CompanyFile, "INSERT INTO ODLN (DocEntry,DocNum,ObjType,DocType,CANCELED,DocStatus,DocDate,CardCode,DocCur,DocTotal,U_CALLAZA_REF) VALUES " +
+                    "(1,1,'15','I','N','O','" + d(-10) + "','C0001','EUR',10,'1:20200101120000000'),(2,2,'15','I','N','O','" + d(-6) + "','C0001','EUR',20,'POPRG-2')," +
+                    "(3,3,'15','I','N','O','" + d(0) + "','C0001','EUR',30,'1:20200101120000001'),(4,4,'15','I','N','O','" + d(-8) + "','C0001','EUR',40,NULL)");   // 4: entered in the host
+                Company.Exec(p.CompanyFile, "INSERT INTO ORDN (DocEntry,DocNum,ObjType,DocType,CANCELED,DocStatus,DocDate,CardCode,DocCur,DocTotal,U_CALLAZA_REF) VALUES " +
+                    "(1,1,'16','I','N','O','" + d(-1) + "','C0001','EUR',5,'POPRG-3')");
                 string upTo = DateTime.Today.AddDays(-5).ToString("dd.MM.yyyy");
                 string o = Run(p,
                     "menu CALLAZA_RP_ZatvorDodavky", "press CALLAZA_FVZD_1 3", "",
@@ -143,7 +147,7 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_ESD EDIT (disabled) = 0", o);                   // nothing left to close
                 Assert.Contains("ITEM CALLAZA_ESVD EDIT (disabled) = 0", o);                  // the return is later than the date
                 var st = Company.Query(p.CompanyFile, "SELECT DocEntry, DocStatus FROM ODLN ORDER BY DocEntry").Select(r => (string)r["DocStatus"]).ToArray();
-                Assert.Equal(new[] { "C", "C", "O" }, st);
+                Assert.Equal(new[] { "C", "C", "O", "O" }, st);
                 Assert.Equal("O", Company.Query(p.CompanyFile, "SELECT DocStatus FROM ORDN")[0]["DocStatus"]);
             }
         }
