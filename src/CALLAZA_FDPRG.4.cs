@@ -154,6 +154,33 @@ namespace CALLAZA.REGPOKLADNA
             base.CALLAZA_m_ITEM_PRESSED_BeforeActionFALSE(ref pVal, out BubbleEvent);
         }
 
+        /// <summary>
+        /// Dvojklik na riadok matice CALLAZA_MPRG1: detail riadku bločku (CALLAZA_FDRIA cez callaza_FDPRG_sPRG1);
+        /// CALLAZA_FDRIA zobrazuje len riadky tovaru (PPRG1, typ "T").
+        /// </summary>
+        protected override void CALLAZA_m_DOUBLE_CLICK_BeforeActionFALSE(ref ItemEvent pVal, out bool BubbleEvent)
+        {
+            try
+            {
+                if (pVal.ItemUID == "CALLAZA_MPRG1" && pVal.Row > 0)
+                {
+                    DataTable callaza_l_dt = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_i_sSelectBlokR1.Replace("callaza_parameter", _sFDPRG_POPRG));
+                    if (pVal.Row <= callaza_l_dt.Rows.Count && callaza_l_dt.Rows[pVal.Row - 1]["U_CALLAZA_TYPR"].ToString() == "T")
+                    {
+                        CALLAZA_GlobalVars.callaza_FDPRG_sPRG1 = callaza_l_dt.Rows[pVal.Row - 1]["U_CALLAZA_PRG1"].ToString();
+                        CALLAZA_p_AddOn.CALLAZA_m_CreateForm("CALLAZA_FDRIA", this);
+                    }
+                    CALLAZA_p_Bussiness.CALLAZA_m_ReleaseDataTable(callaza_l_dt);
+                }
+            }
+            catch (Exception ex)
+            {
+                CALLAZA_m_ShowError(ex);
+            }
+
+            base.CALLAZA_m_DOUBLE_CLICK_BeforeActionFALSE(ref pVal, out BubbleEvent);
+        }
+
         #endregion
 
         #region Methods (events)

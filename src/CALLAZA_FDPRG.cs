@@ -176,7 +176,8 @@ namespace CALLAZA.REGPOKLADNA
         }
 
         /// <summary>
-        /// Stav tlacidiel podla dokladu: storno ("5", "5A") len v rezime storna a pre nestornovany doklad.
+        /// Stav tlacidiel podla dokladu: storno ("5", "5A") len v rezime storna a pre nestornovany doklad,
+        /// tlac na FM ("8") len pre doklad, ktory FM nevytlacil (CZAUC = "N").
         /// </summary>
         private void CALLAZA_m_ResetItems()
         {
@@ -184,6 +185,7 @@ namespace CALLAZA.REGPOKLADNA
             bool callaza_l_bStorno = _sFVPRG_Storno == "Y" && !callaza_l_bStornovany && !callaza_FDPRG_bStorno;
             CALLAZA_p_SboForm.Items.Item("5").Enabled = callaza_l_bStorno;
             CALLAZA_p_SboForm.Items.Item("5A").Enabled = callaza_l_bStorno;
+            CALLAZA_p_SboForm.Items.Item("8").Visible = CALLAZA_p_Items["CALLAZA_CZAUC"].CALLAZA_p_ValueConverted == "N";
             CALLAZA_p_SboForm.Items.Item("CALLAZA_BPP").Visible = false;
             CALLAZA_p_SboForm.Items.Item("CALLAZA_BVV").Visible = false;
         }

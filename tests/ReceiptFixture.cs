@@ -32,14 +32,14 @@ namespace CALLAZA.Tests
             return no;
         }
 
-        /// <summary>Item line of a receipt (@CALLAZA_PPRG1), 23 % VAT.</summary>
+        /// <summary>Item line of a receipt (@CALLAZA_PPRG1), 23 % VAT; its key (PRG1) oprg * 100 + line, unique as the sale's keys are.</summary>
         public static void Line(AddOnProcess p, int oprg, int line, string text, decimal qty, decimal price)
         {
             string c = (oprg * 100 + line).ToString("00000000");
             decimal gross = Math.Round(price * 1.23m, 2);
             Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_PPRG1] (Code, Name, U_CALLAZA_OPRG, U_CALLAZA_PRG1, U_CALLAZA_PRRN, U_CALLAZA_OPKL, U_CALLAZA_LPKL, " +
                 "U_CALLAZA_DSCR, U_CALLAZA_QNTY, U_CALLAZA_UPR, U_CALLAZA_UPRV, U_CALLAZA_VATT, U_CALLAZA_SS, U_CALLAZA_SSV, U_CALLAZA_KDPH, U_CALLAZA_UCET) VALUES ('" +
-                c + "', '" + c + "', " + oprg + ", " + line + ", " + line + ", 1, 1, N'" + text + "', " + N(qty) + ", " + N(price) + ", " + N(gross) + ", 23, " +
+                c + "', '" + c + "', " + oprg + ", " + (oprg * 100 + line) + ", " + line + ", 1, 1, N'" + text + "', " + N(qty) + ", " + N(price) + ", " + N(gross) + ", 23, " +
                 N(qty * price) + ", " + N(qty * gross) + ", 'V2', '604000')");
         }
 

@@ -19,12 +19,13 @@ namespace CALLAZA.Tests
         }
 
         [Fact]
-        public void BrowseFiltersTodaysReceiptsWithSumsOpensDetailAndPrintsCountedCopy()
+        public void BrowseFiltersTodaysReceiptsWithSumsOpensDetailAndLineViewAndPrintsCountedCopy()
         {
             using (var p = Prepare())
             {
                 string output = p.Run("kasa1", "menu CALLAZA_RP_Doklady", "", "press CALLAZA_FVPRG_1 3", "show CALLAZA_FZPRG_2",
-                    "dblclick CALLAZA_FZPRG_2 CALLAZA_MOPRG Col0 1", "show CALLAZA_FDPRG_3", "press CALLAZA_FDPRG_3 7", "", "show CALLAZA_FDPRG_3", "quit");
+                    "dblclick CALLAZA_FZPRG_2 CALLAZA_MOPRG Col0 1", "show CALLAZA_FDPRG_3", "press CALLAZA_FDPRG_3 7", "", "show CALLAZA_FDPRG_3",
+                    "dblclick CALLAZA_FDPRG_3 CALLAZA_MPRG1 Col0 1", "show CALLAZA_FDRIA_4", "quit");
 
                 Assert.Contains("ITEM CALLAZA_MOPRG MATRIX = 2 rows", output);   // receipt 3 is outside today's dates
                 Assert.Contains("ITEM CALLAZA_ESUM EDIT (disabled) = 36.9", output);
@@ -35,7 +36,11 @@ namespace CALLAZA.Tests
                 Assert.Contains("ITEM CALLAZA_EPRGN EDIT (disabled) = 1", output);
                 Assert.Contains("ITEM CALLAZA_ESUMC EDIT (disabled) = 12.3", output);
                 Assert.Contains("ITEM CALLAZA_LRVAT STATIC = 23%", output);
-                Assert.Contains("ROW CALLAZA_MPRG1 1: Col0=T | Col1=1 | Col2=Tovar A | Col3=2", output);
+                Assert.Contains("ROW CALLAZA_MPRG1 1: Col0=101 | Col1=Tovar A | Col2=2 | Col3=6.15 | Col4=12.3 | Col5=10 | Col6=23 | Col7=604000", output);
+                Assert.DoesNotContain("ITEM 8 BUTTON = Tlač na FM", output);             // printed by the device: no late print
+                string line = output.Substring(output.IndexOf("FORM CALLAZA_FDRIA_4 CALLAZA_FDRIA Riadok bločku"));
+                Assert.Contains("ITEM CALLAZA_EPRG1 EDIT (disabled) = 101", line);
+                Assert.Contains("ITEM CALLAZA_EDSCR EDIT (disabled) = Tovar A", line);
                 Assert.Contains("ITEM CALLAZA_ECOPY EDIT (disabled) = 1", output);
 
                 string paper = RegisterFixture.Paper(p), uid = (string)Company.Query(p.CompanyFile, "SELECT U_CALLAZA_UID FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=1")[0]["U_CALLAZA_UID"];
