@@ -75,13 +75,14 @@ namespace CALLAZA.Tests
                 Assert.Contains("STATUS Warning: CALLAZA_m_LoadForm_01(OINV)1/1", o);
                 Assert.Contains("FORM OPENED CALLAZA_FDPRGM0_3 CALLAZA_FDPRGM0", o);
 
-                // the next invoice (number 2 of series 1) with a receipt in the register: FISKAL on it once saved is refused
+                // the next invoice (number 2 of series 1) with a receipt in the register: FISKAL on it once saved offers its receipt
                 Assert.Equal("1 1", string.Join(" ", Company.Query(p.CompanyFile, "SELECT DocNum, Series FROM OINV").Single().Values));
                 Company.Exec(p.CompanyFile, "INSERT INTO [@CALLAZA_POPRG] (Code,Name,U_CALLAZA_OPRG,U_CALLAZA_OPKL,U_CALLAZA_SDBA,U_CALLAZA_INVN,U_CALLAZA_SER,U_CALLAZA_SUMC) " +
                     "VALUES ('00000007','00000007',7,1,'OINV','2',1,1.8)");
                 o = p.Run("kasa1", "open 133", "set F_1 4 C0001", "cell F_1 38 1 1 I001", "press F_1 FISKAL", "press CALLAZA_FDPRGM0_1 3", "",
-                    "press F_1 FISKAL", "", "forms", "quit");
-                Assert.Contains("MESSAGE: CALLAZA_m_JeMoznyHDzExistDokl_02", o);
+                    "press F_1 FISKAL", "2", "show CALLAZA_FDPRG_2", "quit");
+                Assert.Contains("MESSAGE: Doklad je už v pokladnici. Zobraziť jeho pokladničné doklady? [1:&Nie 2:&Zobraziť doklady]", o);
+                Assert.Contains("ITEM CALLAZA_EOPRG EDIT (disabled) = 7", o);
             }
         }
     }

@@ -11,7 +11,8 @@ namespace CALLAZA.Base
     }
 
     // Message texts: file <Messages folder><form>_<lng>.txt, one "key=text" a line ('#' comment, "\n" = new line).
-    // No texts are shipped: a missing file or key gives the key itself.
+    // Only the texts the code splits into a question and its buttons are shipped (Messages/CALLAZA_SAPFORM_SK.txt);
+    // a missing file or key gives the key itself.
     public static class CALLAZA_Lang
     {
         private static string callaza_i_sDir = "";
