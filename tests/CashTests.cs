@@ -13,6 +13,22 @@ namespace CALLAZA.Tests
         }
 
         [Fact]
+        public void CompanyChangeDropsTheExtendedMenuOfTheTakenOverRegisterAndLoadsItBack()
+        {
+            using (var p = new AddOnProcess())
+            using (var other = new AddOnProcess())
+            {
+                RegisterFixture.TakenOver(p);
+                Company.WithDatabase(other);
+                string o = Run(p, "language EN", "menus", "company " + other.CompanyFile, "menus", "company " + p.CompanyFile, "menus");
+                string[] menus = o.Split(new[] { "MENU 43520" }, StringSplitOptions.None);
+                Assert.Contains("CALLAZA_RP_Vklad", menus[1]);                   // kept by the language change
+                Assert.DoesNotContain("CALLAZA_RP_Vklad", menus[2]);             // no register taken over in the other company
+                Assert.Contains("CALLAZA_RP_Vklad", menus[3]);
+            }
+        }
+
+        [Fact]
         public void TakeoverWithCoinCountPrintsSlipAndLoadsExtendedMenuHandoverComputesDifferenceAndRemovesIt()
         {
             using (var p = new AddOnProcess())

@@ -200,7 +200,7 @@ namespace CALLAZA.Base.AddOn
 
         #region menu
         public void CALLAZA_m_RefreshMenu() { if (CALLAZA_p_Menu != null) CALLAZA_p_Menu.CALLAZA_m_LoadCallazaMenu(); }
-        public void CALLAZA_m_DeleteMenu() { if (CALLAZA_p_Menu != null) CALLAZA_p_Menu.CALLAZA_m_RemoveAll(); }
+        public void CALLAZA_m_DeleteMenu() { if (CALLAZA_p_Menu != null) { CALLAZA_p_Menu.CALLAZA_m_UnLoadCallazaExtendedMenu(); CALLAZA_p_Menu.CALLAZA_m_RemoveAll(); } }
         public void CALLAZA_m_UnLoadCallazaExtendedMenu() { if (CALLAZA_p_Menu != null) CALLAZA_p_Menu.CALLAZA_m_UnLoadCallazaExtendedMenu(); }
         #endregion
 
