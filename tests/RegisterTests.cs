@@ -36,6 +36,8 @@ namespace CALLAZA.Tests
                 Assert.Equal(RegisterFixture.Device(p, "serial"), r["U_CALLAZA_SN"]);
                 Assert.Equal(RegisterFixture.Device(p, "dkp"), r["U_CALLAZA_DKP"]);
                 Assert.Equal(RegisterFixture.Device(p, "fm_serial"), r["U_CALLAZA_FMD"]);
+                Assert.Equal(RegisterFixture.Device(p, "dic"), r["U_CALLAZA_DIC"]);
+                Assert.Equal(RegisterFixture.Device(p, "icdph"), r["U_CALLAZA_ICDPH"]);
                 Assert.Equal("NTS", r["U_CALLAZA_ITP"]);
                 Assert.Equal("Pokladna 1", r["U_CALLAZA_DSC"]);
                 Assert.Equal("P-001", r["U_CALLAZA_PLOM"]);

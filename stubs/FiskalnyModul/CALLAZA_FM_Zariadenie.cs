@@ -269,8 +269,8 @@ namespace CALLAZA.FiskalnyModul.Easypos
                 case 0: return st.LastError;
                 case 1: return ((S(set, "diacritics", "1") == "1" ? 4 : 0) | (st.Test ? 2 : 0) | 1 | (bDU ? 8 : 0)).ToString(callaza_i_ci);
                 case 2: return S(set, "dkp");
-                case 3: return S(set, "icdph");
-                case 4: return S(set, "dic");
+                case 3: return S(set, "dic");
+                case 4: return S(set, "icdph");
                 case 5: return S(set, "fm_serial");
                 case 6: return S(set, "ico");
                 case 7: return S(set, "serial");

@@ -62,7 +62,7 @@ CREATE TABLE [OJDT] ([TransId] INTEGER PRIMARY KEY, [Number] INTEGER, [TransType
 CREATE TABLE [JDT1] ([TransId] INTEGER, [Line_ID] INTEGER, [Account] NVARCHAR(15), [ShortName] NVARCHAR(15), [ContraAct] NVARCHAR(15), [Debit] FLOAT, [Credit] FLOAT, [BaseSum] FLOAT, [VatGroup] NVARCHAR(8), [LineMemo] NVARCHAR(50), [Ref1] NVARCHAR(100), [Ref2] NVARCHAR(100), [Ref3Line] NVARCHAR(27), [ProfitCode] NVARCHAR(8), [Project] NVARCHAR(20), [BPLId] INTEGER, [TransType] NVARCHAR(20), [RefDate] DATETEXT COLLATE SQLDATE, [DueDate] DATETEXT COLLATE SQLDATE, [TaxDate] DATETEXT COLLATE SQLDATE, [VatDate] DATETEXT COLLATE SQLDATE, PRIMARY KEY (TransId, Line_ID));
 -- sample company
 INSERT INTO OADM VALUES ('Vzorová firma s.r.o.', 'Hlavná 1, 811 01 Bratislava', 'SK', 'Vzorová firma s.r.o.', '+421 2 1234 5678', '', 'info@vzorova-firma.sk',
-  'EUR', 'EUR', 'Y', '2020123456', 'SK2020123456', '12345678', 2, 2, 4, 3, 2, 2, 2, 'N', 'N', '', '.', ',', '1', '.');
+  'EUR', 'EUR', 'Y', 'SK2020123456', '2020123456', '12345678', 2, 2, 4, 3, 2, 2, 2, 'N', 'N', '', '.', ',', '1', '.');
 INSERT INTO OUSR VALUES (1, 'manager', 'Manažér', 'Y', 'N', 'manager@vzorova-firma.sk', '', '+421 900 000 001', 0, 0);
 INSERT INTO OUSR VALUES (2, 'kasa1', 'Pokladník 1', 'N', 'N', 'kasa1@vzorova-firma.sk', '', '+421 900 000 002', 0, 0);
 INSERT INTO OHEM VALUES (1, 1, 'Ján', 'Manažér', '+421 2 1234 5678', '+421 900 000 001', 'manager@vzorova-firma.sk');
