@@ -1,7 +1,9 @@
 using System.IO;
 using System;
+using System.Collections;
 using System.Globalization;
 using System.Linq;
+using CALLAZA.FiskalnyModul.Easypos;
 using Xunit;
 
 namespace CALLAZA.Tests
@@ -115,20 +117,26 @@ namespace CALLAZA.Tests
         [Fact]
         public void EasyPos2010RecoversAMissingClosingThroughFdgetPanes7And8UpToAllocation()
         {
-            using (var p = new AddOnProcess())
+            using (var p = WithReceipts())
             {
-                RegisterFixture.TakenOver(p);
                 RegisterFixture.SetDevice(p, "version", "20100");                // an EasyPos 2010 device: FZDU shows "BZU"; the start re-reads the register record ("", "")
+                Environment.SetEnvironmentVariable("CALLAZA_FM_DIR", p.FiscalFolder);   // full closing 1 over the two receipts, not in the database
+                Hashtable post = new Hashtable(), result = new Hashtable();
+                new CALLAZA_EasyPos2010().TlacUzavierkaFM("", "DZ", ref post, ref result, "");
                 string o = p.Run("kasa1", "", "", "menu CALLAZA_RP_DUPrehlad", "press CALLAZA_FVDU_1 3", "show CALLAZA_FZDU_2",
                     "press CALLAZA_FZDU_2 CALLAZA_BZU", "show CALLAZA_FDGET_3", "set CALLAZA_FDGET_3 CALLAZA_EP701 1", "press CALLAZA_FDGET_3 1",
-                    "show CALLAZA_FDGET_4", "set CALLAZA_FDGET_4 CALLAZA_EP802 " + Today, "set CALLAZA_FDGET_4 CALLAZA_EP803 18", "press CALLAZA_FDGET_4 1", "", "quit");
+                    "show CALLAZA_FDGET_4", "set CALLAZA_FDGET_4 CALLAZA_EP802 " + Today, "set CALLAZA_FDGET_4 CALLAZA_EP803 18", "press CALLAZA_FDGET_4 1", "",
+                    "press CALLAZA_FZDU_2 CALLAZA_BZU", "set CALLAZA_FDGET_5 CALLAZA_EP701 9", "press CALLAZA_FDGET_5 1", "", "quit");
                 Assert.Contains("ITEM CALLAZA_BZU BUTTON = ", o);
                 Assert.Contains("MODE fm_OK_MODE PANE 7", o);                     // number of the missing closing
                 string get = o.Substring(o.IndexOf("FORM CALLAZA_FDGET_4"));
                 Assert.Contains("MODE fm_OK_MODE PANE 8", get);                   // its values read from the device, date and time typed
                 Assert.Contains("ITEM CALLAZA_EP801 EDIT (disabled) = 1", get);
+                Assert.Contains("ITEM CALLAZA_EP806 EDIT (disabled) = 2", get);       // its receipts and sales
+                Assert.Contains("ITEM CALLAZA_EP807 EDIT (disabled) = 15.50", get);
                 Assert.True(Seq(get, "FORM CLOSED CALLAZA_FDGET_4", "sp_CALLAZA_RP_AllocatePODUZ") > 0, o);
                 Assert.Empty(Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_PODUZ]"));
+                Assert.Contains("MESSAGE: CALLAZA_m_ReadDZ_01", get);              // closing 9 was never made
             }
         }
     }

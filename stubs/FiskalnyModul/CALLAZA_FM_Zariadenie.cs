@@ -252,7 +252,7 @@ namespace CALLAZA.FiskalnyModul.Easypos
             return "";
         }
 
-        /// <summary>Value of one numeric key, for the eKasa library (bKasa) or the 2010 one.</summary>
+        /// <summary>Value of one numeric key (or closing field, see Uzavierka), for the eKasa library (bKasa) or the 2010 one.</summary>
         public static string CALLAZA_m_Hodnota(string sKey, bool bKasa, bool bDU, CALLAZA_FM_Stav st, Dictionary<string, string> set)
         {
             if (bKasa)
@@ -260,6 +260,8 @@ namespace CALLAZA.FiskalnyModul.Easypos
                 string sName = GetValueName(sKey);
                 if (sName != null) return Named(sName, st, set);
             }
+            string[] a = sKey.Split(';');
+            if (a.Length == 3 && a[0] == "500") return Uzavierka(st, (int)P(a[1]), (int)P(a[2]));
             int k;
             if (!int.TryParse(sKey, NumberStyles.Integer, callaza_i_ci, out k)) return "";
             decimal[] r = Rates(set);
@@ -343,6 +345,27 @@ namespace CALLAZA.FiskalnyModul.Easypos
             if (k >= 52 && k <= 57) return N(st.DayPlat[k - 52]);
             if (k >= 91 && k <= 98) return N(((k - 91) % 2 == 0 ? st.LastBase : st.LastTax)[(k - 91) / 2 + 1]);
             return "";
+        }
+
+        /// <summary>Field of a full closing kept in the fiscal memory (2010 key "500;closing;field"): 0/1 grand totals of
+        /// sales/returns at the closing, 40 base at 0 %, 41/42, 44/45, 47/48, 50/51 base/VAT of rates 1-4, 62 its document
+        /// number, 63 its receipts; other fields 0. A closing never made answers -1.</summary>
+        private static string Uzavierka(CALLAZA_FM_Stav st, int iNo, int k)
+        {
+            int i = st.Journal.FindIndex(x => x.Typ == "DZ" && x.Uzavierka == iNo);
+            if (i < 0) return "-1";
+            CALLAZA_FM_Doklad d = st.Journal[i];
+            var l = st.Journal.Take(i).Where(x => x.Typ == "PB" || x.Typ == "SB").ToList();
+            switch (k)
+            {
+                case 0: return N(l.Where(x => x.Suma > 0).Sum(x => x.Suma));
+                case 1: return N(-l.Where(x => x.Suma < 0).Sum(x => x.Suma));
+                case 40: return N(d.Zaklad[0]);
+                case 62: return d.No.ToString(callaza_i_ci);
+                case 63: return st.Journal.Take(i).Reverse().TakeWhile(x => x.Typ != "DZ").Count(x => x.Typ == "PB" || x.Typ == "SB").ToString(callaza_i_ci);
+            }
+            if (k >= 41 && k <= 51 && (k - 41) % 3 < 2) return N(((k - 41) % 3 == 0 ? d.Zaklad : d.Dan)[(k - 41) / 3 + 1]);
+            return N(0);
         }
 
         private static decimal Triple(decimal[] b, decimal[] t, int iBucket, int iPart)
