@@ -24,7 +24,12 @@ namespace CALLAZA.Tests
             {
                 RegisterFixture.Prepared(p);
                 RegisterFixture.Device2010(p);
-                string output = p.Run("manager", RegisterFixture.InitialiseLines.Concat(new[] { "quit" }).ToArray());
+                RegisterFixture.SetDevice(p, "registered", "0");                // an unregistered device is refused
+                string output = p.Run("manager", RegisterFixture.InitialiseLines.Take(6).Concat(new[] { "", "quit" }).ToArray());
+                Assert.Contains("MESSAGE: CALLAZA_m_Inicializacia_01", output);
+                Assert.Empty(Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_POPKL]"));
+                RegisterFixture.SetDevice(p, "registered", "1");
+                output = p.Run("manager", RegisterFixture.InitialiseLines.Concat(new[] { "quit" }).ToArray());
                 Assert.Contains("FORM OPENED CALLAZA_FDREGPO_2 CALLAZA_FDREGPO", output);
                 var r = Company.Query(p.CompanyFile, "SELECT * FROM [@CALLAZA_POPKL]").Single();
                 Assert.Equal("EASY-POS.2010", r["U_CALLAZA_FMC"]);

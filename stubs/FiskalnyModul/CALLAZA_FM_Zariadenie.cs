@@ -70,7 +70,7 @@ namespace CALLAZA.FiskalnyModul.Easypos
                 string[] a = {
                     "# Fiscal device stand-in settings (key=value)",
                     "start=0", "error=0", "version=35010", "revision=1", "model=EP-eKasa-CHDU",
-                    "serial=EP0001234567", "fm_serial=FM0001234567", "dkp=88812345678900001",
+                    "serial=EP0001234567", "fm_serial=FM0001234567", "dkp=88812345678900001", "registered=1",
                     "dic=2020123456", "icdph=SK2020123456", "ico=12345678",
                     "vat1=23", "vat2=19", "vat3=5", "vat4=20", "vat5=10",
                     "init_date=" + d.ToString(DT, callaza_i_ci), "valid_to=" + d.AddYears(2).ToString(DT, callaza_i_ci),
@@ -269,7 +269,7 @@ namespace CALLAZA.FiskalnyModul.Easypos
             switch (k)
             {
                 case 0: return st.LastError;
-                case 1: return ((S(set, "diacritics", "1") == "1" ? 4 : 0) | (st.Test ? 2 : 0) | 1 | (bDU ? 8 : 0)).ToString(callaza_i_ci);
+                case 1: return ((S(set, "diacritics", "1") == "1" ? 4 : 0) | (st.Test ? 2 : 0) | (S(set, "registered", "1") == "1" ? 1 : 0) | (bDU ? 8 : 0)).ToString(callaza_i_ci);
                 case 2: return S(set, "dkp");
                 case 3: return S(set, "dic");
                 case 4: return S(set, "icdph");
