@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace CALLAZA.Tests
 {
@@ -33,6 +36,13 @@ namespace CALLAZA.Tests
         /// <summary>Runs the add-on as user <paramref name="user"/> with the given console lines; returns its output.</summary>
         public string Run(string user, params string[] lines)
         {
+            return Run(user, lines, null, null);
+        }
+
+        /// <summary>As Run; once the output shows <paramref name="marker"/>, calls <paramref name="then"/> (e.g. to change the
+        /// device's settings while the program runs) and goes on with the lines <paramref name="rest"/>.</summary>
+        public string Run(string user, string[] lines, string marker, Action then, params string[] rest)
+        {
             var psi = new ProcessStartInfo("mono", "\"" + ExePath + "\" \"db=" + CompanyFile + ";user=" + user + "\"")
             {
                 UseShellExecute = false,
@@ -46,11 +56,18 @@ namespace CALLAZA.Tests
             using (var p = Process.Start(psi))
             {
                 var err = p.StandardError.ReadToEndAsync();
-                var output = p.StandardOutput.ReadToEndAsync();
+                var output = new StringBuilder();
+                var read = Task.Run(() => { int c; while ((c = p.StandardOutput.Read()) >= 0) lock (output) output.Append((char)c); });
+                Func<string> shown = () => { lock (output) return output.ToString(); };
                 foreach (string line in lines) p.StandardInput.WriteLine(line);
+                p.StandardInput.Flush();
+                for (int i = 0; marker != null && i < 600 && !shown().Contains(marker); i++) Thread.Sleep(100);
+                if (then != null) then();
+                foreach (string line in rest) p.StandardInput.WriteLine(line);
                 p.StandardInput.Close();
-                if (!p.WaitForExit(60000)) { p.Kill(); throw new TimeoutException("add-on did not end:\n" + output.Result); }
-                return output.Result + err.Result;
+                if (!p.WaitForExit(60000)) { p.Kill(); throw new TimeoutException("add-on did not end:\n" + shown()); }
+                read.Wait();
+                return shown() + err.Result;
             }
         }
 

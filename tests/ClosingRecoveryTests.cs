@@ -57,8 +57,9 @@ namespace CALLAZA.Tests
         {
             using (var p = WithReceipts())
             {
-                RegisterFixture.SetDevice(p, "error", "3");                      // every device command fails
-                string o = p.Run("kasa1", "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_1 3", "", "show CALLAZA_FDBLK_2", "2",   // "no": nothing to type
+                // once started, every device command fails
+                string o = p.Run("kasa1", new[] { "menus" }, "MENU 43520", () => RegisterFixture.SetDevice(p, "error", "3"),
+                    "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_1 3", "", "show CALLAZA_FDBLK_2", "2",   // "no": nothing to type
                     "menu CALLAZA_RP_DUPriebezna", "press CALLAZA_FDDUM_3 3", "", "1", "show CALLAZA_FDGET_5",
                     "set CALLAZA_FDGET_5 CALLAZA_EP608 15.5", "press CALLAZA_FDGET_5 1", "", "quit");
                 Assert.Contains("MESSAGE: Chyba 3:", o);

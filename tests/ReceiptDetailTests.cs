@@ -71,11 +71,13 @@ namespace CALLAZA.Tests
         {
             using (var p = Prepare())
             {
-                RegisterFixture.SetDevice(p, "error", "17");
+                // the device does not know the receipt's rate (23 %): its first rate, as the register's, is 21 %
+                RegisterFixture.SetDevice(p, "vat1", "21");
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_POPKL] SET U_CALLAZA_V1=21");
                 string output = Run(p, 1, "press CALLAZA_FDPRG_3 8", "", "1", "show CALLAZA_FDGET_4",
                     "set CALLAZA_FDGET_4 CALLAZA_EP501 7", "set CALLAZA_FDGET_4 CALLAZA_EP509 O-ABCDEF", "press CALLAZA_FDGET_4 1", "show CALLAZA_FDPRG_3");
 
-                Assert.Contains("MESSAGE: Chyba 17: chyba zariadenia [1:OK]", output);
+                Assert.Contains("MESSAGE: Chyba 3: neznáma sadzba DPH v položke dokladu [1:OK]", output);
                 Assert.Contains("MESSAGE: Bola kópia dokladu vytlačená správne? [1:&Áno 2:&Nie]", output);
                 // pane 5 offers the receipt's own values
                 Assert.Contains("MODE fm_OK_MODE PANE 5", output);

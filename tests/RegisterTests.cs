@@ -173,6 +173,11 @@ namespace CALLAZA.Tests
                 output = p.Run("manager", "2", "", "quit");
                 Assert.Contains("MESSAGE: CALLAZA_m_NastavGlobPokladnica_10", output);
                 Assert.Equal(serial, Register(p, 1)["U_CALLAZA_SN"]);
+
+                // a device error: the start's reads fail
+                RegisterFixture.SetDevice(p, "error", "3");
+                output = p.Run("manager", "2", "", "", "", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_NastavGlobPokladnica_01", output);
             }
         }
 

@@ -391,10 +391,14 @@ namespace CALLAZA.FiskalnyModul.Easypos
             return i;
         }
 
-        /// <summary>Reads registers by key.</summary>
+        /// <summary>Reads registers by key; a device error makes the read throw.</summary>
         public static void CALLAZA_m_Citaj(Hashtable ht, bool bKasa)
         {
-            Run((st, set) => Fill(ht, bKasa, false, st, set));
+            Run((st, set) =>
+            {
+                if (Forced(set) != "0") throw new InvalidOperationException(CALLAZA_m_Chyba(Forced(set)));
+                Fill(ht, bKasa, false, st, set);
+            });
         }
 
         /// <summary>Receipt (PB) or storno (SB): lines, VAT per rate, tenders, cash, journal.</summary>
