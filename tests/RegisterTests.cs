@@ -36,6 +36,8 @@ namespace CALLAZA.Tests
                 Assert.Equal(RegisterFixture.Device(p, "serial"), r["U_CALLAZA_SN"]);
                 Assert.Equal(RegisterFixture.Device(p, "dkp"), r["U_CALLAZA_DKP"]);
                 Assert.Equal(RegisterFixture.Device(p, "fm_serial"), r["U_CALLAZA_FMD"]);
+                Assert.Equal(RegisterFixture.Device(p, "dic"), r["U_CALLAZA_DIC"]);
+                Assert.Equal(RegisterFixture.Device(p, "icdph"), r["U_CALLAZA_ICDPH"]);
                 Assert.Equal("NTS", r["U_CALLAZA_ITP"]);
                 Assert.Equal("Pokladna 1", r["U_CALLAZA_DSC"]);
                 Assert.Equal("P-001", r["U_CALLAZA_PLOM"]);
@@ -171,6 +173,11 @@ namespace CALLAZA.Tests
                 output = p.Run("manager", "2", "", "quit");
                 Assert.Contains("MESSAGE: CALLAZA_m_NastavGlobPokladnica_10", output);
                 Assert.Equal(serial, Register(p, 1)["U_CALLAZA_SN"]);
+
+                // a device error: the start's reads fail
+                RegisterFixture.SetDevice(p, "error", "3");
+                output = p.Run("manager", "2", "", "", "", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_NastavGlobPokladnica_01", output);
             }
         }
 

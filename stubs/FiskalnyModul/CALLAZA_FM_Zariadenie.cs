@@ -70,7 +70,7 @@ namespace CALLAZA.FiskalnyModul.Easypos
                 string[] a = {
                     "# Fiscal device stand-in settings (key=value)",
                     "start=0", "error=0", "version=35010", "revision=1", "model=EP-eKasa-CHDU",
-                    "serial=EP0001234567", "fm_serial=FM0001234567", "dkp=88812345678900001",
+                    "serial=EP0001234567", "fm_serial=FM0001234567", "dkp=88812345678900001", "registered=1",
                     "dic=2020123456", "icdph=SK2020123456", "ico=12345678",
                     "vat1=23", "vat2=19", "vat3=5", "vat4=20", "vat5=10",
                     "init_date=" + d.ToString(DT, callaza_i_ci), "valid_to=" + d.AddYears(2).ToString(DT, callaza_i_ci),
@@ -252,7 +252,7 @@ namespace CALLAZA.FiskalnyModul.Easypos
             return "";
         }
 
-        /// <summary>Value of one numeric key, for the eKasa library (bKasa) or the 2010 one.</summary>
+        /// <summary>Value of one numeric key (or closing field, see Uzavierka), for the eKasa library (bKasa) or the 2010 one.</summary>
         public static string CALLAZA_m_Hodnota(string sKey, bool bKasa, bool bDU, CALLAZA_FM_Stav st, Dictionary<string, string> set)
         {
             if (bKasa)
@@ -260,6 +260,8 @@ namespace CALLAZA.FiskalnyModul.Easypos
                 string sName = GetValueName(sKey);
                 if (sName != null) return Named(sName, st, set);
             }
+            string[] a = sKey.Split(';');
+            if (a.Length == 3 && a[0] == "500") return Uzavierka(st, (int)P(a[1]), (int)P(a[2]));
             int k;
             if (!int.TryParse(sKey, NumberStyles.Integer, callaza_i_ci, out k)) return "";
             decimal[] r = Rates(set);
@@ -267,10 +269,10 @@ namespace CALLAZA.FiskalnyModul.Easypos
             switch (k)
             {
                 case 0: return st.LastError;
-                case 1: return ((S(set, "diacritics", "1") == "1" ? 4 : 0) | (st.Test ? 2 : 0) | 1 | (bDU ? 8 : 0)).ToString(callaza_i_ci);
+                case 1: return ((S(set, "diacritics", "1") == "1" ? 4 : 0) | (st.Test ? 2 : 0) | (S(set, "registered", "1") == "1" ? 1 : 0) | (bDU ? 8 : 0)).ToString(callaza_i_ci);
                 case 2: return S(set, "dkp");
-                case 3: return S(set, "icdph");
-                case 4: return S(set, "dic");
+                case 3: return S(set, "dic");
+                case 4: return S(set, "icdph");
                 case 5: return S(set, "fm_serial");
                 case 6: return S(set, "ico");
                 case 7: return S(set, "serial");
@@ -345,6 +347,27 @@ namespace CALLAZA.FiskalnyModul.Easypos
             return "";
         }
 
+        /// <summary>Field of a full closing kept in the fiscal memory (2010 key "500;closing;field"): 0/1 grand totals of
+        /// sales/returns at the closing, 40 base at 0 %, 41/42, 44/45, 47/48, 50/51 base/VAT of rates 1-4, 62 its document
+        /// number, 63 its receipts; other fields 0. A closing never made answers -1.</summary>
+        private static string Uzavierka(CALLAZA_FM_Stav st, int iNo, int k)
+        {
+            int i = st.Journal.FindIndex(x => x.Typ == "DZ" && x.Uzavierka == iNo);
+            if (i < 0) return "-1";
+            CALLAZA_FM_Doklad d = st.Journal[i];
+            var l = st.Journal.Take(i).Where(x => x.Typ == "PB" || x.Typ == "SB").ToList();
+            switch (k)
+            {
+                case 0: return N(l.Where(x => x.Suma > 0).Sum(x => x.Suma));
+                case 1: return N(-l.Where(x => x.Suma < 0).Sum(x => x.Suma));
+                case 40: return N(d.Zaklad[0]);
+                case 62: return d.No.ToString(callaza_i_ci);
+                case 63: return st.Journal.Take(i).Reverse().TakeWhile(x => x.Typ != "DZ").Count(x => x.Typ == "PB" || x.Typ == "SB").ToString(callaza_i_ci);
+            }
+            if (k >= 41 && k <= 51 && (k - 41) % 3 < 2) return N(((k - 41) % 3 == 0 ? d.Zaklad : d.Dan)[(k - 41) / 3 + 1]);
+            return N(0);
+        }
+
         private static decimal Triple(decimal[] b, decimal[] t, int iBucket, int iPart)
         {
             return iPart == 0 ? b[iBucket] : iPart == 1 ? t[iBucket] : b[iBucket] + t[iBucket];
@@ -368,10 +391,14 @@ namespace CALLAZA.FiskalnyModul.Easypos
             return i;
         }
 
-        /// <summary>Reads registers by key.</summary>
+        /// <summary>Reads registers by key; a device error makes the read throw.</summary>
         public static void CALLAZA_m_Citaj(Hashtable ht, bool bKasa)
         {
-            Run((st, set) => Fill(ht, bKasa, false, st, set));
+            Run((st, set) =>
+            {
+                if (Forced(set) != "0") throw new InvalidOperationException(CALLAZA_m_Chyba(Forced(set)));
+                Fill(ht, bKasa, false, st, set);
+            });
         }
 
         /// <summary>Receipt (PB) or storno (SB): lines, VAT per rate, tenders, cash, journal.</summary>
