@@ -2753,6 +2753,7 @@ namespace CALLAZA.REGPOKLADNA
                             if (_bIsVerFMeKasa)
                             {
                                 m_SetTest(false);
+                                bTestZmena = !callaza_i_bTestRezim;
                             } 
                             else
                             {                           
@@ -2798,6 +2799,7 @@ namespace CALLAZA.REGPOKLADNA
                             if (_bIsVerFMeKasa)
                             {
                                 m_SetTest(true);
+                                bTestZmena = callaza_i_bTestRezim;
                             }
                             else
                             {
