@@ -237,9 +237,16 @@ namespace CALLAZA.REGPOKLADNA
 
                 if(bTrz)
                 {
-                    // An exception thrown here skips the rest of the method and goes to the outer
-                    // catch.
-                    Hashtable ht = CALLAZA_m_GetSumaVPokladni(out sErrMsg);
+                    // An exception thrown here is caught and reported through sErrMsg below.
+                    Hashtable ht = null;
+                    try
+                    {
+                        ht = CALLAZA_m_GetSumaVPokladni(out sErrMsg);
+                    }
+                    catch (Exception excSuma)
+                    {
+                        sErrMsg = excSuma.Message;
+                    }
                     if (sErrMsg == "")
                     {
                         sERR = ht["ERR"].ToString();
