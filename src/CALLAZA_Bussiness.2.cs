@@ -836,6 +836,7 @@ namespace CALLAZA.REGPOKLADNA
                      string callaza_l_sPozn = callaza_l_sU2;
 
                      callaza_l_sU1 = "".PadRight(40, ' ');
+                     callaza_l_sU2 = "";
                      if (callaza_l_sVyst != "")
                      {
                         callaza_l_sU2 = ("Vystavil: " + callaza_l_sVyst).PadRight(40, ' ');
