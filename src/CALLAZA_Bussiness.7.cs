@@ -555,6 +555,7 @@ namespace CALLAZA.REGPOKLADNA
             }
             catch (Exception ex)
             {
+                callaza_i_sErrMsg = "";
                 callaza_a_sErrMsg = ex.Message;
             }
 
@@ -729,6 +730,7 @@ namespace CALLAZA.REGPOKLADNA
             }
             catch (Exception ex)
             {
+                callaza_i_sErrMsg = "";
                 callaza_a_sErrMsg = ex.Message;
             }
 
@@ -837,6 +839,7 @@ namespace CALLAZA.REGPOKLADNA
             }
             catch (Exception ex)
             {
+                callaza_i_sErrMsg = "";
                 callaza_a_sErrMsg = ex.Message;
             }
 
