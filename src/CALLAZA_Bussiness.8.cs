@@ -428,24 +428,27 @@ namespace CALLAZA.REGPOKLADNA
                 // empty for none. The posting loop below depends on this exact stride.
                 System.Collections.ArrayList callaza_l_alUctuj = new System.Collections.ArrayList();
 
-                // Row 0 is read even when the table is empty and only a_dHV is non-zero. That case
-                // throws, and the catch turns the exception into the message with a false result.
+                // Row 0 is read only when the table has rows. With an empty table and a non-zero
+                // a_dHV, all differences stay zero and only a_dHV is posted.
                 if ((callaza_a_dtDU.Rows.Count > 0) || (a_dHV != 0))
                 {
-                    callaza_l_dHVFM = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["hvfm"].ToString());
+                    if (callaza_a_dtDU.Rows.Count > 0)
+                    {
+                        callaza_l_dHVFM = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["hvfm"].ToString());
 
-                    callaza_l_dRZAKL0 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl0"].ToString());
-                    callaza_l_dRZAKL1 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl1"].ToString());
-                    callaza_l_dRZAKL2 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl2"].ToString());
-                    callaza_l_dRZAKL3 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl3"].ToString());
-                    callaza_l_dRZAKL4 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl4"].ToString());
-                    callaza_l_dRZAKL5 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl5"].ToString());
+                        callaza_l_dRZAKL0 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl0"].ToString());
+                        callaza_l_dRZAKL1 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl1"].ToString());
+                        callaza_l_dRZAKL2 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl2"].ToString());
+                        callaza_l_dRZAKL3 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl3"].ToString());
+                        callaza_l_dRZAKL4 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl4"].ToString());
+                        callaza_l_dRZAKL5 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rzakl5"].ToString());
 
-                    callaza_l_dRDPH = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat"].ToString());
-                    callaza_l_dRDPH2 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat2"].ToString());
-                    callaza_l_dRDPH3 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat3"].ToString());
-                    callaza_l_dRDPH4 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat4"].ToString());
-                    callaza_l_dRDPH5 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat5"].ToString());
+                        callaza_l_dRDPH = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat"].ToString());
+                        callaza_l_dRDPH2 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat2"].ToString());
+                        callaza_l_dRDPH3 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat3"].ToString());
+                        callaza_l_dRDPH4 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat4"].ToString());
+                        callaza_l_dRDPH5 = CALLAZA_m_ParseDecimal(callaza_a_dtDU.Rows[0]["rvat5"].ToString());
+                    }
 
                     if ((callaza_l_dHVFM != 0)
                         || (callaza_l_dRZAKL0 != 0) || (callaza_l_dRZAKL1 != 0) || (callaza_l_dRZAKL2 != 0) || (callaza_l_dRZAKL3 != 0) || (callaza_l_dRZAKL4 != 0) || (callaza_l_dRZAKL5 != 0) || (callaza_l_dRDPH != 0) || (callaza_l_dRDPH2 != 0) || (callaza_l_dRDPH3 != 0) || (callaza_l_dRDPH4 != 0) || (callaza_l_dRDPH5 != 0)
