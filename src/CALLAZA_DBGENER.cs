@@ -728,7 +728,15 @@ namespace CALLAZA.REGPOKLADNA
 			}
 			catch (Exception callaza_a_Err)
 			{
-				throw callaza_a_Err;
+				try
+				{
+					this.CALLAZA_p_AddOn.CALLAZA_p_SboApplication.MetadataAutoRefresh = true;
+					this.CALLAZA_m_SwitchItemEnable("1", true);
+					this.CALLAZA_m_SwitchItemEnable("2", true);
+					this.CALLAZA_m_SwitchItemEnable("CALLAZA_BST", false);
+					this.CALLAZA_m_ProgressMessage("\r\n\r\n" + callaza_a_Err.Message);
+				}
+				catch{}
 			}
 		}
 		// Kontrola korektnosti kodu jazykovej varianty
