@@ -266,6 +266,7 @@ namespace CALLAZA.REGPOKLADNA
                         CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName
                           , lc_clsRecordResult.CALLAZA_p_ErrorDescription
                           , 1, "", "", "");
+                        return;
                     }
                     else
                     {
@@ -332,6 +333,7 @@ namespace CALLAZA.REGPOKLADNA
                         CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName
                           , lc_clsRecordResult.CALLAZA_p_ErrorDescription
                           , 1, "", "", "");
+                        return;
                     }
                     else
                     {
