@@ -271,6 +271,7 @@ namespace CALLAZA.REGPOKLADNA
 
                     // Unposted documents may have been handled in CALLAZA_FZPRG, so the
                     // second-stage checks run again. Their result is only stored.
+                    CALLAZA_p_Bussiness.m_StavInfo(ref _htParamStav);
                     callaza_i_bKontrola2 = this.CALLAZA_m_KontrolaPredDU2();
                 }
                 #endregion Formulár CALLAZA_FZPRG
@@ -1629,6 +1630,9 @@ namespace CALLAZA.REGPOKLADNA
                 sSQL = sSQL.Replace("callaza_parameter2", "ORDN");
                 dtDocumentsORDN = this.CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(sSQL);
                 iCountZalohaORDN = dtDocumentsORDN.Rows.Count;
+
+                dDenSum = (decimal)_htParamStav["SHOT1"];
+                dHotSum = this.CALLAZA_m_GetSumHotFM();
 
                 // Both sums are rounded to TotalsAccuracy decimals before comparing. For example,
                 // with 2 decimals, 10.004 and 10.001 both become 10.00.
