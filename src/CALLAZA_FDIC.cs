@@ -41,6 +41,7 @@ namespace CALLAZA.REGPOKLADNA
         private SAPbouiCOM.EditText callaza_FDIC_sboEAPZ;
         private SAPbouiCOM.EditText callaza_FDIC_sboTPS;
         private bool callaza_i_bThread;
+        private bool callaza_i_bImportThread;
         private bool callaza_i_bFirstTime = true;
         private string callaza_i_sSelectNastavenieJazyka = "";
 
@@ -141,7 +142,7 @@ namespace CALLAZA.REGPOKLADNA
                         {
                             CALLAZA_m_ImportCodeList();
                         }
-                        else
+                        else if (!callaza_i_bImportThread)
                         {
                             CALLAZA_p_SboForm.Close();
                         }
@@ -159,9 +160,9 @@ namespace CALLAZA.REGPOKLADNA
 
             try
             {
-                // Closing is blocked only while the file dialog thread is running; the import
-                // thread does not set this flag.
-                if (callaza_i_bThread) { BubbleEvent = false; }
+                // Closing is blocked while the file dialog thread or the import thread is
+                // running.
+                if (callaza_i_bThread || callaza_i_bImportThread) { BubbleEvent = false; }
             }
             catch { }
 
@@ -233,7 +234,16 @@ namespace CALLAZA.REGPOKLADNA
                     // and the form can keep repainting progress. Unlike the file dialog thread, no
                     // STA apartment is requested because no dialog is shown here.
                     Thread callaza_loc_clsThread = new Thread(CALLAZA_m_FillCodeListThread);
-                    callaza_loc_clsThread.Start();
+                    callaza_i_bImportThread = true;
+                    try
+                    {
+                        callaza_loc_clsThread.Start();
+                    }
+                    catch
+                    {
+                        callaza_i_bImportThread = false;
+                        throw;
+                    }
                 }
             }
             catch (Exception ex)
@@ -249,8 +259,23 @@ namespace CALLAZA.REGPOKLADNA
         /// </summary>
         private void CALLAZA_m_FillCodeListThread()
         {
-            CALLAZA_m_DeleteCodeList();
-            CALLAZA_m_FillCodeList(); 
+            try
+            {
+                CALLAZA_m_DeleteCodeList();
+                CALLAZA_m_FillCodeList(); 
+            }
+            catch (Exception ex)
+            {
+                try
+                {
+                    CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, "CALLAZA_m_FillCodeListThread :: " + ex.Message, 1, CALLAZA_p_Bussiness.CALLAZA_p_MessageCancel, "", "");
+                }
+                catch { }
+            }
+            finally
+            {
+                callaza_i_bImportThread = false;
+            }
         }
 
         private void CALLAZA_m_FillCodeList()
