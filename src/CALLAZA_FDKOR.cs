@@ -189,8 +189,8 @@ namespace CALLAZA.REGPOKLADNA
                 callaza_a_htOld.Clear();
                 if (CALLAZA_p_AddOn.CALLAZA_p_IsVerFMeKasa)
                 {
-                    // Key "0" is filled with the module's error text, but the success branch does
-                    // not check it.
+                    // Key "0" is filled with the module's error text, which the success branch
+                    // checks.
                     callaza_a_htOld.Add("0", "");
                     callaza_a_htOld.Add(FiskalnyModul.Easypos.CALLAZA_EasyPoseKasa.GetValue.Sden_plat1, "");
                     callaza_a_htOld.Add(FiskalnyModul.Easypos.CALLAZA_EasyPoseKasa.GetValue.Sden_plat2, "");
@@ -213,7 +213,8 @@ namespace CALLAZA.REGPOKLADNA
                     if (callaza_a_htOld.Count == callaza_l_iCountOld)
                     {
                         string callaza_l_sErr = callaza_a_htOld["0"].ToString();
-                        callaza_l_bReturn = true;
+                        string callaza_l_sErrMsg = CALLAZA.Base.CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(this.callaza_i_sFormName, "CALLAZA_m_PovodneHodnoty_01");
+                        callaza_l_bReturn = CALLAZA_p_Bussiness.CALLAZA_m_VyhodnotenieChybFM(callaza_l_sErr, true, callaza_l_sErrMsg, callaza_l_sErrMsg) == "0";
                     }
                     else
                     {
@@ -243,7 +244,8 @@ namespace CALLAZA.REGPOKLADNA
                     if (callaza_a_htOld.Count == callaza_l_iCountOld)
                     {
                         string callaza_l_sErr = callaza_a_htOld["0"].ToString();
-                        callaza_l_bReturn = true;
+                        string callaza_l_sErrMsg = CALLAZA.Base.CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(this.callaza_i_sFormName, "CALLAZA_m_PovodneHodnoty_01");
+                        callaza_l_bReturn = CALLAZA_p_Bussiness.CALLAZA_m_VyhodnotenieChybFM(callaza_l_sErr, true, callaza_l_sErrMsg, callaza_l_sErrMsg) == "0";
                     }
                     else
                     {
