@@ -582,10 +582,11 @@ namespace CALLAZA.REGPOKLADNA
 		            CALLAZA.FiskalnyModul.CALLAZA_Mng_FM.SuplikPredDokladom = (this.CALLAZA_p_Items["CALLAZA_HSPT"].CALLAZA_p_ValueConverted == "Y");
 		            
 		            // After saving, the new value becomes the one expected on the next change and
-		            // the inputs are cleared. The pending flag stays set, so a later save will
-		            // check the HESA fields again.
+		            // the inputs are cleared. The pending flag is reset, so a later save checks
+		            // the HESA fields only after they are edited again.
 		            if (this.callaza_i_bHESA)
 		            {
+		            	this.callaza_i_bHESA = false;
 		            	this.callaza_i_sHESA = this.callaza_i_sHES1;
 		            	
 		            	this.CALLAZA_p_Items["CALLAZA_EHES0"].CALLAZA_p_ValueConverted = "";
