@@ -389,6 +389,22 @@ namespace CALLAZA.REGPOKLADNA
                base.CALLAZA_p_FormDataSupply.CALLAZA_m_RefreshDataSupply();
                base.CALLAZA_p_FormDataSupply.CALLAZA_m_RefreshItemsValues(0);
                
+               // The reload puts the encrypted value back into the password field, so the buffers
+               // are emptied and the fields masked again as on load.
+               callaza_i_sRPT0 = ""; 
+               callaza_i_sRPT1 = "";
+               callaza_i_sRPT2 = "";
+               if (base.CALLAZA_p_Items[callaza_cs_ITEM_HRPTIS].CALLAZA_p_ValueConverted == "Y")
+               {
+                   base.CALLAZA_p_Items[callaza_cs_ITEM_ERPT0].CALLAZA_p_ValueConverted = "";  
+               }
+               else 
+               {
+                   base.CALLAZA_p_Items[callaza_cs_ITEM_ERPT0].CALLAZA_p_ValueConverted = "".PadLeft(callaza_i_sRPT.Length,'*');  
+               }
+               base.CALLAZA_p_Items[callaza_cs_ITEM_ERPT1].CALLAZA_p_ValueConverted = "";  
+               base.CALLAZA_p_Items[callaza_cs_ITEM_ERPT2].CALLAZA_p_ValueConverted = "";  
+               
                if (callaza_l_clsRecordResult.CALLAZA_p_IsError)
                {
                    CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName,callaza_l_clsRecordResult.CALLAZA_p_ErrorDescription,1,"","","");
