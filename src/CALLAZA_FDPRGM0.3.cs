@@ -475,6 +475,7 @@ namespace CALLAZA.REGPOKLADNA
                     iRowCount -= 1;
                 }
                 int iReduceRowCount = callaza_a_dtTempDST.Rows.Count;
+                int iStartRowCount = callaza_a_dtTempDST.Rows.Count;
 
                 decimal dLimit, dRowDisc, dDiscSum = 0;
                 decimal dPrevDiscSum = 0;
@@ -683,7 +684,7 @@ namespace CALLAZA.REGPOKLADNA
                 }
 
                 // correct difference of discount between row and doc. level
-                if (dPrevDiscSum != dDocDiscSum)
+                if ((dPrevDiscSum != dDocDiscSum) && (callaza_a_dtTempDST.Rows.Count > iStartRowCount))
                 {
                     dDiscSum = (decimal)((callaza_a_dtTempDST.Rows[callaza_a_dtTempDST.Rows.Count - 1])["U_CALLAZA_SS"]);
                     dDiscSum += dDocDiscSum - dPrevDiscSum;
