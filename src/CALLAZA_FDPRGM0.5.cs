@@ -137,10 +137,9 @@ namespace CALLAZA.REGPOKLADNA
                 // zeros assigned above are overwritten.
                 DataTable callaza_l_dtData = CALLAZA_p_Bussiness.CALLAZA_m_ProcessDocLines(callaza_i_iFMMode, callaza_i_sFormTypeEx, callaza_i_dtData, out callaza_l_dSumaBezDPH, out callaza_l_dSumaSDPH, out callaza_l_dSumaDPH1, out callaza_l_dSumaDPH2, out callaza_l_dSumaDPH3,out callaza_l_dSumaDPH4, out callaza_l_dSumaZakl0, out callaza_l_dSumaZakl1, out callaza_l_dSumaZakl2, 
                                                                               out callaza_l_dSumaZakl3, out callaza_l_dSumaZakl4, out callaza_l_dSumaDPH5, out callaza_l_dSumaZakl5);
-                // Cash is shown with the sum after the rebuild above, not with the cash part
-                // alone.
+                // Cash is shown with the cash part alone, as the split above left it.
                 _sboUds_ESUMK.ValueEx = CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard.ToString();
-                _sboUds_ECASH.ValueEx = callaza_i_dSumaNaUhradu.ToString();
+                _sboUds_ECASH.ValueEx = CALLAZA_p_AddOn.CALLAZA_p_ciastkaCash.ToString();
                 // All values are stored per register number and form type, so the fiscal printing
                 // reads the totals of this form on this register.
                 CALLAZA_p_AddOn.CALLAZA_p_HDInfoClass.CALLAZA_m_SetHDValue(CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_i_sFormTypeEx, CALLAZA_e_HDInfo.SumaBezDPH, callaza_i_dSumaBezDPH);
