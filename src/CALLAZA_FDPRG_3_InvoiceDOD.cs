@@ -883,6 +883,8 @@ namespace CALLAZA.REGPOKLADNA
                                         }
                                         CALLAZA_p_Bussiness.CALLAZA_m_ReleaseDataTable(dtDO);
                                     }
+                                    if (((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).InTransaction)
+                                        ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).EndTransaction(BoWfTransOpt.wf_Commit);
                                     stornoProcessResult = true;
                                 }
                                 else
