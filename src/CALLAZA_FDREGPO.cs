@@ -218,8 +218,12 @@ namespace CALLAZA.REGPOKLADNA
                 }
 
             }
-            catch
-            { }
+            catch (Exception e)
+            {
+                CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, e.Message, 0, "", "", "");
+                BubbleEvent = false;
+                return;
+            }
             base.CALLAZA_m_ITEM_PRESSED_BeforeActionTRUE(ref pVal, out BubbleEvent);
         }
         /// <summary>
@@ -1277,8 +1281,8 @@ namespace CALLAZA.REGPOKLADNA
                     {
                         sSQL = "UPDATE [@CALLAZA_POPKL] SET ";
                         sSQL = sSQL + "U_CALLAZA_ITP=N'" + CALLAZA_m_SqlText(callaza_i_sTypPrip) + "',";
-                        // The saved folder comes from the add-on property, not from CALLAZA_EDIR.
-                        sSQL = sSQL + "U_CALLAZA_DIR=N'" + CALLAZA_m_SqlText(CALLAZA_p_AddOn.CALLAZA_p_PathToEasyComm) + "',";
+                        // The saved folder comes from CALLAZA_EDIR.
+                        sSQL = sSQL + "U_CALLAZA_DIR=N'" + CALLAZA_m_SqlText(CALLAZA_p_Items["CALLAZA_EDIR"].CALLAZA_p_ValueConverted) + "',";
                         sSQL = sSQL + "U_CALLAZA_PCO=" + CALLAZA_p_AddOn.CALLAZA_p_TimeLoop.ToString() + ",";
                         sSQL = sSQL + "U_CALLAZA_PPO=" + CALLAZA_p_AddOn.CALLAZA_p_AttemptNumber.ToString() + ",";
                         sSQL = sSQL + "U_CALLAZA_SUB=N'" + CALLAZA_m_SqlText(CALLAZA_GlobalVars.callaza_FDREGPO_sSUB) + "',";
@@ -1288,7 +1292,7 @@ namespace CALLAZA.REGPOKLADNA
                     else
                     {
                         sSQL = "UPDATE [@CALLAZA_POPKL] SET ";
-                        sSQL = sSQL + "U_CALLAZA_DIR=N'" + CALLAZA_m_SqlText(CALLAZA_p_AddOn.CALLAZA_p_PathToEasyComm) + "',";
+                        sSQL = sSQL + "U_CALLAZA_DIR=N'" + CALLAZA_m_SqlText(CALLAZA_p_Items["CALLAZA_EDIRL"].CALLAZA_p_ValueConverted) + "',";
                         sSQL = sSQL + "U_CALLAZA_USRC=N'" + CALLAZA_m_SqlText(userClient) + "'";
                     }
                     
