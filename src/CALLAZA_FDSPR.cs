@@ -337,7 +337,10 @@ namespace CALLAZA.REGPOKLADNA
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, ex.Message, 1);
+            }
 
             base.CALLAZA_m_ITEM_PRESSED_BeforeActionFALSE(ref pVal, out BubbleEvent);
             return;
