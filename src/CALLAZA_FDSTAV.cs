@@ -262,6 +262,10 @@ namespace CALLAZA.REGPOKLADNA
             }
             catch (System.Exception ex)
             {
+                if (callaza_a_bRefresh)
+                {
+                    this.CALLAZA_p_SboForm.Freeze(false);
+                }
                 throw ex;
             }
         }
