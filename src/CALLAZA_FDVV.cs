@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 
 using SAPbobsCOM;
 using SAPbouiCOM;
@@ -283,9 +284,9 @@ namespace CALLAZA.REGPOKLADNA
             switch (pVal.ItemUID)
             {
                 case "1":
-                    // The save runs only after OK has moved the form to OK mode, and only for a
-                    // non-zero sum.
-                    if (pVal.FormMode == (int)BoFormMode.fm_OK_MODE && CALLAZA_m_ParseDecimal(CALLAZA_p_Items["CALLAZA_ESUM"].CALLAZA_p_ValueConverted) != 0)
+                    // The save runs only after OK has moved the form to OK mode, only when the
+                    // module's date check passed, and only for a non-zero sum.
+                    if (callaza_i_bOK_DatumFM && pVal.FormMode == (int)BoFormMode.fm_OK_MODE && CALLAZA_m_ParseDecimal(CALLAZA_p_Items["CALLAZA_ESUM"].CALLAZA_p_ValueConverted) != 0)
                     {
                         CALLAZA_m_VkladVyber();
                     }
@@ -493,7 +494,8 @@ namespace CALLAZA.REGPOKLADNA
 
                     CALLAZA_p_Bussiness.m_StavInfo(ref _htParamStav);
                     // If reading the state fails, callaza_i_bOK_DatumFM becomes false, so the form
-                    // opens in OK mode and OK later shows the date error instead of saving.
+                    // opens in OK mode and OK saves nothing: it closes the form, or after a change
+                    // shows the date error.
                     if (_htParamStav["ERR"].ToString() == "0")
                     {
                         callaza_i_bOK_DatumFM = CALLAZA_p_Bussiness.CALLAZA_m_CompareDates(_htParamStav["CasModulu"].ToString().Trim(), "", out callaza_i_sErrMsg_DatumFM, true);
@@ -1222,12 +1224,12 @@ namespace CALLAZA.REGPOKLADNA
 
                         callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_CURR)", CALLAZA_p_AddOn.CALLAZA_p_LocalCurrency);
                         // The same signed amount fills the sum, value, converted and cash columns.
-                        // Decimal.ToString uses the current culture, so the decimal separator
-                        // depends on the machine settings.
-                        callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SUM)", callaza_a_dSUM.ToString());
-                        callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SUMV)", callaza_a_dSUM.ToString());
-                        callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SUMC)", callaza_a_dSUM.ToString());
-                        callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_CASH)", callaza_a_dSUM.ToString());
+                        // The invariant culture is used, so the decimal separator does not
+                        // depend on the machine settings.
+                        callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SUM)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                        callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SUMV)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                        callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SUMC)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                        callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_CASH)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
                         callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_USER)", CALLAZA_p_Bussiness.CALLAZA_m_VratVystavitela(true, ""));
                         callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_UPGR)", CALLAZA_p_Bussiness.CALLAZA_p_UPGR.ToString());
                         callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_VFM)", CALLAZA_p_AddOn.CALLAZA_p_VerFM);
@@ -1286,12 +1288,12 @@ namespace CALLAZA.REGPOKLADNA
                 string callaza_l_sSQL = callaza_i_sSelectUpdate2POPRG.Replace("callaza_parameter(cond)", callaza_a_sMaxID + callaza_l_sGroup);
                 callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_PRNT)", callaza_a_sPRNT);
                 callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_PRGN)", callaza_a_sPRGN);
-                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SDEN)", callaza_a_dSumDen.ToString());
-                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SKAS)", callaza_a_dDISP.ToString());
+                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SDEN)", callaza_a_dSumDen.ToString(CultureInfo.InvariantCulture));
+                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_SKAS)", callaza_a_dDISP.ToString(CultureInfo.InvariantCulture));
                 callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_UID)", callaza_a_sFM_UID);
-                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_PLA4)", callaza_a_dPlat4.ToString());
-                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_PLA5)", callaza_a_dPlat5.ToString());
-                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_PLA6)", callaza_a_dPlat6.ToString());
+                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_PLA4)", callaza_a_dPlat4.ToString(CultureInfo.InvariantCulture));
+                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_PLA5)", callaza_a_dPlat5.ToString(CultureInfo.InvariantCulture));
+                callaza_l_sSQL = callaza_l_sSQL.Replace("callaza_parameter(U_CALLAZA_PLA6)", callaza_a_dPlat6.ToString(CultureInfo.InvariantCulture));
 
                 bool callaza_l_bExecSQLCommand = CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_l_sSQL, out callaza_i_sErrMsg);
                 if (!callaza_l_bExecSQLCommand)
