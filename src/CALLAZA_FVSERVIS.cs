@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Windows.Forms;
 using CALLAZA.Base;
 using CALLAZA.Base.AddOn;
@@ -553,9 +554,9 @@ namespace CALLAZA.REGPOKLADNA
                         sQuery = sQuery.Replace("callaza_parameter(UZA)", "N'" + CALLAZA_p_AddOn.CALLAZA_p_UctKonZA + "'");
                         sQuery = sQuery.Replace("callaza_parameter(UDP)", "N'" + CALLAZA_p_AddOn.CALLAZA_p_UctKonDP + "'");
                         sQuery = sQuery.Replace("callaza_parameter(UVV)", "N'" + CALLAZA_p_AddOn.CALLAZA_p_UctKonVV + "'");
-                        // The exchange rate uses ToString() with the current culture, so a decimal
-                        // comma would break the SQL.
-                        sQuery = sQuery.Replace("callaza_parameter(REUR)", CALLAZA_p_AddOn.CALLAZA_p_KurzSKK_EUR.ToString());
+                        // The exchange rate uses ToString() with the invariant culture, so the SQL
+                        // always gets a decimal point.
+                        sQuery = sQuery.Replace("callaza_parameter(REUR)", CALLAZA_p_AddOn.CALLAZA_p_KurzSKK_EUR.ToString(CultureInfo.InvariantCulture));
                         sQuery = sQuery.Replace("callaza_parameter(CURR)", "N'" + CALLAZA_m_SqlEsc(CALLAZA_p_AddOn.CALLAZA_p_LocalCurrency) + "'");
                         //
                         // Vlož pokladnicu a register do DB.
