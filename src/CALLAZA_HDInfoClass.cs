@@ -224,8 +224,8 @@ namespace CALLAZA.REGPOKLADNA
                         callaza_l_strHDInfo.CALLAZA_p_PartialSum = (decimal)callaza_a_oValue;
                         break;
                     case CALLAZA_e_HDInfo.RowsData:
-                        // Only the reference is stored. Clearing the control entry disposes this
-                        // table, and any other holder of the same table then sees a disposed
+                        // Only the reference is stored. Clearing the current screen entry disposes
+                        // this table, and any other holder of the same table then sees a disposed
                         // object.
                         callaza_l_strHDInfo.CALLAZA_p_RowsData = (DataTable)callaza_a_oValue;
                         break;
@@ -545,10 +545,10 @@ namespace CALLAZA.REGPOKLADNA
         /// <param name="callaza_a_sLCisPokl">Logické číslo pokladne</param>
         public void CALLAZA_m_ClearHDValues(string callaza_a_sLCisPokl)
         {
-            // Resets only the control entry "<register>|CALLAZA". The per-screen entries such as
-            // "<register>|133" keep their document references and sums. Because FormUID is cleared
-            // here as well, the current screen type becomes empty afterwards.
-            string callaza_l_sHashKey = string.Format(@"{0}|{1}", callaza_a_sLCisPokl, "CALLAZA");
+            // Resets the entry of the current screen, such as "<register>|133", whose type is read
+            // from the control entry "<register>|CALLAZA". The control entry keeps the current
+            // screen type.
+            string callaza_l_sHashKey = string.Format(@"{0}|{1}", callaza_a_sLCisPokl, CALLAZA_m_GetHDFormType(callaza_a_sLCisPokl));
 
             if (callaza_i_dicHDInfo.ContainsKey(callaza_l_sHashKey))
             {
@@ -623,8 +623,8 @@ namespace CALLAZA.REGPOKLADNA
                 // takes the clock time at the moment of the clear.
                 callaza_l_strHDInfo.CALLAZA_p_FDPRGM_DatParagon = DateTime.Now;
 
-                // This stores the cleared record back under the control key so the resets take
-                // effect.
+                // This stores the cleared record back under the current screen key so the resets
+                // take effect.
                 callaza_i_dicHDInfo[callaza_l_sHashKey] = callaza_l_strHDInfo;
             }
         }
