@@ -72,6 +72,7 @@ namespace CALLAZA.REGPOKLADNA
                             }
 
                             SAPbobsCOM.Document_SpecialLines callaza_l_oSpecLinesSrc = callaza_l_oSboDocSrc.SpecialLines;
+                            int callaza_l_iSpecDest = 0;
                             for (int l = 0; l < callaza_l_oSpecLinesSrc.Count; l++)
                             {
                                 callaza_l_oSpecLinesSrc.SetCurrentLine(l);
@@ -80,7 +81,8 @@ namespace CALLAZA.REGPOKLADNA
                                 if (callaza_l_oSpecLinesSrc.LineType == SAPbobsCOM.BoDocSpecialLineType.dslt_Subtotal || (callaza_l_oSpecLinesSrc.LineType == SAPbobsCOM.BoDocSpecialLineType.dslt_Text && callaza_l_oSpecLinesSrc.LineText != ""))
                                 {
                                     callaza_l_oSboDocDest.SpecialLines.Add();
-                                    callaza_l_oSboDocDest.SpecialLines.SetCurrentLine(l);
+                                    callaza_l_oSboDocDest.SpecialLines.SetCurrentLine(callaza_l_iSpecDest);
+                                    callaza_l_iSpecDest++;
                                     callaza_l_oSboDocDest.SpecialLines.LineType = callaza_l_oSpecLinesSrc.LineType;
                                     callaza_l_oSboDocDest.SpecialLines.LineText = callaza_l_oSpecLinesSrc.LineText;
                                     callaza_l_oSboDocDest.SpecialLines.AfterLineNumber = callaza_l_oSpecLinesSrc.AfterLineNumber;
