@@ -776,6 +776,8 @@ namespace CALLAZA.REGPOKLADNA
                         // second list holds.
                         callaza_l_sErrMsg = callaza_i_alErrMsg[0].ToString();
                     }
+
+                    CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_l_sErrMsg, 1, "", "", "");
                 }
             }
         }
@@ -837,8 +839,9 @@ namespace CALLAZA.REGPOKLADNA
                     callaza_l_bResult = CALLAZA_m_SaveParagonFAKT(callaza_a_sFormTypeEx, callaza_a_sFormUID, callaza_a_sIsICT, ref callaza_a_htSercisSarze, out callaza_a_sDocID, out callaza_a_sMaxID, callaza_a_bHESA);
                 }
             }
-            catch
+            catch (Exception callaza_v_ex)
             {
+                CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_v_ex.Message, 1, "", "", "");
             }
 
             // If any step above throws, the result stays false, and the caller then starts no
