@@ -1067,6 +1067,10 @@ namespace CALLAZA.REGPOKLADNA
                                         CALLAZA_p_Bussiness.CALLAZA_m_ReleaseDataTable(dtTMP2a);
                                     }
 
+                                    if (CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
+                                    {
+                                        CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(BoWfTransOpt.wf_Commit);
+                                    }
                                     bCelkovoDone = true;
                                 }
                                 else
