@@ -308,8 +308,14 @@ namespace CALLAZA.REGPOKLADNA
                             break;
                         case "5": //Button Naplnit
                             CALLAZA_p_SboForm.Freeze(true);
-                            CALLAZA_m_NaplnItem();
-                            CALLAZA_p_SboForm.Freeze(false);
+                            try
+                            {
+                                CALLAZA_m_NaplnItem();
+                            }
+                            finally
+                            {
+                                CALLAZA_p_SboForm.Freeze(false);
+                            }
 
                             //Enable/Disable items
                             try
