@@ -202,5 +202,20 @@ namespace CALLAZA.Tests
                 Assert.Equal(2, Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_POPKL]").Count);
             }
         }
+
+        [Fact]
+        public void FolderChosenOnCommunicationPaneIsSaved()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.Registered(p);
+                string easyComm = System.IO.Path.Combine(p.Folder, "EasyComm");
+                System.IO.Directory.CreateDirectory(easyComm);
+                System.IO.File.WriteAllText(System.IO.Path.Combine(easyComm, "Easycomm.exe"), "");
+                p.Run("manager", "2", "menu CALLAZA_RP_NastavPokl", "press CALLAZA_FDREGPO_1 CALLAZA_FKOM",
+                      "select CALLAZA_FDREGPO_1 CALLAZA_CITP TSL", easyComm, "press CALLAZA_FDREGPO_1 1", "", "", "quit");
+                Assert.Equal(easyComm, Register(p, 1)["U_CALLAZA_DIR"]);
+            }
+        }
     }
 }
