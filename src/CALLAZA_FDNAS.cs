@@ -580,6 +580,9 @@ namespace CALLAZA.REGPOKLADNA
 		            
 		            this.CALLAZA_p_Bussiness.CALLAZA_m_GetAddOnSettings();
 		            CALLAZA.FiskalnyModul.CALLAZA_Mng_FM.SuplikPredDokladom = (this.CALLAZA_p_Items["CALLAZA_HSPT"].CALLAZA_p_ValueConverted == "Y");
+		            // The reload puts the encrypted password back into the old-password field, so it
+		            // is cleared as on load.
+		            this.CALLAZA_p_Items["CALLAZA_EHES0"].CALLAZA_p_ValueConverted = "";
 		            
 		            // After saving, the new value becomes the one expected on the next change and
 		            // the inputs are cleared. The pending flag is reset, so a later save checks
@@ -589,7 +592,6 @@ namespace CALLAZA.REGPOKLADNA
 		            	this.callaza_i_bHESA = false;
 		            	this.callaza_i_sHESA = this.callaza_i_sHES1;
 		            	
-		            	this.CALLAZA_p_Items["CALLAZA_EHES0"].CALLAZA_p_ValueConverted = "";
 		                this.callaza_i_sHES1 = "";
 		                this.callaza_i_sHES2 = "";
 		                this.CALLAZA_p_Items["CALLAZA_EHES1"].CALLAZA_p_ValueConverted = "";
