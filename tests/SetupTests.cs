@@ -122,8 +122,8 @@ namespace CALLAZA.Tests
         }
 
         // FDIC imports the shipped code list: rows, user-field valid values and the code-list version are stored; the
-        // default-setup procedure is not shipped, so the import thread ends the program with the host's error (as the code
-        // throws it); the next start finds the code lists current and asks the manager about the mode.
+        // default-setup procedure is not shipped, so the import thread shows the host's error in a message box; the next
+        // start finds the code lists current and asks the manager about the mode.
         [Fact]
         public void ImportOfShippedCodeListStoresVersionAndNextStartFindsItCurrent()
         {
@@ -141,6 +141,23 @@ namespace CALLAZA.Tests
                 output = p.Run("manager", "1", "", "", "menu CALLAZA_RP_DBGENER", "show CALLAZA_DBGENER_2", "quit");
                 Assert.Contains(Question, output);
                 Assert.Contains("ITEM CALLAZA_ECL1 EDIT (disabled) = 1", output);
+            }
+        }
+
+        // Closing FDIC while its import runs is refused until the import has ended: the import goes on to store the
+        // version, and the form closes afterwards.
+        [Fact]
+        public void ImportGoesOnWhenFormIsClosedDuringIt()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                string file = Path.Combine(Path.GetDirectoryName(AddOnProcess.ExePath), "CodeList", "CALLAZA_CodeList_SK.xml");
+                string output = p.Run("manager", "menu CALLAZA_RP_ImportCis", "set CALLAZA_FDIC_1 CALLAZA_EC " + file, "press CALLAZA_FDIC_1 3",
+                    "close CALLAZA_FDIC_1", "wait 10", "", "wait 1", "close CALLAZA_FDIC_1", "quit");
+                Assert.Contains("CANCELLED et_FORM_CLOSE CALLAZA_FDIC_1", output);
+                Assert.Contains("FORM CLOSED CALLAZA_FDIC_1", output);
+                Assert.Equal("1", Company.Query(p.CompanyFile, "SELECT U_CALLAZA_VRCL FROM [@CALLAZA_VER]")[0]["U_CALLAZA_VRCL"]);
             }
         }
 
@@ -206,6 +223,22 @@ namespace CALLAZA.Tests
                 Assert.Contains(Question, output);
                 Assert.DoesNotContain("CALLAZA_m_PolozkaUctovanieD_VD_01", output);
                 Assert.Contains("ITEM CALLAZA_CDPUZ COMBO = Y (Platba)", output);
+            }
+        }
+
+        // After a saved password change, a change of another setting in the same open form is saved too.
+        [Fact]
+        public void SettingsSaveAgainAfterPasswordChange()
+        {
+            using (var p = new AddOnProcess())
+            {
+                Company.WithDatabase(p);
+                Company.Exec(p.CompanyFile, SettingsRow);
+                string output = p.Run("manager", "menu CALLAZA_RP_Nastavenia", "select CALLAZA_FDNAS_1 CALLAZA_CDPUZ Y", "press CALLAZA_FDNAS_1 CALLAZA_F2",
+                    "set CALLAZA_FDNAS_1 CALLAZA_EHES1 tajne", "set CALLAZA_FDNAS_1 CALLAZA_EHES2 tajne", "press CALLAZA_FDNAS_1 1",
+                    "set CALLAZA_FDNAS_1 CALLAZA_EPLA5 Poukážky", "press CALLAZA_FDNAS_1 1", "", "quit");
+                Assert.DoesNotContain("CALLAZA_m_ValidateHESA_01", output);
+                Assert.Equal("Poukážky", Company.Query(p.CompanyFile, "SELECT U_CALLAZA_PLA5 FROM [@CALLAZA_PNAS]")[0]["U_CALLAZA_PLA5"]);
             }
         }
 
