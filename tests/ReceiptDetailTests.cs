@@ -54,6 +54,8 @@ namespace CALLAZA.Tests
                 Assert.Contains("Tovar A", paper);
                 Assert.Contains("  2 x 5.00                       10.00 23% LL", paper);
                 Assert.Contains("SPOLU                            12.30 EUR", paper);
+                // issuer not printed (register setting PUS off): the document's note once in the footer
+                Assert.Single(System.Text.RegularExpressions.Regex.Matches(paper, "Manuálne 101"));
                 var r = Row(p, 1);
                 Assert.Equal("U", r["U_CALLAZA_ZAUC"]);
                 Assert.Equal("U", r["U_CALLAZA_PRNT"]);

@@ -181,6 +181,43 @@ namespace CALLAZA.Tests
             }
         }
 
+        // eKasa register: the confirmed switch of the register's test flag keeps the start with the device (the time can
+        // be set), on the production database (flag cleared) and on a copy of it (flag set)
+        [Fact]
+        public void ConfirmedTestModeSwitchOnEKasaRegisterKeepsTheDevice()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.Registered(p);
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_POPKL] SET U_CALLAZA_TEST='Y'");
+                string output = p.Run("manager", "2", "1", "menu CALLAZA_RP_NastavCas", "", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_HandleProdDB_08", output);
+                Assert.Equal("N", Register(p, 1)["U_CALLAZA_TEST"]);
+                Assert.DoesNotContain("CALLAZA_m_NastavCas_01", output);
+
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_PDB='PRODUKCIA'");
+                output = p.Run("manager", "2", "1", "menu CALLAZA_RP_NastavCas", "", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_HandleProdDB_06", output);
+                Assert.Equal("Y", Register(p, 1)["U_CALLAZA_TEST"]);
+                Assert.DoesNotContain("CALLAZA_m_NastavCas_01", output);
+            }
+        }
+
+        // the device fails after the start: the state window reports the failed read once and shows zeros
+        [Fact]
+        public void StatusWindowShowsZerosWhenTheDeviceReadFails()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.Registered(p);
+                string output = p.Run("manager", new[] { "2", "menus" }, "MENU CALLAZA_RP_Stav ", () => RegisterFixture.SetDevice(p, "error", "3"),
+                                      "menu CALLAZA_RP_Stav", "", "show CALLAZA_FDSTAV_1", "quit");
+                Assert.Contains("MESSAGE: GetSumaVPokladni_01", output);
+                Assert.DoesNotContain("FORM CLOSED CALLAZA_FDSTAV_1", output);
+                Assert.Contains("ITEM CALLAZA_ETRZF EDIT (disabled) = 0", output);
+            }
+        }
+
         [Fact]
         public void DeinitialisationIsRefusedWhileTakenOverOrWhileSubRegistersExist()
         {
