@@ -1990,19 +1990,19 @@ namespace CALLAZA.REGPOKLADNA
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_GT2)", sGT2);
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_GT3)", sGT3);
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS0)", sDZPRG_P0);
-                // Decimal.ToString uses the current culture. The SQL text therefore depends on the
-                // thread culture's decimal separator.
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS1)", dDZPRG_DS1.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS2)", dDZPRG_DS2.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS3)", dDZPRG_DS3.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS4)", dDZPRG_DS4.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS5)", dDZPRG_DS5.ToString());
+                // The invariant culture is used, so the decimal separator does not depend on the
+                // machine settings.
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS1)", dDZPRG_DS1.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS2)", dDZPRG_DS2.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS3)", dDZPRG_DS3.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS4)", dDZPRG_DS4.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DS5)", dDZPRG_DS5.ToString(CultureInfo.InvariantCulture));
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DV1)", sDZPRG_D1);
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DV2)", sDZPRG_D2);
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DV3)", sDZPRG_D3);
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DV4)", sDZPRG_D4);
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DV5)", sDZPRG_D5);
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_STOR)", dDZPRG_KP.ToString());
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_STOR)", dDZPRG_KP.ToString(CultureInfo.InvariantCulture));
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_DSF)", sDFISK_FM);
                 // The document number stored is the count from before the closure plus one. For
                 // example, 57 is stored as 58.
@@ -2011,18 +2011,18 @@ namespace CALLAZA.REGPOKLADNA
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_NZM)", sNZM);
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_NPRG)", callaza_a_iPocetPRG.ToString());
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_HVDU)", sDOKL_HVFM);
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RDDU)", callaza_a_dHVFM.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU0)", callaza_a_dRZAKL0.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU1)", callaza_a_dRZAKL1.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU2)", callaza_a_dRZAKL2.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU3)", callaza_a_dRZAKL3.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU4)", callaza_a_dRZAKL4.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU5)", callaza_a_dRZAKL5.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU)", callaza_a_dRVAT.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU2)", callaza_a_dRVAT2.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU3)", callaza_a_dRVAT3.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU4)", callaza_a_dRVAT4.ToString());
-                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU5)", callaza_a_dRVAT5.ToString());
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RDDU)", callaza_a_dHVFM.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU0)", callaza_a_dRZAKL0.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU1)", callaza_a_dRZAKL1.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU2)", callaza_a_dRZAKL2.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU3)", callaza_a_dRZAKL3.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU4)", callaza_a_dRZAKL4.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RZDU5)", callaza_a_dRZAKL5.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU)", callaza_a_dRVAT.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU2)", callaza_a_dRVAT2.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU3)", callaza_a_dRVAT3.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU4)", callaza_a_dRVAT4.ToString(CultureInfo.InvariantCulture));
+                sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_RVDU5)", callaza_a_dRVAT5.ToString(CultureInfo.InvariantCulture));
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PRED)", callaza_a_sPRED);
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_USER)", CALLAZA_p_Bussiness.CALLAZA_m_VratVystavitela(true));
                 sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_LC)", CALLAZA_p_AddOn.CALLAZA_p_LocalCurrency);
@@ -2311,13 +2311,13 @@ namespace CALLAZA.REGPOKLADNA
                     #region if (CALLAZA_p_AddOn.CALLAZA_p_bPOPRG)
                     sCOND = callaza_i_sSelectUpdate1POPRG.Replace("callaza_parameter(cond)", callaza_a_sMaxID + sCOND2);
                     sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_CURR)", CALLAZA_p_AddOn.CALLAZA_p_LocalCurrency);
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUM)", callaza_a_dSUM.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUMV)", callaza_a_dSUM.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUMC)", callaza_a_dSUM.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_CASH)", callaza_a_dSUM.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA4)", callaza_a_dPlat4.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA5)", callaza_a_dPlat5.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA6)", callaza_a_dPlat6.ToString());
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUM)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUMV)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUMC)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_CASH)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA4)", callaza_a_dPlat4.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA5)", callaza_a_dPlat5.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA6)", callaza_a_dPlat6.ToString(CultureInfo.InvariantCulture));
                     sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_USER)", CALLAZA_p_Bussiness.CALLAZA_m_VratVystavitela(true));
                     sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_UPGR)", CALLAZA_p_Bussiness.CALLAZA_p_UPGR.ToString());
                     sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_VFM)", CALLAZA_p_AddOn.CALLAZA_p_VerFM);
@@ -2368,8 +2368,8 @@ namespace CALLAZA.REGPOKLADNA
                 string sStr = callaza_i_sSelectUpdate2POPRG.Replace("callaza_parameter(cond)", callaza_a_sMaxID + sCOND2);
                 sStr = sStr.Replace("callaza_parameter(U_CALLAZA_ZAUC)", callaza_a_sZAUC);
                 sStr = sStr.Replace("callaza_parameter(U_CALLAZA_PRNT)", callaza_a_sPRNT);
-                sStr = sStr.Replace("callaza_parameter(U_CALLAZA_SDEN)", callaza_a_dSumDen.ToString());
-                sStr = sStr.Replace("callaza_parameter(U_CALLAZA_SKAS)", callaza_a_dDISP.ToString());
+                sStr = sStr.Replace("callaza_parameter(U_CALLAZA_SDEN)", callaza_a_dSumDen.ToString(CultureInfo.InvariantCulture));
+                sStr = sStr.Replace("callaza_parameter(U_CALLAZA_SKAS)", callaza_a_dDISP.ToString(CultureInfo.InvariantCulture));
                 if (!this.CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(sStr, out callaza_i_sErrMsg))
                 {
                     throw new Exception(sMsg + "\r\n" + callaza_i_sErrMsg);
@@ -2656,13 +2656,13 @@ namespace CALLAZA.REGPOKLADNA
                     #region if (CALLAZA_p_AddOn.CALLAZA_p_bPOPRG)
                     sCOND = callaza_i_sSelectUpdate1POPRG.Replace("callaza_parameter(cond)", callaza_a_sMaxID + sCOND2);
                     sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_CURR)", CALLAZA_p_AddOn.CALLAZA_p_LocalCurrency);
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUM)", callaza_a_dSUM.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUMV)", callaza_a_dSUM.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUMC)", callaza_a_dSUM.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_CASH)", callaza_a_dSUM.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA4)", callaza_a_dPlat4.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA5)", callaza_a_dPlat5.ToString());
-                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA6)", callaza_a_dPlat6.ToString());
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUM)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUMV)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_SUMC)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_CASH)", callaza_a_dSUM.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA4)", callaza_a_dPlat4.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA5)", callaza_a_dPlat5.ToString(CultureInfo.InvariantCulture));
+                    sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_PLA6)", callaza_a_dPlat6.ToString(CultureInfo.InvariantCulture));
                     sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_USER)", CALLAZA_p_Bussiness.CALLAZA_m_VratVystavitela(true));
                     sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_UPGR)", CALLAZA_p_Bussiness.CALLAZA_p_UPGR.ToString());
                     sCOND = sCOND.Replace("callaza_parameter(U_CALLAZA_VFM)", CALLAZA_p_AddOn.CALLAZA_p_VerFM);
