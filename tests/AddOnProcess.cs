@@ -16,6 +16,8 @@ namespace CALLAZA.Tests
         public string Folder { get; private set; }
         public string CompanyFile { get { return Path.Combine(Folder, "company.db"); } }
         public string FiscalFolder { get { return Path.Combine(Folder, "FM"); } }
+        /// <summary>Locale of the add-on's process (LANG), e.g. "sk_SK.UTF-8"; null: as the tests run.</summary>
+        public string Locale { get; set; }
 
         public AddOnProcess()
         {
@@ -53,6 +55,7 @@ namespace CALLAZA.Tests
             };
             psi.EnvironmentVariables["CALLAZA_FM_DIR"] = FiscalFolder;
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (Locale != null) psi.EnvironmentVariables["LANG"] = psi.EnvironmentVariables["LC_ALL"] = Locale;
             using (var p = Process.Start(psi))
             {
                 var err = p.StandardError.ReadToEndAsync();

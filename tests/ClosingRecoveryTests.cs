@@ -53,6 +53,25 @@ namespace CALLAZA.Tests
         }
 
         [Fact]
+        public void CashWithdrawalOfferedAfterTheDeviceDateChangedIsNotMadeByOk()
+        {
+            using (var p = WithReceipts())
+            {
+                // an open delivery asks whether to go on (SPAR 4); while the question waits, the device's day changes
+                Company.Exec(p.CompanyFile, "INSERT INTO ODLN (DocEntry, DocNum, ObjType, DocStatus, DocDate, CardCode, DocTotal) VALUES (1, 501, '15', 'O', '" + Today + "', 'C0000', 10)");
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_SDBA='ODLN', U_CALLAZA_OINV=1");
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_SPAR=4");
+                string state = Path.Combine(p.FiscalFolder, "state.xml");
+                string o = p.Run("kasa1", new[] { "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3" }, "CALLAZA_m_KontrolaPredDU_08",
+                    () => File.WriteAllText(state, File.ReadAllText(state).Replace("<ClockOffset>0</ClockOffset>", "<ClockOffset>172800</ClockOffset>")),
+                    "1", "", "show CALLAZA_FDVV_2", "press CALLAZA_FDVV_2 1", "", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_CompareDates_01", o);
+                Assert.Contains("MODE fm_OK_MODE", o.Substring(o.LastIndexOf("FORM CALLAZA_FDVV_2")));
+                Assert.DoesNotContain("sp_CALLAZA_RP_AllocatePOPRG", o);      // no withdrawal without the date check
+            }
+        }
+
+        [Fact]
         public void LostClosingAnswerOffersTheValuesInFdgetPane6AndItsOkStoresThemUpToAllocation()
         {
             using (var p = WithReceipts())

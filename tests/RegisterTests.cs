@@ -59,6 +59,20 @@ namespace CALLAZA.Tests
             }
         }
 
+        // a PC whose locale writes a decimal comma initialises the register as well
+        [Fact]
+        public void ManagerInitialisesRegisterOnPcWithDecimalComma()
+        {
+            using (var p = new AddOnProcess { Locale = "sk_SK.UTF-8" })
+            {
+                RegisterFixture.Prepared(p);
+                string output = p.Run("manager", Lines(RegisterFixture.InitialiseLines, "quit"));
+
+                Assert.DoesNotContain("values for", output);     // the exchange rate 30.1260 written as 30,1260
+                Assert.Equal("00000001", Register(p, 1)["Code"]);
+            }
+        }
+
         [Fact]
         public void RegisteredStartAgreesWithDeviceStatusShowsBothAndDeinitialisationAsksForInitAgain()
         {
