@@ -53,6 +53,22 @@ namespace CALLAZA.Tests
             }
         }
 
+        // a cash receipt printed on the device whose row was never stored: the drawer's cash differs, the full closing stops
+        [Fact]
+        public void CashOnTheDeviceOtherThanInTheDatabaseBlocksTheFullClosing()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.TakenOver(p);
+                string uid;
+                RegisterFixture.PrintReceipt(p, 10m, false, out uid);
+                string output = p.Run("kasa1", "menu CALLAZA_RP_DUUplna", "press CALLAZA_FDDUM_1 3", "", "quit");
+                Assert.Contains("CALLAZA_m_KontrolaPredDU_04", output);
+                Assert.Contains("0.000000   10.000000", output);
+                Assert.DoesNotContain("FORM OPENED CALLAZA_FDVV", output);
+            }
+        }
+
         [Fact]
         public void OpenDeliveryBlocksTheFullClosingUnlessSettingSpar4LetsTheUserGoOn()
         {
