@@ -308,8 +308,14 @@ namespace CALLAZA.REGPOKLADNA
                             break;
                         case "5": //Button Naplnit
                             CALLAZA_p_SboForm.Freeze(true);
-                            CALLAZA_m_NaplnItem();
-                            CALLAZA_p_SboForm.Freeze(false);
+                            try
+                            {
+                                CALLAZA_m_NaplnItem();
+                            }
+                            finally
+                            {
+                                CALLAZA_p_SboForm.Freeze(false);
+                            }
 
                             //Enable/Disable items
                             try
@@ -337,7 +343,10 @@ namespace CALLAZA.REGPOKLADNA
                     }
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, ex.Message, 1);
+            }
 
             base.CALLAZA_m_ITEM_PRESSED_BeforeActionFALSE(ref pVal, out BubbleEvent);
             return;

@@ -59,6 +59,20 @@ namespace CALLAZA.Tests
             }
         }
 
+        // a PC whose locale writes a decimal comma initialises the register as well
+        [Fact]
+        public void ManagerInitialisesRegisterOnPcWithDecimalComma()
+        {
+            using (var p = new AddOnProcess { Locale = "sk_SK.UTF-8" })
+            {
+                RegisterFixture.Prepared(p);
+                string output = p.Run("manager", Lines(RegisterFixture.InitialiseLines, "quit"));
+
+                Assert.DoesNotContain("values for", output);     // the exchange rate 30.1260 written as 30,1260
+                Assert.Equal("00000001", Register(p, 1)["Code"]);
+            }
+        }
+
         [Fact]
         public void RegisteredStartAgreesWithDeviceStatusShowsBothAndDeinitialisationAsksForInitAgain()
         {
@@ -181,6 +195,43 @@ namespace CALLAZA.Tests
             }
         }
 
+        // eKasa register: the confirmed switch of the register's test flag keeps the start with the device (the time can
+        // be set), on the production database (flag cleared) and on a copy of it (flag set)
+        [Fact]
+        public void ConfirmedTestModeSwitchOnEKasaRegisterKeepsTheDevice()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.Registered(p);
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_POPKL] SET U_CALLAZA_TEST='Y'");
+                string output = p.Run("manager", "2", "1", "menu CALLAZA_RP_NastavCas", "", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_HandleProdDB_08", output);
+                Assert.Equal("N", Register(p, 1)["U_CALLAZA_TEST"]);
+                Assert.DoesNotContain("CALLAZA_m_NastavCas_01", output);
+
+                Company.Exec(p.CompanyFile, "UPDATE [@CALLAZA_PNAS] SET U_CALLAZA_PDB='PRODUKCIA'");
+                output = p.Run("manager", "2", "1", "menu CALLAZA_RP_NastavCas", "", "quit");
+                Assert.Contains("MESSAGE: CALLAZA_m_HandleProdDB_06", output);
+                Assert.Equal("Y", Register(p, 1)["U_CALLAZA_TEST"]);
+                Assert.DoesNotContain("CALLAZA_m_NastavCas_01", output);
+            }
+        }
+
+        // the device fails after the start: the state window reports the failed read once and shows zeros
+        [Fact]
+        public void StatusWindowShowsZerosWhenTheDeviceReadFails()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.Registered(p);
+                string output = p.Run("manager", new[] { "2", "menus" }, "MENU CALLAZA_RP_Stav ", () => RegisterFixture.SetDevice(p, "error", "3"),
+                                      "menu CALLAZA_RP_Stav", "", "show CALLAZA_FDSTAV_1", "quit");
+                Assert.Contains("MESSAGE: GetSumaVPokladni_01", output);
+                Assert.DoesNotContain("FORM CLOSED CALLAZA_FDSTAV_1", output);
+                Assert.Contains("ITEM CALLAZA_ETRZF EDIT (disabled) = 0", output);
+            }
+        }
+
         [Fact]
         public void DeinitialisationIsRefusedWhileTakenOverOrWhileSubRegistersExist()
         {
@@ -200,6 +251,21 @@ namespace CALLAZA.Tests
                 Assert.DoesNotContain("CALLAZA_RP_Vklad", output);
                 Assert.Contains("MESSAGE: CALLAZA_m_Deinicializacia_02", output);
                 Assert.Equal(2, Company.Query(p.CompanyFile, "SELECT Code FROM [@CALLAZA_POPKL]").Count);
+            }
+        }
+
+        [Fact]
+        public void FolderChosenOnCommunicationPaneIsSaved()
+        {
+            using (var p = new AddOnProcess())
+            {
+                RegisterFixture.Registered(p);
+                string easyComm = System.IO.Path.Combine(p.Folder, "EasyComm");
+                System.IO.Directory.CreateDirectory(easyComm);
+                System.IO.File.WriteAllText(System.IO.Path.Combine(easyComm, "Easycomm.exe"), "");
+                p.Run("manager", "2", "menu CALLAZA_RP_NastavPokl", "press CALLAZA_FDREGPO_1 CALLAZA_FKOM",
+                      "select CALLAZA_FDREGPO_1 CALLAZA_CITP TSL", easyComm, "press CALLAZA_FDREGPO_1 1", "", "", "quit");
+                Assert.Equal(easyComm, Register(p, 1)["U_CALLAZA_DIR"]);
             }
         }
     }
