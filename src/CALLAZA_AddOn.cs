@@ -172,7 +172,7 @@ namespace CALLAZA.REGPOKLADNA
             }
         }
 
-        #region dot135  private
+        #region Properties
 
         public CALLAZA_Bussiness CALLAZA_p_Bussiness
         {
@@ -216,14 +216,14 @@ namespace CALLAZA.REGPOKLADNA
         {
             get { return callaza_i_sFDPRGM; }
         }
-        #endregion //dot135
+        #endregion
 
-        #region dot177_EasyPos2010
+        #region EasyPos2010
         public IFiskalnyModul2010 CALLAZA_p_FiskalnyModul2010
         {
             get { return callaza_i_clsEasyPos2010; }
         }
-        #endregion //dot177_EasyPos2010
+        #endregion
 
         public IFiskalnyModuleKasa CALLAZA_p_FiskalnyModuleKasa
         {
@@ -427,7 +427,7 @@ namespace CALLAZA.REGPOKLADNA
         }    
     #endregion        
 
-        #region buk135  protected
+        #region protected
 
         protected override CALLAZA_Menu CALLAZA_m_LoaderCallazaMenu(string callaza_a_sMenuName)
         {
@@ -532,17 +532,17 @@ namespace CALLAZA.REGPOKLADNA
             CALLAZA_p_Menu.CALLAZA_m_LoadCallazaMenu();
             CALLAZA_p_Bussiness.CALLAZA_m_ReadStandardMessages();
         }
-        #endregion //buk135  protected
+        #endregion
 
-        #region buk136  private
+        #region private
 
         private void CALLAZA_m_SetSecurity(bool callaza_a_bSecurity)
         {
             // Running from a path containing \DEBUG\ switches to debug mode. The security flag
             // still follows the argument.
-            if (CALLAZA_p_AddOnStartUpPath.ToUpper().IndexOf("\\DEBUG\\") > -1) //dot184_a
+            if (CALLAZA_p_AddOnStartUpPath.ToUpper().IndexOf("\\DEBUG\\") > -1)
             {
-                CALLAZA_p_ApplicationMode = "DEBUG"; //dot184_a
+                CALLAZA_p_ApplicationMode = "DEBUG";
             }
             if (CALLAZA_p_ApplicationMode == "DEBUGDF")
             {
@@ -675,7 +675,6 @@ namespace CALLAZA.REGPOKLADNA
 
                     if ((callaza_loc_clsDTQ.CALLAZA_p_Rows.Count == 1) && (callaza_loc_clsDTQ.CALLAZA_p_Rows[0].CALLAZA_p_Columns["pocet"].CALLAZA_p_Value == "2"))
                     {
-                        //dot112_S
                         callaza_loc_sSQLQuery = "SELECT COUNT(*) AS pocet FROM CUFD WHERE TableID='@" + callaza_i_sAddOnVersionTable + "' AND AliasID='" + CALLAZA_p_PrefixNamespace + "LNGM'";
                         callaza_loc_clsDTQ = CALLAZA_p_Bussiness.CALLAZA_m_GetDataSupply(callaza_loc_sSQLQuery);
                         if ((callaza_loc_clsDTQ.CALLAZA_p_Rows.Count == 1) && (callaza_loc_clsDTQ.CALLAZA_p_Rows[0].CALLAZA_p_Columns["pocet"].CALLAZA_p_Value != "0"))
@@ -692,7 +691,6 @@ namespace CALLAZA.REGPOKLADNA
                         }
                         else
                         {
-                        //dot112_E
                             callaza_loc_sSQLQuery = "SELECT COUNT(*) AS pocet FROM CUFD WHERE TableID='@" + callaza_i_sAddOnVersionTable + "'";
                             callaza_loc_clsDTQ = CALLAZA_p_Bussiness.CALLAZA_m_GetDataSupply(callaza_loc_sSQLQuery);
                             if ((callaza_loc_clsDTQ.CALLAZA_p_Rows.Count == 1) && (callaza_loc_clsDTQ.CALLAZA_p_Rows[0].CALLAZA_p_Columns["pocet"].CALLAZA_p_Value != "0"))
@@ -700,7 +698,7 @@ namespace CALLAZA.REGPOKLADNA
                                 callaza_i_bExist2004 = true;
                                 callaza_i_bAddOnLngSpec = false;
                             }
-                        } //dot112
+                        }
 
                         if (callaza_i_bExist2004)
                         {
@@ -1001,7 +999,7 @@ namespace CALLAZA.REGPOKLADNA
                 throw ex;
             }
         }
-        #endregion //buk136
+        #endregion
 
         protected override CALLAZA.Base.Form.CALLAZA_Form CALLAZA_m_LoaderCallazaForms(string callaza_a_sFormName, object callaza_a_ParentObject)
         {
@@ -1126,7 +1124,7 @@ namespace CALLAZA.REGPOKLADNA
             return CALLAZA_p_Form;
         }
 
-        #region buk135  protected
+        #region protected
 
         protected override string CALLAZA_m_AssignSboFormEvent(string callaza_a_sFormSRF)
         {
@@ -1134,9 +1132,9 @@ namespace CALLAZA.REGPOKLADNA
             // currency.
             return callaza_a_sFormSRF.Replace("€€€", callaza_i_sLocalCurrency);
         } 
-        #endregion //buk135  protected
+        #endregion
 
-        #region buk137  private    
+        #region private
         private void CALLAZA_m_AddOnSpecific()
         {
             CALLAZA_p_Bussiness.CALLAZA_m_GetAdminInfo("LocalCurrency", ref callaza_i_sLocalCurrency);
@@ -1367,7 +1365,7 @@ namespace CALLAZA.REGPOKLADNA
         {
             callaza_loc_bExit = false;
 
-            try //dot177_EasyPos2010
+            try
             {
                 switch (_iDefaultTypFM)
                 {
@@ -1510,7 +1508,7 @@ namespace CALLAZA.REGPOKLADNA
                 }
                 #endregion //x
             }
-            catch (Exception ex) //dot177_EasyPos2010
+            catch (Exception ex)
             {                
                 if (_iDefaultTypFM == 1)
                 {
@@ -1689,7 +1687,6 @@ namespace CALLAZA.REGPOKLADNA
 
                     #region hod
                     string[] isDatVFM = CALLAZA_p_Bussiness.CALLAZA_m_GetNastavenia("U_CALLAZA_PVFM").Split(';');
-                    //dot120_s
                     for (int i = 0; i < isDatVFM.Length; i++)
                     {
                         if (callaza_i_sVerFM == isDatVFM[i])
@@ -1713,7 +1710,6 @@ namespace CALLAZA.REGPOKLADNA
                             }
                         }
                     }
-                    //dot120_E
 
                     string callaza_loc_MPKL = CALLAZA_p_Bussiness.CALLAZA_m_GetMPKL(callaza_i_sSerCislo);
                     // For NTS the register number is looked up from the module's serial number.
@@ -1863,7 +1859,6 @@ namespace CALLAZA.REGPOKLADNA
                                             continue;
                                         }
                                         string[] izUVolnaObsah = htHodnotyFM[de.Key].ToString().ToLower().Trim().Split('/');
-                                        //dot043_s
                                         if ((izUVolnaObsah[0]).IndexOf("k") > -1)
                                         {
                                             izUVolnaObsah[0] = izUVolnaObsah[0].Replace("k", "");
@@ -1884,7 +1879,6 @@ namespace CALLAZA.REGPOKLADNA
                                             izUVolnaObsah[1] = izUVolnaObsah[1].Replace("m", "");
                                             iMulty2 = 1024 * 1024;
                                         }
-                                        //dot043_e
                                         iKapSDVolna = Convert.ToInt64(izUVolnaObsah[0]) * iMulty1;
                                         iKapSDTotal = Convert.ToInt64(izUVolnaObsah[1]) * iMulty2;
                                         // For eKasa the second number becomes free minus total.
@@ -1906,7 +1900,7 @@ namespace CALLAZA.REGPOKLADNA
                                     // This only records whether the validity date matches. A
                                     // mismatch is handled after the loop with a yes/no prompt,
                                     // where answering no ends the add-on.
-                                    case "19": //dot041
+                                    case "19":
                                         bVratVOK = CALLAZA_p_Bussiness.CALLAZA_m_CompareDates(htHodnotyFM[de.Key].ToString().Trim(), htHodnotyPOPKL[de.Key].ToString().Trim(), out callaza_loc_VerDMKL, false);
                                         break;
                                     case "10":
@@ -1976,7 +1970,6 @@ namespace CALLAZA.REGPOKLADNA
                                             continue;
                                         }
                                         string[] izUVolnaObsah = htHodnotyFM[de.Key].ToString().ToLower().Trim().Split(',');
-                                        //dot043_s
 
                                         if ((izUVolnaObsah[0]).IndexOf("k") > -1)
                                         {
@@ -1998,7 +1991,6 @@ namespace CALLAZA.REGPOKLADNA
                                             izUVolnaObsah[1] = izUVolnaObsah[1].Replace("m", "");
                                             iMulty2 = 1024 * 1024;
                                         }
-                                        //dot043_e
                                         iKapSDVolna = Convert.ToInt64(izUVolnaObsah[0]) * iMulty1;
                                         iKapSDTotal = Convert.ToInt64(izUVolnaObsah[1]) * iMulty2;
                                         htPOPKL.Add(de.Key.ToString(), iKapSDVolna.ToString());
@@ -2009,7 +2001,7 @@ namespace CALLAZA.REGPOKLADNA
                                             bOK = false;
                                         }
                                         break;
-                                    case "19": //dot041
+                                    case "19":
                                         bVratVOK = CALLAZA_p_Bussiness.CALLAZA_m_CompareDates(htHodnotyFM[de.Key].ToString().Trim(), htHodnotyPOPKL[de.Key].ToString().Trim(), out callaza_loc_VerDMKL, false);
                                         break;
                                     case "10":
@@ -2044,7 +2036,7 @@ namespace CALLAZA.REGPOKLADNA
                         // Any mismatch rewrites the register record with the values read from the
                         // module. If that write fails, the exception message reaches the outer
                         // catch, which turns on mode without the module and exits.
-                        if (!bOK) //@dot017 end
+                        if (!bOK)
                         {
                             callaza_i_sErrMsg = CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness(callaza_i_sFormName, "CALLAZA_m_NastavGlobPokladnica_07");
                             callaza_i_sErrMsg = callaza_i_sErrMsg + "\r\n";
@@ -2068,7 +2060,7 @@ namespace CALLAZA.REGPOKLADNA
                                 callaza_i_sErrMsg = CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness(callaza_i_sFormName, "CALLAZA_m_NastavGlobPokladnica_13");
                                 CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 0, "", "", "");
                                 this.CALLAZA_m_LogMsgWrite("S", callaza_i_sFormName, "Stop Add-on (CALLAZA_m_NastavGlobPokladnica)");
-                                if (CALLAZA_p_Menu != null) //dot011
+                                if (CALLAZA_p_Menu != null)
                                 {
                                     base.CALLAZA_m_DeleteMenu();
                                 }
@@ -2285,7 +2277,6 @@ namespace CALLAZA.REGPOKLADNA
 
                         CALLAZA_Mng_FM.SuplikPredDokladom = CALLAZA_p_Bussiness.CALLAZA_m_GetNastavenia("U_CALLAZA_SPT") == "Y";
 
-                        //dot144_s
                         string callaza_loc_sTlacBezRezacky = CALLAZA_p_Bussiness.CALLAZA_m_GetNastavenia("U_CALLAZA_TBR");
 
                         CALLAZA_Mng_FM.TlacLogo = callaza_loc_sTlacLogo == "Y";
@@ -2294,7 +2285,6 @@ namespace CALLAZA.REGPOKLADNA
                         // From eKasa version 34001 the meaning of the setting is inverted: "N"
                         // means printing without the cutter.
                         CALLAZA_Mng_FM.BezRezaca = _bIsVerFMeKasa && CALLAZA_m_ParseInt(callaza_i_sVerFM) >= 34001 ? callaza_loc_sTlacBezRezacky == "N" : callaza_loc_sTlacBezRezacky == "Y";
-                        //dot144_e
 
                         CALLAZA_Mng_FM.ZapisFM = true;
                     }
@@ -2323,7 +2313,7 @@ namespace CALLAZA.REGPOKLADNA
                     // are all non-zero.
                     if (callaza_i_sTypFM == "1" && callaza_i_sPathToEasyComm != "" && callaza_i_iTimeLoop != 0 && callaza_i_iAttemptNumber != 0)
                     {
-                        //*pri TSL, TSR sa nevstupuje do funkcie m_GetInitInfo(), takze naplna sa iba raz pri starte add-onu  dot177_EasyPos2010_ockuj
+                        //*pri TSL, TSR sa nevstupuje do funkcie m_GetInitInfo(), takze naplna sa iba raz pri starte add-onu
                         bRet = true;
                     }
                     else
@@ -2719,7 +2709,7 @@ namespace CALLAZA.REGPOKLADNA
                         }
                         else
                         {
-                            callaza_loc_bSetProdDB = true;                            //dot112_E
+                            callaza_loc_bSetProdDB = true;
                         }
                     }
                     else
@@ -2731,7 +2721,7 @@ namespace CALLAZA.REGPOKLADNA
                 }
                 else if (callaza_loc_sCDB != callaza_loc_sPDB)
                 {
-                    callaza_loc_bSetProdDB = true;                    //dot112
+                    callaza_loc_bSetProdDB = true;
                 }
                 // bTestZmena ends up false only when the database and module mode disagree and
                 // were not brought into line. That case forces mode without the module.
@@ -2843,7 +2833,7 @@ namespace CALLAZA.REGPOKLADNA
                     {
                         bTestZmena = true;
                     }
-                } //dot001_E
+                }
 
                 if (!bTestZmena)
                 {
@@ -3056,7 +3046,6 @@ namespace CALLAZA.REGPOKLADNA
 
                 int iVerFm = CALLAZA_m_ParseInt(callaza_i_sVerFM);
                 _iVerFMnew = iVerFm;
-                //dot091
                 if (iVerFm >= 30001)
                 {
                     _bIsVerFMeKasa = true;
@@ -3126,7 +3115,6 @@ namespace CALLAZA.REGPOKLADNA
                 {
                     _bIsVerFM2016 = true;
                 }
-                //dot091                
                 #region Seting local vars
 
                 if (_bIsVerFMeKasa)
@@ -3249,9 +3237,9 @@ namespace CALLAZA.REGPOKLADNA
         }
 
 
-        #endregion //buk137  private
+        #endregion
 
-        #region bud013_a
+        #region CALLAZA_m_WriteAccesToMenu
         protected override bool CALLAZA_m_WriteAccesToMenu()
         {
             bool bReturn = false;
@@ -3271,6 +3259,6 @@ namespace CALLAZA.REGPOKLADNA
             }
             return bReturn;
         }
-        #endregion //bud013_a
+        #endregion
     }
 }
