@@ -201,7 +201,7 @@ namespace CALLAZA.REGPOKLADNA
 
         callaza_loc_dtTBLN = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable( callaza_loc_sQuery);
 
-        // Repair F02.13 Opis zaokruhlenia sa nezobrazuje v B2B sluzbe pri tlaci kopie dokladu
+        // Opis zaokruhlenia sa zobrazuje aj v B2B sluzbe pri tlaci kopie dokladu
         //Cyklus: Tvorba poloziek FM dokladu - kde sa urcuje, ci to bude polozka "jeden predaj" alebo "storno predaja"
         foreach (DataRow row10 in callaza_loc_dtTBLN.Rows) {
           callaza_loc_dFM_Cash_TB = CALLAZA_m_ParseDecimal(row10["pk"].ToString());
