@@ -714,9 +714,9 @@ namespace CALLAZA.REGPOKLADNA
                     {
                         int callaza_l_iCnt = 0;
 
-                        for (int callaza_i = 0; callaza_i < callaza_i_alErrMsg2.Count; callaza_i++)
+                        for (int callaza_l_iI = 0; callaza_l_iI < callaza_i_alErrMsg2.Count; callaza_l_iI++)
                         {
-                            if (callaza_i_alErrMsg2[callaza_i].ToString() != "")
+                            if (callaza_i_alErrMsg2[callaza_l_iI].ToString() != "")
                             {
                                 callaza_l_iCnt = callaza_l_iCnt + 1;
                             }
@@ -724,18 +724,18 @@ namespace CALLAZA.REGPOKLADNA
                         
                         if (callaza_l_iCnt > 1)
                         {
-                            for (int callaza_i = 0; callaza_i < callaza_i_alErrMsg2.Count; callaza_i++)
+                            for (int callaza_l_iI = 0; callaza_l_iI < callaza_i_alErrMsg2.Count; callaza_l_iI++)
                             {
-                                if (callaza_i_alErrMsg2[callaza_i].ToString() != "")
+                                if (callaza_i_alErrMsg2[callaza_l_iI].ToString() != "")
                                 {
                                     if (callaza_l_sErrMsg == "")
                                     {
                                         callaza_l_sErrMsg = "Nezhodujú sa sumy: ";
-                                        callaza_l_sErrMsg += callaza_i_alErrMsg2[callaza_i].ToString();
+                                        callaza_l_sErrMsg += callaza_i_alErrMsg2[callaza_l_iI].ToString();
                                     }
                                     else
                                     {
-                                        callaza_l_sErrMsg += ", " + callaza_i_alErrMsg2[callaza_i].ToString();
+                                        callaza_l_sErrMsg += ", " + callaza_i_alErrMsg2[callaza_l_iI].ToString();
                                     }
                                 }
                             }
@@ -744,11 +744,11 @@ namespace CALLAZA.REGPOKLADNA
                         }
                         else
                         {
-                            for (int callaza_i = 0; callaza_i < callaza_i_alErrMsg2.Count; callaza_i++)
+                            for (int callaza_l_iI = 0; callaza_l_iI < callaza_i_alErrMsg2.Count; callaza_l_iI++)
                             {
-                                if (callaza_i_alErrMsg2[callaza_i].ToString() != "")
+                                if (callaza_i_alErrMsg2[callaza_l_iI].ToString() != "")
                                 {
-                                    callaza_l_sErrMsg = callaza_i_alErrMsg[callaza_i].ToString();
+                                    callaza_l_sErrMsg = callaza_i_alErrMsg[callaza_l_iI].ToString();
                                 }
                             }
                         }
@@ -757,16 +757,16 @@ namespace CALLAZA.REGPOKLADNA
                         // This loop indexes the second list up to the count of the first list, so
                         // both lists must always have the same length. Messages without an amount
                         // are appended one per line.
-                        for (int callaza_i = 0; callaza_i < callaza_i_alErrMsg.Count; callaza_i++)
+                        for (int callaza_l_iI = 0; callaza_l_iI < callaza_i_alErrMsg.Count; callaza_l_iI++)
                         {
-                            if (callaza_i_alErrMsg2[callaza_i].ToString() == "")
+                            if (callaza_i_alErrMsg2[callaza_l_iI].ToString() == "")
                             {
                                 if (callaza_l_sErrMsg != "")
                                 {
                                     callaza_l_sErrMsg += "\n";
                                 }
 
-                                callaza_l_sErrMsg += callaza_i_alErrMsg[callaza_i].ToString();
+                                callaza_l_sErrMsg += callaza_i_alErrMsg[callaza_l_iI].ToString();
                             }
                         }
                     }
