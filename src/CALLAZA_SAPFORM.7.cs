@@ -291,8 +291,8 @@ namespace CALLAZA.REGPOKLADNA
         /// </summary>
         private void CALLAZA_m_UpdateDoc(string callaza_a_sTab, string callaza_a_sKey, System.Collections.Hashtable callaza_a_htProperties)
         {
-            int callaza_i_iRetCode = 0;
-            string callaza_i_sErrMsg = "";
+            int callaza_l_iRetCode = 0;
+            string callaza_l_sErrMsg = "";
             Documents callaza_l_oSboDoc = null;
 
             try
@@ -318,10 +318,10 @@ namespace CALLAZA.REGPOKLADNA
             }
             catch
             {
-                callaza_i_iRetCode = 1;
+                callaza_l_iRetCode = 1;
             }
 
-            if (callaza_i_iRetCode == 0)
+            if (callaza_l_iRetCode == 0)
             {
                 try
                 {
@@ -341,11 +341,11 @@ namespace CALLAZA.REGPOKLADNA
 
                         string callaza_l_sValueDoc = callaza_l_oSboDoc.DocumentStatus.ToString();
 
-                        callaza_i_iRetCode = callaza_l_oSboDoc.Update();
+                        callaza_l_iRetCode = callaza_l_oSboDoc.Update();
 
-                        if (callaza_i_iRetCode != 0)
+                        if (callaza_l_iRetCode != 0)
                         {
-                            CALLAZA_p_SboCompany.GetLastError(out callaza_i_iRetCode, out callaza_i_sErrMsg);
+                            CALLAZA_p_SboCompany.GetLastError(out callaza_l_iRetCode, out callaza_l_sErrMsg);
                         }
                     }
                     return;
