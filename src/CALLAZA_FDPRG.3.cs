@@ -27,8 +27,8 @@ namespace CALLAZA.REGPOKLADNA
             // before the value is spliced into SQL text below. An empty or non-numeric field
             // throws here, before the try block, so none of the catch dialogs are shown.
             string callaza_loc_sEOPRG = long.Parse(CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue(base.CALLAZA_p_SboForm, "CALLAZA_EOPRG").ToString(), NumberStyles.Integer, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
-            string callaza_i_sSelect = callaza_i_sSelectPovPOPRG.Replace("callaza_parameter1", callaza_loc_sEOPRG);
-            System.Data.DataTable dt = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_i_sSelect);
+            string callaza_loc_sSelect = callaza_i_sSelectPovPOPRG.Replace("callaza_parameter1", callaza_loc_sEOPRG);
+            System.Data.DataTable dt = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_loc_sSelect);
             // Without the stored receipt nothing can be rebuilt; this throw happens outside the
             // try block and reaches the caller unhandled.
             if (dt == null || dt.Rows.Count == 0) throw new Exception("Nenašiel sa pôvodný doklad!");
@@ -156,20 +156,20 @@ namespace CALLAZA.REGPOKLADNA
                 // Goods that are only recorded in evidence are not sent with the special-regime
                 // marker.
                 if (EVID) loc_sSpecReg = ""; //netiskvake v evidencii len na papier
-                callaza_i_sSelect = callaza_i_sSelectPP_R1.Replace("callaza_parameter1", callaza_loc_sEOPRG);
-                callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter2", JCenyDPH == "Y" ? "1" : "0");
+                callaza_loc_sSelect = callaza_i_sSelectPP_R1.Replace("callaza_parameter1", callaza_loc_sEOPRG);
+                callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter2", JCenyDPH == "Y" ? "1" : "0");
                 // Maps a header table to its line table: "OINV" becomes "INV1".
-                callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter3", Tabulka.Substring(1) + "1");
-                callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter(SpecReg)", loc_sSpecReg);
+                callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter3", Tabulka.Substring(1) + "1");
+                callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter(SpecReg)", loc_sSpecReg);
 
                 // p_ZALO names an item property group number that flags deposit items. "0" means
                 // the feature is off, and every line is then treated as not a deposit.
                 if (CALLAZA_p_Bussiness.p_ZALO != "0")
-                    callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter(ZALO)", "(SELECT QryGroup" + CALLAZA_p_Bussiness.p_ZALO + " FROM OITM WHERE ItemCode=T11.ItemCode)");
+                    callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter(ZALO)", "(SELECT QryGroup" + CALLAZA_p_Bussiness.p_ZALO + " FROM OITM WHERE ItemCode=T11.ItemCode)");
                 else
-                    callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter(ZALO)", "'N'");
+                    callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter(ZALO)", "'N'");
 
-                dtFM = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_i_sSelect);
+                dtFM = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_loc_sSelect);
                 int callaza_loc_iPocetPolozek = dtFM.Rows.Count;
                 ArrayList strDPH = new ArrayList();
 
@@ -277,9 +277,9 @@ namespace CALLAZA.REGPOKLADNA
                 if (CALLAZA_m_ParseDecimal(CALLAZA_p_Bussiness.CALLAZA_m_ConvertNumberSapToSql(CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue(this.CALLAZA_p_SboForm, "CALLAZA_EZAL").ToString())) != 0)
                 {
                     int PoradPC_R4 = -1;
-                    callaza_i_sSelect = callaza_i_sSelectPP_R4.Replace("callaza_parameter1", callaza_loc_sEOPRG);
-                    callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter2", JCenyDPH == "Y" ? "1" : "0");
-                    System.Data.DataTable callaza_loc_dtDataTable = CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_i_sSelect);
+                    callaza_loc_sSelect = callaza_i_sSelectPP_R4.Replace("callaza_parameter1", callaza_loc_sEOPRG);
+                    callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter2", JCenyDPH == "Y" ? "1" : "0");
+                    System.Data.DataTable callaza_loc_dtDataTable = CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_loc_sSelect);
                     System.Data.DataRowCollection callaza_loc_drcDataRows = callaza_loc_dtDataTable.Rows;
                     if (callaza_loc_dtDataTable.Rows.Count > 0)
                     {
@@ -326,9 +326,9 @@ namespace CALLAZA.REGPOKLADNA
                 // Discount lines are added only when a discount exists.
                 if (Rape != 0)
                 {
-                    callaza_i_sSelect = callaza_i_sSelectPP_R3.Replace("callaza_parameter1", callaza_loc_sEOPRG);
-                    callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter2", JCenyDPH == "Y" ? "1" : "0");
-                    System.Data.DataTable callaza_loc_dtDataTable = CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_i_sSelect);
+                    callaza_loc_sSelect = callaza_i_sSelectPP_R3.Replace("callaza_parameter1", callaza_loc_sEOPRG);
+                    callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter2", JCenyDPH == "Y" ? "1" : "0");
+                    System.Data.DataTable callaza_loc_dtDataTable = CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_loc_sSelect);
                     System.Data.DataRowCollection callaza_loc_drcDataRows = callaza_loc_dtDataTable.Rows;
                     if (callaza_loc_dtDataTable.Rows.Count > 0)
                     {
@@ -367,9 +367,9 @@ namespace CALLAZA.REGPOKLADNA
                     CALLAZA_p_Bussiness.CALLAZA_m_ReleaseDataTable(callaza_loc_dtDataTable);
                 }
 
-                callaza_i_sSelect = callaza_i_sSelectPP_R2.Replace("callaza_parameter1", callaza_loc_sEOPRG);
-                callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter2", JCenyDPH == "Y" ? "1" : "0");
-                System.Data.DataTable callaza_loc_dtDataTable2 = CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_i_sSelect);
+                callaza_loc_sSelect = callaza_i_sSelectPP_R2.Replace("callaza_parameter1", callaza_loc_sEOPRG);
+                callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter2", JCenyDPH == "Y" ? "1" : "0");
+                System.Data.DataTable callaza_loc_dtDataTable2 = CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_loc_sSelect);
                 System.Data.DataRowCollection callaza_loc_drcDataRows2 = callaza_loc_dtDataTable2.Rows;
                 if (callaza_loc_dtDataTable2.Rows.Count > 0)
                 {
@@ -431,9 +431,9 @@ namespace CALLAZA.REGPOKLADNA
                     case "ODLN": callaza_loc_sPARENTTYPE = "15"; break;
                     case "ORDN": callaza_loc_sPARENTTYPE = "16"; break;
                 }
-                callaza_i_sSelect = callaza_i_sSelectSercisSarze.Replace("callaza_parameter1", callaza_loc_sPARENTTYPE);
-                callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter2", EOKl);
-                System.Data.DataTable callaza_loc_dtOriginalSN = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_i_sSelect);
+                callaza_loc_sSelect = callaza_i_sSelectSercisSarze.Replace("callaza_parameter1", callaza_loc_sPARENTTYPE);
+                callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter2", EOKl);
+                System.Data.DataTable callaza_loc_dtOriginalSN = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_loc_sSelect);
                 if (callaza_loc_dtOriginalSN.Rows.Count > 0)
                 {
                     string lLN = callaza_loc_dtOriginalSN.Rows[0]["ln"].ToString();
@@ -574,9 +574,9 @@ namespace CALLAZA.REGPOKLADNA
                             {
                                 //z faktury so zalohou
                                 System.Data.DataTable dtR1X = null;
-                                callaza_i_sSelect = callaza_i_sSelectPP_R1_X.Replace("callaza_parameter1", callaza_loc_sEOPRG);
-                                callaza_i_sSelect = callaza_i_sSelect.Replace("callaza_parameter3", Tabulka.Substring(1) + "1");
-                                dtR1X = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_i_sSelect);
+                                callaza_loc_sSelect = callaza_i_sSelectPP_R1_X.Replace("callaza_parameter1", callaza_loc_sEOPRG);
+                                callaza_loc_sSelect = callaza_loc_sSelect.Replace("callaza_parameter3", Tabulka.Substring(1) + "1");
+                                dtR1X = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_loc_sSelect);
                                 if (dtR1X != null && dtR1X.Rows.Count > 0)
                                 {
                                     string pokus = "";
@@ -687,14 +687,14 @@ namespace CALLAZA.REGPOKLADNA
                 {
                     if (callaza_a_sMode == "OB")
                     {
-                        callaza_i_sSelect = "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_COPY=" + Kopia + " WHERE U_CALLAZA_OPRG=" + callaza_loc_sEOPRG;
+                        callaza_loc_sSelect = "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_COPY=" + Kopia + " WHERE U_CALLAZA_OPRG=" + callaza_loc_sEOPRG;
                         if (CALLAZA_p_Bussiness.CALLAZA_p_SqlConnection != null)
                         {
-                            CALLAZA_p_Bussiness.CALLAZA_m_SQL_ExecNonQuery(callaza_i_sSelect);
+                            CALLAZA_p_Bussiness.CALLAZA_m_SQL_ExecNonQuery(callaza_loc_sSelect);
                         }
                         else
                         {
-                            CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_i_sSelect);
+                            CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_loc_sSelect);
                         }
                         CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(CALLAZA_p_FormUID, "CALLAZA_ECOPY", Kopia);
                     }
@@ -745,7 +745,7 @@ namespace CALLAZA.REGPOKLADNA
                         // The decimals are concatenated using the culture set at the start, so
                         // that culture must write a period as the decimal separator for the SQL to
                         // stay valid.
-                        callaza_i_sSelect = "UPDATE [@CALLAZA_POPRG] SET " +
+                        callaza_loc_sSelect = "UPDATE [@CALLAZA_POPRG] SET " +
                             "U_CALLAZA_ZAUC='U', U_CALLAZA_PRNT='U', " +
                             "U_CALLAZA_PRGN=" + PoradPC.ToString() +
                             ",U_CALLAZA_USER=N'" + ("" + callaza_i_sPokladnik).Replace("'", "''") + "'" +
@@ -773,11 +773,11 @@ namespace CALLAZA.REGPOKLADNA
                         // goes through the ERP layer.
                         if (CALLAZA_p_Bussiness.CALLAZA_p_SqlConnection != null)
                         {
-                            CALLAZA_p_Bussiness.CALLAZA_m_SQL_ExecNonQuery(callaza_i_sSelect);
+                            CALLAZA_p_Bussiness.CALLAZA_m_SQL_ExecNonQuery(callaza_loc_sSelect);
                         }
                         else
                         {
-                            CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_i_sSelect);
+                            CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_loc_sSelect);
                         }
 
                         //zavretie ODLN a ORDN
@@ -800,14 +800,14 @@ namespace CALLAZA.REGPOKLADNA
                         // did not confirm the copy.
                         if (lErrCode == 1)
                         {
-                            callaza_i_sSelect = "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_COPY=" + Kopia + " WHERE U_CALLAZA_OPRG=" + callaza_loc_sEOPRG;
+                            callaza_loc_sSelect = "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_COPY=" + Kopia + " WHERE U_CALLAZA_OPRG=" + callaza_loc_sEOPRG;
                             if (CALLAZA_p_Bussiness.CALLAZA_p_SqlConnection != null)
                             {
-                                CALLAZA_p_Bussiness.CALLAZA_m_SQL_ExecNonQuery(callaza_i_sSelect);
+                                CALLAZA_p_Bussiness.CALLAZA_m_SQL_ExecNonQuery(callaza_loc_sSelect);
                             }
                             else
                             {
-                                CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_i_sSelect);
+                                CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_loc_sSelect);
                             }
                             CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(CALLAZA_p_FormUID, "CALLAZA_ECOPY", Kopia);
                         }
@@ -907,14 +907,14 @@ namespace CALLAZA.REGPOKLADNA
                     callaza_loc_bVyhodnotenie = (CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, "Bola kópia dokladu vytlačená správne? " + newex, 2, "&Áno", "&Nie", "") == 1);
                     if (callaza_loc_bVyhodnotenie)
                     {
-                        callaza_i_sSelect = "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_COPY=" + Kopia + " WHERE U_CALLAZA_OPRG=" + callaza_loc_sEOPRG;
+                        callaza_loc_sSelect = "UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_COPY=" + Kopia + " WHERE U_CALLAZA_OPRG=" + callaza_loc_sEOPRG;
                         if (CALLAZA_p_Bussiness.CALLAZA_p_SqlConnection != null)
                         {
-                            CALLAZA_p_Bussiness.CALLAZA_m_SQL_ExecNonQuery(callaza_i_sSelect);
+                            CALLAZA_p_Bussiness.CALLAZA_m_SQL_ExecNonQuery(callaza_loc_sSelect);
                         }
                         else
                         {
-                            CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_i_sSelect);
+                            CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_loc_sSelect);
                         }
                         CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(CALLAZA_p_FormUID, "CALLAZA_ECOPY", Kopia);
                     }
