@@ -1167,8 +1167,8 @@ namespace CALLAZA.REGPOKLADNA
 		{
 			try
 			{
-				int callaza_a_nPrgNum = base.CALLAZA_m_ParseInt(callaza_a_htParamGET["CALLAZA_EP501"].ToString());
-				decimal callaza_a_nSumKc = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP502"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_SUMC"].ToString());
+				int callaza_l_iPRGN = base.CALLAZA_m_ParseInt(callaza_a_htParamGET["CALLAZA_EP501"].ToString());
+				decimal callaza_l_dHVFM = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP502"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_SUMC"].ToString());
 				decimal val = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP503Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL0"].ToString());
 				decimal val2 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP504Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL1"].ToString());
 				decimal val3 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP505Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL2"].ToString());
@@ -1186,11 +1186,11 @@ namespace CALLAZA.REGPOKLADNA
 				{
 				case "PPD":
 				case "PPF":
-					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_a_nPrgNum + ",U_CALLAZA_HVFM=" + callaza_a_nSumKc + ",U_CALLAZA_RZAKL0=" + val + ",U_CALLAZA_RZAKL1=" + val2 + ",U_CALLAZA_RZAKL2=" + val3 + ",U_CALLAZA_RZAKL3=" + val4 + ",U_CALLAZA_RZAKL4=" + val5 + ",U_CALLAZA_RZAKL5=" + val6 + ",U_CALLAZA_RVAT=" + val7 + ",U_CALLAZA_RVAT2=" + val8 + ",U_CALLAZA_RVAT3=" + val9 + ",U_CALLAZA_RVAT4=" + val10 + ",U_CALLAZA_RVAT5=" + val11 + ",U_CALLAZA_BACKFM=" + num + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + text + "' WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
+					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_l_iPRGN + ",U_CALLAZA_HVFM=" + callaza_l_dHVFM + ",U_CALLAZA_RZAKL0=" + val + ",U_CALLAZA_RZAKL1=" + val2 + ",U_CALLAZA_RZAKL2=" + val3 + ",U_CALLAZA_RZAKL3=" + val4 + ",U_CALLAZA_RZAKL4=" + val5 + ",U_CALLAZA_RZAKL5=" + val6 + ",U_CALLAZA_RVAT=" + val7 + ",U_CALLAZA_RVAT2=" + val8 + ",U_CALLAZA_RVAT3=" + val9 + ",U_CALLAZA_RVAT4=" + val10 + ",U_CALLAZA_RVAT5=" + val11 + ",U_CALLAZA_BACKFM=" + num + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + text + "' WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
 					break;
 				case "SPD":
 				case "SPF":
-					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_a_nPrgNum + ",U_CALLAZA_HVFM=" + callaza_a_nSumKc + ",U_CALLAZA_RZAKL0=" + val + ",U_CALLAZA_RZAKL1=" + val2 + ",U_CALLAZA_RZAKL2=" + val3 + ",U_CALLAZA_RZAKL3=" + val4 + ",U_CALLAZA_RZAKL4=" + val5 + ",U_CALLAZA_RZAKL5=" + val6 + ",U_CALLAZA_RVAT=" + val7 + ",U_CALLAZA_RVAT2=" + val8 + ",U_CALLAZA_RVAT3=" + val9 + ",U_CALLAZA_RVAT4=" + val10 + ",U_CALLAZA_RVAT5=" + val11 + ",U_CALLAZA_BACKFM=" + num + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + text + "' WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
+					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_l_iPRGN + ",U_CALLAZA_HVFM=" + callaza_l_dHVFM + ",U_CALLAZA_RZAKL0=" + val + ",U_CALLAZA_RZAKL1=" + val2 + ",U_CALLAZA_RZAKL2=" + val3 + ",U_CALLAZA_RZAKL3=" + val4 + ",U_CALLAZA_RZAKL4=" + val5 + ",U_CALLAZA_RZAKL5=" + val6 + ",U_CALLAZA_RVAT=" + val7 + ",U_CALLAZA_RVAT2=" + val8 + ",U_CALLAZA_RVAT3=" + val9 + ",U_CALLAZA_RVAT4=" + val10 + ",U_CALLAZA_RVAT5=" + val11 + ",U_CALLAZA_BACKFM=" + num + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + text + "' WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
 					if (!CALLAZA_p_Bussiness.CALLAZA_m_IsFormClosed(callaza_a_htParamGET["FORM"].ToString()))
 					{
 						try
@@ -1204,7 +1204,7 @@ namespace CALLAZA.REGPOKLADNA
 					break;
 				case "PKD":
 				case "PKF":
-					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_a_nPrgNum + ",U_CALLAZA_HVFM=" + callaza_a_nSumKc + ",U_CALLAZA_RZAKL0=" + val + ",U_CALLAZA_RZAKL1=" + val2 + ",U_CALLAZA_RZAKL2=" + val3 + ",U_CALLAZA_RZAKL3=" + val4 + ",U_CALLAZA_RZAKL4=" + val5 + ",U_CALLAZA_RZAKL5=" + val6 + ",U_CALLAZA_RVAT=" + val7 + ",U_CALLAZA_RVAT2=" + val8 + ",U_CALLAZA_RVAT3=" + val9 + ",U_CALLAZA_RVAT4=" + val10 + ",U_CALLAZA_RVAT5=" + val11 + ",U_CALLAZA_BACKFM=" + num + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + text + "',U_CALLAZA_USER=N'" + callaza_a_htParamGET["U_CALLAZA_USER"].ToString().Replace("'", "''") + "',U_CALLAZA_DATE='" + CALLAZA_p_Bussiness.CALLAZA_m_GetCurrentDateForSQL(bInterface: false) + "',U_CALLAZA_TIME=" + CALLAZA_p_Bussiness.CALLAZA_m_GetTime(bInterface: false) + ",U_CALLAZA_SEC=" + CALLAZA_p_Bussiness.CALLAZA_m_VratSekundy() + " WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
+					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_l_iPRGN + ",U_CALLAZA_HVFM=" + callaza_l_dHVFM + ",U_CALLAZA_RZAKL0=" + val + ",U_CALLAZA_RZAKL1=" + val2 + ",U_CALLAZA_RZAKL2=" + val3 + ",U_CALLAZA_RZAKL3=" + val4 + ",U_CALLAZA_RZAKL4=" + val5 + ",U_CALLAZA_RZAKL5=" + val6 + ",U_CALLAZA_RVAT=" + val7 + ",U_CALLAZA_RVAT2=" + val8 + ",U_CALLAZA_RVAT3=" + val9 + ",U_CALLAZA_RVAT4=" + val10 + ",U_CALLAZA_RVAT5=" + val11 + ",U_CALLAZA_BACKFM=" + num + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + text + "',U_CALLAZA_USER=N'" + callaza_a_htParamGET["U_CALLAZA_USER"].ToString().Replace("'", "''") + "',U_CALLAZA_DATE='" + CALLAZA_p_Bussiness.CALLAZA_m_GetCurrentDateForSQL(bInterface: false) + "',U_CALLAZA_TIME=" + CALLAZA_p_Bussiness.CALLAZA_m_GetTime(bInterface: false) + ",U_CALLAZA_SEC=" + CALLAZA_p_Bussiness.CALLAZA_m_VratSekundy() + " WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
 					if (!CALLAZA_p_Bussiness.CALLAZA_m_IsFormClosed(callaza_a_htParamGET["FORM"].ToString()))
 					{
 						try
@@ -1245,8 +1245,8 @@ namespace CALLAZA.REGPOKLADNA
 			try
 			{
 				string text = "";
-				string callaza_a_sSelect = callaza_a_htParamGET["SelectVerifyPODUZ"].ToString();
-				string callaza_a_sSelect2 = callaza_a_htParamGET["SelectUpdate1PODUZ"].ToString();
+				string callaza_l_sSelectVerify = callaza_a_htParamGET["SelectVerifyPODUZ"].ToString();
+				string callaza_l_sSelectUpdate = callaza_a_htParamGET["SelectUpdate1PODUZ"].ToString();
 				string text2 = "";
 				string text3 = "";
 				Hashtable hashtable = (Hashtable)callaza_a_htParamGET["Korekt"];
@@ -1255,7 +1255,7 @@ namespace CALLAZA.REGPOKLADNA
 				if (CALLAZA_p_Bussiness.CALLAZA_m_AllocateRecordsPODUZ(out text, out callaza_i_sErrMsg))
 				{
 					text3 = " AND U_CALLAZA_OPKL=" + CALLAZA_p_AddOn.CALLAZA_p_FCisPokl;
-					text2 = callaza_a_sSelect.Replace("callaza_parameter2", text);
+					text2 = callaza_l_sSelectVerify.Replace("callaza_parameter2", text);
 					text2 = text2.Replace("callaza_parameter3", CALLAZA_p_AddOn.CALLAZA_p_FCisPokl);
 					flag = true;
 				}
@@ -1275,7 +1275,7 @@ namespace CALLAZA.REGPOKLADNA
 					decimal d4 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP614"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP615"].ToString());
 					decimal d5 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP616"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP617"].ToString());
 					decimal d6 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP619"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP620"].ToString());
-					string text8 = callaza_a_sSelect2.Replace("callaza_parameter(cond)", text + text3);
+					string text8 = callaza_l_sSelectUpdate.Replace("callaza_parameter(cond)", text + text3);
 					text8 = text8.Replace("callaza_parameter(U_CALLAZA_GT2)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP603"]));
 					text8 = text8.Replace("callaza_parameter(U_CALLAZA_GT3)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP604"]) + "*(-1)");
 					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DS0)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP609"]));
@@ -1321,11 +1321,11 @@ namespace CALLAZA.REGPOKLADNA
 				}
 				if (callaza_a_htParamGET["KEY"].ToString() == "DZ")
 				{
-					string callaza_a_sSelect3 = callaza_a_htParamGET["SelectDokl"].ToString();
-					string callaza_a_sSelect4 = callaza_a_htParamGET["SelectZapisLink"].ToString();
-					string text9 = callaza_a_sSelect3.Replace("callaza_parameter", CALLAZA_p_AddOn.CALLAZA_p_FCisPokl);
+					string callaza_l_sSelectDokl = callaza_a_htParamGET["SelectDokl"].ToString();
+					string callaza_l_sSelectZapisLink = callaza_a_htParamGET["SelectZapisLink"].ToString();
+					string text9 = callaza_l_sSelectDokl.Replace("callaza_parameter", CALLAZA_p_AddOn.CALLAZA_p_FCisPokl);
 					dataTable = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(text9);
-					string text10 = callaza_a_sSelect4.Replace("callaza_parameter(ODUZ)", text);
+					string text10 = callaza_l_sSelectZapisLink.Replace("callaza_parameter(ODUZ)", text);
 					foreach (System.Data.DataRow row in dataTable.Rows)
 					{
 						text9 = text10.Replace("callaza_parameter(OPRG)", row["oprg"].ToString());
