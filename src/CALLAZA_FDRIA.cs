@@ -79,7 +79,7 @@ namespace CALLAZA.REGPOKLADNA
         {
             try
             {
-                string callaza_a_sSelect;
+                string callaza_l_sSelect;
                 // Only an CALLAZA_FDGET parent selects the opening-cash view. Any other parent, or
                 // none, shows receipt lines.
                 if (callaza_i_clsFDGET != null)
@@ -90,17 +90,17 @@ namespace CALLAZA.REGPOKLADNA
                     // filled by replacing "callaza_parameter", so a template that also held
                     // "callaza_parameter1" would have only its prefix replaced, leaving a stray
                     // "1".
-                    callaza_a_sSelect = callaza_i_sSelectPOHOT.Replace("callaza_parameter1", CALLAZA_m_SqlValue(CALLAZA_p_AddOn.CALLAZA_p_FCisPokl));
+                    callaza_l_sSelect = callaza_i_sSelectPOHOT.Replace("callaza_parameter1", CALLAZA_m_SqlValue(CALLAZA_p_AddOn.CALLAZA_p_FCisPokl));
 
                 }
                 else
                 {
                     CALLAZA_p_SboForm.PaneLevel = 1;
                     CALLAZA_p_SboForm.Title = "Riadok bločku";
-                    callaza_a_sSelect = callaza_i_sSelectRiadky.Replace("callaza_parameter", CALLAZA_m_SqlValue(CALLAZA_GlobalVars.callaza_FDPRG_sPRG1));
+                    callaza_l_sSelect = callaza_i_sSelectRiadky.Replace("callaza_parameter", CALLAZA_m_SqlValue(CALLAZA_GlobalVars.callaza_FDPRG_sPRG1));
                 }
 
-                CALLAZA_p_FormDataSupply.CALLAZA_m_GetDataSupply(callaza_a_sSelect);
+                CALLAZA_p_FormDataSupply.CALLAZA_m_GetDataSupply(callaza_l_sSelect);
                 CALLAZA_p_FormDataSupply.CALLAZA_m_MoveFirst();
             }
             catch (Exception callaza_l_excError)

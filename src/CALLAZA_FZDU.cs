@@ -326,17 +326,17 @@ namespace CALLAZA.REGPOKLADNA
         {
             try
             {
-                string callaza_a_sNUZ = CALLAZA_p_Matrixes["CALLAZA_MODUZ"].CALLAZA_m_GetCellValue("Col2", callaza_i_iRow);
+                string callaza_l_sNUZ = CALLAZA_p_Matrixes["CALLAZA_MODUZ"].CALLAZA_m_GetCellValue("Col2", callaza_i_iRow);
 
                 if (CALLAZA_p_AddOn.CALLAZA_p_IsVerFMeKasa)
                 {
                     if (!CALLAZA_p_AddOn.CALLAZA_m_TerminalServicesConnected())
                     {
-                        CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModuleKasa.KopiaDU("CD_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sNUZ);
+                        CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModuleKasa.KopiaDU("CD_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_l_sNUZ);
                     }
                     else
                     {
-                        CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModuleKasa.KopiaDU_TS("CD_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sNUZ,
+                        CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModuleKasa.KopiaDU_TS("CD_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_l_sNUZ,
                                                                         CALLAZA_p_AddOn.CALLAZA_m_GetPath_TS(),
                                                                         CALLAZA_p_AddOn.CALLAZA_m_GetTimeLoop_TS(),
                                                                         CALLAZA_p_AddOn.CALLAZA_m_GetAttemptNumber_TS());
@@ -346,11 +346,11 @@ namespace CALLAZA.REGPOKLADNA
                 {
                     if (!CALLAZA_p_AddOn.CALLAZA_m_TerminalServicesConnected())
                     {
-                        CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModul2010.KopiaDU("CD_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sNUZ);
+                        CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModul2010.KopiaDU("CD_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_l_sNUZ);
                     }
                     else
                     {
-                        CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModul2010.KopiaDU_TS("CD_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sNUZ,
+                        CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModul2010.KopiaDU_TS("CD_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_l_sNUZ,
                                                                        CALLAZA_p_AddOn.CALLAZA_m_GetPath_TS(),
                                                                         CALLAZA_p_AddOn.CALLAZA_m_GetTimeLoop_TS(),
                                                                         CALLAZA_p_AddOn.CALLAZA_m_GetAttemptNumber_TS());
