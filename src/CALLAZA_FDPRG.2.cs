@@ -203,36 +203,36 @@ namespace CALLAZA.REGPOKLADNA
 
         // Opis zaokruhlenia sa zobrazuje aj v B2B sluzbe pri tlaci kopie dokladu
         //Cyklus: Tvorba poloziek FM dokladu - kde sa urcuje, ci to bude polozka "jeden predaj" alebo "storno predaja"
-        foreach (DataRow row10 in callaza_loc_dtTBLN.Rows) {
-          callaza_loc_dFM_Cash_TB = CALLAZA_m_ParseDecimal(row10["pk"].ToString());
+        foreach (DataRow callaza_loc_drLine in callaza_loc_dtTBLN.Rows) {
+          callaza_loc_dFM_Cash_TB = CALLAZA_m_ParseDecimal(callaza_loc_drLine["pk"].ToString());
           // With the e-kasa module, every item is sent with a positive amount, and its sign is
           // carried by the item type. The "ZO" items also lose REFID and SPECREG, and a negative
           // "ZO" item has its unit price negated instead.
           if (CALLAZA_p_AddOn.CALLAZA_p_IsVerFMeKasa) {
             if (callaza_loc_dFM_Cash_TB >= 0) {
-              if(row10["zo"].ToString() == "Y") {
+              if(callaza_loc_drLine["zo"].ToString() == "Y") {
                 callaza_loc_sTBTyp = "ZO";
-                row10["REFID"] = "";
-                row10["SPECREG"] = "";
+                callaza_loc_drLine["REFID"] = "";
+                callaza_loc_drLine["SPECREG"] = "";
               }
               else {
                 callaza_loc_sTBTyp = "LL";
-                row10["REFID"] = "";
+                callaza_loc_drLine["REFID"] = "";
               }
             }
             else {
-              if(row10["zo"].ToString() == "Y") {
+              if(callaza_loc_drLine["zo"].ToString() == "Y") {
                 callaza_loc_sTBTyp = "ZO";
-                row10["REFID"] = "";
-                row10["SPECREG"] = "";
-                row10["jc"] = (decimal)row10["jc"] * (decimal)(-1);
+                callaza_loc_drLine["REFID"] = "";
+                callaza_loc_drLine["SPECREG"] = "";
+                callaza_loc_drLine["jc"] = (decimal)callaza_loc_drLine["jc"] * (decimal)(-1);
               }
               else {
                 callaza_loc_sTBTyp = "LV";
               }
             }
             // 13.10.2015 - Repair: Kladna hodnota polizky na kase vo faktury a s nou aj celkova suma
-            row10["pk"] = Math.Abs( callaza_loc_dFM_Cash_TB);
+            callaza_loc_drLine["pk"] = Math.Abs( callaza_loc_dFM_Cash_TB);
           }
           else {
             if (callaza_loc_dFM_Cash_TB >= 0) {
@@ -242,7 +242,7 @@ namespace CALLAZA.REGPOKLADNA
               callaza_loc_sTBTyp = "LV";    //Lacne vratenie
             }
           }
-          row10["kodfm"] = callaza_loc_sTBTyp;
+          callaza_loc_drLine["kodfm"] = callaza_loc_sTBTyp;
         }
 
         // Na dal a nasledujuce riadky neplati datum a cas fiskalizacie, 
@@ -255,17 +255,17 @@ namespace CALLAZA.REGPOKLADNA
           DataTable callaza_loc_dtTBLN2 = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable( callaza_loc_sQuery);
           //-----
           if( callaza_loc_dtTBLN2.Rows.Count > 0) {
-            foreach (DataRow row10 in callaza_loc_dtTBLN2.Rows) {
-              callaza_loc_dFM_Cash_TB = CALLAZA_m_ParseDecimal(row10["pk"].ToString());
+            foreach (DataRow callaza_loc_drLine in callaza_loc_dtTBLN2.Rows) {
+              callaza_loc_dFM_Cash_TB = CALLAZA_m_ParseDecimal(callaza_loc_drLine["pk"].ToString());
               if (CALLAZA_p_AddOn.CALLAZA_p_IsVerFMeKasa) {
                 if (callaza_loc_dFM_Cash_TB >= 0) {
                   callaza_loc_sTBTyp = "LO";
                 }
                 else {
                   callaza_loc_sTBTyp = "LZ";
-                  row10["REFID"] = "";
+                  callaza_loc_drLine["REFID"] = "";
                 }
-                row10["pk"] = Math.Abs( callaza_loc_dFM_Cash_TB);
+                callaza_loc_drLine["pk"] = Math.Abs( callaza_loc_dFM_Cash_TB);
               }
               else
               {
@@ -277,12 +277,12 @@ namespace CALLAZA.REGPOKLADNA
                 }
               }
               DataRow callaza_loc_drNew2 = callaza_loc_dtTBLN.NewRow();
-              callaza_loc_drNew2["ln"] = row10["ln"];       //Kod meny
-              callaza_loc_drNew2["pk"] = row10["pk"];       //Castka
-              callaza_loc_drNew2["jc"] = row10["jc"];      //jednotkova cena
-              callaza_loc_drNew2["sdph"] = row10["sdph"];    //Sadzba DPH
-              callaza_loc_drNew2["text"] = row10["text"];    //Text polozky
-              callaza_loc_drNew2["REFID"] = row10["REFID"];  //Original Refreference
+              callaza_loc_drNew2["ln"] = callaza_loc_drLine["ln"];       //Kod meny
+              callaza_loc_drNew2["pk"] = callaza_loc_drLine["pk"];       //Castka
+              callaza_loc_drNew2["jc"] = callaza_loc_drLine["jc"];      //jednotkova cena
+              callaza_loc_drNew2["sdph"] = callaza_loc_drLine["sdph"];    //Sadzba DPH
+              callaza_loc_drNew2["text"] = callaza_loc_drLine["text"];    //Text polozky
+              callaza_loc_drNew2["REFID"] = callaza_loc_drLine["REFID"];  //Original Refreference
               callaza_loc_drNew2["kodfm"] = callaza_loc_sTBTyp;    //Typ fiskalizacnej polozky
               callaza_loc_dtTBLN.Rows.Add( callaza_loc_drNew2);
               //------          
@@ -301,11 +301,11 @@ namespace CALLAZA.REGPOKLADNA
         DataRowCollection callaza_loc_drcTBLN = callaza_loc_dtTBLN3.Rows;
           //-----
           if (callaza_loc_dtTBLN3.Rows.Count > 0) {
-            foreach (DataRow row10 in callaza_loc_drcTBLN) {
+            foreach (DataRow callaza_loc_drLine in callaza_loc_drcTBLN) {
               // In CZK a line with the rounding text is left out, because the fiscal module does
               // its own rounding there. The check depends on this exact text.
-              if (!(CALLAZA.FiskalnyModul.CALLAZA_Mng_FM.MenaBlocku == "CZK" && row10["text"].ToString() == "Zaokrúhlenie")) {
-                callaza_loc_dFM_Cash_TB = CALLAZA_m_ParseDecimal(row10["pk"].ToString());
+              if (!(CALLAZA.FiskalnyModul.CALLAZA_Mng_FM.MenaBlocku == "CZK" && callaza_loc_drLine["text"].ToString() == "Zaokrúhlenie")) {
+                callaza_loc_dFM_Cash_TB = CALLAZA_m_ParseDecimal(callaza_loc_drLine["pk"].ToString());
                 if (CALLAZA_p_AddOn.CALLAZA_p_IsVerFMeKasa) {
                   if (callaza_loc_dFM_Cash_TB >= 0) {
                     callaza_loc_sTBTyp = "LO";
@@ -317,10 +317,10 @@ namespace CALLAZA.REGPOKLADNA
                     }
                     else {
                       callaza_loc_sTBTyp = "LZ";
-                      row10["REFID"] = "";
+                      callaza_loc_drLine["REFID"] = "";
                     }
                   }
-                  row10["pk"] = Math.Abs( callaza_loc_dFM_Cash_TB);
+                  callaza_loc_drLine["pk"] = Math.Abs( callaza_loc_dFM_Cash_TB);
                 }
                 else {
                   if (callaza_loc_dFM_Cash_TB >= 0) {
@@ -332,12 +332,12 @@ namespace CALLAZA.REGPOKLADNA
                 }
                 
                 DataRow callaza_loc_drNew2 = callaza_loc_dtTBLN.NewRow();
-                callaza_loc_drNew2["ln"] = row10["ln"];        //Kod meny
-                callaza_loc_drNew2["pk"] = row10["pk"];       //Castka
-                callaza_loc_drNew2["jc"] = row10["jc"];        //jednotkova cena
-                callaza_loc_drNew2["sdph"] = row10["sdph"];    //Sadzba DPH
-                callaza_loc_drNew2["text"] = row10["text"];    //Text polozky
-                callaza_loc_drNew2["REFID"] = row10["REFID"];  //Original Refreference
+                callaza_loc_drNew2["ln"] = callaza_loc_drLine["ln"];        //Kod meny
+                callaza_loc_drNew2["pk"] = callaza_loc_drLine["pk"];       //Castka
+                callaza_loc_drNew2["jc"] = callaza_loc_drLine["jc"];        //jednotkova cena
+                callaza_loc_drNew2["sdph"] = callaza_loc_drLine["sdph"];    //Sadzba DPH
+                callaza_loc_drNew2["text"] = callaza_loc_drLine["text"];    //Text polozky
+                callaza_loc_drNew2["REFID"] = callaza_loc_drLine["REFID"];  //Original Refreference
                 callaza_loc_drNew2["kodfm"] = callaza_loc_sTBTyp;    //Typ fiskalizacnej polozky
                 callaza_loc_dtTBLN.Rows.Add( callaza_loc_drNew2);
               }
@@ -368,15 +368,15 @@ namespace CALLAZA.REGPOKLADNA
         if (callaza_loc_dtTBLN4.Rows.Count > 0) {
           string callaza_loc_curCislo_riadku = callaza_loc_dtTBLN4.Rows[0]["ln"].ToString();
           string callaza_loc_riadok = "";
-          foreach (DataRow row10 in callaza_loc_dtTBLN4.Rows) {
-            if(row10["ln"].ToString() == callaza_loc_curCislo_riadku) {
-              callaza_loc_riadok = callaza_loc_riadok + row10["co"].ToString() + "|" + row10["nr"].ToString() + "|" + row10["qy"].ToString() + "\r\n";
+          foreach (DataRow callaza_loc_drLine in callaza_loc_dtTBLN4.Rows) {
+            if(callaza_loc_drLine["ln"].ToString() == callaza_loc_curCislo_riadku) {
+              callaza_loc_riadok = callaza_loc_riadok + callaza_loc_drLine["co"].ToString() + "|" + callaza_loc_drLine["nr"].ToString() + "|" + callaza_loc_drLine["qy"].ToString() + "\r\n";
             }
             else {
               callaza_loc_curCislo_riadku = callaza_loc_curCislo_riadku.PadLeft(3, '0');
               callaza_loc_htSerCisSarze.Add(callaza_loc_curCislo_riadku, callaza_loc_riadok);
-              callaza_loc_curCislo_riadku = row10["ln"].ToString();
-              callaza_loc_riadok = row10["co"].ToString() + "|" + row10["nr"].ToString() + "|" + row10["qy"].ToString() + "\r\n";
+              callaza_loc_curCislo_riadku = callaza_loc_drLine["ln"].ToString();
+              callaza_loc_riadok = callaza_loc_drLine["co"].ToString() + "|" + callaza_loc_drLine["nr"].ToString() + "|" + callaza_loc_drLine["qy"].ToString() + "\r\n";
             }
           }
           callaza_loc_curCislo_riadku = callaza_loc_curCislo_riadku.PadLeft(3, '0');
