@@ -25,34 +25,34 @@ namespace CALLAZA.REGPOKLADNA
         {
             try
             {
-                bool callaza_l_iRes = false;
+                bool callaza_l_bRes = false;
 
                 if (CALLAZA_p_AddOn.CALLAZA_p_IsVerFMeKasa)
                 {
                     if (!CALLAZA_p_AddOn.CALLAZA_m_TerminalServicesConnected())
                     {
-                        callaza_l_iRes = CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModuleKasa.NastavCas("3738", "NC_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl);
+                        callaza_l_bRes = CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModuleKasa.NastavCas("3738", "NC_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl);
                     }
                     else
                     {
-                        callaza_l_iRes = CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModuleKasa.NastavCas_TS("3738", "NC_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, CALLAZA_p_AddOn.CALLAZA_m_GetPath_TS(), CALLAZA_p_AddOn.CALLAZA_m_GetTimeLoop_TS(), CALLAZA_p_AddOn.CALLAZA_m_GetAttemptNumber_TS());
+                        callaza_l_bRes = CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModuleKasa.NastavCas_TS("3738", "NC_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, CALLAZA_p_AddOn.CALLAZA_m_GetPath_TS(), CALLAZA_p_AddOn.CALLAZA_m_GetTimeLoop_TS(), CALLAZA_p_AddOn.CALLAZA_m_GetAttemptNumber_TS());
                     }
                 }
                 else
                 {
                     if (!CALLAZA_p_AddOn.CALLAZA_m_TerminalServicesConnected())
                     {
-                        callaza_l_iRes = CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModul2010.NastavCas("3738", "NC_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl);
+                        callaza_l_bRes = CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModul2010.NastavCas("3738", "NC_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl);
                     }
                     else
                     {
-                        callaza_l_iRes = CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModul2010.NastavCas_TS("3738", "NC_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, CALLAZA_p_AddOn.CALLAZA_m_GetPath_TS(), CALLAZA_p_AddOn.CALLAZA_m_GetTimeLoop_TS(), CALLAZA_p_AddOn.CALLAZA_m_GetAttemptNumber_TS());
+                        callaza_l_bRes = CALLAZA_p_AddOn.CALLAZA_p_FiskalnyModul2010.NastavCas_TS("3738", "NC_" + CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, CALLAZA_p_AddOn.CALLAZA_m_GetPath_TS(), CALLAZA_p_AddOn.CALLAZA_m_GetTimeLoop_TS(), CALLAZA_p_AddOn.CALLAZA_m_GetAttemptNumber_TS());
                     }
                 }
 
                 // A false result from either module variant is only reported to the user. The
                 // method still completes normally.
-                if (!callaza_l_iRes)
+                if (!callaza_l_bRes)
                 {
                     callaza_i_sErrMsg = CALLAZA_Lang.CALLAZA_m_GetErrMsgBusiness(callaza_i_sFormName, "CALLAZA_m_NastavCasFM_01");
                     CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 1, "", "", "");

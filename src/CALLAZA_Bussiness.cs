@@ -626,7 +626,7 @@ namespace CALLAZA.REGPOKLADNA
             return _iDalsieCislo;
         }
 
-        public string CALLAZA_m_VratVystavitela(bool callaza_a_aAlwaysOUSR, string callaza_a_sOwnerCode)
+        public string CALLAZA_m_VratVystavitela(bool callaza_a_bAlwaysOUSR, string callaza_a_sOwnerCode)
         {
             string _sOwnerCode = "";
             try
@@ -634,7 +634,7 @@ namespace CALLAZA.REGPOKLADNA
                 // The issuer is read from the database for the signed-in user when the caller
                 // forces it, when the callaza_i_sUSOC setting is "Y", or when no owner code was
                 // passed. Only otherwise is the caller's owner code used as it stands.
-                if (callaza_a_aAlwaysOUSR || callaza_i_sUSOC == "Y" || callaza_a_sOwnerCode == "")
+                if (callaza_a_bAlwaysOUSR || callaza_i_sUSOC == "Y" || callaza_a_sOwnerCode == "")
                 {
                     // The user signature is spliced into the SQL text by replacing the placeholder
                     // callaza_parameter1, so the stored select must contain that exact token.
