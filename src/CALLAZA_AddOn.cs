@@ -93,10 +93,10 @@ namespace CALLAZA.REGPOKLADNA
         private string callaza_i_sverziaDLL = "";
         private string callaza_i_smodelCHDU = "";
         private string callaza_i_sCisDoFa = "";
-        private decimal callaza_i_shCiastkaCash;
+        private decimal callaza_i_dCiastkaCash;
         private decimal callaza_i_dCiastkaCashK;
         private decimal callaza_i_dKurzSKK_EUR = 30.1260M;
-        private decimal callaza_i_shCiastkaCard = 0;
+        private decimal callaza_i_dCiastkaCard = 0;
         private bool callaza_i_paragonZrusenie = false;
         private bool callaza_i_bUzavrietDodavku = true;
         private bool callaza_i_bPouzivatKartu = false;
@@ -396,8 +396,8 @@ namespace CALLAZA.REGPOKLADNA
 
         public decimal CALLAZA_p_ciastkaCash
         {
-            get { return callaza_i_shCiastkaCash; }
-            set { callaza_i_shCiastkaCash = value; }
+            get { return callaza_i_dCiastkaCash; }
+            set { callaza_i_dCiastkaCash = value; }
         }
         public decimal CALLAZA_p_ciastkaCashK
         {
@@ -411,8 +411,8 @@ namespace CALLAZA.REGPOKLADNA
         }
         public decimal CALLAZA_p_ciastkaCard
         {
-            get { return callaza_i_shCiastkaCard; }
-            set { callaza_i_shCiastkaCard = value; }
+            get { return callaza_i_dCiastkaCard; }
+            set { callaza_i_dCiastkaCard = value; }
         }
         public bool CALLAZA_p_ZatvorDodavku
         {

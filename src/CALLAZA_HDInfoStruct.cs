@@ -113,7 +113,7 @@ namespace CALLAZA.REGPOKLADNA
         //FM Tlač paragónu - ak bol už tlačený
         private string callaza_i_sFDPRGM_Paragon = "N";
         //FM Dátum paragónu
-        private DateTime callaza_i_sFDPRGM_DatParagon = DateTime.Now;
+        private DateTime callaza_i_dtFDPRGM_DatParagon = DateTime.Now;
 
         //FONDS - DLL
         //FD Mód pokladnice
@@ -488,8 +488,8 @@ namespace CALLAZA.REGPOKLADNA
             // The default is taken from DateTime.Now when the instance is constructed, not when
             // the receipt is printed. An instance kept across midnight or reused for a later
             // document keeps the old date unless this is set again.
-            get { return callaza_i_sFDPRGM_DatParagon; }
-            set { callaza_i_sFDPRGM_DatParagon = value; }
+            get { return callaza_i_dtFDPRGM_DatParagon; }
+            set { callaza_i_dtFDPRGM_DatParagon = value; }
         }
         //---------------------------------------------->!
     }
