@@ -70,7 +70,7 @@ namespace CALLAZA.REGPOKLADNA
 
             {
 
-                decimal callaza_iSpSuhrHDValue = (decimal)(CALLAZA_p_AddOn.CALLAZA_p_HDInfoClass.CALLAZA_m_GetHDValue(CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sFormTypeEx, CALLAZA_e_HDInfo.PartialSum));
+                decimal callaza_l_dSpSuhrHDValue = (decimal)(CALLAZA_p_AddOn.CALLAZA_p_HDInfoClass.CALLAZA_m_GetHDValue(CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sFormTypeEx, CALLAZA_e_HDInfo.PartialSum));
 
                 spsuhr = (decimal)(CALLAZA_p_AddOn.CALLAZA_p_HDInfoClass.CALLAZA_m_GetHDValue(CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sFormTypeEx, CALLAZA_e_HDInfo.SumaNaUhradu));
 
@@ -125,13 +125,13 @@ namespace CALLAZA.REGPOKLADNA
 
             decimal hsum;
 
-            decimal callaza_iSpSuhrHDValue = (decimal)(CALLAZA_p_AddOn.CALLAZA_p_HDInfoClass.CALLAZA_m_GetHDValue(CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sFormTypeEx, CALLAZA_e_HDInfo.PartialSum));
+            decimal callaza_l_dSpSuhrHDValue = (decimal)(CALLAZA_p_AddOn.CALLAZA_p_HDInfoClass.CALLAZA_m_GetHDValue(CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sFormTypeEx, CALLAZA_e_HDInfo.PartialSum));
 
-            if (callaza_iSpSuhrHDValue != 0)
+            if (callaza_l_dSpSuhrHDValue != 0)
 
             {
 
-                dsum = callaza_iSpSuhrHDValue;
+                dsum = callaza_l_dSpSuhrHDValue;
 
             }
 
@@ -689,7 +689,7 @@ namespace CALLAZA.REGPOKLADNA
 
             , string callaza_a_sDocEntry
 
-            , string callaza_a_iMaxId
+            , string callaza_a_sMaxId
 
             , string callaza_a_sTable
 
@@ -841,7 +841,7 @@ namespace CALLAZA.REGPOKLADNA
 
                     Hashtable hashtablePaymentLine = new Hashtable();
 
-                    sQry = callaza_i_sSelectPlatbaODLN_DPAdd.Replace("callaza_parameter1", CALLAZA_m_ParseInt(callaza_a_iMaxId).ToString());
+                    sQry = callaza_i_sSelectPlatbaODLN_DPAdd.Replace("callaza_parameter1", CALLAZA_m_ParseInt(callaza_a_sMaxId).ToString());
 
                     System.Data.DataTable dtSelect = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(sQry);
 
@@ -849,7 +849,7 @@ namespace CALLAZA.REGPOKLADNA
 
                     {
 
-                        decimal callaza_iRozdiel;
+                        decimal callaza_l_dRozdiel;
 
                         for (int i = 0; i < dtSelect.Rows.Count; i++)
 
@@ -938,9 +938,9 @@ namespace CALLAZA.REGPOKLADNA
                         // lines of 120.00 adds a 0.05 line on the UctKonHV account with no VAT
                         // group. Cash in the other currency (ciastkaCashK) does not enter this
                         // sum.
-                        callaza_iRozdiel = ((CALLAZA_p_AddOn.CALLAZA_p_ciastkaCash + CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard) * dNasobitel) - dSumaRiadkov;
+                        callaza_l_dRozdiel = ((CALLAZA_p_AddOn.CALLAZA_p_ciastkaCash + CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard) * dNasobitel) - dSumaRiadkov;
 
-                        if (callaza_iRozdiel != 0)
+                        if (callaza_l_dRozdiel != 0)
 
                         {
 
@@ -956,7 +956,7 @@ namespace CALLAZA.REGPOKLADNA
 
                             hashtablePaymentLine[ls + "AccountCode"] = sAccount;
 
-                            hashtablePaymentLine[ls + "SumPaid"] = callaza_iRozdiel;
+                            hashtablePaymentLine[ls + "SumPaid"] = callaza_l_dRozdiel;
 
                             hashtablePaymentLine[ls + "VatGroup"] = sVatGroup;
 

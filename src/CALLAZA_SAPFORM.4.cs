@@ -24,7 +24,7 @@ namespace CALLAZA.REGPOKLADNA
         /// lines and any rounding gap, then stores the per-rate bases and VAT for the receipt. It
         /// returns the new entry key, or an empty string.
         /// </summary>
-        private string CALLAZA_m_ZauctujPlatbuDodavkyUZ(string callaza_a_sFormTypeEx, string callaza_a_sDocEntry, string callaza_a_iMaxId, string callaza_a_sTable, out Hashtable callaza_a_htReturnValues)
+        private string CALLAZA_m_ZauctujPlatbuDodavkyUZ(string callaza_a_sFormTypeEx, string callaza_a_sDocEntry, string callaza_a_sMaxId, string callaza_a_sTable, out Hashtable callaza_a_htReturnValues)
         {
             string sRetVal = "";
             callaza_a_htReturnValues = new Hashtable();
@@ -133,8 +133,8 @@ namespace CALLAZA.REGPOKLADNA
                         oJE.Lines.AdditionalReference = CALLAZA_p_AddOn.CALLAZA_p_HDInfoClass.CALLAZA_m_GetHDValue(CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sFormTypeEx, CALLAZA_e_HDInfo.FDPRGM_CNUM).ToString();
                     }
 
-                    // The rows to credit come from a query built from callaza_a_iMaxId.
-                    string sSelect = callaza_i_sSelectPlatbaODLN_UZAdd.Replace("callaza_parameter1", callaza_a_iMaxId);
+                    // The rows to credit come from a query built from callaza_a_sMaxId.
+                    string sSelect = callaza_i_sSelectPlatbaODLN_UZAdd.Replace("callaza_parameter1", callaza_a_sMaxId);
                     System.Data.DataTable dtTmp = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(sSelect);
                     if (dtTmp.Rows.Count > 0)
                     {
