@@ -309,11 +309,11 @@ namespace CALLAZA.REGPOKLADNA
         /// (hotovost na ucet pokladne, karta na ucet karty). Vrati cislo platby (ICP), kluc (ID_SD) a cislo dokladu (ID_PKH).
         /// </summary>
         private bool CALLAZA_m_StornoPlatby(string callaza_a_sPlatba, string callaza_a_sPokladna, string callaza_a_sUcet, string callaza_a_sUcetKarta, int callaza_a_iPomA,
-            out string callaza_a_dFM_ICP, out string callaza_a_dFM_ID_SD, out string callaza_a_dFM_ID_PKH, bool callaza_a_bBezDisplay, string callaza_a_sPoznamka)
+            out string callaza_a_sFM_ICP, out string callaza_a_sFM_ID_SD, out string callaza_a_sFM_ID_PKH, bool callaza_a_bBezDisplay, string callaza_a_sPoznamka)
         {
-            callaza_a_dFM_ICP = "";
-            callaza_a_dFM_ID_SD = "";
-            callaza_a_dFM_ID_PKH = "";
+            callaza_a_sFM_ICP = "";
+            callaza_a_sFM_ID_SD = "";
+            callaza_a_sFM_ID_PKH = "";
 
             DataTable callaza_l_dt = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable("SELECT CardCode, CashSum, TrsfrSum, DocNum FROM ORCT WHERE DocEntry=" + CALLAZA_m_ParseInt(callaza_a_sPlatba).ToString());
             if (callaza_l_dt.Rows.Count == 0)
@@ -356,9 +356,9 @@ namespace CALLAZA.REGPOKLADNA
                 CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 1, "", "", "");
                 return false;
             }
-            CALLAZA_p_SboCompany.GetNewObjectCode(out callaza_a_dFM_ID_SD);
-            callaza_a_dFM_ID_PKH = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT DocNum FROM OVPM WHERE DocEntry=" + CALLAZA_m_ParseInt(callaza_a_dFM_ID_SD).ToString());
-            callaza_a_dFM_ICP = callaza_a_dFM_ID_PKH;
+            CALLAZA_p_SboCompany.GetNewObjectCode(out callaza_a_sFM_ID_SD);
+            callaza_a_sFM_ID_PKH = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT DocNum FROM OVPM WHERE DocEntry=" + CALLAZA_m_ParseInt(callaza_a_sFM_ID_SD).ToString());
+            callaza_a_sFM_ICP = callaza_a_sFM_ID_PKH;
             return true;
         }
 
@@ -366,9 +366,9 @@ namespace CALLAZA.REGPOKLADNA
         /// Storno platby dodavky (platba na ucet s riadkami DPH): odchadzajuca platba s rovnakymi riadkami.
         /// Vrati kluc novej platby, "0" pri chybe.
         /// </summary>
-        private string CALLAZA_m_StornoPlatbyODLN(string callaza_a_sPlatba, string callaza_a_sPokladna, int callaza_a_iPomA, out string callaza_a_dFM_ICP)
+        private string CALLAZA_m_StornoPlatbyODLN(string callaza_a_sPlatba, string callaza_a_sPokladna, int callaza_a_iPomA, out string callaza_a_sFM_ICP)
         {
-            callaza_a_dFM_ICP = "";
+            callaza_a_sFM_ICP = "";
             string callaza_l_sPlatba = CALLAZA_m_ParseInt(callaza_a_sPlatba).ToString();
             DataTable callaza_l_dtH = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable("SELECT CashAcct, CashSum, TrsfrAcct, TrsfrSum, DocNum FROM ORCT WHERE DocEntry=" + callaza_l_sPlatba);
             if (callaza_l_dtH.Rows.Count == 0) return "0";
@@ -412,7 +412,7 @@ namespace CALLAZA.REGPOKLADNA
                 CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 1, "", "", "");
                 return "0";
             }
-            callaza_a_dFM_ICP = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT DocNum FROM OVPM WHERE DocEntry=" + CALLAZA_m_ParseInt(callaza_l_sDocEntry).ToString());
+            callaza_a_sFM_ICP = CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord("SELECT DocNum FROM OVPM WHERE DocEntry=" + CALLAZA_m_ParseInt(callaza_l_sDocEntry).ToString());
             return callaza_l_sDocEntry;
         }
 

@@ -408,9 +408,9 @@ namespace CALLAZA.REGPOKLADNA
                                     // was not a paragon ('N') gets the current time as its paragon
                                     // date instead of the original one.
                                     string sNewPAR = _sPAR;
-                                    DateTime sNewDPAR = _dtDPAR;
+                                    DateTime dtNewDPAR = _dtDPAR;
                                     if (sNewPAR == "N")
-                                        sNewDPAR = dDatePAR;
+                                        dtNewDPAR = dDatePAR;
                                     
                                     // Turns the preallocated new row into a negated mirror of the
                                     // original. Every amount column is multiplied by -1 in a
@@ -479,7 +479,7 @@ namespace CALLAZA.REGPOKLADNA
                                                                         ", U_CALLAZA_DATE='" + sDateSAP +
                                                                         "', U_CALLAZA_TIME=" + sTimeSAP + sTimeSAP_2 + ",U_CALLAZA_SEC=" + sSeconds +
                                                                         ", U_CALLAZA_PAR='" + sNewPAR +
-                                                                        "', U_CALLAZA_DPAR='" + CALLAZA_p_Bussiness.CALLAZA_m_ConvertDateTimeToSqlDateTime(sNewDPAR) +
+                                                                        "', U_CALLAZA_DPAR='" + CALLAZA_p_Bussiness.CALLAZA_m_ConvertDateTimeToSqlDateTime(dtNewDPAR) +
                                                                         "',U_CALLAZA_USER=N'" + CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_VratVystavitela(true, "") +
                                                                         "',U_CALLAZA_COPY=0" +
                                                                         ", U_CALLAZA_CNTR=(SELECT U_CALLAZA_CNTR FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + sOldOPRG + ")" +

@@ -278,9 +278,9 @@ namespace CALLAZA.REGPOKLADNA
                         string sTmpStr8 = "";
                         string sMyVar1;
                         Hashtable htStorno = new Hashtable();
-                        string dFM_ICP = "";
-                        string dFM_ID_SD = "";
-                        string dFM_ID_PKH = "";
+                        string sFM_ICP = "";
+                        string sFM_ID_SD = "";
+                        string sFM_ID_PKH = "";
                         string sStornoTable = "";
 
                         try
@@ -378,7 +378,7 @@ namespace CALLAZA.REGPOKLADNA
                                     case "OINV":
                                         if (sPlatba != "0")
                                         {
-                                            bPlatbaOK = CALLAZA_m_StornoPlatby(sPlatba, sPokladna, sUcet, sUcetKarta, iPomA, out dFM_ICP, out dFM_ID_SD, out dFM_ID_PKH, false, "");
+                                            bPlatbaOK = CALLAZA_m_StornoPlatby(sPlatba, sPokladna, sUcet, sUcetKarta, iPomA, out sFM_ICP, out sFM_ID_SD, out sFM_ID_PKH, false, "");
                                         }
                                         else
                                         {
@@ -416,7 +416,7 @@ namespace CALLAZA.REGPOKLADNA
                                     case "ODLN":
                                         if (sPlatba != "0")
                                         {
-                                            sPlatba = CALLAZA_m_StornoPlatbyODLN(sPlatba, sPokladna, iPomA, out dFM_ICP);
+                                            sPlatba = CALLAZA_m_StornoPlatbyODLN(sPlatba, sPokladna, iPomA, out sFM_ICP);
                                             bPlatbaOK = (sPlatba != "0");
                                         }
                                         else
@@ -451,7 +451,7 @@ namespace CALLAZA.REGPOKLADNA
                                         {
                                             if (sPlatba != "0")
                                             {
-                                                bPlatbaOK = CALLAZA_m_StornoPlatby(sPlatba, sPokladna, sUcet, sUcetKarta, iPomA, out dFM_ICP, out dFM_ID_SD, out dFM_ID_PKH, false, "");
+                                                bPlatbaOK = CALLAZA_m_StornoPlatby(sPlatba, sPokladna, sUcet, sUcetKarta, iPomA, out sFM_ICP, out sFM_ID_SD, out sFM_ID_PKH, false, "");
                                             }
                                             else
                                             {
@@ -559,8 +559,8 @@ namespace CALLAZA.REGPOKLADNA
                                             ",U_CALLAZA_INVN=(SELECT DocNum FROM " + sStornoTable + " WHERE DocEntry=" + sNewDocRef + ")" +
                                             ",U_CALLAZA_SER=" + sNewSeries +
                                             ", U_CALLAZA_RCTN=" + ((sDocT == "ODLN" || sDocT == "ORDN") ? sPlatba : "(SELECT U_CALLAZA_RCTN FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + sDoklad + ")") +
-                                            ",U_CALLAZA_IDSD=" + (dFM_ID_SD == "" ? "NULL" : dFM_ID_SD) +
-                                            ",U_CALLAZA_IDPKH=" + (dFM_ID_PKH == "" ? "NULL" : dFM_ID_PKH) +
+                                            ",U_CALLAZA_IDSD=" + (sFM_ID_SD == "" ? "NULL" : sFM_ID_SD) +
+                                            ",U_CALLAZA_IDPKH=" + (sFM_ID_PKH == "" ? "NULL" : sFM_ID_PKH) +
                                             ",U_CALLAZA_CURR=(SELECT U_CALLAZA_CURR FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + sDoklad + ")" +
                                             ",U_CALLAZA_SUM=(SELECT U_CALLAZA_SUM*-1 FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + sDoklad + ")" +
                                             ",U_CALLAZA_RAPE=(SELECT U_CALLAZA_RAPE*-1 FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + sDoklad + ")" +
@@ -606,7 +606,7 @@ namespace CALLAZA.REGPOKLADNA
                                             ",U_CALLAZA_CIAST=(SELECT U_CALLAZA_CIAST FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + sDoklad + ")" +
                                             ",U_CALLAZA_VFM=N'" + CALLAZA_p_AddOn.CALLAZA_p_VerFM + "'" +
                                             ",U_CALLAZA_SBD='" + (bNastSFBD == true ? "Y" : "N") + "'" +
-                                            ",U_CALLAZA_OKPL=" + ((sPlatba != "0" && dFM_ID_SD != "") || sDocT == "ODLN" ? "0" : "2") +
+                                            ",U_CALLAZA_OKPL=" + ((sPlatba != "0" && sFM_ID_SD != "") || sDocT == "ODLN" ? "0" : "2") +
                                             " FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + sOPRG + sLCisPokl;
 
                                     if (CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(qry, out callaza_i_sErrMsg) == false)
@@ -813,7 +813,7 @@ namespace CALLAZA.REGPOKLADNA
                                     dtR1 = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(qry);
 
                                     decimal jepolRR;
-                                    string iKod2;
+                                    string sKod2;
                                     foreach (DataRow dPom2 in dtR1.Rows)
                                     {
                                         jepolRR = CALLAZA_m_ParseDecimal(dPom2["pk"].ToString());
@@ -823,7 +823,7 @@ namespace CALLAZA.REGPOKLADNA
                                             {
                                                 if (bInteriCheckID)
                                                 {
-                                                    iKod2 = "F";
+                                                    sKod2 = "F";
                                                     if (CALLAZA_p_Bussiness.p_Zaokr5c)
                                                     {
                                                         dPom2["jc"] = Math.Abs(CALLAZA_m_ParseDecimal(dPom2["jcpredzaokr5c"].ToString()));
@@ -833,13 +833,13 @@ namespace CALLAZA.REGPOKLADNA
                                                 {
                                                     if (dPom2["zo"].ToString() == "Y")
                                                     {
-                                                        iKod2 = "ZO";
+                                                        sKod2 = "ZO";
                                                         dPom2["REFID"] = "";
                                                         dPom2["SPECREG"] = "";
                                                     }
                                                     else
                                                     {
-                                                        iKod2 = "LL";
+                                                        sKod2 = "LL";
                                                         dPom2["REFID"] = "";
                                                     }
                                                     dPom2["pk"] = Math.Abs(jepolRR);
@@ -849,7 +849,7 @@ namespace CALLAZA.REGPOKLADNA
                                             {
                                                 if (bInteriCheckID)
                                                 {
-                                                    iKod2 = "-F";
+                                                    sKod2 = "-F";
                                                     if (CALLAZA_p_Bussiness.p_Zaokr5c)
                                                     {
                                                         dPom2["jc"] = Math.Abs(CALLAZA_m_ParseDecimal(dPom2["jcpredzaokr5c"].ToString()));
@@ -859,13 +859,13 @@ namespace CALLAZA.REGPOKLADNA
                                                 {
                                                     if (dPom2["zo"].ToString() == "Y")
                                                     {
-                                                        iKod2 = "ZO";
+                                                        sKod2 = "ZO";
                                                         dPom2["REFID"] = "";
                                                         dPom2["SPECREG"] = "";
                                                         dPom2["jc"] = (decimal)dPom2["jc"] * -1;
                                                     }
                                                     else
-                                                        iKod2 = "LV";
+                                                        sKod2 = "LV";
                                                     dPom2["pk"] = Math.Abs(jepolRR);
                                                 }
                                             }
@@ -876,26 +876,26 @@ namespace CALLAZA.REGPOKLADNA
                                             {
                                                 if (bInteriCheckID)
                                                 {
-                                                    iKod2 = "F";
+                                                    sKod2 = "F";
                                                 }
                                                 else
                                                 {
-                                                    iKod2 = "LL";
+                                                    sKod2 = "LL";
                                                 }
                                             }
                                             else
                                             {
                                                 if (bInteriCheckID)
                                                 {
-                                                    iKod2 = "-F";
+                                                    sKod2 = "-F";
                                                 }
                                                 else
                                                 {
-                                                    iKod2 = "LV";
+                                                    sKod2 = "LV";
                                                 }
                                             }
                                         }
-                                        dPom2["kodfm"] = iKod2;
+                                        dPom2["kodfm"] = sKod2;
                                         if (CALLAZA_p_AddOn.CALLAZA_p_IsVerFMeKasa & bInteriCheckID)
                                         {
                                             dPom2["text"] = dPom2["text"].ToString() + sExtraPar;
@@ -1227,11 +1227,11 @@ namespace CALLAZA.REGPOKLADNA
                                 {
                                     string pomRETOLD = "";
                                     htP.Add("");
-                                    if (dFM_ICP != "" && CALLAZA_m_ParseDecimal(shlCP[1]) != 0)
+                                    if (sFM_ICP != "" && CALLAZA_m_ParseDecimal(shlCP[1]) != 0)
                                     {
                                         callaza_i_sErrMsg = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(callaza_i_sFormName, "CALLAZA_m_StornoParagonuFAKT_03");
                                         callaza_i_sErrMsg = callaza_i_sErrMsg.Trim() + " ";
-                                        pomRETOLD = callaza_i_sErrMsg + dFM_ICP;
+                                        pomRETOLD = callaza_i_sErrMsg + sFM_ICP;
                                     }
                                     htP.Add(pomRETOLD);
                                     htP.Add("");
