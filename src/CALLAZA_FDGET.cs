@@ -41,8 +41,7 @@ namespace CALLAZA.REGPOKLADNA
 			callaza_i_clsAddOn = callaza_a_clsAddOn;
 			if (base.CALLAZA_p_ParentObject != null)
 			{
-				string text;
-				switch ((text = base.CALLAZA_p_ParentObject.GetType().FullName))
+				switch (base.CALLAZA_p_ParentObject.GetType().FullName)
 				{
 				case "CALLAZA.REGPOKLADNA.CALLAZA_FDSTAV":
 					callaza_i_clsFDSTAV = (CALLAZA_FDSTAV)base.CALLAZA_p_ParentObject;
@@ -97,8 +96,7 @@ namespace CALLAZA.REGPOKLADNA
 		{
 			try
 			{
-				string itemUID;
-				switch (itemUID = pVal.ItemUID)
+				switch (pVal.ItemUID)
 				{
 				case "CALLAZA_EP401P":
 				case "CALLAZA_EP402P":
@@ -143,8 +141,7 @@ namespace CALLAZA.REGPOKLADNA
 			{
 				if (callaza_i_clsFDSTAV != null)
 				{
-					string itemUID;
-					switch (itemUID = pVal.ItemUID)
+					switch (pVal.ItemUID)
 					{
 					case "CALLAZA_NP101L":
 					{
@@ -169,12 +166,12 @@ namespace CALLAZA.REGPOKLADNA
 						callaza_i_clsFDSTAV.CALLAZA_p_SelectedGET = true;
 						for (int i = 1; i <= 20; i++)
 						{
-							string text = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
+							string callaza_l_sItem = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
 							if (i <= 15)
 							{
-								callaza_i_htParam[text + "P"] = base.CALLAZA_p_Items[text + "P"].CALLAZA_p_ValueConverted;
+								callaza_i_htParam[callaza_l_sItem + "P"] = base.CALLAZA_p_Items[callaza_l_sItem + "P"].CALLAZA_p_ValueConverted;
 							}
-							callaza_i_htParam[text + "S"] = base.CALLAZA_p_Items[text + "S"].CALLAZA_p_ValueConverted;
+							callaza_i_htParam[callaza_l_sItem + "S"] = base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted;
 						}
 						base.CALLAZA_p_SboForm.Close();
 						break;
@@ -189,12 +186,12 @@ namespace CALLAZA.REGPOKLADNA
 						callaza_i_clsFDSPR.CALLAZA_p_SelectedGET = true;
 						for (int j = 1; j <= 20; j++)
 						{
-							string text2 = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
+							string callaza_l_sItem = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
 							if (j <= 15)
 							{
-								callaza_i_htParam[text2 + "P"] = base.CALLAZA_p_Items[text2 + "P"].CALLAZA_p_ValueConverted;
+								callaza_i_htParam[callaza_l_sItem + "P"] = base.CALLAZA_p_Items[callaza_l_sItem + "P"].CALLAZA_p_ValueConverted;
 							}
-							callaza_i_htParam[text2 + "S"] = base.CALLAZA_p_Items[text2 + "S"].CALLAZA_p_ValueConverted;
+							callaza_i_htParam[callaza_l_sItem + "S"] = base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted;
 						}
 						base.CALLAZA_p_SboForm.Close();
 					}
@@ -207,12 +204,12 @@ namespace CALLAZA.REGPOKLADNA
 						callaza_i_clsFDVV.CALLAZA_p_SelectedGET = true;
 						for (int k = 1; k <= 20; k++)
 						{
-							string text3 = "CALLAZA_EP4" + k.ToString().PadLeft(2, '0');
+							string callaza_l_sItem = "CALLAZA_EP4" + k.ToString().PadLeft(2, '0');
 							if (k <= 15)
 							{
-								callaza_i_htParam[text3 + "P"] = base.CALLAZA_p_Items[text3 + "P"].CALLAZA_p_ValueConverted;
+								callaza_i_htParam[callaza_l_sItem + "P"] = base.CALLAZA_p_Items[callaza_l_sItem + "P"].CALLAZA_p_ValueConverted;
 							}
-							callaza_i_htParam[text3 + "S"] = base.CALLAZA_p_Items[text3 + "S"].CALLAZA_p_ValueConverted;
+							callaza_i_htParam[callaza_l_sItem + "S"] = base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted;
 						}
 						base.CALLAZA_p_SboForm.Close();
 					}
@@ -225,12 +222,12 @@ namespace CALLAZA.REGPOKLADNA
 						callaza_i_clsFDPRGM0.CALLAZA_p_SelectedGET = true;
 						for (int l = 1; l <= 20; l++)
 						{
-							string text4 = "CALLAZA_EP4" + l.ToString().PadLeft(2, '0');
+							string callaza_l_sItem = "CALLAZA_EP4" + l.ToString().PadLeft(2, '0');
 							if (l <= 15)
 							{
-								callaza_i_htParam[text4 + "P"] = base.CALLAZA_p_Items[text4 + "P"].CALLAZA_p_ValueConverted;
+								callaza_i_htParam[callaza_l_sItem + "P"] = base.CALLAZA_p_Items[callaza_l_sItem + "P"].CALLAZA_p_ValueConverted;
 							}
-							callaza_i_htParam[text4 + "S"] = base.CALLAZA_p_Items[text4 + "S"].CALLAZA_p_ValueConverted;
+							callaza_i_htParam[callaza_l_sItem + "S"] = base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted;
 						}
 						base.CALLAZA_p_SboForm.Close();
 					}
@@ -243,18 +240,18 @@ namespace CALLAZA.REGPOKLADNA
 						callaza_i_clsSAPFORM.CALLAZA_p_SelectedGET = true;
 						for (int m = 1; m <= 9; m++)
 						{
-							string text5 = "CALLAZA_EP50" + m;
+							string callaza_l_sItem = "CALLAZA_EP50" + m;
 							if (m >= 3 && m <= 7)
 							{
-								callaza_i_htParam[text5 + "Z"] = base.CALLAZA_p_Items[text5 + "Z"].CALLAZA_p_ValueConverted;
+								callaza_i_htParam[callaza_l_sItem + "Z"] = base.CALLAZA_p_Items[callaza_l_sItem + "Z"].CALLAZA_p_ValueConverted;
 								if (m >= 4)
 								{
-									callaza_i_htParam[text5 + "D"] = base.CALLAZA_p_Items[text5 + "D"].CALLAZA_p_ValueConverted;
+									callaza_i_htParam[callaza_l_sItem + "D"] = base.CALLAZA_p_Items[callaza_l_sItem + "D"].CALLAZA_p_ValueConverted;
 								}
 							}
 							else
 							{
-								callaza_i_htParam[text5] = base.CALLAZA_p_Items[text5].CALLAZA_p_ValueConverted;
+								callaza_i_htParam[callaza_l_sItem] = base.CALLAZA_p_Items[callaza_l_sItem].CALLAZA_p_ValueConverted;
 							}
 						}
 						base.CALLAZA_p_SboForm.Close();
@@ -262,8 +259,7 @@ namespace CALLAZA.REGPOKLADNA
 				}
 				else if (callaza_i_clsFDPRG != null)
 				{
-					string itemUID;
-					switch (itemUID = pVal.ItemUID)
+					switch (pVal.ItemUID)
 					{
 					case "1":
 						if (callaza_i_htParam["KEY"].ToString() == "PAR")
@@ -281,8 +277,8 @@ namespace CALLAZA.REGPOKLADNA
 								callaza_i_clsFDPRG.CALLAZA_p_SelectedGET = true;
 								for (int i = 1; i <= 5; i++)
 								{
-									string text7 = "CALLAZA_EP90" + i;
-									callaza_i_htParam[text7] = base.CALLAZA_p_Items[text7].CALLAZA_p_ValueConverted;
+									string callaza_l_sItem = "CALLAZA_EP90" + i;
+									callaza_i_htParam[callaza_l_sItem] = base.CALLAZA_p_Items[callaza_l_sItem].CALLAZA_p_ValueConverted;
 								}
 								base.CALLAZA_p_SboForm.Close();
 							}
@@ -293,18 +289,18 @@ namespace CALLAZA.REGPOKLADNA
 							callaza_i_clsFDPRG.CALLAZA_p_SelectedGET = true;
 							for (int i = 1; i <= 9; i++)
 							{
-								string text6 = "CALLAZA_EP50" + i;
+								string callaza_l_sItem = "CALLAZA_EP50" + i;
 								if (i >= 3 && i <= 7)
 								{
-									callaza_i_htParam[text6 + "Z"] = base.CALLAZA_p_Items[text6 + "Z"].CALLAZA_p_ValueConverted;
+									callaza_i_htParam[callaza_l_sItem + "Z"] = base.CALLAZA_p_Items[callaza_l_sItem + "Z"].CALLAZA_p_ValueConverted;
 									if (i >= 4)
 									{
-										callaza_i_htParam[text6 + "D"] = base.CALLAZA_p_Items[text6 + "D"].CALLAZA_p_ValueConverted;
+										callaza_i_htParam[callaza_l_sItem + "D"] = base.CALLAZA_p_Items[callaza_l_sItem + "D"].CALLAZA_p_ValueConverted;
 									}
 								}
 								else
 								{
-									callaza_i_htParam[text6] = base.CALLAZA_p_Items[text6].CALLAZA_p_ValueConverted;
+									callaza_i_htParam[callaza_l_sItem] = base.CALLAZA_p_Items[callaza_l_sItem].CALLAZA_p_ValueConverted;
 								}
 							}
 							base.CALLAZA_p_SboForm.Close();
@@ -341,8 +337,8 @@ namespace CALLAZA.REGPOKLADNA
 						callaza_i_clsFDDUM.CALLAZA_p_SelectedGET = true;
 						for (int i = 1; i <= 18; i++)
 						{
-							string text8 = "CALLAZA_EP6" + i.ToString().PadLeft(2, '0');
-							callaza_i_htParam[text8] = base.CALLAZA_p_Items[text8].CALLAZA_p_ValueConverted;
+							string callaza_l_sItem = "CALLAZA_EP6" + i.ToString().PadLeft(2, '0');
+							callaza_i_htParam[callaza_l_sItem] = base.CALLAZA_p_Items[callaza_l_sItem].CALLAZA_p_ValueConverted;
 						}
 						base.CALLAZA_p_SboForm.Close();
 					}
@@ -355,38 +351,38 @@ namespace CALLAZA.REGPOKLADNA
 					{
 						for (int i = 1; i <= 1; i++)
 						{
-							string text9 = "CALLAZA_EP7" + i.ToString().PadLeft(2, '0');
-							callaza_i_htParam[text9] = base.CALLAZA_p_Items[text9].CALLAZA_p_ValueConverted;
+							string callaza_l_sItem = "CALLAZA_EP7" + i.ToString().PadLeft(2, '0');
+							callaza_i_htParam[callaza_l_sItem] = base.CALLAZA_p_Items[callaza_l_sItem].CALLAZA_p_ValueConverted;
 						}
 					}
 					else
 					{
-						bool flag = true;
+						bool callaza_l_bOK = true;
 						for (int n = 2; n <= 5; n++)
 						{
-							string text10 = "CALLAZA_EP8" + n.ToString().PadLeft(2, '0');
-							callaza_i_htParam[text10] = base.CALLAZA_p_Items[text10].CALLAZA_p_ValueConverted;
-							switch (text10)
+							string callaza_l_sItem = "CALLAZA_EP8" + n.ToString().PadLeft(2, '0');
+							callaza_i_htParam[callaza_l_sItem] = base.CALLAZA_p_Items[callaza_l_sItem].CALLAZA_p_ValueConverted;
+							switch (callaza_l_sItem)
 							{
 							case "CALLAZA_EP802":
-								flag &= callaza_i_htParam[text10].ToString() != "";
+								callaza_l_bOK &= callaza_i_htParam[callaza_l_sItem].ToString() != "";
 								break;
 							case "CALLAZA_EP803":
 							{
-								int num = base.CALLAZA_m_ParseInt(callaza_i_htParam[text10].ToString());
-								flag &= num >= 0 && num <= 23;
+								int callaza_l_iValue = base.CALLAZA_m_ParseInt(callaza_i_htParam[callaza_l_sItem].ToString());
+								callaza_l_bOK &= callaza_l_iValue >= 0 && callaza_l_iValue <= 23;
 								break;
 							}
 							case "CALLAZA_EP804":
 							case "CALLAZA_EP805":
 							{
-								int num = base.CALLAZA_m_ParseInt(callaza_i_htParam[text10].ToString());
-								flag &= num >= 0 && num <= 59;
+								int callaza_l_iValue = base.CALLAZA_m_ParseInt(callaza_i_htParam[callaza_l_sItem].ToString());
+								callaza_l_bOK &= callaza_l_iValue >= 0 && callaza_l_iValue <= 59;
 								break;
 							}
 							}
 						}
-						callaza_i_htParam["OK"] = (flag ? "Y" : "N");
+						callaza_i_htParam["OK"] = (callaza_l_bOK ? "Y" : "N");
 					}
 					base.CALLAZA_p_SboForm.Close();
 				}
@@ -449,8 +445,7 @@ namespace CALLAZA.REGPOKLADNA
 			BubbleEvent = true;
 			try
 			{
-				string itemUID;
-				switch (itemUID = pVal.ItemUID)
+				switch (pVal.ItemUID)
 				{
 				case "CALLAZA_EP401P":
 				case "CALLAZA_EP402P":
@@ -468,20 +463,20 @@ namespace CALLAZA.REGPOKLADNA
 				case "CALLAZA_EP414P":
 				case "CALLAZA_EP415P":
 				{
-					int num = base.CALLAZA_m_ParseInt(base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
-					BubbleEvent = num >= 0 && num < 1000;
+					int callaza_l_iValue = base.CALLAZA_m_ParseInt(base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
+					BubbleEvent = callaza_l_iValue >= 0 && callaza_l_iValue < 1000;
 					break;
 				}
 				case "CALLAZA_EP701":
 				{
-					string text2 = base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted;
-					if (text2 != "")
+					string callaza_l_sNUZ = base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted;
+					if (callaza_l_sNUZ != "")
 					{
 						callaza_i_sErrMsg = "";
 						callaza_i_htParam["OK"] = "N";
-						string text5 = "SELECT COUNT(*) FROM [@CALLAZA_PODUZ] WHERE U_CALLAZA_OPKL=callaza_parameter(OPKL) AND U_CALLAZA_NUZ=callaza_parameter(NUZ) AND U_CALLAZA_PRED='N'".Replace("callaza_parameter(OPKL)", CALLAZA_p_AddOn.CALLAZA_p_FCisPokl);
-						text5 = text5.Replace("callaza_parameter(NUZ)", base.CALLAZA_m_ParseInt(text2).ToString());
-						if (CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord(text5) == "0")
+						string callaza_l_sSelect = "SELECT COUNT(*) FROM [@CALLAZA_PODUZ] WHERE U_CALLAZA_OPKL=callaza_parameter(OPKL) AND U_CALLAZA_NUZ=callaza_parameter(NUZ) AND U_CALLAZA_PRED='N'".Replace("callaza_parameter(OPKL)", CALLAZA_p_AddOn.CALLAZA_p_FCisPokl);
+						callaza_l_sSelect = callaza_l_sSelect.Replace("callaza_parameter(NUZ)", base.CALLAZA_m_ParseInt(callaza_l_sNUZ).ToString());
+						if (CALLAZA_p_Bussiness.CALLAZA_m_GetFirstValueFromRecord(callaza_l_sSelect) == "0")
 						{
 							callaza_i_htParam["OK"] = "Y";
 						}
@@ -499,15 +494,15 @@ namespace CALLAZA.REGPOKLADNA
 					break;
 				case "CALLAZA_EP803":
 				{
-					int num = base.CALLAZA_m_ParseInt(base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
-					BubbleEvent = num >= 0 && num <= 23;
+					int callaza_l_iValue = base.CALLAZA_m_ParseInt(base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
+					BubbleEvent = callaza_l_iValue >= 0 && callaza_l_iValue <= 23;
 					break;
 				}
 				case "CALLAZA_EP804":
 				case "CALLAZA_EP805":
 				{
-					int num = base.CALLAZA_m_ParseInt(base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
-					BubbleEvent = num >= 0 && num <= 59;
+					int callaza_l_iValue = base.CALLAZA_m_ParseInt(base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
+					BubbleEvent = callaza_l_iValue >= 0 && callaza_l_iValue <= 59;
 					break;
 				}
 				case "CALLAZA_EP902":
@@ -518,15 +513,15 @@ namespace CALLAZA.REGPOKLADNA
 				}
 				case "CALLAZA_EP903":
 				{
-					int num = base.CALLAZA_m_ParseInt(CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue(base.CALLAZA_p_SboForm, pVal.ItemUID).ToString());
-					BubbleEvent = num >= 0 && num < 24;
+					int callaza_l_iValue = base.CALLAZA_m_ParseInt(CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue(base.CALLAZA_p_SboForm, pVal.ItemUID).ToString());
+					BubbleEvent = callaza_l_iValue >= 0 && callaza_l_iValue < 24;
 					break;
 				}
 				case "CALLAZA_EP904":
 				case "CALLAZA_EP905":
 				{
-					int num = base.CALLAZA_m_ParseInt(CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue(base.CALLAZA_p_SboForm, pVal.ItemUID).ToString());
-					BubbleEvent = num >= 0 && num < 60;
+					int callaza_l_iValue = base.CALLAZA_m_ParseInt(CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue(base.CALLAZA_p_SboForm, pVal.ItemUID).ToString());
+					BubbleEvent = callaza_l_iValue >= 0 && callaza_l_iValue < 60;
 					break;
 				}
 				}
@@ -565,10 +560,10 @@ namespace CALLAZA.REGPOKLADNA
 			case "CALLAZA_EP415P":
 				if (pVal.ActionSuccess)
 				{
-					string text = pVal.ItemUID.Substring(0, pVal.ItemUID.Length - 1);
-					decimal num = base.CALLAZA_m_ParseInt(base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
-					decimal num2 = base.CALLAZA_m_ParseDecimal(base.CALLAZA_p_Items[text + "H"].CALLAZA_p_ValueConverted) * num;
-					base.CALLAZA_p_Items[text + "S"].CALLAZA_p_ValueConverted = num2.ToString();
+					string callaza_l_sItem = pVal.ItemUID.Substring(0, pVal.ItemUID.Length - 1);
+					decimal callaza_l_dPocet = base.CALLAZA_m_ParseInt(base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
+					decimal callaza_l_dSuma = base.CALLAZA_m_ParseDecimal(base.CALLAZA_p_Items[callaza_l_sItem + "H"].CALLAZA_p_ValueConverted) * callaza_l_dPocet;
+					base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted = callaza_l_dSuma.ToString();
 					CALLAZA_m_Sum4();
 				}
 				break;
@@ -680,8 +675,7 @@ namespace CALLAZA.REGPOKLADNA
 					callaza_i_sPlat4 = CALLAZA_p_Bussiness.CALLAZA_p_Nast["U_CALLAZA_PLA4"].ToString();
 					callaza_i_sPlat5 = CALLAZA_p_Bussiness.CALLAZA_p_Nast["U_CALLAZA_PLA5"].ToString();
 					callaza_i_sPlat6 = CALLAZA_p_Bussiness.CALLAZA_p_Nast["U_CALLAZA_PLA6"].ToString();
-					string text;
-					switch ((text = callaza_i_sKey))
+					switch (callaza_i_sKey)
 					{
 					case "CALLAZA_NHOT":
 					{
@@ -834,19 +828,19 @@ namespace CALLAZA.REGPOKLADNA
 						base.CALLAZA_p_SboForm.Left = callaza_i_clsFDSTAV.CALLAZA_p_SboForm.Left + callaza_i_clsFDSTAV.CALLAZA_p_SboForm.ClientWidth + 5;
 						for (int i = 1; i <= 20; i++)
 						{
-							string text2 = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
+							string callaza_l_sItem = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
 							if (i <= 15)
 							{
-								base.CALLAZA_p_Items[text2 + "H"].CALLAZA_p_ValueConverted = callaza_i_htParam[text2 + "H"].ToString();
-								base.CALLAZA_p_Items[text2 + "P"].CALLAZA_p_ValueConverted = callaza_i_htParam[text2 + "P"].ToString();
+								base.CALLAZA_p_Items[callaza_l_sItem + "H"].CALLAZA_p_ValueConverted = callaza_i_htParam[callaza_l_sItem + "H"].ToString();
+								base.CALLAZA_p_Items[callaza_l_sItem + "P"].CALLAZA_p_ValueConverted = callaza_i_htParam[callaza_l_sItem + "P"].ToString();
 							}
-							base.CALLAZA_p_Items[text2.Replace("CALLAZA_E", "CALLAZA_L") + "T"].CALLAZA_p_SboStaticText.Caption = callaza_i_htParam[text2 + "T"].ToString();
-							base.CALLAZA_p_Items[text2 + "S"].CALLAZA_p_ValueConverted = callaza_i_htParam[text2 + "S"].ToString();
+							base.CALLAZA_p_Items[callaza_l_sItem.Replace("CALLAZA_E", "CALLAZA_L") + "T"].CALLAZA_p_SboStaticText.Caption = callaza_i_htParam[callaza_l_sItem + "T"].ToString();
+							base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted = callaza_i_htParam[callaza_l_sItem + "S"].ToString();
 						}
 						for (int j = 17; j <= 19; j++)
 						{
-							string text2 = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
-							base.CALLAZA_p_Items[text2 + "S"].CALLAZA_p_SboItem.Enabled = true;
+							string callaza_l_sItem = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
+							base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_SboItem.Enabled = true;
 						}
 						break;
 					}
@@ -855,8 +849,7 @@ namespace CALLAZA.REGPOKLADNA
 				else if (callaza_i_clsFDSPR != null || callaza_i_clsFDVV != null || callaza_i_clsFDPRGM0 != null)
 				{
 					callaza_i_sKey = callaza_i_htParam["KEY"].ToString();
-					string text;
-					switch ((text = callaza_i_sKey))
+					switch (callaza_i_sKey)
 					{
 					case "CALLAZA_NVST":
 					case "CALLAZA_NVYS":
@@ -898,21 +891,21 @@ namespace CALLAZA.REGPOKLADNA
 						base.CALLAZA_p_SboForm.Items.Item("CALLAZA_NUL").Top = base.CALLAZA_p_SboForm.Items.Item("1").Top;
 						for (int i = 1; i <= 20; i++)
 						{
-							string text3 = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
+							string callaza_l_sItem = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
 							if (i <= 15)
 							{
-								base.CALLAZA_p_Items[text3 + "H"].CALLAZA_p_ValueConverted = callaza_i_htParam[text3 + "H"].ToString();
-								base.CALLAZA_p_Items[text3 + "P"].CALLAZA_p_ValueConverted = callaza_i_htParam[text3 + "P"].ToString();
+								base.CALLAZA_p_Items[callaza_l_sItem + "H"].CALLAZA_p_ValueConverted = callaza_i_htParam[callaza_l_sItem + "H"].ToString();
+								base.CALLAZA_p_Items[callaza_l_sItem + "P"].CALLAZA_p_ValueConverted = callaza_i_htParam[callaza_l_sItem + "P"].ToString();
 							}
-							base.CALLAZA_p_Items[text3.Replace("CALLAZA_E", "CALLAZA_L") + "T"].CALLAZA_p_SboStaticText.Caption = callaza_i_htParam[text3 + "T"].ToString();
-							base.CALLAZA_p_Items[text3 + "S"].CALLAZA_p_ValueConverted = callaza_i_htParam[text3 + "S"].ToString();
+							base.CALLAZA_p_Items[callaza_l_sItem.Replace("CALLAZA_E", "CALLAZA_L") + "T"].CALLAZA_p_SboStaticText.Caption = callaza_i_htParam[callaza_l_sItem + "T"].ToString();
+							base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted = callaza_i_htParam[callaza_l_sItem + "S"].ToString();
 						}
 						if (callaza_i_clsFDVV != null && callaza_i_bEditPlat456)
 						{
 							for (int j = 17; j <= 19; j++)
 							{
-								string text4 = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
-								base.CALLAZA_p_Items[text4 + "S"].CALLAZA_p_SboItem.Enabled = true;
+								string callaza_l_sItem = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
+								base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_SboItem.Enabled = true;
 							}
 						}
 						if (callaza_i_clsFDPRGM0 == null)
@@ -923,16 +916,16 @@ namespace CALLAZA.REGPOKLADNA
 						{
 							for (int j = 17; j <= 19; j++)
 							{
-								string text4 = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
-								base.CALLAZA_p_Items[text4 + "S"].CALLAZA_p_SboItem.Enabled = true;
+								string callaza_l_sItem = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
+								base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_SboItem.Enabled = true;
 							}
 						}
 						if (!callaza_i_bPLMI)
 						{
 							for (int j = 1; j <= 15; j++)
 							{
-								string text5 = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
-								base.CALLAZA_p_Items[text5 + "P"].CALLAZA_p_SboItem.Enabled = false;
+								string callaza_l_sItem = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
+								base.CALLAZA_p_Items[callaza_l_sItem + "P"].CALLAZA_p_SboItem.Enabled = false;
 							}
 							base.CALLAZA_p_Items["CALLAZA_EP416S"].CALLAZA_p_SboItem.Enabled = true;
 						}
@@ -943,8 +936,7 @@ namespace CALLAZA.REGPOKLADNA
 				else if (callaza_i_clsSAPFORM != null || (callaza_i_clsFDPRG != null && !(callaza_i_htParam["KEY"].ToString() == "PAR")))
 				{
 					callaza_i_sKey = callaza_i_htParam["KEY"].ToString();
-					string text;
-					switch ((text = callaza_i_sKey))
+					switch (callaza_i_sKey)
 					{
 					case "PPD":
 					case "PPF":
@@ -1007,8 +999,7 @@ namespace CALLAZA.REGPOKLADNA
 				else if (callaza_i_clsFDDUM != null)
 				{
 					callaza_i_sKey = callaza_i_htParam["KEY"].ToString();
-					string text;
-					switch ((text = callaza_i_sKey))
+					switch (callaza_i_sKey)
 					{
 					case "DX":
 					case "DZ":
@@ -1047,8 +1038,7 @@ namespace CALLAZA.REGPOKLADNA
 				else if (callaza_i_clsFZDU != null)
 				{
 					callaza_i_sKey = callaza_i_htParam["KEY"].ToString();
-					string text;
-					switch ((text = callaza_i_sKey))
+					switch (callaza_i_sKey)
 					{
 					case "CALLAZA_BZUR":
 					{
@@ -1071,8 +1061,8 @@ namespace CALLAZA.REGPOKLADNA
 						base.CALLAZA_p_SboForm.DefButton = "";
 						for (int k = 1; k <= 8; k++)
 						{
-							string text6 = "CALLAZA_EP8" + k.ToString().PadLeft(2, '0');
-							base.CALLAZA_p_Items[text6].CALLAZA_p_ValueConverted = callaza_i_htParam[text6].ToString();
+							string callaza_l_sItem = "CALLAZA_EP8" + k.ToString().PadLeft(2, '0');
+							base.CALLAZA_p_Items[callaza_l_sItem].CALLAZA_p_ValueConverted = callaza_i_htParam[callaza_l_sItem].ToString();
 						}
 						break;
 					}
@@ -1088,28 +1078,28 @@ namespace CALLAZA.REGPOKLADNA
 
 		private void CALLAZA_m_Sum4()
 		{
-			string text;
-			decimal num = default(decimal);
-			decimal d = default(decimal);
+			string callaza_l_sItem;
+			decimal callaza_l_dSumaMincovka = default(decimal);
+			decimal callaza_l_dSumaOstatne = default(decimal);
 			if (!callaza_i_bPLMI)
 			{
-				num = base.CALLAZA_m_ParseDecimal(base.CALLAZA_p_Items["CALLAZA_EP416S"].CALLAZA_p_ValueConverted);
+				callaza_l_dSumaMincovka = base.CALLAZA_m_ParseDecimal(base.CALLAZA_p_Items["CALLAZA_EP416S"].CALLAZA_p_ValueConverted);
 			}
 			else
 			{
 				for (int i = 1; i <= 15; i++)
 				{
-					text = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
-					num += base.CALLAZA_m_ParseDecimal(base.CALLAZA_p_Items[text + "S"].CALLAZA_p_ValueConverted);
+					callaza_l_sItem = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
+					callaza_l_dSumaMincovka += base.CALLAZA_m_ParseDecimal(base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted);
 				}
-				base.CALLAZA_p_Items["CALLAZA_EP416S"].CALLAZA_p_ValueConverted = num.ToString();
+				base.CALLAZA_p_Items["CALLAZA_EP416S"].CALLAZA_p_ValueConverted = callaza_l_dSumaMincovka.ToString();
 			}
 			for (int j = 17; j <= 19; j++)
 			{
-				text = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
-				d += base.CALLAZA_m_ParseDecimal(base.CALLAZA_p_Items[text + "S"].CALLAZA_p_ValueConverted);
+				callaza_l_sItem = "CALLAZA_EP4" + j.ToString().PadLeft(2, '0');
+				callaza_l_dSumaOstatne += base.CALLAZA_m_ParseDecimal(base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted);
 			}
-			base.CALLAZA_p_Items["CALLAZA_EP420S"].CALLAZA_p_ValueConverted = (num + d).ToString();
+			base.CALLAZA_p_Items["CALLAZA_EP420S"].CALLAZA_p_ValueConverted = (callaza_l_dSumaMincovka + callaza_l_dSumaOstatne).ToString();
 		}
 
 		private void CALLAZA_m_Nulovanie()
@@ -1119,15 +1109,15 @@ namespace CALLAZA.REGPOKLADNA
 				base.CALLAZA_p_SboForm.Freeze(true);
 				for (int i = 1; i <= 20; i++)
 				{
-					string text = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
+					string callaza_l_sItem = "CALLAZA_EP4" + i.ToString().PadLeft(2, '0');
 					if (i <= 15)
 					{
-						base.CALLAZA_p_Items[text + "P"].CALLAZA_p_ValueConverted = "0";
-						base.CALLAZA_p_Items[text + "S"].CALLAZA_p_ValueConverted = "0";
+						base.CALLAZA_p_Items[callaza_l_sItem + "P"].CALLAZA_p_ValueConverted = "0";
+						base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted = "0";
 					}
 					if (i >= 16 && i <= 20)
 					{
-						base.CALLAZA_p_Items[text + "S"].CALLAZA_p_ValueConverted = "0";
+						base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted = "0";
 					}
 				}
 				if (callaza_i_clsFDSTAV != null)
@@ -1169,28 +1159,28 @@ namespace CALLAZA.REGPOKLADNA
 			{
 				int callaza_l_iPRGN = base.CALLAZA_m_ParseInt(callaza_a_htParamGET["CALLAZA_EP501"].ToString());
 				decimal callaza_l_dHVFM = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP502"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_SUMC"].ToString());
-				decimal val = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP503Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL0"].ToString());
-				decimal val2 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP504Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL1"].ToString());
-				decimal val3 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP505Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL2"].ToString());
-				decimal val4 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP506Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL3"].ToString());
-				decimal val5 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP507Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL4"].ToString());
-				decimal val6 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP508Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL5"].ToString());
-				decimal val7 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP504D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT1"].ToString());
-				decimal val8 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP505D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT2"].ToString());
-				decimal val9 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP506D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT3"].ToString());
-				decimal val10 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP507D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT4"].ToString());
-				decimal val11 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP508D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT5"].ToString());
-				decimal num = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP508"].ToString());
-				string text = callaza_a_htParamGET["CALLAZA_EP509"].ToString().Replace("'", "''");
+				decimal callaza_l_dRZakl0 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP503Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL0"].ToString());
+				decimal callaza_l_dRZakl1 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP504Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL1"].ToString());
+				decimal callaza_l_dRZakl2 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP505Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL2"].ToString());
+				decimal callaza_l_dRZakl3 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP506Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL3"].ToString());
+				decimal callaza_l_dRZakl4 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP507Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL4"].ToString());
+				decimal callaza_l_dRZakl5 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP508Z"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_ZAKL5"].ToString());
+				decimal callaza_l_dRVat1 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP504D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT1"].ToString());
+				decimal callaza_l_dRVat2 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP505D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT2"].ToString());
+				decimal callaza_l_dRVat3 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP506D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT3"].ToString());
+				decimal callaza_l_dRVat4 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP507D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT4"].ToString());
+				decimal callaza_l_dRVat5 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP508D"].ToString()) - base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["U_CALLAZA_VAT5"].ToString());
+				decimal callaza_l_dBackFM = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP508"].ToString());
+				string callaza_l_sUID = callaza_a_htParamGET["CALLAZA_EP509"].ToString().Replace("'", "''");
 				switch (callaza_a_htParamGET["KEY"].ToString())
 				{
 				case "PPD":
 				case "PPF":
-					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_l_iPRGN + ",U_CALLAZA_HVFM=" + callaza_l_dHVFM + ",U_CALLAZA_RZAKL0=" + val + ",U_CALLAZA_RZAKL1=" + val2 + ",U_CALLAZA_RZAKL2=" + val3 + ",U_CALLAZA_RZAKL3=" + val4 + ",U_CALLAZA_RZAKL4=" + val5 + ",U_CALLAZA_RZAKL5=" + val6 + ",U_CALLAZA_RVAT=" + val7 + ",U_CALLAZA_RVAT2=" + val8 + ",U_CALLAZA_RVAT3=" + val9 + ",U_CALLAZA_RVAT4=" + val10 + ",U_CALLAZA_RVAT5=" + val11 + ",U_CALLAZA_BACKFM=" + num + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + text + "' WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
+					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_l_iPRGN + ",U_CALLAZA_HVFM=" + callaza_l_dHVFM + ",U_CALLAZA_RZAKL0=" + callaza_l_dRZakl0 + ",U_CALLAZA_RZAKL1=" + callaza_l_dRZakl1 + ",U_CALLAZA_RZAKL2=" + callaza_l_dRZakl2 + ",U_CALLAZA_RZAKL3=" + callaza_l_dRZakl3 + ",U_CALLAZA_RZAKL4=" + callaza_l_dRZakl4 + ",U_CALLAZA_RZAKL5=" + callaza_l_dRZakl5 + ",U_CALLAZA_RVAT=" + callaza_l_dRVat1 + ",U_CALLAZA_RVAT2=" + callaza_l_dRVat2 + ",U_CALLAZA_RVAT3=" + callaza_l_dRVat3 + ",U_CALLAZA_RVAT4=" + callaza_l_dRVat4 + ",U_CALLAZA_RVAT5=" + callaza_l_dRVat5 + ",U_CALLAZA_BACKFM=" + callaza_l_dBackFM + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + callaza_l_sUID + "' WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
 					break;
 				case "SPD":
 				case "SPF":
-					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_l_iPRGN + ",U_CALLAZA_HVFM=" + callaza_l_dHVFM + ",U_CALLAZA_RZAKL0=" + val + ",U_CALLAZA_RZAKL1=" + val2 + ",U_CALLAZA_RZAKL2=" + val3 + ",U_CALLAZA_RZAKL3=" + val4 + ",U_CALLAZA_RZAKL4=" + val5 + ",U_CALLAZA_RZAKL5=" + val6 + ",U_CALLAZA_RVAT=" + val7 + ",U_CALLAZA_RVAT2=" + val8 + ",U_CALLAZA_RVAT3=" + val9 + ",U_CALLAZA_RVAT4=" + val10 + ",U_CALLAZA_RVAT5=" + val11 + ",U_CALLAZA_BACKFM=" + num + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + text + "' WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
+					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_l_iPRGN + ",U_CALLAZA_HVFM=" + callaza_l_dHVFM + ",U_CALLAZA_RZAKL0=" + callaza_l_dRZakl0 + ",U_CALLAZA_RZAKL1=" + callaza_l_dRZakl1 + ",U_CALLAZA_RZAKL2=" + callaza_l_dRZakl2 + ",U_CALLAZA_RZAKL3=" + callaza_l_dRZakl3 + ",U_CALLAZA_RZAKL4=" + callaza_l_dRZakl4 + ",U_CALLAZA_RZAKL5=" + callaza_l_dRZakl5 + ",U_CALLAZA_RVAT=" + callaza_l_dRVat1 + ",U_CALLAZA_RVAT2=" + callaza_l_dRVat2 + ",U_CALLAZA_RVAT3=" + callaza_l_dRVat3 + ",U_CALLAZA_RVAT4=" + callaza_l_dRVat4 + ",U_CALLAZA_RVAT5=" + callaza_l_dRVat5 + ",U_CALLAZA_BACKFM=" + callaza_l_dBackFM + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + callaza_l_sUID + "' WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
 					if (!CALLAZA_p_Bussiness.CALLAZA_m_IsFormClosed(callaza_a_htParamGET["FORM"].ToString()))
 					{
 						try
@@ -1204,7 +1194,7 @@ namespace CALLAZA.REGPOKLADNA
 					break;
 				case "PKD":
 				case "PKF":
-					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_l_iPRGN + ",U_CALLAZA_HVFM=" + callaza_l_dHVFM + ",U_CALLAZA_RZAKL0=" + val + ",U_CALLAZA_RZAKL1=" + val2 + ",U_CALLAZA_RZAKL2=" + val3 + ",U_CALLAZA_RZAKL3=" + val4 + ",U_CALLAZA_RZAKL4=" + val5 + ",U_CALLAZA_RZAKL5=" + val6 + ",U_CALLAZA_RVAT=" + val7 + ",U_CALLAZA_RVAT2=" + val8 + ",U_CALLAZA_RVAT3=" + val9 + ",U_CALLAZA_RVAT4=" + val10 + ",U_CALLAZA_RVAT5=" + val11 + ",U_CALLAZA_BACKFM=" + num + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + text + "',U_CALLAZA_USER=N'" + callaza_a_htParamGET["U_CALLAZA_USER"].ToString().Replace("'", "''") + "',U_CALLAZA_DATE='" + CALLAZA_p_Bussiness.CALLAZA_m_GetCurrentDateForSQL(bInterface: false) + "',U_CALLAZA_TIME=" + CALLAZA_p_Bussiness.CALLAZA_m_GetTime(bInterface: false) + ",U_CALLAZA_SEC=" + CALLAZA_p_Bussiness.CALLAZA_m_VratSekundy() + " WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
+					CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand("UPDATE [@CALLAZA_POPRG] SET U_CALLAZA_ZAUC='U',U_CALLAZA_PRNT='U',U_CALLAZA_PRGN=" + callaza_l_iPRGN + ",U_CALLAZA_HVFM=" + callaza_l_dHVFM + ",U_CALLAZA_RZAKL0=" + callaza_l_dRZakl0 + ",U_CALLAZA_RZAKL1=" + callaza_l_dRZakl1 + ",U_CALLAZA_RZAKL2=" + callaza_l_dRZakl2 + ",U_CALLAZA_RZAKL3=" + callaza_l_dRZakl3 + ",U_CALLAZA_RZAKL4=" + callaza_l_dRZakl4 + ",U_CALLAZA_RZAKL5=" + callaza_l_dRZakl5 + ",U_CALLAZA_RVAT=" + callaza_l_dRVat1 + ",U_CALLAZA_RVAT2=" + callaza_l_dRVat2 + ",U_CALLAZA_RVAT3=" + callaza_l_dRVat3 + ",U_CALLAZA_RVAT4=" + callaza_l_dRVat4 + ",U_CALLAZA_RVAT5=" + callaza_l_dRVat5 + ",U_CALLAZA_BACKFM=" + callaza_l_dBackFM + ",U_CALLAZA_SDEN=" + callaza_a_htParamGET["U_CALLAZA_SDEN"].ToString() + ",U_CALLAZA_SKAS=" + callaza_a_htParamGET["U_CALLAZA_SKAS"].ToString() + ",U_CALLAZA_UID=N'" + callaza_l_sUID + "',U_CALLAZA_USER=N'" + callaza_a_htParamGET["U_CALLAZA_USER"].ToString().Replace("'", "''") + "',U_CALLAZA_DATE='" + CALLAZA_p_Bussiness.CALLAZA_m_GetCurrentDateForSQL(bInterface: false) + "',U_CALLAZA_TIME=" + CALLAZA_p_Bussiness.CALLAZA_m_GetTime(bInterface: false) + ",U_CALLAZA_SEC=" + CALLAZA_p_Bussiness.CALLAZA_m_VratSekundy() + " WHERE U_CALLAZA_OPRG=" + callaza_a_htParamGET["U_CALLAZA_OPRG"].ToString());
 					if (!CALLAZA_p_Bussiness.CALLAZA_m_IsFormClosed(callaza_a_htParamGET["FORM"].ToString()))
 					{
 						try
@@ -1213,13 +1203,13 @@ namespace CALLAZA.REGPOKLADNA
 							{
 								callaza_i_clsFDPRG.CALLAZA_m_CloseODLNORDN(callaza_a_htParamGET["TABLE"].ToString(), callaza_a_htParamGET["DOCENTRY"].ToString());
 							}
-							SAPbouiCOM.Form form = base.CALLAZA_p_SboApplication.Forms.Item(callaza_a_htParamGET["FORM"].ToString());
+							SAPbouiCOM.Form callaza_l_sboForm = base.CALLAZA_p_SboApplication.Forms.Item(callaza_a_htParamGET["FORM"].ToString());
 							callaza_i_clsFDPRG.CALLAZA_p_FormDataSupply.CALLAZA_m_RefreshDataSupply();
 							callaza_i_clsFDPRG.CALLAZA_p_FormDataSupply.CALLAZA_m_RefreshItemsValues(0);
-							form.Items.Item("8").Visible = callaza_i_clsFDPRG.CALLAZA_p_Items["CALLAZA_CZAUC"].CALLAZA_p_ValueConverted == "N";
-							form.Items.Item("5").Visible = !form.Items.Item("8").Visible;
-							form.Update();
-							form = null;
+							callaza_l_sboForm.Items.Item("8").Visible = callaza_i_clsFDPRG.CALLAZA_p_Items["CALLAZA_CZAUC"].CALLAZA_p_ValueConverted == "N";
+							callaza_l_sboForm.Items.Item("5").Visible = !callaza_l_sboForm.Items.Item("8").Visible;
+							callaza_l_sboForm.Update();
+							callaza_l_sboForm = null;
 						}
 						catch
 						{
@@ -1240,96 +1230,96 @@ namespace CALLAZA.REGPOKLADNA
 
 		private void CALLAZA_m_AlternativnyZapis1PODUZ(Hashtable callaza_a_htParamGET)
 		{
-			string formTypeEx = callaza_a_htParamGET["FORMTYPE"].ToString();
-			System.Data.DataTable dataTable = null;
+			string callaza_l_sFormTypeEx = callaza_a_htParamGET["FORMTYPE"].ToString();
+			System.Data.DataTable callaza_l_dtDokl = null;
 			try
 			{
-				string text = "";
+				string callaza_l_sNewID = "";
 				string callaza_l_sSelectVerify = callaza_a_htParamGET["SelectVerifyPODUZ"].ToString();
 				string callaza_l_sSelectUpdate = callaza_a_htParamGET["SelectUpdate1PODUZ"].ToString();
-				string text2 = "";
-				string text3 = "";
-				Hashtable hashtable = (Hashtable)callaza_a_htParamGET["Korekt"];
-				bool flag = false;
-				string text7 = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(formTypeEx, "CALLAZA_m_Zapis1PODUZ_01");
-				if (CALLAZA_p_Bussiness.CALLAZA_m_AllocateRecordsPODUZ(out text, out callaza_i_sErrMsg))
+				string callaza_l_sVerify = "";
+				string callaza_l_sCondOPKL = "";
+				Hashtable callaza_l_htKorekt = (Hashtable)callaza_a_htParamGET["Korekt"];
+				bool callaza_l_bAllocated = false;
+				string callaza_l_sErrZapis = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(callaza_l_sFormTypeEx, "CALLAZA_m_Zapis1PODUZ_01");
+				if (CALLAZA_p_Bussiness.CALLAZA_m_AllocateRecordsPODUZ(out callaza_l_sNewID, out callaza_i_sErrMsg))
 				{
-					text3 = " AND U_CALLAZA_OPKL=" + CALLAZA_p_AddOn.CALLAZA_p_FCisPokl;
-					text2 = callaza_l_sSelectVerify.Replace("callaza_parameter2", text);
-					text2 = text2.Replace("callaza_parameter3", CALLAZA_p_AddOn.CALLAZA_p_FCisPokl);
-					flag = true;
+					callaza_l_sCondOPKL = " AND U_CALLAZA_OPKL=" + CALLAZA_p_AddOn.CALLAZA_p_FCisPokl;
+					callaza_l_sVerify = callaza_l_sSelectVerify.Replace("callaza_parameter2", callaza_l_sNewID);
+					callaza_l_sVerify = callaza_l_sVerify.Replace("callaza_parameter3", CALLAZA_p_AddOn.CALLAZA_p_FCisPokl);
+					callaza_l_bAllocated = true;
 				}
 				else
 				{
 					throw new Exception(callaza_i_sErrMsg);
 				}
-				if (flag)
+				if (callaza_l_bAllocated)
 				{
-					if (!CALLAZA_p_Bussiness.CALLAZA_m_AllocatedRecordOKPODUZ(text2, text, out callaza_i_sErrMsg))
+					if (!CALLAZA_p_Bussiness.CALLAZA_m_AllocatedRecordOKPODUZ(callaza_l_sVerify, callaza_l_sNewID, out callaza_i_sErrMsg))
 					{
 						throw new Exception(callaza_i_sErrMsg);
 					}
-					decimal d = (base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP605"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP606"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP607"].ToString())) * decimal.MinusOne;
-					decimal d2 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP610"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP611"].ToString());
-					decimal d3 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP612"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP613"].ToString());
-					decimal d4 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP614"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP615"].ToString());
-					decimal d5 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP616"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP617"].ToString());
-					decimal d6 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP619"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP620"].ToString());
-					string text8 = callaza_l_sSelectUpdate.Replace("callaza_parameter(cond)", text + text3);
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_GT2)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP603"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_GT3)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP604"]) + "*(-1)");
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DS0)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP609"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DS1)", d2.ToString(System.Globalization.CultureInfo.InvariantCulture));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DS2)", d3.ToString(System.Globalization.CultureInfo.InvariantCulture));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DS3)", d4.ToString(System.Globalization.CultureInfo.InvariantCulture));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DS4)", d5.ToString(System.Globalization.CultureInfo.InvariantCulture));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DV1)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP611"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DV2)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP613"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DV3)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP615"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DV4)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP617"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DV5)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP620"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_STOR)", d.ToString(System.Globalization.CultureInfo.InvariantCulture));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_DSF)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP608"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_CISD)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP602"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_NUZ)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP601"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_NZM)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_NZM"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_NPRG)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_NPRG"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_HVDU)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_HVDU"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RDDU)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RDDU"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RZDU0)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU0"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RZDU1)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU1"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RZDU2)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU2"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RZDU3)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU3"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RZDU4)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU4"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RZDU5)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU5"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RVDU)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RVDU2)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU2"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RVDU3)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU3"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RVDU4)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU4"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_RVDU5)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU5"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_PRED)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_PRED"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_USER)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_USER"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_LC)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_LC"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_VFM)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_VFM"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_UID)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP618"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_UPGR)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_UPGR"]));
-					text8 = text8.Replace("callaza_parameter(U_CALLAZA_UPGR)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_UPGR"]));
-					if (!CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(text8, out callaza_i_sErrMsg))
+					decimal callaza_l_dStor = (base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP605"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP606"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP607"].ToString())) * decimal.MinusOne;
+					decimal callaza_l_dDS1 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP610"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP611"].ToString());
+					decimal callaza_l_dDS2 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP612"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP613"].ToString());
+					decimal callaza_l_dDS3 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP614"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP615"].ToString());
+					decimal callaza_l_dDS4 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP616"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP617"].ToString());
+					decimal callaza_l_dDS5 = base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP619"].ToString()) + base.CALLAZA_m_ParseDecimal(callaza_a_htParamGET["CALLAZA_EP620"].ToString());
+					string callaza_l_sUpdate = callaza_l_sSelectUpdate.Replace("callaza_parameter(cond)", callaza_l_sNewID + callaza_l_sCondOPKL);
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_GT2)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP603"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_GT3)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP604"]) + "*(-1)");
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DS0)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP609"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DS1)", callaza_l_dDS1.ToString(System.Globalization.CultureInfo.InvariantCulture));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DS2)", callaza_l_dDS2.ToString(System.Globalization.CultureInfo.InvariantCulture));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DS3)", callaza_l_dDS3.ToString(System.Globalization.CultureInfo.InvariantCulture));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DS4)", callaza_l_dDS4.ToString(System.Globalization.CultureInfo.InvariantCulture));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DV1)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP611"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DV2)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP613"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DV3)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP615"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DV4)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP617"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DV5)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP620"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_STOR)", callaza_l_dStor.ToString(System.Globalization.CultureInfo.InvariantCulture));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_DSF)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP608"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_CISD)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP602"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_NUZ)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP601"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_NZM)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_NZM"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_NPRG)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_NPRG"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_HVDU)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_HVDU"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RDDU)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RDDU"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RZDU0)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU0"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RZDU1)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU1"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RZDU2)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU2"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RZDU3)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU3"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RZDU4)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU4"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RZDU5)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RZDU5"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RVDU)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RVDU2)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU2"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RVDU3)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU3"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RVDU4)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU4"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_RVDU5)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_RVDU5"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_PRED)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_PRED"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_USER)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_USER"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_LC)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_LC"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_VFM)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_VFM"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_UID)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["CALLAZA_EP618"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_UPGR)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_UPGR"]));
+					callaza_l_sUpdate = callaza_l_sUpdate.Replace("callaza_parameter(U_CALLAZA_UPGR)", CALLAZA_m_SqlLiteral(callaza_a_htParamGET["U_CALLAZA_UPGR"]));
+					if (!CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_l_sUpdate, out callaza_i_sErrMsg))
 					{
-						throw new Exception(text7 + "\r\n" + callaza_i_sErrMsg);
+						throw new Exception(callaza_l_sErrZapis + "\r\n" + callaza_i_sErrMsg);
 					}
 				}
 				if (callaza_a_htParamGET["KEY"].ToString() == "DZ")
 				{
 					string callaza_l_sSelectDokl = callaza_a_htParamGET["SelectDokl"].ToString();
 					string callaza_l_sSelectZapisLink = callaza_a_htParamGET["SelectZapisLink"].ToString();
-					string text9 = callaza_l_sSelectDokl.Replace("callaza_parameter", CALLAZA_p_AddOn.CALLAZA_p_FCisPokl);
-					dataTable = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(text9);
-					string text10 = callaza_l_sSelectZapisLink.Replace("callaza_parameter(ODUZ)", text);
-					foreach (System.Data.DataRow row in dataTable.Rows)
+					string callaza_l_sSql = callaza_l_sSelectDokl.Replace("callaza_parameter", CALLAZA_p_AddOn.CALLAZA_p_FCisPokl);
+					callaza_l_dtDokl = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(callaza_l_sSql);
+					string callaza_l_sZapisLink = callaza_l_sSelectZapisLink.Replace("callaza_parameter(ODUZ)", callaza_l_sNewID);
+					foreach (System.Data.DataRow row in callaza_l_dtDokl.Rows)
 					{
-						text9 = text10.Replace("callaza_parameter(OPRG)", row["oprg"].ToString());
-						CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(text9);
+						callaza_l_sSql = callaza_l_sZapisLink.Replace("callaza_parameter(OPRG)", row["oprg"].ToString());
+						CALLAZA_p_Bussiness.CALLAZA_m_ExecSQLCommand(callaza_l_sSql);
 					}
 				}
 				if (!CALLAZA_p_Bussiness.CALLAZA_m_IsFormClosed(callaza_a_htParamGET["FORM"].ToString()))
@@ -1345,8 +1335,8 @@ namespace CALLAZA.REGPOKLADNA
 			}
 			catch (Exception ex)
 			{
-				CALLAZA_p_Bussiness.CALLAZA_m_ReleaseDataTable(dataTable);
-				CALLAZA_p_AddOn.CALLAZA_m_MessageBox(formTypeEx, ex.Message, 1, "", "", "");
+				CALLAZA_p_Bussiness.CALLAZA_m_ReleaseDataTable(callaza_l_dtDokl);
+				CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_l_sFormTypeEx, ex.Message, 1, "", "", "");
 			}
 		}
 	}
