@@ -564,7 +564,7 @@ namespace CALLAZA.REGPOKLADNA
 					decimal callaza_l_dPocet = base.CALLAZA_m_ParseInt(base.CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
 					decimal callaza_l_dSuma = base.CALLAZA_m_ParseDecimal(base.CALLAZA_p_Items[callaza_l_sItem + "H"].CALLAZA_p_ValueConverted) * callaza_l_dPocet;
 					base.CALLAZA_p_Items[callaza_l_sItem + "S"].CALLAZA_p_ValueConverted = callaza_l_dSuma.ToString();
-					CALLAZA_m_Sum4();
+					CALLAZA_m_SumMincovka();
 				}
 				break;
 			case "CALLAZA_EP416S":
@@ -573,7 +573,7 @@ namespace CALLAZA.REGPOKLADNA
 			case "CALLAZA_EP419S":
 				if (pVal.ActionSuccess)
 				{
-					CALLAZA_m_Sum4();
+					CALLAZA_m_SumMincovka();
 				}
 				break;
 			}
@@ -1076,7 +1076,7 @@ namespace CALLAZA.REGPOKLADNA
 			}
 		}
 
-		private void CALLAZA_m_Sum4()
+		private void CALLAZA_m_SumMincovka()
 		{
 			string callaza_l_sItem;
 			decimal callaza_l_dSumaMincovka = default(decimal);

@@ -337,7 +337,7 @@ namespace CALLAZA.REGPOKLADNA
 
         // Metóda kde sa robí bordel
 
-        bool CALLAZA_m_Bordel(out bool BubbleEvent
+        bool CALLAZA_m_OtvorPlatbuPoOK(out bool BubbleEvent
 
             , string callaza_a_sFormTypeEx
 

@@ -71,7 +71,7 @@ namespace CALLAZA.REGPOKLADNA
                         // Pridanie dokladu po FISKAL: kontrola platby; doklad bez FISKAL ide bez paragonu
                         if (pVal.FormMode == (int)BoFormMode.fm_ADD_MODE && CALLAZA_p_AddOn.CALLAZA_p_HDInfoClass.CALLAZA_m_GetHDFormType(CALLAZA_p_AddOn.CALLAZA_p_LCisPokl) == pVal.FormTypeEx)
                         {
-                            CALLAZA_m_Bordel(out BubbleEvent, pVal.FormTypeEx, FormUID);
+                            CALLAZA_m_OtvorPlatbuPoOK(out BubbleEvent, pVal.FormTypeEx, FormUID);
                             if (BubbleEvent && callaza_FDSPR_bUlozitParagon && CALLAZA_m_TestPaymentMeans(pVal.FormTypeEx, FormUID))
                             {
                                 callaza_FDSPR_bUlozitParagon = false;
