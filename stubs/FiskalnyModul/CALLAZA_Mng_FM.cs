@@ -39,48 +39,48 @@ namespace CALLAZA.FiskalnyModul
     /// <summary>What both device libraries offer alike.</summary>
     public interface IFiskalnyModul
     {
-        void Display(string p0, string sRow1t, string sRow2t);
-        void Display_TS(string p0, string sRow1t, string sRow2t, string p3, int p4, int p5);
-        void KopiaDU(string p0, string sKey);
-        void KopiaDU_TS(string p0, string sKey, string p2, int p3, int p4);
-        void KopiaParagonFM(string p0, string sKodFM);
-        void KopiaParagonFM_TS(string p0, string sKodFM, string p2, int p3, int p4, ref Hashtable htZdanenie);
-        void KorekciaPlatidiel(string p0, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string p4, bool p5);
-        void KorekciaPlatidiel_TS(string p0, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string p4, bool p5, string p6, int p7, int p8);
-        void NacitajHodnotyZapisaneNaFM(ref Hashtable p0);
-        void NacitajHodnotyZapisaneNaFM_TS(ref Hashtable p0, string p1, string p2, int p3, int p4);
-        bool NastavCas(string p0, string p1);
-        bool NastavCas_TS(string p0, string p1, string p2, int p3, int p4);
-        void OtvorSuplik(string p0);
-        void OtvorSuplik_TS(string p0, string p1, int p2, int p3);
+        void Display(string sName, string sRow1t, string sRow2t);
+        void Display_TS(string sName, string sRow1t, string sRow2t, string sPath, int iLoop, int iAttempts);
+        void KopiaDU(string sName, string sKey);
+        void KopiaDU_TS(string sName, string sKey, string sPath, int iLoop, int iAttempts);
+        void KopiaParagonFM(string sName, string sKodFM);
+        void KopiaParagonFM_TS(string sName, string sKodFM, string sPath, int iLoop, int iAttempts, ref Hashtable htZdanenie);
+        void KorekciaPlatidiel(string sName, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string sLog, bool bPrint);
+        void KorekciaPlatidiel_TS(string sName, ref Hashtable htParamsIn, ArrayList alVstupneHodnoty, ref Hashtable htParamsOut, string sLog, bool bPrint, string sPath, int iLoop, int iAttempts);
+        void NacitajHodnotyZapisaneNaFM(ref Hashtable ht);
+        void NacitajHodnotyZapisaneNaFM_TS(ref Hashtable ht, string sPath, string sName, int iLoop, int iAttempts);
+        bool NastavCas(string sPassword, string sName);
+        bool NastavCas_TS(string sPassword, string sName, string sPath, int iLoop, int iAttempts);
+        void OtvorSuplik(string sName);
+        void OtvorSuplik_TS(string sName, string sPath, int iLoop, int iAttempts);
         int StartLibProcedure();
-        void StornoParagonuFM(DataTable dtRiadky, string sMOD, string p2, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htZdanenie, Hashtable htSercisSarze, bool p8, bool bSKRE, string sAfterCommand);
-        void StornoParagonuFM_TS(DataTable dtRiadky, string sMOD, string p2, string p3, int p4, int p5, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htZdanenie, Hashtable htSercisSarze, bool p11, bool bSKRE, string sAfterCommand);
-        void TlacParagonFM(DataTable dtRiadky, string sMOD, string p2, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htHodnoty, Hashtable htSercisSarze, bool p8, bool bSKRE, string sAfterCommand, string p11);
-        void TlacParagonFM_TS(DataTable dtRiadky, string sMOD, string p2, string p3, int p4, int p5, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htHodnoty, Hashtable htSercisSarze, bool p11, bool bSKRE, string sAfterCommand, string p14);
-        void TlacPoslednyParagonFM(string p0);
-        void TlacPoslednyParagonFM_TS(string p0, string p1, int p2, int p3);
-        void TlacText(string p0, ArrayList aPrintBuffer);
-        void TlacText_TS(string p0, ArrayList aPrintBuffer, string p2, int p3, int p4);
-        void TlacUzavierkaFM(string p0, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS);
-        void TlacUzavierkaFM_TS(string p0, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS, string p5, int p6, int p7);
-        void VytvorKopiuKP(string p0, string sDate);
-        void VytvorKopiuKP_TS(string p0, string sDate, string p2, int p3, int p4);
+        void StornoParagonuFM(DataTable dtRiadky, string sMOD, string sName, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htZdanenie, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand);
+        void StornoParagonuFM_TS(DataTable dtRiadky, string sMOD, string sPath, string sName, int iLoop, int iAttempts, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htZdanenie, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand);
+        void TlacParagonFM(DataTable dtRiadky, string sMOD, string sName, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htHodnoty, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand, string sLog);
+        void TlacParagonFM_TS(DataTable dtRiadky, string sMOD, string sPath, string sName, int iLoop, int iAttempts, ArrayList alKodFiskalu, string[] sCashCard, string sRetPreFM, ref Hashtable htHodnoty, Hashtable htSercisSarze, bool bJCD, bool bSKRE, string sAfterCommand, string sLog);
+        void TlacPoslednyParagonFM(string sName);
+        void TlacPoslednyParagonFM_TS(string sName, string sPath, int iLoop, int iAttempts);
+        void TlacText(string sName, ArrayList aPrintBuffer);
+        void TlacText_TS(string sName, ArrayList aPrintBuffer, string sPath, int iLoop, int iAttempts);
+        void TlacUzavierkaFM(string sName, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS);
+        void TlacUzavierkaFM_TS(string sName, string sDoklUzav, ref Hashtable htPostData, ref Hashtable htResult, string sIDS_DS, string sPath, int iLoop, int iAttempts);
+        void VytvorKopiuKP(string sName, string sDate);
+        void VytvorKopiuKP_TS(string sName, string sDate, string sPath, int iLoop, int iAttempts);
     }
 
     public interface IFiskalnyModul2010 : IFiskalnyModul
     {
-        void NastavTestRezim(bool p0, string p1, ref Hashtable htVratProm);
-        void NastavTestRezim_TS(bool p0, string p1, ref Hashtable htVratProm, string p3, int p4, int p5);
-        void VkladVyber(string p0, ref Hashtable htPostData, decimal dOpSHOT2, ref Hashtable htResult, string sIDS_DS, bool p5, string sMemoText);
-        void VkladVyber_TS(string p0, ref Hashtable htPostData, decimal dOpSHOT2, ref Hashtable htResult, string sIDS_DS, bool p5, string sMemoText, string p7, int p8, int p9);
+        void NastavTestRezim(bool bTest, string sName, ref Hashtable htVratProm);
+        void NastavTestRezim_TS(bool bTest, string sName, ref Hashtable htVratProm, string sPath, int iLoop, int iAttempts);
+        void VkladVyber(string sName, ref Hashtable htPostData, decimal dOpSHOT2, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText);
+        void VkladVyber_TS(string sName, ref Hashtable htPostData, decimal dOpSHOT2, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText, string sPath, int iLoop, int iAttempts);
     }
 
     public interface IFiskalnyModuleKasa : IFiskalnyModul
     {
         string GetError(string sRet);
-        void VkladVyber(string p0, ref Hashtable htPostData, decimal dOpSHOT2, string sTitles, ref Hashtable htResult, string sIDS_DS, bool p6, string sMemoText);
-        void VkladVyber_TS(string p0, ref Hashtable htPostData, decimal dOpSHOT2, string sTitles, ref Hashtable htResult, string sIDS_DS, bool p6, string sMemoText, string p8, int p9, int p10);
+        void VkladVyber(string sName, ref Hashtable htPostData, decimal dOpSHOT2, string sTitles, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText);
+        void VkladVyber_TS(string sName, ref Hashtable htPostData, decimal dOpSHOT2, string sTitles, ref Hashtable htResult, string sIDS_DS, bool bPrint, string sMemoText, string sPath, int iLoop, int iAttempts);
     }
 }
 
