@@ -120,7 +120,7 @@ namespace CALLAZA.REGPOKLADNA
 
         private static bool callaza_i_bOFA = false;
 
-        private static Decimal callaza_i_dDLM = (decimal)0;
+        private static Decimal callaza_i_dDLM = 0;
 
         private static String callaza_i_sPPU = "";
 
