@@ -397,7 +397,7 @@ namespace CALLAZA.REGPOKLADNA
 
          try
          {
-            callaza_l_sboForm = (Form)CALLAZA_p_SboApplication.Forms.Item(callaza_a_sForm);
+            callaza_l_sboForm = CALLAZA_p_SboApplication.Forms.Item(callaza_a_sForm);
             string callaza_l_sTable = "";
             string callaza_l_sDocNum = "";
             string callaza_l_sSeries = "";
