@@ -679,7 +679,7 @@ namespace CALLAZA.REGPOKLADNA
                         {
                             callaza_l_sTP = "OVPM";
                         }
-                        if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) > (decimal)0)
+                        if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) > 0)
                         {
                             // For a credit memo a positive cash sum flips the chosen type, so
                             // money flows the other way; a non-positive sum keeps the type picked
@@ -692,7 +692,7 @@ namespace CALLAZA.REGPOKLADNA
                         callaza_l_sTP = "ORCT";
                         // Outside credit memos the default is incoming payment; only a strictly
                         // negative sum turns it into an outgoing payment, and zero stays incoming.
-                        if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) < (decimal)0)
+                        if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) < 0)
                         {
                             callaza_l_sTP = "OVPM";
                         }
@@ -733,7 +733,7 @@ namespace CALLAZA.REGPOKLADNA
 
                     // As for the other flow, a positive sum on a credit memo swaps incoming and
                     // outgoing payment.
-                    if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) > (decimal)0)
+                    if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) > 0)
                     {
                         callaza_l_sTP = callaza_l_sTP == "ORCT" ? "OVPM" : "ORCT";
                     }
@@ -750,7 +750,7 @@ namespace CALLAZA.REGPOKLADNA
                     // sum stays incoming and zero or positive becomes outgoing.
                     if (callaza_a_bStornoBezVT)
                     {
-                        if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) < (decimal)0)
+                        if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) < 0)
                         {
                             callaza_l_sTP = "ORCT";
                         }
@@ -761,7 +761,7 @@ namespace CALLAZA.REGPOKLADNA
                     }
                     else
                     {
-                        if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) < (decimal)0)
+                        if (CALLAZA_m_ParseDecimal(callaza_a_sSUMC) < 0)
                         {
                             callaza_l_sTP = "OVPM";
                         }
