@@ -193,7 +193,7 @@ namespace CALLAZA.REGPOKLADNA
 				
 				System.Data.DataTable callaza_l_dtData = CALLAZA_m_GetDataTable(callaza_l_sValue);
 
-				if (callaza_l_dtData.Rows.Count == (int)1)
+				if (callaza_l_dtData.Rows.Count == 1)
 				{
 					callaza_a_sDocEntry = callaza_l_dtData.Rows[0]["DocEntry"].ToString();
 					callaza_a_sDocNum = callaza_l_dtData.Rows[0]["DocNum"].ToString();
@@ -356,7 +356,7 @@ namespace CALLAZA.REGPOKLADNA
 			}
 			else
 			{
-				callaza_l_bResult = (CALLAZA_m_ParseDecimal(CALLAZA_m_ConvertNumberSapToSql(CALLAZA_m_OdstranKodMeny(callaza_a_sString))) == (decimal)0);
+				callaza_l_bResult = (CALLAZA_m_ParseDecimal(CALLAZA_m_ConvertNumberSapToSql(CALLAZA_m_OdstranKodMeny(callaza_a_sString))) == 0);
 			}
  
 			return callaza_l_bResult;
@@ -372,7 +372,7 @@ namespace CALLAZA.REGPOKLADNA
 
 			try
 			{
-				callaza_l_sboForm = (SAPbouiCOM.Form)CALLAZA_p_SboApplication.Forms.Item(callaza_a_sFormUID);
+				callaza_l_sboForm = CALLAZA_p_SboApplication.Forms.Item(callaza_a_sFormUID);
 
                 if ((callaza_l_sboForm.TypeEx != "65308") && (callaza_l_sboForm.TypeEx != "60090"))
 				{
@@ -492,7 +492,7 @@ namespace CALLAZA.REGPOKLADNA
 
 				callaza_l_iRes = CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 2, CALLAZA_p_MessageYes, CALLAZA_p_MessageNo, "");
 
-				((SAPbouiCOM.Form)CALLAZA_p_SboApplication.Forms.Item(CALLAZA_GlobalVars.callaza_FDBLK_UID)).Close();
+				CALLAZA_p_SboApplication.Forms.Item(CALLAZA_GlobalVars.callaza_FDBLK_UID).Close();
 				CALLAZA_GlobalVars.callaza_FDBLK_UID = "";
 			}
 			catch (System.Exception excp)
