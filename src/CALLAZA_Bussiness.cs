@@ -353,7 +353,7 @@ namespace CALLAZA.REGPOKLADNA
                 {
                     // The AdminInfo object is fetched from the DI API company service on every
                     // call that falls through to this point. Nothing here caches it.
-                    SAPbobsCOM.CompanyService sboCompanyService = ((SAPbobsCOM.Company)CALLAZA_p_SboCompany).GetCompanyService();
+                    SAPbobsCOM.CompanyService sboCompanyService = CALLAZA_p_SboCompany.GetCompanyService();
                     SAPbobsCOM.AdminInfo sboAdminInfo = sboCompanyService.GetAdminInfo();
                     switch (callaza_a_sCode)
                     {
@@ -638,7 +638,7 @@ namespace CALLAZA.REGPOKLADNA
                 {
                     // The user signature is spliced into the SQL text by replacing the placeholder
                     // callaza_parameter1, so the stored select must contain that exact token.
-                    string _sQVystav = callaza_i_sSelectVystav.Replace("callaza_parameter1", ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).UserSignature.ToString());
+                    string _sQVystav = callaza_i_sSelectVystav.Replace("callaza_parameter1", CALLAZA_p_AddOn.CALLAZA_p_SboCompany.UserSignature.ToString());
                     _sOwnerCode = CALLAZA_m_GetFirstValueFromRecord(_sQVystav);
                 }
                 else
