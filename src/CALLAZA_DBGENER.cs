@@ -85,7 +85,7 @@ namespace CALLAZA.REGPOKLADNA
         private string callaza_i_sSelect2004_7 = "";
         // Konstruktor
         public CALLAZA_DBGENER(CALLAZA_AddOn callaza_a_clsAddOn, string callaza_a_sFormName, object callaza_a_ParentObject)
-            : base((CALLAZA.Base.AddOn.CALLAZA_AddOn)callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
+            : base(callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
 		{
 			callaza_i_clsAddOn = callaza_a_clsAddOn;
             callaza_i_sSelect2007_1 = CALLAZA_p_Bussiness.CALLAZA_m_GetSelectFromXml(this.CALLAZA_p_SqlSourceFileName, 1);
@@ -145,12 +145,12 @@ namespace CALLAZA.REGPOKLADNA
 				CALLAZA_m_InitializeResources();
 				// Nastavenia casti formulara
 				CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(this.CALLAZA_p_SboForm, "CALLAZA_EAN", callaza_i_sAddOnName);
-				((ComboBox)this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox).ValidValues.Add(BoDataServerTypes.dst_MSSQL.ToString(), "MSSQL");
-				((ComboBox)this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox).ValidValues.Add(BoDataServerTypes.dst_DB_2.ToString(), "DB2");
-				((ComboBox)this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox).ValidValues.Add(BoDataServerTypes.dst_SYBASE.ToString(), "SYBASE");
-				((ComboBox)this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox).ValidValues.Add(BoDataServerTypes.dst_MSSQL2005.ToString(), "MSSQL_2005");
-				((ComboBox)this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox).ValidValues.Add(BoDataServerTypes.dst_MAXDB.ToString(), "MAXDB");
-                ((ComboBox)this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox).ValidValues.Add(BoDataServerTypes.dst_MSSQL2008.ToString(), "MSSQL_2008");
+				this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox.ValidValues.Add(BoDataServerTypes.dst_MSSQL.ToString(), "MSSQL");
+				this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox.ValidValues.Add(BoDataServerTypes.dst_DB_2.ToString(), "DB2");
+				this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox.ValidValues.Add(BoDataServerTypes.dst_SYBASE.ToString(), "SYBASE");
+				this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox.ValidValues.Add(BoDataServerTypes.dst_MSSQL2005.ToString(), "MSSQL_2005");
+				this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox.ValidValues.Add(BoDataServerTypes.dst_MAXDB.ToString(), "MAXDB");
+                this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_SboComboBox.ValidValues.Add(BoDataServerTypes.dst_MSSQL2008.ToString(), "MSSQL_2008");
                 this.CALLAZA_p_Items["CALLAZA_CTS"].CALLAZA_p_Value = this.CALLAZA_p_SboCompany.DbServerType.ToString();
 				CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(this.CALLAZA_p_SboForm, "CALLAZA_EAS", this.CALLAZA_p_SboCompany.Server);
 				CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(this.CALLAZA_p_SboForm, "CALLAZA_ENF", this.CALLAZA_p_SboCompany.CompanyName);
