@@ -39,7 +39,7 @@ namespace CALLAZA.REGPOKLADNA
         /// <remarks></remarks>
         public CALLAZA_FDCIS(CALLAZA_AddOn callaza_a_clsAddOn
         , string callaza_a_sFormName
-        , object callaza_a_ParentObject) : base((CALLAZA.Base.AddOn.CALLAZA_AddOn)callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
+        , object callaza_a_ParentObject) : base(callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
         {
             callaza_i_clsAddOn = callaza_a_clsAddOn;
 
@@ -149,7 +149,7 @@ namespace CALLAZA.REGPOKLADNA
             {
                 // The selected value is looked up again in the combo's valid values, so it must be
                 // one of them or Item throws.
-                var lc_objIno = ((SAPbouiCOM.ComboBox)CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_SboComboBox).ValidValues.Item(CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
+                var lc_objIno = CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_SboComboBox.ValidValues.Item(CALLAZA_p_Items[pVal.ItemUID].CALLAZA_p_ValueConverted);
                 if (pVal.ItemUID == "CALLAZA_CKDP")
                 {
                     CALLAZA_p_Items["CALLAZA_EKDP"].CALLAZA_p_ValueConverted = lc_objIno.Value;
@@ -220,7 +220,7 @@ namespace CALLAZA.REGPOKLADNA
                 // values are set, so stored codes match existing valid values.
                 if (CALLAZA_p_ParentFormFZCIS.CALLAZA_p_KodCiselnika == "KDPH")
                 {
-                    ((SAPbouiCOM.Form)CALLAZA_p_SboForm).PaneLevel = 1;
+                    CALLAZA_p_SboForm.PaneLevel = 1;
                     CALLAZA_m_SetVV_OVTG("CALLAZA_CKDP");
                     CALLAZA_m_SetVV_OVTG("CALLAZA_CKOP");
                 }
@@ -281,7 +281,7 @@ namespace CALLAZA.REGPOKLADNA
                     // nastaviť premennú na pôvodnú hodnotu
                     CALLAZA_p_ParentFormFZCIS.CALLAZA_p_PressedADD = false;
                     CALLAZA_p_ParentFormFZCIS.CALLAZA_p_IDCiselnik = "";
-                    ((SAPbouiCOM.Form)CALLAZA_p_SboForm).Close();
+                    CALLAZA_p_SboForm.Close();
 
 
                 }
@@ -346,7 +346,7 @@ namespace CALLAZA.REGPOKLADNA
                     // nastaviť premennú na pôvodnú hodnotu
                     CALLAZA_p_ParentFormFZCIS.CALLAZA_p_PressedMODIFY = false;
                     CALLAZA_p_ParentFormFZCIS.CALLAZA_p_IDCiselnik = "";
-                    ((SAPbouiCOM.Form)CALLAZA_p_SboForm).Close();
+                    CALLAZA_p_SboForm.Close();
 
 
                 }
@@ -385,7 +385,7 @@ namespace CALLAZA.REGPOKLADNA
                 }
                 // A failing query only shows a message, leaving the combo without values and
                 // letting the load go on.
-                CALLAZA_m_SetItemValidValuesDB((SAPbouiCOM.ComboBox)((SAPbouiCOM.Item)((SAPbouiCOM.Items)CALLAZA_p_SboForm.Items).Item(callaza_a_sItemUID)).Specific, lc_sSelect, true);
+                CALLAZA_m_SetItemValidValuesDB((SAPbouiCOM.ComboBox)CALLAZA_p_SboForm.Items.Item(callaza_a_sItemUID).Specific, lc_sSelect, true);
 
             }
             catch (System.Exception ex)
