@@ -303,7 +303,7 @@ namespace CALLAZA.REGPOKLADNA
                 }
                 else
                 {
-                    ((SAPbouiCOM.Item)(((SAPbouiCOM.Form)CALLAZA_p_SboForm).Items.Item("2"))).Click(SAPbouiCOM.BoCellClickType.ct_Regular);
+                    CALLAZA_p_SboForm.Items.Item("2").Click(SAPbouiCOM.BoCellClickType.ct_Regular);
                 }
             }
             #endregion Spracovanie udalostí
@@ -476,13 +476,13 @@ namespace CALLAZA.REGPOKLADNA
                                 CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
                             }
                         }
-                        ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).Close();
+                        this.CALLAZA_p_SboForm.Close();
                     }
                     else if (this.CALLAZA_p_Bussiness.CALLAZA_m_DisplayLastRecordFM(this, "DX", sFM_Err) == 1)
                     {
                         this.CALLAZA_p_ParamGET.Clear();
                         this.CALLAZA_p_ParamGET.Add("KEY", "DX");
-                        this.CALLAZA_p_ParamGET.Add("FORM", ((SAPbouiCOM.IForm)this.CALLAZA_p_SboForm).UniqueID);
+                        this.CALLAZA_p_ParamGET.Add("FORM", this.CALLAZA_p_SboForm.UniqueID);
                         this.CALLAZA_p_ParamGET.Add("FORMTYPE", this.callaza_i_sFormName);
                         this.CALLAZA_p_ParamGET.Add("SelectVerifyPODUZ", this.callaza_i_sSelectVerifyPODUZ);
                         this.CALLAZA_p_ParamGET.Add("SelectUpdate1PODUZ", this.callaza_i_sSelectUpdate1PODUZ);
@@ -549,7 +549,7 @@ namespace CALLAZA.REGPOKLADNA
                     }
                     else
                     {
-                        ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).Close();
+                        this.CALLAZA_p_SboForm.Close();
                     }
                 }
                 else // Iná verzia fiškálnych pamätí (FM2010, FM2016).
@@ -614,13 +614,13 @@ namespace CALLAZA.REGPOKLADNA
                                 CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
                             }
                         }
-                        ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).Close();
+                        this.CALLAZA_p_SboForm.Close();
                     }
                     else if (this.CALLAZA_p_Bussiness.CALLAZA_m_DisplayLastRecordFM(this, "DX", sFM_Err) == 1)
                     {
                         this.CALLAZA_p_ParamGET.Clear();
                         this.CALLAZA_p_ParamGET.Add("KEY", "DX");
-                        this.CALLAZA_p_ParamGET.Add("FORM", ((SAPbouiCOM.IForm)this.CALLAZA_p_SboForm).UniqueID);
+                        this.CALLAZA_p_ParamGET.Add("FORM", this.CALLAZA_p_SboForm.UniqueID);
                         this.CALLAZA_p_ParamGET.Add("FORMTYPE", this.callaza_i_sFormName);
                         this.CALLAZA_p_ParamGET.Add("SelectVerifyPODUZ", this.callaza_i_sSelectVerifyPODUZ);
                         this.CALLAZA_p_ParamGET.Add("SelectUpdate1PODUZ", this.callaza_i_sSelectUpdate1PODUZ);
@@ -679,7 +679,7 @@ namespace CALLAZA.REGPOKLADNA
                     }
                     else
                     {
-                        ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).Close();
+                        this.CALLAZA_p_SboForm.Close();
                     }
                 }
                 #endregion Fiscal module
@@ -1172,7 +1172,7 @@ namespace CALLAZA.REGPOKLADNA
                                 CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
                             }
                         }
-                        ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).Close();
+                        this.CALLAZA_p_SboForm.Close();
                     }
                     else if (this.CALLAZA_p_Bussiness.CALLAZA_m_DisplayLastRecordFM(this, "DZ", sFM_Err) == 1)
                     {
@@ -1185,7 +1185,7 @@ namespace CALLAZA.REGPOKLADNA
 
                         this.CALLAZA_p_ParamGET.Clear();
                         this.CALLAZA_p_ParamGET.Add("KEY", "DZ");
-                        this.CALLAZA_p_ParamGET.Add("FORM", ((SAPbouiCOM.IForm)this.CALLAZA_p_SboForm).UniqueID);
+                        this.CALLAZA_p_ParamGET.Add("FORM", this.CALLAZA_p_SboForm.UniqueID);
                         this.CALLAZA_p_ParamGET.Add("FORMTYPE", this.callaza_i_sFormName);
                         this.CALLAZA_p_ParamGET.Add("SelectVerifyPODUZ", this.callaza_i_sSelectVerifyPODUZ);
                         this.CALLAZA_p_ParamGET.Add("SelectUpdate1PODUZ", this.callaza_i_sSelectUpdate1PODUZ);
@@ -1245,7 +1245,7 @@ namespace CALLAZA.REGPOKLADNA
                     }
                     else
                     {
-                        ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).Close();
+                        this.CALLAZA_p_SboForm.Close();
                     }
                 }
                 else // Iná verzia fiškálnych pamätí (FM2010, FM2016).
@@ -1435,7 +1435,7 @@ namespace CALLAZA.REGPOKLADNA
                                 CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);
                             }
                         }
-                        ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).Close();
+                        this.CALLAZA_p_SboForm.Close();
                     }
                     else if (this.CALLAZA_p_Bussiness.CALLAZA_m_DisplayLastRecordFM(this, "DZ", sFM_Err) == 1)
                     {
@@ -1446,7 +1446,7 @@ namespace CALLAZA.REGPOKLADNA
 
                         this.CALLAZA_p_ParamGET.Clear();
                         this.CALLAZA_p_ParamGET.Add("KEY", "DZ");
-                        this.CALLAZA_p_ParamGET.Add("FORM", ((SAPbouiCOM.IForm)this.CALLAZA_p_SboForm).UniqueID);
+                        this.CALLAZA_p_ParamGET.Add("FORM", this.CALLAZA_p_SboForm.UniqueID);
                         this.CALLAZA_p_ParamGET.Add("FORMTYPE", this.callaza_i_sFormName);
                         this.CALLAZA_p_ParamGET.Add("SelectVerifyPODUZ", this.callaza_i_sSelectVerifyPODUZ);
                         this.CALLAZA_p_ParamGET.Add("SelectUpdate1PODUZ", this.callaza_i_sSelectUpdate1PODUZ);
@@ -1506,7 +1506,7 @@ namespace CALLAZA.REGPOKLADNA
                     }
                     else
                     {
-                        ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).Close();
+                        this.CALLAZA_p_SboForm.Close();
                     }
                 }
                 #endregion Fiscal module
