@@ -50,7 +50,7 @@ namespace CALLAZA.REGPOKLADNA
         #region CONSTRUCTOR
 
         public CALLAZA_FDIC(CALLAZA_AddOn callaza_a_clsAddOn, string callaza_a_sFormName, object callaza_a_ParentObject)
-            : base((CALLAZA.Base.AddOn.CALLAZA_AddOn)callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
+            : base(callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
         {
             callaza_i_clsAddOn = callaza_a_clsAddOn;
 
