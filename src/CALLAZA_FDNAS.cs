@@ -630,7 +630,7 @@ namespace CALLAZA.REGPOKLADNA
 			{
 				this.callaza_i_bThread = true;
 				
-				string s_Path = this.CALLAZA_p_AddOn.CALLAZA_m_FolderBrowserDialog(System.Environment.SpecialFolder.Desktop, ((SAPbouiCOM.StaticText) this.CALLAZA_p_Items["CALLAZA_LOUT"].CALLAZA_p_SboStaticText).Caption);
+				string s_Path = this.CALLAZA_p_AddOn.CALLAZA_m_FolderBrowserDialog(System.Environment.SpecialFolder.Desktop, this.CALLAZA_p_Items["CALLAZA_LOUT"].CALLAZA_p_SboStaticText.Caption);
 
 				this.CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(this.CALLAZA_p_SboForm, "CALLAZA_EOUT", s_Path);
 			}
