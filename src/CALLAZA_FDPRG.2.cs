@@ -31,7 +31,7 @@ namespace CALLAZA.REGPOKLADNA
       decimal callaza_loc_dSumReal;
       decimal callaza_loc_dSumStandard;
       
-      string callaza_loc_sOPRG = ( ( Object )CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue( this.CALLAZA_p_SboForm, "CALLAZA_EOPRG") ).ToString();
+      string callaza_loc_sOPRG = CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue( this.CALLAZA_p_SboForm, "CALLAZA_EOPRG").ToString();
       long callaza_loc_lOPRG;
       // The form value is parsed into a long and written back in invariant form before it goes
       // into the SQL text. Only an integer can reach the query, and anything else ends with the
@@ -225,7 +225,7 @@ namespace CALLAZA.REGPOKLADNA
                 callaza_loc_sTBTyp = "ZO";
                 callaza_loc_drLine["REFID"] = "";
                 callaza_loc_drLine["SPECREG"] = "";
-                callaza_loc_drLine["jc"] = (decimal)callaza_loc_drLine["jc"] * (decimal)(-1);
+                callaza_loc_drLine["jc"] = (decimal)callaza_loc_drLine["jc"] * -1;
               }
               else {
                 callaza_loc_sTBTyp = "LV";
@@ -434,8 +434,8 @@ namespace CALLAZA.REGPOKLADNA
 
         // The cash and card amounts from the form are turned from SAP number format into SQL
         // format before parsing. Slot 2 of the payment array is always "0".
-        callaza_loc_dFM_Cash_TB = CALLAZA_m_ParseDecimal(CALLAZA_p_Bussiness.CALLAZA_m_ConvertNumberSapToSql(( ( Object )CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue( this.CALLAZA_p_SboForm, "CALLAZA_ECASH") ).ToString()));
-        decimal callaza_loc_dFM_BackCash_TB = CALLAZA_m_ParseDecimal(CALLAZA_p_Bussiness.CALLAZA_m_ConvertNumberSapToSql(( ( Object )CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue( this.CALLAZA_p_SboForm, "CALLAZA_ECARD") ).ToString()));
+        callaza_loc_dFM_Cash_TB = CALLAZA_m_ParseDecimal(CALLAZA_p_Bussiness.CALLAZA_m_ConvertNumberSapToSql(CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue( this.CALLAZA_p_SboForm, "CALLAZA_ECASH").ToString()));
+        decimal callaza_loc_dFM_BackCash_TB = CALLAZA_m_ParseDecimal(CALLAZA_p_Bussiness.CALLAZA_m_ConvertNumberSapToSql(CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue( this.CALLAZA_p_SboForm, "CALLAZA_ECARD").ToString()));
         decimal callaza_loc_dFM_PLA4 = CALLAZA_m_ParseDecimal( callaza_loc_drRow["U_CALLAZA_PLA4"].ToString());
         decimal callaza_loc_dFM_PLA5 = CALLAZA_m_ParseDecimal( callaza_loc_drRow["U_CALLAZA_PLA5"].ToString());
         decimal callaza_loc_dFM_PLA6 = CALLAZA_m_ParseDecimal( callaza_loc_drRow["U_CALLAZA_PLA6"].ToString());
@@ -733,10 +733,10 @@ namespace CALLAZA.REGPOKLADNA
         if( callaza_a_sMode == "FM") {
           this.CALLAZA_p_FormDataSupply.CALLAZA_m_RefreshDataSupply();
           this.CALLAZA_p_FormDataSupply.CALLAZA_m_RefreshItemsValues( 0);
-          bool callaza_loc_bCloseRozhlas = ( ( Object )CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue( this.CALLAZA_p_SboForm, "CALLAZA_CZAUC") ).ToString() != "N";
-          ((SAPbouiCOM.IItem)(((SAPbouiCOM.IItems)(((SAPbouiCOM.IForm)(this.CALLAZA_p_SboForm)).Items)).Item(( Object )"8"))).Visible = !callaza_loc_bCloseRozhlas;
-          ((SAPbouiCOM.IItem)(((SAPbouiCOM.IItems)(((SAPbouiCOM.IForm)(this.CALLAZA_p_SboForm)).Items)).Item(( Object )"5"))).Visible = !((SAPbouiCOM.IItem)(((SAPbouiCOM.IItems)(((SAPbouiCOM.IForm)(this.CALLAZA_p_SboForm)).Items)).Item(( Object )"8"))).Visible;
-          ((SAPbouiCOM.IItem)(((SAPbouiCOM.IItems)(((SAPbouiCOM.IForm)(this.CALLAZA_p_SboForm)).Items)).Item(( Object )"5A"))).Visible = ((SAPbouiCOM.IItem)(((SAPbouiCOM.IItems)(((SAPbouiCOM.IForm)(this.CALLAZA_p_SboForm)).Items)).Item(( Object )"5"))).Visible;
+          bool callaza_loc_bCloseRozhlas = CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue( this.CALLAZA_p_SboForm, "CALLAZA_CZAUC").ToString() != "N";
+          this.CALLAZA_p_SboForm.Items.Item("8").Visible = !callaza_loc_bCloseRozhlas;
+          this.CALLAZA_p_SboForm.Items.Item("5").Visible = !this.CALLAZA_p_SboForm.Items.Item("8").Visible;
+          this.CALLAZA_p_SboForm.Items.Item("5A").Visible = this.CALLAZA_p_SboForm.Items.Item("5").Visible;
         }
       }
       catch(Exception callaza_loc_e) {
