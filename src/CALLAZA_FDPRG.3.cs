@@ -883,9 +883,9 @@ namespace CALLAZA.REGPOKLADNA
                     CALLAZA_p_FormDataSupply.CALLAZA_m_RefreshDataSupply();
                     CALLAZA_p_FormDataSupply.CALLAZA_m_RefreshItemsValues(0);
                     bool callaza_loc_bDokladJeUzavrety = CALLAZA_p_Items["CALLAZA_CZAUC"].CALLAZA_p_ValueConverted != "N";
-                    ((SAPbouiCOM.Item)this.CALLAZA_p_SboForm.Items.Item("8")).Visible = !callaza_loc_bDokladJeUzavrety;
-                    ((SAPbouiCOM.Item)this.CALLAZA_p_SboForm.Items.Item("5")).Visible = !((SAPbouiCOM.Item)this.CALLAZA_p_SboForm.Items.Item("8")).Visible;
-                    ((SAPbouiCOM.Item)this.CALLAZA_p_SboForm.Items.Item("5A")).Visible = ((SAPbouiCOM.Item)this.CALLAZA_p_SboForm.Items.Item("5")).Visible;
+                    this.CALLAZA_p_SboForm.Items.Item("8").Visible = !callaza_loc_bDokladJeUzavrety;
+                    this.CALLAZA_p_SboForm.Items.Item("5").Visible = !this.CALLAZA_p_SboForm.Items.Item("8").Visible;
+                    this.CALLAZA_p_SboForm.Items.Item("5A").Visible = this.CALLAZA_p_SboForm.Items.Item("5").Visible;
                 }
                 return;
             }
