@@ -580,7 +580,7 @@ namespace CALLAZA.REGPOKLADNA
                     case "VV":
                         //Vklad Vyber                       
                         this.CALLAZA_p_SboForm.Items.Item("CALLAZA_NINVN").Visible = false;
-                        ((StaticText)CALLAZA_p_Items["CALLAZA_LINVN"].CALLAZA_p_SboStaticText).Caption = "Vklad/Výber";
+                        CALLAZA_p_Items["CALLAZA_LINVN"].CALLAZA_p_SboStaticText.Caption = "Vklad/Výber";
                         this.CALLAZA_p_SboForm.Items.Item("CALLAZA_EINVN").Visible = false;
                         this.CALLAZA_p_SboForm.Items.Item("CALLAZA_ESERN").Visible = false;
                         this.CALLAZA_p_SboForm.Items.Item("CALLAZA_EIDSD").Visible = false;
@@ -611,7 +611,7 @@ namespace CALLAZA.REGPOKLADNA
                     //Korekcia platidiel
                     case "KP":
                         this.CALLAZA_p_SboForm.Items.Item("CALLAZA_NINVN").Visible = false;
-                        ((StaticText)CALLAZA_p_Items["CALLAZA_LINVN"].CALLAZA_p_SboStaticText).Caption = "Korekcia platidiel";
+                        CALLAZA_p_Items["CALLAZA_LINVN"].CALLAZA_p_SboStaticText.Caption = "Korekcia platidiel";
                         this.CALLAZA_p_SboForm.Items.Item("CALLAZA_EINVN").Visible = false;
                         this.CALLAZA_p_SboForm.Items.Item("CALLAZA_ESERN").Visible = false;
                         this.CALLAZA_p_SboForm.Items.Item("CALLAZA_LRCTN").Visible = false;
