@@ -23,8 +23,8 @@ namespace CALLAZA.REGPOKLADNA
 
             // These references are cached in fields so other handlers can read the checkbox and
             // label without looking them up on the form again.
-            _sboHPAR = (CheckBox)((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_HPAR")).Specific;
-            _sboLDPAR = (StaticText)((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_LDPAR")).Specific;
+            _sboHPAR = (CheckBox)CALLAZA_p_SboForm.Items.Item("CALLAZA_HPAR").Specific;
+            _sboLDPAR = (StaticText)CALLAZA_p_SboForm.Items.Item("CALLAZA_LDPAR").Specific;
 
             
             // Only in the eKasa variant is the checkbox enabled. The date and time fields are also
@@ -32,7 +32,7 @@ namespace CALLAZA.REGPOKLADNA
             // strings.
             if (CALLAZA_p_AddOn.CALLAZA_p_IsVerFMeKasa)
             {
-                ((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_HPAR")).Enabled = true;
+                CALLAZA_p_SboForm.Items.Item("CALLAZA_HPAR").Enabled = true;
                 string sDate;
                 string sHour;
                 string sMinute;
@@ -53,8 +53,8 @@ namespace CALLAZA.REGPOKLADNA
         if (callaza_i_clsSAPFORM.CALLAZA_p_HESA)
         {
             // Doklad zostavený na HESA
-            ((IItem)((IItems)((IForm)callaza_i_clsSAPFORM.CALLAZA_p_FormHESA).Items).Item("CALLAZA_LHESA")).Visible = false;
-            ((IItem)((IItems)((IForm)callaza_i_clsSAPFORM.CALLAZA_p_FormHESA).Items).Item("CALLAZA_EHESA")).Visible = false;
+            ((IForm)callaza_i_clsSAPFORM.CALLAZA_p_FormHESA).Items.Item("CALLAZA_LHESA").Visible = false;
+            ((IForm)callaza_i_clsSAPFORM.CALLAZA_p_FormHESA).Items.Item("CALLAZA_EHESA").Visible = false;
             callaza_i_sErrMsg = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(callaza_i_sFormName, "CALLAZA_m_LoadForm_02");
             CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, callaza_i_sErrMsg, 1, "", "", "");
         }
@@ -191,11 +191,11 @@ namespace CALLAZA.REGPOKLADNA
                 break;
         }
 
-        DBDataSource sboDsHD = (DBDataSource)((IDBDataSources)((IDataSource)((IForm)sboFormHD).DataSources).DBDataSources).Item(sTableHD);
+        DBDataSource sboDsHD = sboFormHD.DataSources.DBDataSources.Item(sTableHD);
         // Related tables are derived from the line table name. For example, INV1 becomes INV3 for
         // the expense rows and INV11 for the down payment rows.
-        DBDataSource sboDsEX = (DBDataSource)((IDBDataSources)((IDataSource)((IForm)sboFormHD).DataSources).DBDataSources).Item(sTableLN.Replace("1", "3"));
-        DBDataSource sboDsFO = (DBDataSource)((IDBDataSources)((IDataSource)((IForm)sboFormHD).DataSources).DBDataSources).Item(sTableLN.Replace("1", "11"));
+        DBDataSource sboDsEX = sboFormHD.DataSources.DBDataSources.Item(sTableLN.Replace("1", "3"));
+        DBDataSource sboDsFO = sboFormHD.DataSources.DBDataSources.Item(sTableLN.Replace("1", "11"));
 
 	    string sDocType = "";
         string sDocCur = "";
@@ -301,8 +301,8 @@ namespace CALLAZA.REGPOKLADNA
                     CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(sboFormHD, "88", sSeriesName);
 
                     // Ulozit a vytlacit doklad haldaneho dokladu
-                    ((IItem)((IItems)((IForm)sboFormHD).Items).Item("1")).Click(BoCellClickType.ct_Regular);
-                    ((IForm)CALLAZA_p_SboForm).Select();
+                    sboFormHD.Items.Item("1").Click(BoCellClickType.ct_Regular);
+                    CALLAZA_p_SboForm.Select();
                     callaza_i_bHDzExistDokl = true;
                 }
                 else
@@ -320,26 +320,26 @@ namespace CALLAZA.REGPOKLADNA
 
                 // DocType,DocCur,VatDate,DiscPrcnt,DiscSum,DpmAmnt,TotalExpns,RoundDif
                 // 2013-01-17 modifikacia DPM
-                sDocType = ((IDBDataSource)sboDsHD).GetValue("DocType", 0).Trim();
-                sDocCur = ((IDBDataSource)sboDsHD).GetValue("DocCur", 0).Trim();
-                sTaxDate = ((IDBDataSource)sboDsHD).GetValue("VatDate", 0).Trim();
-                dDiscPrcnt = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("DiscPrcnt", 0).Trim());
-                dDiscSum = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("DiscSum", 0).Trim());
-                dDpmAmnt = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("DpmAmnt", 0).Trim());
-                dTotalExpns = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("TotalExpns", 0).Trim());
-                dRoundDiff = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("RoundDif", 0).Trim());
-                dVatSum = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("VatSum", 0).Trim());
+                sDocType = sboDsHD.GetValue("DocType", 0).Trim();
+                sDocCur = sboDsHD.GetValue("DocCur", 0).Trim();
+                sTaxDate = sboDsHD.GetValue("VatDate", 0).Trim();
+                dDiscPrcnt = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("DiscPrcnt", 0).Trim());
+                dDiscSum = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("DiscSum", 0).Trim());
+                dDpmAmnt = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("DpmAmnt", 0).Trim());
+                dTotalExpns = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("TotalExpns", 0).Trim());
+                dRoundDiff = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("RoundDif", 0).Trim());
+                dVatSum = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("VatSum", 0).Trim());
                 // The amount without VAT is taken from the displayed field 22. The currency code
                 // is stripped and the number is converted to SQL format before parsing.
                 dSumaBezDPHX = CALLAZA_m_ParseDecimal(CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_ConvertNumberSapToSql(CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_OdstranKodMeny(CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue(sboFormHD, "22").ToString())));
-                dDocTotalX = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("DocTotal", 0).Trim());
+                dDocTotalX = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("DocTotal", 0).Trim());
                 // When the VAT date is empty, today's date is used instead.
                 if (sTaxDate == "") sTaxDate = CALLAZA_p_Bussiness.CALLAZA_m_GetCurrentDateForSQL(false); //20170915
                 // Zaloha
                 if (sboFormHD.TypeEx == "65308") dDpmAmnt = 0;
                 // The sign for the down payment rows is 1 when the amount is negative and -1
                 // otherwise. With the amount forced to 0 it is -1.
-                dDpmSign = (decimal)(dDpmAmnt < 0 ? 1 : -1);
+                dDpmSign = dDpmAmnt < 0 ? 1 : -1;
 
                 // After these negations, discounts and down payments are held as negative
                 // deductions. The discount helpers receive the values negated back, which restores
@@ -384,11 +384,11 @@ namespace CALLAZA.REGPOKLADNA
                 {
                     string sIN = "";
                     string sItemCode;
-                    Matrix sboMatris = (Matrix)((IItem)((IItems)((IForm)sboFormHD).Items).Item("38")).Specific;
-                    Cells oCells1 = ((IColumn)((IColumns)((IMatrix)sboMatris).Columns).Item("1")).Cells;
-                    for (int i = 1; i <= ((IMatrix)sboMatris).RowCount; i++)
+                    Matrix sboMatris = (Matrix)sboFormHD.Items.Item("38").Specific;
+                    Cells oCells1 = sboMatris.Columns.Item("1").Cells;
+                    for (int i = 1; i <= sboMatris.RowCount; i++)
                     {
-                        sItemCode = ((EditText)((ICell)((ICells)oCells1).Item(i)).Specific).String;
+                        sItemCode = ((EditText)oCells1.Item(i).Specific).String;
                         // Each code becomes an N-prefixed SQL literal with single quotes doubled.
                         // For example, A'1 becomes N'A''1',.
                         if (sItemCode != "") sIN += "N'" + sItemCode.Replace("'", "''") + "',";
@@ -601,16 +601,16 @@ namespace CALLAZA.REGPOKLADNA
 
                 if (CALLAZA_p_AddOn.CALLAZA_p_PouziKartu)
                 { 
-                    ((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_ESUMK")).Enabled = true;
-                    ((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_ECNUM")).Enabled = true;
+                    CALLAZA_p_SboForm.Items.Item("CALLAZA_ESUMK").Enabled = true;
+                    CALLAZA_p_SboForm.Items.Item("CALLAZA_ECNUM").Enabled = true;
                 }
                 else
                 {
                     // Without card payment, the cash field gets the click and the card fields are
                     // locked.
                     CALLAZA_p_Items["CALLAZA_ECASH"].CALLAZA_m_Click();
-                    ((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_ESUMK")).Enabled = false;
-                    ((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_ECNUM")).Enabled = false;
+                    CALLAZA_p_SboForm.Items.Item("CALLAZA_ESUMK").Enabled = false;
+                    CALLAZA_p_SboForm.Items.Item("CALLAZA_ECNUM").Enabled = false;
                 }
 
                 // The footer is taken from the sales form and stored with the other values.
@@ -657,9 +657,9 @@ namespace CALLAZA.REGPOKLADNA
                     this.CALLAZA_p_SboForm.Select();
 
                 if (CALLAZA_p_AddOn.CALLAZA_p_PouziKartu)
-                    ((IForm)this.CALLAZA_p_SboForm).ActiveItem = ("CALLAZA_ESUMK");
+                    this.CALLAZA_p_SboForm.ActiveItem = ("CALLAZA_ESUMK");
                 else
-                    ((IForm)this.CALLAZA_p_SboForm).ActiveItem = ("CALLAZA_ECASH");
+                    this.CALLAZA_p_SboForm.ActiveItem = ("CALLAZA_ECASH");
 
                 // This flag is set only after every step above has succeeded.
                 callaza_i_bHDAddAccepted = true;
@@ -697,21 +697,21 @@ namespace CALLAZA.REGPOKLADNA
                 CALLAZA_p_Bussiness.CALLAZA_m_MincovkaEURInit(ref callaza_i_htParamGET);
                 // DocType,DocCur,VatDate,DiscPrcnt,DiscSum,DpmAmnt,TotalExpns,RoundDif
                 // 2013-01-17 modifikacia DPM
-                sDocType = ((IDBDataSource)sboDsHD).GetValue("DocType", 0).Trim();
-                sDocCur = ((IDBDataSource)sboDsHD).GetValue("DocCur", 0).Trim();
-                sTaxDate = ((IDBDataSource)sboDsHD).GetValue("VatDate", 0).Trim();
-                dDiscPrcnt = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("DiscPrcnt", 0).Trim());
-                dDiscSum = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("DiscSum", 0).Trim());
-                dDpmAmnt = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("DpmAmnt", 0).Trim());
-                dTotalExpns = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("TotalExpns", 0).Trim());
-                dRoundDiff = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("RoundDif", 0).Trim());
-                dVatSum = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("VatSum", 0).Trim());
+                sDocType = sboDsHD.GetValue("DocType", 0).Trim();
+                sDocCur = sboDsHD.GetValue("DocCur", 0).Trim();
+                sTaxDate = sboDsHD.GetValue("VatDate", 0).Trim();
+                dDiscPrcnt = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("DiscPrcnt", 0).Trim());
+                dDiscSum = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("DiscSum", 0).Trim());
+                dDpmAmnt = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("DpmAmnt", 0).Trim());
+                dTotalExpns = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("TotalExpns", 0).Trim());
+                dRoundDiff = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("RoundDif", 0).Trim());
+                dVatSum = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("VatSum", 0).Trim());
                 dSumaBezDPHX = CALLAZA_m_ParseDecimal(CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_ConvertNumberSapToSql(CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_OdstranKodMeny(CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_GetItemValue(sboFormHD, "22").ToString())));
-                dDocTotalX = CALLAZA_m_ParseDecimal(((IDBDataSource)sboDsHD).GetValue("DocTotal", 0).Trim());
+                dDocTotalX = CALLAZA_m_ParseDecimal(sboDsHD.GetValue("DocTotal", 0).Trim());
                 if (sTaxDate == "") sTaxDate = CALLAZA_p_Bussiness.CALLAZA_m_GetCurrentDateForSQL(false); //20170915
 	            // Zaloha
                 if (sboFormHD.TypeEx == "65308") dDpmAmnt = 0;
-                dDpmSign = (decimal)(dDpmAmnt < 0 ? 1 : -1);
+                dDpmSign = dDpmAmnt < 0 ? 1 : -1;
 
                 // Znamienka danych premennych sa zamenia
                 dDiscSum *= -1;
@@ -741,11 +741,11 @@ namespace CALLAZA.REGPOKLADNA
                     {
                         string sIN = "";
                         string sItemCode;
-                        Matrix sboMatris = (Matrix)((IItem)((IItems)((IForm)sboFormHD).Items).Item("38")).Specific;
-                        Cells oCells1 = ((IColumn)((IColumns)((IMatrix)sboMatris).Columns).Item("1")).Cells;
-                        for (int i = 1; i <= ((IMatrix)sboMatris).RowCount; i++)
+                        Matrix sboMatris = (Matrix)sboFormHD.Items.Item("38").Specific;
+                        Cells oCells1 = sboMatris.Columns.Item("1").Cells;
+                        for (int i = 1; i <= sboMatris.RowCount; i++)
                         {
-                            sItemCode = ((EditText)((ICell)((ICells)oCells1).Item(i)).Specific).String;
+                            sItemCode = ((EditText)oCells1.Item(i).Specific).String;
                             if (sItemCode != "") sIN += "N'" + sItemCode.Replace("'", "''") + "',";
                         }
                         sIN = sIN.Substring(0, sIN.Length - 1);
@@ -927,7 +927,7 @@ namespace CALLAZA.REGPOKLADNA
                             }
                             CALLAZA_p_AddOn.CALLAZA_p_ciastkaCash = callaza_i_dSumaNaUhradu;
                             //Sumy uveditelné
-                            ((IItem)base.CALLAZA_p_Items["CALLAZA_ESUMC"].CALLAZA_p_SboItem).Enabled = true;
+                            base.CALLAZA_p_Items["CALLAZA_ESUMC"].CALLAZA_p_SboItem.Enabled = true;
 
                         }
                     }
@@ -1031,14 +1031,14 @@ namespace CALLAZA.REGPOKLADNA
 
                 if (CALLAZA_p_AddOn.CALLAZA_p_PouziKartu)
                 { 
-                    ((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_ESUMK")).Enabled = true;
-                    ((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_ECNUM")).Enabled = true;
+                    CALLAZA_p_SboForm.Items.Item("CALLAZA_ESUMK").Enabled = true;
+                    CALLAZA_p_SboForm.Items.Item("CALLAZA_ECNUM").Enabled = true;
                 }
                 else
                 {
                     CALLAZA_p_Items["CALLAZA_ECASH"].CALLAZA_m_Click();
-                    ((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_ESUMK")).Enabled = false;
-                    ((IItem)((IItems)((IForm)CALLAZA_p_SboForm).Items).Item("CALLAZA_ECNUM")).Enabled = false;
+                    CALLAZA_p_SboForm.Items.Item("CALLAZA_ESUMK").Enabled = false;
+                    CALLAZA_p_SboForm.Items.Item("CALLAZA_ECNUM").Enabled = false;
                 }
 
                 string sFooter = CALLAZA_p_Bussiness.CALLAZA_m_PrepareFooter(ref sboFormHD);
@@ -1087,9 +1087,9 @@ namespace CALLAZA.REGPOKLADNA
                     this.CALLAZA_p_SboForm.Select();
 
                 if (CALLAZA_p_AddOn.CALLAZA_p_PouziKartu)
-                    ((IForm)this.CALLAZA_p_SboForm).ActiveItem = ("CALLAZA_ESUMK");
+                    this.CALLAZA_p_SboForm.ActiveItem = ("CALLAZA_ESUMK");
                 else
-                    ((IForm)this.CALLAZA_p_SboForm).ActiveItem = ("CALLAZA_ECASH");
+                    this.CALLAZA_p_SboForm.ActiveItem = ("CALLAZA_ECASH");
 
             }
             catch (Exception ex)
@@ -1105,10 +1105,10 @@ namespace CALLAZA.REGPOKLADNA
         }
 
         // The user data sources are bound at the end, after the fields already hold their values.
-        _sboUds_ESUMC = ((IUserDataSources)((IDataSource)((IForm)this.CALLAZA_p_SboForm).DataSources).UserDataSources).Item("S_CALLAZA_SUMC");
-        _sboUds_ECASH = ((IUserDataSources)((IDataSource)((IForm)this.CALLAZA_p_SboForm).DataSources).UserDataSources).Item("S_CALLAZA_CASH");
-        _sboUds_ESUMK = ((IUserDataSources)((IDataSource)((IForm)this.CALLAZA_p_SboForm).DataSources).UserDataSources).Item("S_CALLAZA_SUMK");
-        _sboUds_EBACK = ((IUserDataSources)((IDataSource)((IForm)this.CALLAZA_p_SboForm).DataSources).UserDataSources).Item("S_CALLAZA_BACK");
+        _sboUds_ESUMC = this.CALLAZA_p_SboForm.DataSources.UserDataSources.Item("S_CALLAZA_SUMC");
+        _sboUds_ECASH = this.CALLAZA_p_SboForm.DataSources.UserDataSources.Item("S_CALLAZA_CASH");
+        _sboUds_ESUMK = this.CALLAZA_p_SboForm.DataSources.UserDataSources.Item("S_CALLAZA_SUMK");
+        _sboUds_EBACK = this.CALLAZA_p_SboForm.DataSources.UserDataSources.Item("S_CALLAZA_BACK");
             
         // Clearing this flag marks the end of loading.
         callaza_i_bLoad = false; //2020-01-30
