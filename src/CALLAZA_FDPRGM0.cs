@@ -366,7 +366,7 @@ namespace CALLAZA.REGPOKLADNA
                                     dCash = callaza_i_dSumaNaUhradu - dCard;
                                 }
 
-                                ((Form)CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID)).Select();
+                                CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Select();
 
                                 // Each field is focused before it is written, so the matching tab
                                 // of the payment form ("6" for cash, "4" for card) is active
@@ -393,12 +393,12 @@ namespace CALLAZA.REGPOKLADNA
                             }
                             try
                             {
-                                ((Item)CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Items.Item("1")).Click(BoCellClickType.ct_Regular);
+                                CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Items.Item("1").Click(BoCellClickType.ct_Regular);
                             }
                             catch
                             {
                                 CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, "Nemáte oprávnenie na zadať Spôsoby platby.", 1, "OK", "", "");
-                                ((Item)CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Items.Item("2")).Click(BoCellClickType.ct_Regular);
+                                CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Items.Item("2").Click(BoCellClickType.ct_Regular);
                             }
 
                             // If the payment form is still open after the confirm attempt, it is
@@ -408,7 +408,7 @@ namespace CALLAZA.REGPOKLADNA
                             {
                                 if (!CALLAZA_p_Bussiness.CALLAZA_m_IsFormClosed(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID))
                                 {
-                                    ((Item)CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Items.Item("2")).Click(BoCellClickType.ct_Regular);
+                                    CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Items.Item("2").Click(BoCellClickType.ct_Regular);
                                 }
                             }
                             callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID = "";
@@ -429,7 +429,7 @@ namespace CALLAZA.REGPOKLADNA
                 {
                     if (!CALLAZA_p_Bussiness.CALLAZA_m_IsFormClosed(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID))
                     {
-                        ((Form)CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID)).Select();
+                        CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Select();
 
                         CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_SetFocus(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID, "6"); //Cash
                         CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID, "38", "0");//38- cash
@@ -437,7 +437,7 @@ namespace CALLAZA.REGPOKLADNA
                         CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_SetFocus(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID, "4"); //Card
                         CALLAZA_p_Bussiness.CALLAZA_m_SetItemValue(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID, "34", "0");//34 - credit card
 
-                        ((Item)CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Items.Item("2")).Click(BoCellClickType.ct_Regular);
+                        CALLAZA_p_AddOn.CALLAZA_p_SboApplication.Forms.Item(callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID).Items.Item("2").Click(BoCellClickType.ct_Regular);
                         callaza_i_clsSAPFORM.CALLAZA_p_ActiveForm146UID = "";
                     }
                 }
