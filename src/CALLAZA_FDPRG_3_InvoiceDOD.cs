@@ -230,7 +230,7 @@ namespace CALLAZA.REGPOKLADNA
                                     // Only whole hours of the local UTC offset go into the issue
                                     // date. For example, local 14:00 against UTC 12:00 gives
                                     // "+02:00".
-                                    int time_zone_offset = (int)utc_offset.Hours;
+                                    int time_zone_offset = utc_offset.Hours;
                                     string time_with_sign = local_time.ToString("yyyy.MM.ddTHH:mm:ss") + "+" + time_zone_offset.ToString().PadLeft(2, '0') + ":00";
 
                                     callaza_lokalna_log += ";PARAGON=TRUE";
@@ -315,7 +315,7 @@ namespace CALLAZA.REGPOKLADNA
 
                             if (bAllocateCurrent)
                             {
-                                ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).StartTransaction();
+                                CALLAZA_p_AddOn.CALLAZA_p_SboCompany.StartTransaction();
                                 // An empty payment number is normalised to "0", and "0" means
                                 // there is no payment to reverse. Reversal then counts as done,
                                 // and the new record gets OKPL=2 instead of 0.
@@ -363,7 +363,7 @@ namespace CALLAZA.REGPOKLADNA
                                     bool bCallaza_IsOrdn = false;
                                     try 
                                     {
-                                        oCallaza_Ret = (SAPbobsCOM.Documents)((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oReturns);
+                                        oCallaza_Ret = (SAPbobsCOM.Documents)CALLAZA_p_AddOn.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oReturns);
                                         // Any DI failure while loading the return just skips
                                         // adding the note and does not stop the reversal.
                                         bCallaza_IsOrdn = oCallaza_Ret.GetByKey(CALLAZA_m_ParseInt(sNewINVN));
@@ -1129,7 +1129,7 @@ namespace CALLAZA.REGPOKLADNA
                                     {
                                         callaza_i_htParamGET.Clear();
                                         callaza_i_htParamGET.Add("KEY", "SPD");
-                                        callaza_i_htParamGET.Add("FORM", ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).UniqueID);
+                                        callaza_i_htParamGET.Add("FORM", this.CALLAZA_p_SboForm.UniqueID);
                                         callaza_i_htParamGET.Add("CALLAZA_EP501", iFM_PRGN);
                                         // Without confirmed printer totals, the confirmation form
                                         // is filled from the original receipt's stored values,
@@ -1201,7 +1201,7 @@ namespace CALLAZA.REGPOKLADNA
                                 {
                                     callaza_i_htParamGET.Clear();
                                     callaza_i_htParamGET.Add("KEY", "SPD");
-                                    callaza_i_htParamGET.Add("FORM", ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).UniqueID);
+                                    callaza_i_htParamGET.Add("FORM", this.CALLAZA_p_SboForm.UniqueID);
                                     callaza_i_htParamGET.Add("CALLAZA_EP501", iFM_PRGN);
                                     callaza_i_htParamGET.Add("CALLAZA_EP502", CALLAZA_m_ParseDecimal(callaza_dr_r["U_CALLAZA_SUMC"].ToString()) * decimal.MinusOne);
                                     callaza_i_htParamGET.Add("CALLAZA_EP503Z", CALLAZA_m_ParseDecimal(callaza_dr_r["U_CALLAZA_ZAKL0"].ToString()) * decimal.MinusOne);
