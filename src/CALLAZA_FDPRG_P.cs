@@ -1255,7 +1255,7 @@ namespace CALLAZA.REGPOKLADNA
                                 htAlocio.Add("FM_SumDan5Par", (decimal)0);
                                 htAlocio.Add("FM_SumDen", (decimal)0);
                                 htAlocio.Add("FM_SumKasa", (decimal)0);
-                                htAlocio.Add("FM_PRGN", (int)0);
+                                htAlocio.Add("FM_PRGN", 0);
 
                                 callaza_i_sErrMsg = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(callaza_i_sFormName, "CALLAZA_m_StornoParagonuFAKT_12");
 
