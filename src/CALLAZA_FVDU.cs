@@ -34,7 +34,7 @@ namespace CALLAZA.REGPOKLADNA
 
         #region Constructor
         public CALLAZA_FVDU(CALLAZA_AddOn callaza_a_clsAddOn, string callaza_a_sFormName, object callaza_a_ParentObject)
-            : base((CALLAZA.Base.AddOn.CALLAZA_AddOn)callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
+            : base(callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
         {
             callaza_i_clsAddOn = callaza_a_clsAddOn;
         }
