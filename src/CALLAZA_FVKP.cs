@@ -38,7 +38,7 @@ namespace CALLAZA.REGPOKLADNA
 
         #region Constructors
         public CALLAZA_FVKP(CALLAZA_AddOn callaza_a_clsAddOn, string callaza_a_sFormName, object callaza_a_ParentObject)
-            : base((CALLAZA.Base.AddOn.CALLAZA_AddOn)callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
+            : base(callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
         {
             callaza_i_clsAddOn = callaza_a_clsAddOn;
             // The mode is taken only from a CALLAZA_SAPMENU parent. With any other parent, or
@@ -81,7 +81,7 @@ namespace CALLAZA.REGPOKLADNA
                     /*Ak je vsetko v poriadku,
                     zatvorime okno*/
                     if (bSuccess)
-                    { ((Form)this.CALLAZA_p_SboForm).Close(); }
+                    { this.CALLAZA_p_SboForm.Close(); }
                 }
             }
             catch { }
@@ -98,7 +98,7 @@ namespace CALLAZA.REGPOKLADNA
                 if (pVal.ItemUID == "CALLAZA_EDAT")
                 {
                     if (pVal.ActionSuccess)
-                    { ((Item)((Items)((Form)this.CALLAZA_p_SboForm).Items).Item("3")).Enabled = true; }
+                    { this.CALLAZA_p_SboForm.Items.Item("3").Enabled = true; }
                 }
             }
             catch { }
@@ -133,13 +133,13 @@ namespace CALLAZA.REGPOKLADNA
         {
             if (callaza_i_sMode == "CALLAZA_RP_PaskaVytv")
             {
-                ((Form)this.CALLAZA_p_SboForm).PaneLevel = 2;
+                this.CALLAZA_p_SboForm.PaneLevel = 2;
             }
             else
             {
-                ((Form)this.CALLAZA_p_SboForm).PaneLevel = 1;
+                this.CALLAZA_p_SboForm.PaneLevel = 1;
             }
-            ((Item)((Items)((Form)this.CALLAZA_p_SboForm).Items).Item("3")).Enabled = false;
+            this.CALLAZA_p_SboForm.Items.Item("3").Enabled = false;
         }
 
         /// <summary>
