@@ -33,7 +33,7 @@ namespace CALLAZA.REGPOKLADNA
 
         #region Constructor
         public CALLAZA_FVMU(CALLAZA_AddOn callaza_a_clsAddOn, string callaza_a_sFormName, object callaza_a_ParentObject)
-            : base((CALLAZA.Base.AddOn.CALLAZA_AddOn)callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
+            : base(callaza_a_clsAddOn, callaza_a_sFormName, callaza_a_ParentObject)
         {
             callaza_i_clsAddOn = callaza_a_clsAddOn;
         }
@@ -110,12 +110,12 @@ namespace CALLAZA.REGPOKLADNA
                     case 1:
                         if (sTyp[0] == "2")
                         {
-                            ((Form)this.CALLAZA_p_SboForm).Title = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(this.callaza_i_sFormName, "CALLAZA_m_LoadForm_02");
-                            ((Item)this.CALLAZA_p_Items["CALLAZA_HPRED"].CALLAZA_p_SboItem).Visible = false;
+                            this.CALLAZA_p_SboForm.Title = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(this.callaza_i_sFormName, "CALLAZA_m_LoadForm_02");
+                            this.CALLAZA_p_Items["CALLAZA_HPRED"].CALLAZA_p_SboItem.Visible = false;
                             ((CheckBox)this.CALLAZA_p_Items["CALLAZA_HPRED"].CALLAZA_p_SboCheckBox).Checked = false;
                         }
                         break;
-                    case 2: ((Form)this.CALLAZA_p_SboForm).Title = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(this.callaza_i_sFormName, "CALLAZA_m_LoadForm_01"); break;
+                    case 2: this.CALLAZA_p_SboForm.Title = CALLAZA_Lang.CALLAZA_m_GetErrMsgForm(this.callaza_i_sFormName, "CALLAZA_m_LoadForm_01"); break;
                 }
             }
             catch (Exception ex)
