@@ -305,7 +305,7 @@ namespace CALLAZA.REGPOKLADNA
             {
                 Matrix callaza_k_oMatrix = (Matrix)CALLAZA_p_SboForm.Items.Item(pVal.ItemUID).Specific;
 
-                callaza_k_oMatrix.GetLineData((int)pVal.Row);
+                callaza_k_oMatrix.GetLineData(pVal.Row);
 
                 CALLAZA_GlobalVars.callaza_FDDU_sODUZ = CALLAZA_p_SboForm.DataSources.UserDataSources.Item("S_CALLAZA_ODUZ").ValueEx;
 
