@@ -97,8 +97,8 @@ namespace CALLAZA.REGPOKLADNA
                         // With cash alone the cash line carries the whole amount due. When card is
                         // also paid, cash gets only the remainder. For example, 50.00 due with
                         // 20.00 by card gives a cash debit of 30.00.
-                        if (CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard == 0) oJE.Lines.Debit = (double)((decimal)iZnamienko * dCelkSum);
-                        else oJE.Lines.Debit = (double)((decimal)iZnamienko * (dCelkSum - CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard));
+                        if (CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard == 0) oJE.Lines.Debit = (double)(iZnamienko * dCelkSum);
+                        else oJE.Lines.Debit = (double)(iZnamienko * (dCelkSum - CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard));
                         oJE.Lines.ShortName = oJE.Lines.AccountCode;
                         oJE.Lines.DueDate = oJE.DueDate;
                         oJE.Lines.ReferenceDate1 = oJE.ReferenceDate;
@@ -120,8 +120,8 @@ namespace CALLAZA.REGPOKLADNA
                         // With card alone the card line carries the whole amount due. Otherwise it
                         // carries just the card part, which together with the cash line adds up to
                         // dCelkSum.
-                        if (CALLAZA_p_AddOn.CALLAZA_p_ciastkaCash == 0) oJE.Lines.Debit = (double)((decimal)iZnamienko * dCelkSum);
-                        else oJE.Lines.Debit = (double)((decimal)iZnamienko * CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard);
+                        if (CALLAZA_p_AddOn.CALLAZA_p_ciastkaCash == 0) oJE.Lines.Debit = (double)(iZnamienko * dCelkSum);
+                        else oJE.Lines.Debit = (double)(iZnamienko * CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard);
                         oJE.Lines.ShortName = oJE.Lines.AccountCode;
                         oJE.Lines.DueDate = oJE.DueDate;
                         oJE.Lines.ReferenceDate1 = oJE.ReferenceDate;
