@@ -131,9 +131,6 @@ namespace CALLAZA.REGPOKLADNA
                 string callaza_lcl_sSQL = "";
                 string callaza_lcl_sSelect = "";
                 string callaza_lcl_sSelectSP = "";
-                string callaza_lcl_sAddonName = "";
-                string callaza_lcl_sAddonPrefix = "";
-                string callaza_lcl_sAddonCode = "";
                 string callaza_lcl_sAddonVersion = "";
                 string callaza_lcl_sDatabaseVersion = "";
                 string callaza_lcl_sStoredProceduresVersion = "";

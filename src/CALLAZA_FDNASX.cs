@@ -489,7 +489,6 @@ namespace CALLAZA.REGPOKLADNA
         /// <param name="pVal"></param>
         private void CALLAZA_m_CitajHeslo(SAPbouiCOM.ItemEvent pVal)
         {
-            string callaza_l_sPNew = "";
             string callaza_l_sPOld = "";
                            
             //ziskaj aktualnu hodnotu

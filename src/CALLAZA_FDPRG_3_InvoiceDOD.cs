@@ -265,7 +265,7 @@ namespace CALLAZA.REGPOKLADNA
                             // 0.
                             if (CALLAZA_dCard > decimal.Zero)
                                 iButtonPressed = CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, "Čiastku zaplatenú kartou vrátiť\nv hotovosti z pokladne ?", 2, "&Áno", "&Nie");
-                            string sCommand = "", sCommand_2 = "", sCommand_3 = "", sCommand_4 = "", sCommand_5 = "", sCommand_6 = "";
+                            string sCommand = "", sCommand_2 = "", sCommand_3 = "", sCommand_4 = "", sCommand_6 = "";
                             bool bAllocateCurrent = false;
                             // This marker identifies the run in allocation checks and error texts.
                             // Its form is "(object)series/number"; after allocation the new
