@@ -71,7 +71,7 @@ namespace CALLAZA.REGPOKLADNA
             {
                 if(pVal.ItemUID == "1")
                 {
-                    if (pVal.FormMode == 2)
+                    if (pVal.FormMode == (int)SAPbouiCOM.BoFormMode.fm_UPDATE_MODE)
                     {                        
                         CALLAZA_m_NoveHodnoty();
 

@@ -336,7 +336,7 @@ namespace CALLAZA.REGPOKLADNA
 					// Save button in update mode: returning false from the save keeps the form
 					// open with the entered values.
 					case "1":
-						if (pVal.FormMode == 2)
+						if (pVal.FormMode == (int)SAPbouiCOM.BoFormMode.fm_UPDATE_MODE)
 						{
 							BubbleEvent = this.CALLAZA_m_AktualizujNastavenie();
 						}
