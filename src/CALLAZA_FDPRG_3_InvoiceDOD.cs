@@ -883,13 +883,13 @@ namespace CALLAZA.REGPOKLADNA
                                         }
                                         CALLAZA_p_Bussiness.CALLAZA_m_ReleaseDataTable(dtDO);
                                     }
-                                    if (((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).InTransaction)
-                                        ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).EndTransaction(BoWfTransOpt.wf_Commit);
+                                    if (CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
+                                        CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(BoWfTransOpt.wf_Commit);
                                     stornoProcessResult = true;
                                 }
                                 else
-                                    if (((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).InTransaction)
-                                        ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).EndTransaction(BoWfTransOpt.wf_RollBack);
+                                    if (CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
+                                        CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(BoWfTransOpt.wf_RollBack);
 
                             }
                         }
@@ -902,10 +902,10 @@ namespace CALLAZA.REGPOKLADNA
                             if (sErrorMsg == "")
                             {
                                 int lErrCode = 0;
-                                ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).GetLastError(out lErrCode, out sErrorMsg);
+                                CALLAZA_p_AddOn.CALLAZA_p_SboCompany.GetLastError(out lErrCode, out sErrorMsg);
                             }
-                            if (((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).InTransaction)
-                                ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).EndTransaction(BoWfTransOpt.wf_RollBack);
+                            if (CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
+                                CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(BoWfTransOpt.wf_RollBack);
                             if (sErrorMsg != "")
                                 CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, sErrorMsg, 1);
                         }
