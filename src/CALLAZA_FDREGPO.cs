@@ -198,11 +198,11 @@ namespace CALLAZA.REGPOKLADNA
                 // the standard action runs. Mode 1 (OK) just closes.
                 if (pVal.ItemUID == "1")
                 {                    
-                    if (pVal.FormMode == 2)
+                    if (pVal.FormMode == (int)SAPbouiCOM.BoFormMode.fm_UPDATE_MODE)
                     {
                         CALLAZA_m_UpdatePokladnica();
                     }
-                    else if (pVal.FormMode == 1)
+                    else if (pVal.FormMode == (int)SAPbouiCOM.BoFormMode.fm_OK_MODE)
                     {
                         CALLAZA_p_SboForm.Close();
                     }
