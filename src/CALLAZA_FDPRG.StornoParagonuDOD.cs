@@ -230,7 +230,7 @@ namespace CALLAZA.REGPOKLADNA
                                     // Only whole hours of the local UTC offset go into the issue
                                     // date. For example, local 14:00 against UTC 12:00 gives
                                     // "+02:00".
-                                    int time_zone_offset = (int)utc_offset.Hours;
+                                    int time_zone_offset = utc_offset.Hours;
                                     string time_with_sign = local_time.ToString("yyyy.MM.ddTHH:mm:ss") + "+" + time_zone_offset.ToString().PadLeft(2, '0') + ":00";
 
                                     callaza_lokalna_log += ";PARAGON=TRUE";
@@ -265,7 +265,7 @@ namespace CALLAZA.REGPOKLADNA
                             // 0.
                             if (CALLAZA_dCard > decimal.Zero)
                                 iButtonPressed = CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, "Čiastku zaplatenú kartou vrátiť\nv hotovosti z pokladne ?", 2, "&Áno", "&Nie");
-                            string sCommand = "", sCommand_2 = "", sCommand_3 = "", sCommand_4 = "", sCommand_5 = "", sCommand_6 = "";
+                            string sCommand = "", sCommand_2 = "", sCommand_3 = "", sCommand_4 = "", sCommand_6 = "";
                             bool bAllocateCurrent = false;
                             // This marker identifies the run in allocation checks and error texts.
                             // Its form is "(object)series/number"; after allocation the new
@@ -315,7 +315,7 @@ namespace CALLAZA.REGPOKLADNA
 
                             if (bAllocateCurrent)
                             {
-                                ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).StartTransaction();
+                                CALLAZA_p_AddOn.CALLAZA_p_SboCompany.StartTransaction();
                                 // An empty payment number is normalised to "0", and "0" means
                                 // there is no payment to reverse. Reversal then counts as done,
                                 // and the new record gets OKPL=2 instead of 0.
@@ -363,7 +363,7 @@ namespace CALLAZA.REGPOKLADNA
                                     bool bCallaza_IsOrdn = false;
                                     try 
                                     {
-                                        oCallaza_Ret = (SAPbobsCOM.Documents)((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).GetBusinessObject(SAPbobsCOM.BoObjectTypes.oReturns);
+                                        oCallaza_Ret = (SAPbobsCOM.Documents)CALLAZA_p_AddOn.CALLAZA_p_SboCompany.GetBusinessObject(SAPbobsCOM.BoObjectTypes.oReturns);
                                         // Any DI failure while loading the return just skips
                                         // adding the note and does not stop the reversal.
                                         bCallaza_IsOrdn = oCallaza_Ret.GetByKey(CALLAZA_m_ParseInt(sNewINVN));
@@ -408,9 +408,9 @@ namespace CALLAZA.REGPOKLADNA
                                     // was not a paragon ('N') gets the current time as its paragon
                                     // date instead of the original one.
                                     string sNewPAR = _sPAR;
-                                    DateTime sNewDPAR = _dtDPAR;
+                                    DateTime dtNewDPAR = _dtDPAR;
                                     if (sNewPAR == "N")
-                                        sNewDPAR = dDatePAR;
+                                        dtNewDPAR = dDatePAR;
                                     
                                     // Turns the preallocated new row into a negated mirror of the
                                     // original. Every amount column is multiplied by -1 in a
@@ -479,7 +479,7 @@ namespace CALLAZA.REGPOKLADNA
                                                                         ", U_CALLAZA_DATE='" + sDateSAP +
                                                                         "', U_CALLAZA_TIME=" + sTimeSAP + sTimeSAP_2 + ",U_CALLAZA_SEC=" + sSeconds +
                                                                         ", U_CALLAZA_PAR='" + sNewPAR +
-                                                                        "', U_CALLAZA_DPAR='" + CALLAZA_p_Bussiness.CALLAZA_m_ConvertDateTimeToSqlDateTime(sNewDPAR) +
+                                                                        "', U_CALLAZA_DPAR='" + CALLAZA_p_Bussiness.CALLAZA_m_ConvertDateTimeToSqlDateTime(dtNewDPAR) +
                                                                         "',U_CALLAZA_USER=N'" + CALLAZA_p_AddOn.CALLAZA_p_Bussiness.CALLAZA_m_VratVystavitela(true, "") +
                                                                         "',U_CALLAZA_COPY=0" +
                                                                         ", U_CALLAZA_CNTR=(SELECT U_CALLAZA_CNTR FROM [@CALLAZA_POPRG] WHERE U_CALLAZA_OPRG=" + sOldOPRG + ")" +
@@ -883,13 +883,13 @@ namespace CALLAZA.REGPOKLADNA
                                         }
                                         CALLAZA_p_Bussiness.CALLAZA_m_ReleaseDataTable(dtDO);
                                     }
-                                    if (((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).InTransaction)
-                                        ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).EndTransaction(BoWfTransOpt.wf_Commit);
+                                    if (CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
+                                        CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(BoWfTransOpt.wf_Commit);
                                     stornoProcessResult = true;
                                 }
                                 else
-                                    if (((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).InTransaction)
-                                        ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).EndTransaction(BoWfTransOpt.wf_RollBack);
+                                    if (CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
+                                        CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(BoWfTransOpt.wf_RollBack);
 
                             }
                         }
@@ -902,10 +902,10 @@ namespace CALLAZA.REGPOKLADNA
                             if (sErrorMsg == "")
                             {
                                 int lErrCode = 0;
-                                ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).GetLastError(out lErrCode, out sErrorMsg);
+                                CALLAZA_p_AddOn.CALLAZA_p_SboCompany.GetLastError(out lErrCode, out sErrorMsg);
                             }
-                            if (((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).InTransaction)
-                                ((SAPbobsCOM.Company)CALLAZA_p_AddOn.CALLAZA_p_SboCompany).EndTransaction(BoWfTransOpt.wf_RollBack);
+                            if (CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
+                                CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(BoWfTransOpt.wf_RollBack);
                             if (sErrorMsg != "")
                                 CALLAZA_p_AddOn.CALLAZA_m_MessageBox(callaza_i_sFormName, sErrorMsg, 1);
                         }
@@ -1129,7 +1129,7 @@ namespace CALLAZA.REGPOKLADNA
                                     {
                                         callaza_i_htParamGET.Clear();
                                         callaza_i_htParamGET.Add("KEY", "SPD");
-                                        callaza_i_htParamGET.Add("FORM", ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).UniqueID);
+                                        callaza_i_htParamGET.Add("FORM", this.CALLAZA_p_SboForm.UniqueID);
                                         callaza_i_htParamGET.Add("CALLAZA_EP501", iFM_PRGN);
                                         // Without confirmed printer totals, the confirmation form
                                         // is filled from the original receipt's stored values,
@@ -1201,7 +1201,7 @@ namespace CALLAZA.REGPOKLADNA
                                 {
                                     callaza_i_htParamGET.Clear();
                                     callaza_i_htParamGET.Add("KEY", "SPD");
-                                    callaza_i_htParamGET.Add("FORM", ((SAPbouiCOM.Form)this.CALLAZA_p_SboForm).UniqueID);
+                                    callaza_i_htParamGET.Add("FORM", this.CALLAZA_p_SboForm.UniqueID);
                                     callaza_i_htParamGET.Add("CALLAZA_EP501", iFM_PRGN);
                                     callaza_i_htParamGET.Add("CALLAZA_EP502", CALLAZA_m_ParseDecimal(callaza_dr_r["U_CALLAZA_SUMC"].ToString()) * decimal.MinusOne);
                                     callaza_i_htParamGET.Add("CALLAZA_EP503Z", CALLAZA_m_ParseDecimal(callaza_dr_r["U_CALLAZA_ZAKL0"].ToString()) * decimal.MinusOne);

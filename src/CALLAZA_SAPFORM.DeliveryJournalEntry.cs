@@ -24,7 +24,7 @@ namespace CALLAZA.REGPOKLADNA
         /// lines and any rounding gap, then stores the per-rate bases and VAT for the receipt. It
         /// returns the new entry key, or an empty string.
         /// </summary>
-        private string CALLAZA_m_ZauctujPlatbuDodavkyUZ(string callaza_a_sFormTypeEx, string callaza_a_sDocEntry, string callaza_a_iMaxId, string callaza_a_sTable, out Hashtable callaza_a_htReturnValues)
+        private string CALLAZA_m_ZauctujPlatbuDodavkyUZ(string callaza_a_sFormTypeEx, string callaza_a_sDocEntry, string callaza_a_sMaxId, string callaza_a_sTable, out Hashtable callaza_a_htReturnValues)
         {
             string sRetVal = "";
             callaza_a_htReturnValues = new Hashtable();
@@ -97,8 +97,8 @@ namespace CALLAZA.REGPOKLADNA
                         // With cash alone the cash line carries the whole amount due. When card is
                         // also paid, cash gets only the remainder. For example, 50.00 due with
                         // 20.00 by card gives a cash debit of 30.00.
-                        if (CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard == 0) oJE.Lines.Debit = (double)((decimal)iZnamienko * dCelkSum);
-                        else oJE.Lines.Debit = (double)((decimal)iZnamienko * (dCelkSum - CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard));
+                        if (CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard == 0) oJE.Lines.Debit = (double)(iZnamienko * dCelkSum);
+                        else oJE.Lines.Debit = (double)(iZnamienko * (dCelkSum - CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard));
                         oJE.Lines.ShortName = oJE.Lines.AccountCode;
                         oJE.Lines.DueDate = oJE.DueDate;
                         oJE.Lines.ReferenceDate1 = oJE.ReferenceDate;
@@ -120,8 +120,8 @@ namespace CALLAZA.REGPOKLADNA
                         // With card alone the card line carries the whole amount due. Otherwise it
                         // carries just the card part, which together with the cash line adds up to
                         // dCelkSum.
-                        if (CALLAZA_p_AddOn.CALLAZA_p_ciastkaCash == 0) oJE.Lines.Debit = (double)((decimal)iZnamienko * dCelkSum);
-                        else oJE.Lines.Debit = (double)((decimal)iZnamienko * CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard);
+                        if (CALLAZA_p_AddOn.CALLAZA_p_ciastkaCash == 0) oJE.Lines.Debit = (double)(iZnamienko * dCelkSum);
+                        else oJE.Lines.Debit = (double)(iZnamienko * CALLAZA_p_AddOn.CALLAZA_p_ciastkaCard);
                         oJE.Lines.ShortName = oJE.Lines.AccountCode;
                         oJE.Lines.DueDate = oJE.DueDate;
                         oJE.Lines.ReferenceDate1 = oJE.ReferenceDate;
@@ -133,8 +133,8 @@ namespace CALLAZA.REGPOKLADNA
                         oJE.Lines.AdditionalReference = CALLAZA_p_AddOn.CALLAZA_p_HDInfoClass.CALLAZA_m_GetHDValue(CALLAZA_p_AddOn.CALLAZA_p_LCisPokl, callaza_a_sFormTypeEx, CALLAZA_e_HDInfo.FDPRGM_CNUM).ToString();
                     }
 
-                    // The rows to credit come from a query built from callaza_a_iMaxId.
-                    string sSelect = callaza_i_sSelectPlatbaODLN_UZAdd.Replace("callaza_parameter1", callaza_a_iMaxId);
+                    // The rows to credit come from a query built from callaza_a_sMaxId.
+                    string sSelect = callaza_i_sSelectPlatbaODLN_UZAdd.Replace("callaza_parameter1", callaza_a_sMaxId);
                     System.Data.DataTable dtTmp = CALLAZA_p_Bussiness.CALLAZA_m_GetDataTable(sSelect);
                     if (dtTmp.Rows.Count > 0)
                     {
