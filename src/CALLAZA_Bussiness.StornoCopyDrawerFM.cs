@@ -57,22 +57,23 @@ namespace CALLAZA.REGPOKLADNA
 					throw new Exception(callaza_i_sErrMsg);
 				}
 
-				// The open company transaction is committed only after both printer checks pass
+				callaza_a_htFM_Hodnoty["FM_Err"] = callaza_l_htZdanenie["0"].ToString();
+			
+				// Only the status "0" lets the void go ahead. Any other status rolls back the open
+				// company transaction and stops with the same message as a failed read.
+				if(callaza_a_htFM_Hodnoty["FM_Err"].ToString() != "0")
+				{
+					if (this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction) {this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);}
+					throw new Exception("Chyba v komunikácii s FM!");
+				}
+
+				// The open company transaction is committed only after the printer checks pass
 				// and before the void is printed. A later printer failure therefore cannot roll
 				// back the ERP documents already written.
 				if (this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
 				{
 					this.CALLAZA_p_AddOn.CALLAZA_m_LogMsgWrite("   ", callaza_i_sFormName, callaza_a_sErrMsg);
 					this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_Commit);
-				}
-
-				callaza_a_htFM_Hodnoty["FM_Err"] = callaza_l_htZdanenie["0"].ToString();
-			
-				// Only the status "0" lets the void go ahead. Any other status stops here, after
-				// the commit above, with the same message as a failed read.
-				if(callaza_a_htFM_Hodnoty["FM_Err"].ToString() != "0")
-				{
-					throw new Exception("Chyba v komunikácii s FM!");
 				}
 
 				// The same table is reused as the request for the void call. Every key added here
@@ -264,17 +265,18 @@ namespace CALLAZA.REGPOKLADNA
 					throw new Exception(callaza_i_sErrMsg);
 				}
 
-				if (this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
-				{
-					this.CALLAZA_p_AddOn.CALLAZA_m_LogMsgWrite("   ", callaza_i_sFormName, callaza_a_sErrMsg);
-					this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_Commit);
-				}
-
 				callaza_a_htFM_Hodnoty["FM_Err"] = callaza_l_htZdanenie["0"].ToString();
 			
 				if(callaza_a_htFM_Hodnoty["FM_Err"].ToString() != "0")
 				{
+					if (this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction) {this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack);}
 					throw new Exception("Chyba v komunikácii s FM!");
+				}
+
+				if (this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.InTransaction)
+				{
+					this.CALLAZA_p_AddOn.CALLAZA_m_LogMsgWrite("   ", callaza_i_sFormName, callaza_a_sErrMsg);
+					this.CALLAZA_p_AddOn.CALLAZA_p_SboCompany.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_Commit);
 				}
 
 				callaza_l_htZdanenie.Clear();
