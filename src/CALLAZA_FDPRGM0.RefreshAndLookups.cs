@@ -26,24 +26,23 @@ namespace CALLAZA.REGPOKLADNA
         /// <returns></returns>
         private decimal CALLAZA_m_ZaokruhliNa50Hal(decimal callaza_a_dHodnota)
         {
-            // For positive amounts only the fraction picks the result: 12.20 gives 12, 12.30 gives
-            // 12.5 and 12.80 gives 13. A value outside the int range throws an OverflowException.
+            // Only the size of the fraction picks the result: 12.20 gives 12, 12.30 gives 12.5 and
+            // 12.80 gives 13; a negative amount rounds the same way away from zero, so -3.8 gives
+            // -4. A value outside the int range throws an OverflowException.
             decimal callaza_l_dHodnota = callaza_a_dHodnota;
             try
             {
                 int callaza_l_iHPart = (int)callaza_a_dHodnota;
+                int callaza_l_iSign = Math.Sign(callaza_a_dHodnota);
                 // The fraction goes through float, so digits far past the cents can move a value
                 // sitting right on 0.25 or 0.75.
-                float callaza_l_fDesPart = (float)callaza_a_dHodnota - callaza_l_iHPart;
-                // The int cast cuts toward zero, so for a negative amount the fraction is negative
-                // and always below 0.25. The result is then the whole part, for example -3.8 gives
-                // -3.
+                float callaza_l_fDesPart = Math.Abs((float)callaza_a_dHodnota - callaza_l_iHPart);
                 if (callaza_l_fDesPart < 0.25)
                     callaza_l_dHodnota = callaza_l_iHPart;
                 else if (callaza_l_fDesPart >= 0.75)
-                    callaza_l_dHodnota = callaza_l_iHPart + 1;
+                    callaza_l_dHodnota = callaza_l_iHPart + callaza_l_iSign;
                 else
-                    callaza_l_dHodnota = callaza_l_iHPart + Convert.ToDecimal(0.5);
+                    callaza_l_dHodnota = callaza_l_iHPart + callaza_l_iSign * Convert.ToDecimal(0.5);
             }
             catch (Exception ex) { throw ex; }
             return callaza_l_dHodnota;
