@@ -612,9 +612,9 @@ namespace CALLAZA.REGPOKLADNA
                     callaza_l_sSP = callaza_l_sSP2;
                 }
 
-                // With a direct SQL connection, the procedure runs over ADO.NET. Otherwise it runs
-                // through the base stored-procedure helper. Both paths read the same result
-                // columns.
+                // With a direct SQL connection, the procedure is looked up over ADO.NET and run by
+                // CALLAZA_m_SQL_RunSP. Otherwise it runs through the base stored-procedure helper.
+                // Both paths read the same result columns.
                 if (callaza_i_sqlConnection != null)
                 {
                     for (int i = 0; i < 20; i++)

@@ -686,7 +686,8 @@ namespace CALLAZA.REGPOKLADNA
                     }
                     callaza_i_clsAddOn.CALLAZA_m_SetCultureInfoUS();
                     string s_Exec = "EXEC " + callaza_a_sNameSP + es;
-                    dtRet = CALLAZA_m_SQL_GetTableFromDB(s_Exec);
+                    // The call goes through the data API, so the transaction above covers it.
+                    dtRet = CALLAZA_m_GetDataTable(s_Exec);
                 }
                 else
                 {
